@@ -1,0 +1,6 @@
+namespace FilterElement
+{
+    public partial class FormDuctAvoidDuct : System.Windows.Forms.Form
+    {
+    }
+}

@@ -1,0 +1,80 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Structure;
+using LorroFen.ClipWall.ClipWallTool;
+using LorroFen.ClipWall.SelectionFilter;
+using System.Windows.Forms;
+
+namespace LorroFen.ClipWall
+{
+    //声明命令执行模式
+    [TransactionAttribute(TransactionMode.Manual)]
+    //声明Revit外部端口方法
+    public class CmdByDistance : IExternalCommand
+    {
+        Document doc = null;
+        Autodesk.Revit.ApplicationServices.Application app = null;
+        public Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            UIApplication uiApp = commandData.Application;
+            UIDocument uiDoc = uiApp.ActiveUIDocument;
+            doc = uiDoc.Document;
+            app = uiApp.Application;
+            // Splitting only runs from a 3D view; otherwise the command fails without a message.
+            if (false == (doc.ActiveView is Autodesk.Revit.DB.View3D))
+            {
+                return Autodesk.Revit.UI.Result.Failed;
+            }
+            //1.prompt Select a wall
+            var c = new DisInputeFrm();
+            if (DialogResult.OK != c.ShowDialog())
+                return Autodesk.Revit.UI.Result.Failed;
+
+            double dis = c.Length;
+            // Dividing by 304.8 converts millimetres to feet. For example, 2000 becomes about
+            // 6.56.
+            dis = dis / 304.8;
+            try
+            {
+                // Cancelling either pick throws, ends up in the catch below and returns Failed.
+                var wallEle = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element,
+                    new WallSelectionFilter()
+                    ); ;
+                Wall wall = doc.GetElement(wallEle.ElementId) as Wall;
+                Line baseLine = (wall.Location as LocationCurve).Curve as Line;
+                var pickHmm = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Edge,
+                    new VertEdgeInWallSelectionFilter(doc, wall));
+                if (pickHmm == null) return Autodesk.Revit.UI.Result.Failed;
+
+                // Only a straight edge survives the cast to Line. For a curved edge this is null
+                // and is passed on as null.
+                Line Hmm = doc.GetElement(pickHmm) is Rebar
+                    ? (doc.GetElement(pickHmm)
+                    .GetGeometryObjectFromReference(pickHmm) as Edge)?.AsCurve() as Line
+                    : (wall.GetGeometryObjectFromReference(pickHmm) as Edge)?.AsCurve() as Line;
+
+                // This makes a line about 9.84 ft to each side of the wall line's origin, along
+                // its direction.
+                XYZ start = baseLine.Origin - baseLine.Direction * (3000/ 304.8);
+                XYZ end = baseLine.Origin + baseLine.Direction * (3000 / 304.8);
+                // An exception inside the block leaves the transaction uncommitted, so its changes
+                // are discarded.
+                using (Transaction ts = new Transaction(doc, "墙体剪切"))
+                {
+                    ts.Start();
+                    new ClipWallTool.ClipWallByDistance(wall, Line.CreateBound(start, end), Hmm, dis).ExecuteCmd();
+                    ts.Commit();
+                    return Autodesk.Revit.UI.Result.Succeeded;
+                }
+            }
+            catch
+            {
+                return Autodesk.Revit.UI.Result.Failed;
+            }
+
+        }
+
+    }
+}

@@ -1,0 +1,67 @@
+#region Namespaces
+using System;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB.Structure;
+using System.Windows.Forms;
+using MiraDor.UI;
+#endregion
+
+/// <summary>
+/// Places instances of the generic-model symbol named "DrawLine" and reports how many were added,
+/// found by diffing the instance sets from before and after placement.
+/// </summary>
+[Regeneration(RegenerationOption.Manual)]
+[Transaction(TransactionMode.Manual)]
+public class createline : IExternalCommand
+{
+    public Autodesk.Revit.UI.Result Execute(
+      ExternalCommandData commandData,
+      ref string messages,
+      ElementSet elements)
+    {
+        if (!License.HaveLicense()) { return Autodesk.Revit.UI.Result.Cancelled; }
+        Autodesk.Revit.DB.Document doc = commandData.Application.ActiveUIDocument.Document;
+         //First get all the family instances which are already in the document
+        FilteredElementCollector instanceCollector = new FilteredElementCollector(doc);
+        instanceCollector.OfCategory(BuiltInCategory.OST_GenericModel);
+        instanceCollector.OfClass(typeof(FamilyInstance));
+        FilteredElementCollector symbolCollector = new FilteredElementCollector(doc);
+        symbolCollector.OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_GenericModel);
+        FamilySymbol sym = null;
+        // Takes the first generic-model symbol named exactly "DrawLine"; sym stays null when no
+        // such symbol is loaded.
+        foreach (Element e in symbolCollector)
+        {
+            if (e.Name.Equals("DrawLine"))
+            {
+                sym = e as FamilySymbol;
+                break;
+            }
+        }
+
+
+        // Forces the collector to evaluate before placement, so the later exclusion list holds
+        // only instances that already existed.
+        int orginInstanceCount = instanceCollector.ToElementIds().Count;
+
+        Autodesk.Revit.UI.UIDocument uidoc = new Autodesk.Revit.UI.UIDocument(doc);
+
+        // Blocks until the user finishes placing instances; an Escape is how the prompt ends.
+        uidoc.PromptForFamilyInstancePlacement(sym);
+         //after placement, count the newly placed instances
+
+        FilteredElementCollector newInstanceCollector = new FilteredElementCollector(doc);
+        // Excluding the earlier ids leaves only instances created during the prompt.
+        newInstanceCollector.Excluding(instanceCollector.ToElementIds());
+        newInstanceCollector.OfCategory(BuiltInCategory.OST_GenericModel);
+        newInstanceCollector.OfClass(typeof(FamilyInstance));
+        int currentInstanceCount = newInstanceCollector.ToElementIds().Count;
+        TaskDialog.Show("title", currentInstanceCount.ToString()+" lines just appended");
+
+        return Autodesk.Revit.UI.Result.Succeeded;
+
+    }
+}
