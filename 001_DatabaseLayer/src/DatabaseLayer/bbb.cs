@@ -1,0 +1,10 @@
+namespace DatabaseLayer
+{
+    /// <summary>
+    /// Connection-string prefix of the Access database; the data source path follows it
+    /// </summary>
+    public static class bbb
+    {
+        public const string bb = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=";
+    }
+}

@@ -1,0 +1,267 @@
+// Stand-in for Revit's API (not Revit): the plain-text model file that stands for .rvt and .rfa files.
+// First line: "RevitStandIn <version> project" or "RevitStandIn <version> family <BuiltInCategory>".
+// Then one element per line, tab-separated: <id> <Kind> <field>=<value>... @<parameter>:<D|I|S|E>=<value>...
+// Lengths (coordinates, elevations, length parameters) are in millimetres; the document keeps Revit's feet.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB.Structure;
+
+namespace Autodesk.Revit.DB
+{
+    public static class ModelFile
+    {
+        const string Magic = "RevitStandIn";
+        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+        internal static string VersionOf(string head)
+        {
+            var f = (head ?? "").Split(' ');
+            return f.Length >= 3 && f[0] == Magic ? f[1] : null;
+        }
+
+        public static string Mm(double feet) => Math.Round(feet * 304.8, 6).ToString("0.######", Inv);
+        static double Ft(string mm) => double.Parse(mm, Inv) / 304.8;
+        public static string Point(XYZ p) => Mm(p.X) + "," + Mm(p.Y) + "," + Mm(p.Z);
+        static XYZ ParsePoint(string s) { var f = s.Split(','); return new XYZ(Ft(f[0]), Ft(f[1]), Ft(f[2])); }
+
+        public static string CurveText(Curve c)
+        {
+            if (c is Arc) return "A(" + Point(c.GetEndPoint(0)) + ";" + Point(c.GetEndPoint(1)) + ";" + Point(c.Evaluate(0.5, true)) + ")";
+            return "L(" + Point(c.GetEndPoint(0)) + ";" + Point(c.GetEndPoint(1)) + ")";
+        }
+
+        static Curve ParseCurve(string s)
+        {
+            var pts = s.Substring(2, s.Length - 3).Split(';').Select(ParsePoint).ToArray();
+            return s[0] == 'A' ? (Curve)Arc.Create(pts[0], pts[1], pts[2]) : Line.CreateBound(pts[0], pts[1]);
+        }
+
+        /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
+        static string Kind(Element e) =>
+            e is Level || e is Grid || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D ? e.GetType().Name
+            : ModelKinds.Contains(e.GetType().Name) ? e.GetType().Name : null;
+
+        /// <summary>Element classes of other areas that the file keeps through their creation hooks.</summary>
+        internal static readonly HashSet<string> ModelKinds = new HashSet<string>();
+        internal static readonly Dictionary<string, Func<Document, Dictionary<string, string>, Element>> Readers = new Dictionary<string, Func<Document, Dictionary<string, string>, Element>>();
+        internal static readonly Dictionary<string, Action<Element, List<string>>> Writers = new Dictionary<string, Action<Element, List<string>>>();
+
+        /// <summary>The fields of an element: what its creation call takes.</summary>
+        static List<string> Fields(Element e)
+        {
+            var f = new List<string>();
+            if (!(e is FamilyInstance)) f.Add("Name=" + e.Name);
+            if (e.Category != null && (e is Family || e is FamilySymbol)) f.Add("Category=" + e.Category.BuiltInCategory);
+            if (e is Family fam && fam.FamilyCategory != null) f.Add("Category=" + fam.FamilyCategory.BuiltInCategory);
+            if (e is Level l) f.Add("Elevation=" + Mm(l.Elevation));
+            if (e is Grid g) f.Add("Curve=" + CurveText(g.Curve));
+            if (e is FamilySymbol s) f.Add("Family=" + s.familyId);
+            if (e is View v && v.LevelId != ElementId.InvalidElementId) f.Add("Level=" + v.LevelId);
+            if (e is FamilyInstance fi)
+            {
+                f.Add("Symbol=" + fi.GetTypeId());
+                if (fi.LevelId != ElementId.InvalidElementId) f.Add("Level=" + fi.LevelId);
+                if (fi.hostId != ElementId.InvalidElementId) f.Add("Host=" + fi.hostId);
+                f.Add("Structural=" + fi.StructuralType);
+            }
+            if (!(e is Grid) && e.Location is LocationCurve lc) f.Add("Curve=" + CurveText(lc.Curve));
+            if (e.Location is LocationPoint lp) { f.Add("Point=" + Point(lp.Point)); if (Math.Abs(lp.Rotation) > 1e-12) f.Add("Rotation=" + lp.Rotation.ToString("R", Inv)); }
+            Action<Element, List<string>> w;
+            if (Writers.TryGetValue(e.GetType().Name, out w)) w(e, f);
+            return f;
+        }
+
+        static string ParamKey(Parameter p)
+        {
+            var def = p.Definition;
+            if (def is InternalDefinition i && i.BuiltInParameter != BuiltInParameter.INVALID) return i.BuiltInParameter.ToString();
+            if (def is ExternalDefinition x) return "{" + x.GUID + "}" + def.Name;
+            return def.Name;
+        }
+
+        static string ParamValue(Parameter p)
+        {
+            if (p.StorageType == StorageType.Double && p.Definition.ParameterType == ParameterType.Length) return Mm(p.AsDouble());
+            return p.Text();
+        }
+
+        /// <summary>The parameters whose values are stored (not derived from the element's own fields).</summary>
+        public static IEnumerable<string> ParameterTexts(Element e) =>
+            e.parameters.Where(p => p.getter == null && p.Raw != null && !(p.Raw is string str && str.Length == 0))
+                .Select(p => "@" + ParamKey(p) + ":" + "NIDSE"[(int)p.StorageType] + "=" + ParamValue(p));
+
+        /// <summary>One line describing an element: id, class, category, name, location, parameters.</summary>
+        public static string Describe(Element e)
+        {
+            var parts = new List<string> { e.Id.ToString(), e.GetType().Name, e.Category?.Name ?? "-", e.Name };
+            if (e.Location is LocationCurve lc) parts.Add(CurveText(lc.Curve));
+            else if (e.Location is LocationPoint lp) parts.Add("P(" + Point(lp.Point) + ")");
+            parts.AddRange(Fields(e).Where(x => !x.StartsWith("Name=") && !x.StartsWith("Curve=") && !x.StartsWith("Point=")));
+            parts.AddRange(ParameterTexts(e));
+            return string.Join("\t", parts);
+        }
+
+        public static void Write(Document doc, string path)
+        {
+            var sb = new StringBuilder();
+            sb.Append(Magic).Append(' ').Append(doc.Application.VersionNumber).Append(doc.IsFamilyDocument ? " family " + (doc.OwnerFamily?.FamilyCategory?.BuiltInCategory ?? BuiltInCategory.OST_GenericModel) : " project").Append('\n');
+            if (doc.IsFamilyDocument)
+            {
+                foreach (FamilyParameter fp in doc.FamilyManager.Parameters)
+                    sb.Append("0\tFamilyParameter\tName=" + fp.Definition.Name + "\tType=" + fp.Definition.ParameterType + "\tInstance=" + (fp.IsInstance ? 1 : 0) + "\tGroup=" + fp.Definition.ParameterGroup + "\n");
+                foreach (FamilyType t in doc.FamilyManager.Types)
+                {
+                    sb.Append("0\tFamilyType\tName=" + t.Name);
+                    foreach (var kv in t.values)
+                        sb.Append("\t@" + kv.Key.Definition.Name + "=" + (kv.Value is double d && kv.Key.Definition.ParameterType == ParameterType.Length ? Mm(d) : Convert.ToString(kv.Value, Inv)));
+                    sb.Append('\n');
+                }
+            }
+            foreach (var e in doc.All)
+            {
+                string kind = Kind(e);
+                if (kind == null) continue;
+                sb.Append(e.Id).Append('\t').Append(kind);
+                foreach (var f in Fields(e).Concat(ParameterTexts(e))) sb.Append('\t').Append(f.Replace('\t', ' ').Replace('\n', ' '));
+                sb.Append('\n');
+            }
+            File.WriteAllText(path, sb.ToString(), new UTF8Encoding(false));
+        }
+
+        public static Document Read(Application app, string path)
+        {
+            if (!File.Exists(path)) throw new Autodesk.Revit.Exceptions.FileNotFoundException("The file does not exist: " + path);
+            var lines = File.ReadAllLines(path, Encoding.UTF8);
+            if (lines.Length == 0 || VersionOf(lines[0]) == null) throw new Autodesk.Revit.Exceptions.InvalidOperationException("The file is not a model file: " + path);
+            var head = lines[0].Split(' ');
+            bool family = head[2] == "family";
+            var doc = new Document(app, family) { PathName = path };
+            doc.loading = true;
+            if (family)
+            {
+                doc.OwnerFamily = new Family { Name = Path.GetFileNameWithoutExtension(path) };
+                doc.OwnerFamily.FamilyCategory = Category.Of(head.Length > 3 ? (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), head[3]) : BuiltInCategory.OST_GenericModel);
+            }
+            int number = 1;
+            foreach (var raw in lines.Skip(1))
+            {
+                number++;
+                if (raw.Trim().Length == 0 || raw.StartsWith("#")) continue;
+                try { ReadLine(doc, raw); }
+                catch (Exception ex) when (!(ex is Autodesk.Revit.Exceptions.ApplicationException))
+                {
+                    throw new Autodesk.Revit.Exceptions.InvalidOperationException(path + ":" + number + ": " + ex.Message);
+                }
+            }
+            doc.loading = false;
+            doc.IsModified = false;
+            if (doc.ActiveView == null) doc.ActiveView = doc.All.OfType<ViewPlan>().FirstOrDefault() ?? (View)doc.All.OfType<View>().FirstOrDefault();
+            return doc;
+        }
+
+        static void ReadLine(Document doc, string raw)
+        {
+            var cells = raw.Split('\t');
+            long id = long.Parse(cells[0]);
+            string kind = cells[1];
+            var fields = new Dictionary<string, string>();
+            var parms = new List<KeyValuePair<string, string>>();
+            foreach (var c in cells.Skip(2))
+            {
+                int eq = c.IndexOf('=');
+                if (eq < 0) continue;
+                if (c.StartsWith("@")) parms.Add(new KeyValuePair<string, string>(c.Substring(1, eq - 1), c.Substring(eq + 1)));
+                else fields[c.Substring(0, eq)] = c.Substring(eq + 1);
+            }
+            Func<string, ElementId> idOf = k => fields.ContainsKey(k) ? new ElementId(long.Parse(fields[k])) : ElementId.InvalidElementId;
+            if (id > 0) doc.nextId = id;
+            Element e;
+            var mgr = doc.FamilyManager;
+            switch (kind)
+            {
+                case "FamilyParameter":
+                    var type = (ParameterType)Enum.Parse(typeof(ParameterType), fields["Type"]);
+                    var group = fields.ContainsKey("Group") ? (BuiltInParameterGroup)Enum.Parse(typeof(BuiltInParameterGroup), fields["Group"]) : BuiltInParameterGroup.PG_DATA;
+                    mgr.AddParameter(fields["Name"], group, type, fields.ContainsKey("Instance") && fields["Instance"] == "1");
+                    return;
+                case "FamilyType":
+                    mgr.NewType(fields["Name"]);
+                    foreach (var kv in parms)
+                    {
+                        var fp = mgr.get_Parameter(kv.Key) ?? throw new FormatException("no family parameter " + kv.Key);
+                        switch (fp.StorageType)
+                        {
+                            case StorageType.Double: mgr.Set(fp, fp.Definition.ParameterType == ParameterType.Length ? Ft(kv.Value) : double.Parse(kv.Value, Inv)); break;
+                            case StorageType.Integer: mgr.Set(fp, int.Parse(kv.Value)); break;
+                            case StorageType.ElementId: mgr.Set(fp, new ElementId(long.Parse(kv.Value))); break;
+                            default: mgr.Set(fp, kv.Value); break;
+                        }
+                    }
+                    return;
+                case "Level":
+                    e = Level.Create(doc, Ft(fields["Elevation"]));
+                    break;
+                case "Grid":
+                    var curve = ParseCurve(fields["Curve"]);
+                    e = curve is Arc a ? Grid.Create(doc, a) : Grid.Create(doc, (Line)curve);
+                    break;
+                case "ViewPlan":
+                    e = ViewPlan.Create(doc, ElementId.InvalidElementId, idOf("Level"));
+                    break;
+                case "View3D":
+                    e = View3D.CreateIsometric(doc, ElementId.InvalidElementId);
+                    break;
+                case "Family":
+                    var family = doc.AddElement(new Family());
+                    if (fields.ContainsKey("Category")) family.FamilyCategory = Category.Of((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), fields["Category"]));
+                    e = family;
+                    break;
+                case "FamilySymbol":
+                    var symbol = doc.AddElement(new FamilySymbol { familyId = idOf("Family") });
+                    symbol.Category = (doc.GetElement(symbol.familyId) as Family)?.FamilyCategory;
+                    symbol.Activate();
+                    e = symbol;
+                    break;
+                case "FamilyInstance":
+                    var sym = doc.GetElement(idOf("Symbol")) as FamilySymbol ?? throw new FormatException("no family symbol " + fields["Symbol"]);
+                    Location loc = fields.ContainsKey("Curve") ? (Location)new LocationCurve(ParseCurve(fields["Curve"]))
+                        : new LocationPoint(ParsePoint(fields["Point"]), fields.ContainsKey("Rotation") ? double.Parse(fields["Rotation"], Inv) : 0);
+                    var st = fields.ContainsKey("Structural") ? (StructuralType)Enum.Parse(typeof(StructuralType), fields["Structural"]) : StructuralType.NonStructural;
+                    e = doc.Create.Place(sym, loc, doc.GetElement(idOf("Level")) as Level, st, doc.GetElement(idOf("Host")));
+                    break;
+                default:
+                    Func<Document, Dictionary<string, string>, Element> reader;
+                    if (!Readers.TryGetValue(kind, out reader)) throw new FormatException("unknown element kind " + kind);
+                    e = reader(doc, fields);
+                    break;
+            }
+            if (fields.ContainsKey("Name") && e.Name != fields["Name"]) e.Name = fields["Name"];
+            foreach (var kv in parms) SetParameter(e, kv.Key, kv.Value);
+        }
+
+        static void SetParameter(Element e, string key, string text)
+        {
+            int colon = key.LastIndexOf(':');
+            var storage = StorageType.String;
+            if (colon > 0) { storage = (StorageType)"NIDSE".IndexOf(key[colon + 1]); key = key.Substring(0, colon); }
+            Parameter p;
+            BuiltInParameter bip;
+            if (key.StartsWith("{"))
+            {
+                var guid = new Guid(key.Substring(1, key.IndexOf('}') - 1));
+                p = e.get_Parameter(guid) ?? e.AddParameter(new ExternalDefinition { GUID = guid, Name = key.Substring(key.IndexOf('}') + 1) }, storage);
+            }
+            else if (Enum.TryParse(key, out bip) && !key.Any(char.IsLower))
+                p = e.get_Parameter(bip) ?? e.AddParameter(bip);
+            else
+                p = e.LookupParameter(key) ?? e.AddParameter(new InternalDefinition { Name = key }, storage);
+            if (p.StorageType == StorageType.Double && p.Definition.ParameterType == ParameterType.Length) text = (double.Parse(text, Inv) / 304.8).ToString("R", Inv);
+            p.Parse(text);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+// Stand-in for Revit's API (not Revit): creation calls that add real elements with the values passed in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+
+namespace Autodesk.Revit.DB.Structure
+{
+    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+}
+
+namespace Autodesk.Revit.Creation
+{
+    public class Document
+    {
+        internal readonly Autodesk.Revit.DB.Document doc;
+        internal Document(Autodesk.Revit.DB.Document document) { doc = document; }
+
+        internal FamilyInstance Place(FamilySymbol symbol, Location location, Level level, StructuralType type, Element host)
+        {
+            if (symbol == null) throw new Autodesk.Revit.Exceptions.ArgumentNullException("symbol");
+            if (!symbol.IsActive && !doc.loading) throw new Autodesk.Revit.Exceptions.ArgumentException("The symbol is not active.");
+            var fi = doc.AddElement(new FamilyInstance());
+            fi.ChangeTypeId(symbol.Id);
+            fi.Location = location;
+            fi.StructuralType = type;
+            if (level != null) fi.LevelId = level.Id;
+            if (host != null) fi.hostId = host.Id;
+            if (level != null && location is LocationPoint lp) fi.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(lp.Point.Z - level.Elevation);
+            return fi;
+        }
+
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) => Place(symbol, new LocationPoint(location), null, structuralType, null);
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType) => Place(symbol, new LocationPoint(location), level, structuralType, null);
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) => Place(symbol, new LocationPoint(location), doc.GetElement(host?.LevelId ?? ElementId.InvalidElementId) as Level, structuralType, host);
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) => Place(symbol, new LocationPoint(location), level, structuralType, host);
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, XYZ referenceDirection, Element host, StructuralType structuralType)
+        {
+            double angle = Math.Atan2(referenceDirection.Y, referenceDirection.X);
+            return Place(symbol, new LocationPoint(location, angle), doc.GetElement(host?.LevelId ?? ElementId.InvalidElementId) as Level, structuralType, host);
+        }
+        public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) => Place(symbol, new LocationCurve(curve), level, structuralType, null);
+        public FamilyInstance NewFamilyInstance(Line line, FamilySymbol symbol, View specView) { var fi = Place(symbol, new LocationCurve(line), null, StructuralType.NonStructural, null); fi.OwnerViewId = specView.Id; return fi; }
+        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) { var fi = Place(symbol, new LocationPoint(origin), null, StructuralType.NonStructural, null); fi.OwnerViewId = specView.Id; return fi; }
+        public FamilyInstance NewFamilyInstance(Reference reference, XYZ location, XYZ referenceDirection, FamilySymbol symbol) => Place(symbol, new LocationPoint(location), null, StructuralType.NonStructural, doc.GetElement(reference.ElementId));
+        public FamilyInstance NewFamilyInstance(Reference reference, Line position, FamilySymbol symbol) => Place(symbol, new LocationCurve(position), null, StructuralType.NonStructural, doc.GetElement(reference.ElementId));
+
+        public Grid NewGrid(Line line) => Grid.Create(doc, line);
+        public Grid NewGrid(Arc arc) => Grid.Create(doc, arc);
+        public Level NewLevel(double elevation) => Level.Create(doc, elevation);
+        public ViewPlan NewViewPlan(string name, Level level, ViewPlanType type) { var v = ViewPlan.Create(doc, ElementId.InvalidElementId, level.Id); if (name != null) v.Name = name; return v; }
+    }
+
+    public enum ViewPlanType { FloorPlan, CeilingPlan }
+
+    public class FamilyItemFactory : Document
+    {
+        internal FamilyItemFactory(Autodesk.Revit.DB.Document document) : base(document) { }
+    }
+
+    public class Application
+    {
+        readonly Autodesk.Revit.ApplicationServices.Application app;
+        internal Application(Autodesk.Revit.ApplicationServices.Application app) { this.app = app; }
+        public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
+        public Line NewLineBound(XYZ a, XYZ b) => Line.CreateBound(a, b);
+        public Line NewLineUnbound(XYZ origin, XYZ direction) => Line.CreateUnbound(origin, direction);
+        public Arc NewArc(XYZ end0, XYZ end1, XYZ pointOnArc) => Arc.Create(end0, end1, pointOnArc);
+        public CurveArray NewCurveArray() => new CurveArray();
+        public CurveArrArray NewCurveArrArray() => new CurveArrArray();
+        public ReferenceArray NewReferenceArray() => new ReferenceArray();
+        
+        public Plane NewPlane(XYZ normal, XYZ origin) => new Plane(normal, origin);
+        public ExternalDefinitionCreationOptions NewExternalDefinitionCreationOptions(string name, ParameterType type) => new ExternalDefinitionCreationOptions(name, type);
+        public TypeBinding NewTypeBinding(CategorySet categories) => new TypeBinding(categories);
+        public InstanceBinding NewInstanceBinding(CategorySet categories) => new InstanceBinding(categories);
+        public CategorySet NewCategorySet() => new CategorySet();
+    }
+}

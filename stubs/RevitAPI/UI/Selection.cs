@@ -1,0 +1,110 @@
+// Stand-in for Revit's API (not Revit): selection answers from the picks the host was given, in order, and throws OperationCanceledException when they run out, as Revit does on Esc.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI.Selection
+{
+    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
+    public enum ObjectSnapTypes { None = 0, Endpoints = 1, Midpoints = 2, Nearest = 4, WorkPlaneGrid = 8, Intersections = 16, Centers = 32, Perpendicular = 64, Tangents = 128, Quadrants = 256, Points = 512 }
+
+    public interface ISelectionFilter
+    {
+        bool AllowElement(Element elem);
+        bool AllowReference(Reference reference, XYZ position);
+    }
+
+    /// <summary>What the host was given to pick: groups of element ids (one --pick each) and points (one --point each).</summary>
+    public static class HostPicks
+    {
+        public static readonly Queue<IList<ElementId>> Elements = new Queue<IList<ElementId>>();
+        public static readonly Queue<XYZ> Points = new Queue<XYZ>();
+        public static void Clear() { Elements.Clear(); Points.Clear(); }
+    }
+
+    public class Selection
+    {
+        readonly Document doc;
+        List<ElementId> selected = new List<ElementId>();
+
+        internal Selection(Document document) { doc = document; }
+
+        public ICollection<ElementId> GetElementIds() => selected.ToList();
+        public void SetElementIds(ICollection<ElementId> ids) { selected = ids.ToList(); }
+        public ElementSet Elements
+        {
+            get { var s = new ElementSet(); foreach (var id in selected) { var e = doc.GetElement(id); if (e != null) s.Insert(e); } return s; }
+        }
+
+        static Exception Cancel() => new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
+
+        List<Element> NextGroup(ISelectionFilter filter)
+        {
+            if (HostPicks.Elements.Count == 0) throw Cancel();
+            var found = new List<Element>();
+            foreach (var id in HostPicks.Elements.Dequeue())
+            {
+                var e = doc.GetElement(id);
+                if (e == null) continue;
+                if (filter != null && !filter.AllowElement(e)) continue;
+                if (filter != null && !filter.AllowReference(new Reference(e.Id, PointOf(e)), PointOf(e))) continue;
+                found.Add(e);
+            }
+            return found;
+        }
+
+        static XYZ PointOf(Element e)
+        {
+            if (e.Location is LocationPoint lp) return lp.Point;
+            if (e.Location is LocationCurve lc) return lc.Curve.Evaluate(0.5, true);
+            return XYZ.Zero;
+        }
+
+        public Reference PickObject(ObjectType objectType) => PickObject(objectType, null, "");
+        public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType, null, statusPrompt);
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter) => PickObject(objectType, selectionFilter, "");
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        {
+            while (true)
+            {
+                var group = NextGroup(selectionFilter);
+                if (group.Count > 0) return new Reference(group[0].Id, PointOf(group[0]));
+            }
+        }
+
+        public IList<Reference> PickObjects(ObjectType objectType) => PickObjects(objectType, null, "");
+        public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => PickObjects(objectType, selectionFilter, "");
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) =>
+            NextGroup(selectionFilter).Select(e => new Reference(e.Id, PointOf(e))).ToList();
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, IList<Reference> pPreSelected) =>
+            PickObjects(objectType, selectionFilter, statusPrompt);
+
+        public IList<Element> PickElementsByRectangle() => PickElementsByRectangle(null, "");
+        public IList<Element> PickElementsByRectangle(string statusPrompt) => PickElementsByRectangle(null, statusPrompt);
+        public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter) => PickElementsByRectangle(selectionFilter, "");
+        public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter, string statusPrompt) => NextGroup(selectionFilter);
+
+        public XYZ PickPoint() => PickPoint(ObjectSnapTypes.None, "");
+        public XYZ PickPoint(string statusPrompt) => PickPoint(ObjectSnapTypes.None, statusPrompt);
+        public XYZ PickPoint(ObjectSnapTypes snapSettings) => PickPoint(snapSettings, "");
+        public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt)
+        {
+            if (HostPicks.Points.Count == 0) throw Cancel();
+            return HostPicks.Points.Dequeue();
+        }
+
+        public PickedBox PickBox(PickBoxStyle style) => PickBox(style, "");
+        public PickedBox PickBox(PickBoxStyle style, string statusPrompt) => new PickedBox(PickPoint(), PickPoint());
+    }
+
+    public enum PickBoxStyle { Crossing, Enclosing, Directional }
+
+    public class PickedBox
+    {
+        internal PickedBox(XYZ min, XYZ max) { Min = min; Max = max; }
+        public XYZ Min { get; }
+        public XYZ Max { get; }
+    }
+}

@@ -1,0 +1,153 @@
+// Stand-in for Revit's API (not Revit): the UI side — applications, commands, documents, selection from the host's picks, and TaskDialog as a plain Windows Forms dialog.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+
+namespace Autodesk.Revit.UI
+{
+    public enum Result { Failed = -1, Succeeded = 0, Cancelled = 1 }
+
+    public interface IExternalCommand
+    {
+        Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
+    }
+
+    public interface IExternalApplication
+    {
+        Result OnStartup(UIControlledApplication application);
+        Result OnShutdown(UIControlledApplication application);
+    }
+
+    public interface IExternalCommandAvailability
+    {
+        bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
+    }
+
+    public class ExternalCommandData
+    {
+        public ExternalCommandData(UIApplication application) { Application = application; }
+        public UIApplication Application { get; }
+        public IDictionary<string, string> JournalData { get; } = new Dictionary<string, string>();
+        public View View => Application.ActiveUIDocument?.Document.ActiveView;
+    }
+
+    public class UIApplication
+    {
+        internal UIDocument active;
+
+        public UIApplication(Application application) { Application = application; }
+
+        public Application Application { get; }
+        public UIDocument ActiveUIDocument => active;
+        public IntPtr MainWindowHandle => Autodesk.Windows.ComponentManager.ApplicationWindow;
+        public bool IsValidObject => true;
+
+        /// <summary>Opens a model file (see ModelFile) and makes it the active document.</summary>
+        public UIDocument OpenAndActivateDocument(string fileName)
+        {
+            var doc = Application.OpenDocumentFile(fileName);
+            active = new UIDocument(doc);
+            return active;
+        }
+
+        /// <summary>Makes a document the active one (the host's part).</summary>
+        public UIDocument Activate(Document document) { active = new UIDocument(document); return active; }
+
+        public void PostCommand(RevitCommandId commandId) { }
+        public static RevitCommandId LookupPostableCommandId(PostableCommand command) => new RevitCommandId();
+    }
+
+    public class UIControlledApplication
+    {
+        readonly List<RibbonPanel> panels = new List<RibbonPanel>();
+
+        public UIControlledApplication(UIApplication application)
+        {
+            UIApp = application;
+            ControlledApplication = new ControlledApplication(application.Application);
+        }
+
+        internal UIApplication UIApp { get; }
+        public ControlledApplication ControlledApplication { get; }
+        public IntPtr MainWindowHandle => Autodesk.Windows.ComponentManager.ApplicationWindow;
+        public void CreateRibbonTab(string tabName) { }
+        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel("", panelName);
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) { var p = new RibbonPanel(panelName); panels.Add(p); return p; }
+        public List<RibbonPanel> GetRibbonPanels() => panels.ToList();
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => panels.ToList();
+    }
+
+    public class UIDocument
+    {
+        public UIDocument(Document document) { Document = document; Selection = new Selection.Selection(document); }
+        public Document Document { get; }
+        public Selection.Selection Selection { get; }
+        public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
+        public View ActiveGraphicalView => Document.ActiveView;
+        public void RefreshActiveView() { }
+        public void ShowElements(ElementId id) { }
+        public void ShowElements(ICollection<ElementId> ids) { }
+        public void ShowElements(Element e) { }
+        public IList<UIView> GetOpenUIViews() => new List<UIView> { new UIView(Document.ActiveView) };
+        public bool SaveAndClose() { Document.Save(); return Document.Close(false); }
+        public void PromptForFamilyInstancePlacement(FamilySymbol symbol) { }
+    }
+
+    public class UIView
+    {
+        internal UIView(View view) { ViewId = view?.Id ?? ElementId.InvalidElementId; }
+        public ElementId ViewId { get; }
+        public void ZoomToFit() { }
+        public void ZoomAndCenterRectangle(XYZ a, XYZ b) { }
+        public IList<XYZ> GetZoomCorners() => new List<XYZ> { new XYZ(-100, -100, 0), new XYZ(100, 100, 0) };
+        public void Close() { }
+    }
+
+    public class RevitCommandId { public int Id => 0; public string Name => ""; }
+    public enum PostableCommand { Default3DView, Delete, CloseInactiveViews }
+
+    public class RibbonPanel
+    {
+        internal RibbonPanel(string name) { Name = name; }
+        public string Name { get; }
+        public bool Visible { get; set; } = true;
+        public bool Enabled { get; set; } = true;
+        public string Title { get; set; }
+        public RibbonItem AddItem(RibbonItemData data) => new PushButton(data.Name, (data as PushButtonData)?.Text ?? data.Name);
+        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b) => new List<RibbonItem> { AddItem(a), AddItem(b) };
+        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b, RibbonItemData c) => new List<RibbonItem> { AddItem(a), AddItem(b), AddItem(c) };
+        public void AddSeparator() { }
+        public void AddSlideOut() { }
+    }
+
+    public class RibbonItemData { public string Name { get; protected set; } public string ToolTip { get; set; } public string LongDescription { get; set; } }
+    public class ButtonData : RibbonItemData
+    {
+        public string Text { get; set; }
+    }
+    public class PushButtonData : ButtonData
+    {
+        public PushButtonData(string name, string text, string assemblyName, string className) { Name = name; Text = text; AssemblyName = assemblyName; ClassName = className; }
+        public string AssemblyName { get; set; }
+        public string ClassName { get; set; }
+        public string AvailabilityClassName { get; set; }
+    }
+    public class PulldownButtonData : ButtonData { public PulldownButtonData(string name, string text) { Name = name; Text = text; } }
+    public class RibbonItem { public string Name { get; protected set; } public string ItemText { get; set; } public bool Enabled { get; set; } = true; public bool Visible { get; set; } = true; public string ToolTip { get; set; } }
+    public class RibbonButton : RibbonItem { }
+    public class PushButton : RibbonButton { internal PushButton(string name, string text) { Name = name; ItemText = text; } public string AvailabilityClassName { get; set; } }
+    public class PulldownButton : RibbonButton { public PushButton AddPushButton(PushButtonData data) => new PushButton(data.Name, data.Text); }
+
+    /// <summary>A Revit preview of a document's view; the stand-in draws nothing.</summary>
+    public class PreviewControl : IDisposable
+    {
+        public PreviewControl(Document document, ElementId viewId) { UIView = null; Document = document; ViewId = viewId; }
+        public Document Document { get; }
+        public ElementId ViewId { get; set; }
+        public UIView UIView { get; }
+        public void Dispose() { }
+    }
+}
