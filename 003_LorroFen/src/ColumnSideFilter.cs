@@ -6,7 +6,7 @@ using Autodesk.Revit.UI.Selection;
 /// Accepts only structural framing elements. doc must be set before picking, because AllowReference
 /// reads it.
 /// </summary>
-public class ColumnSideFilter : ISelectionFilter
+public class BeamSideFilter : ISelectionFilter
 {
     public Document doc;
 

@@ -3,8 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Windows.Media.Effects;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.Utility;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.Attributes;
 using System.Collections.Generic;
 using Autodesk.Revit.UI.Selection;

@@ -1,3 +1,4 @@
+global using OTWindowHandle = ClashDetection.OTWindowHandle;
 using System;
 using System.Windows.Forms;
 

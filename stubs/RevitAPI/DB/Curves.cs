@@ -283,6 +283,7 @@ namespace Autodesk.Revit.DB
 
     public class CurveArray : StandInCollection<Curve>
     {
+        public void Add(Curve c) { items.Add(c); }
         public void Append(Curve c) { items.Add(c); }
         public void Insert(Curve c, int index) { items.Insert(index, c); }
         public void Clear() { items.Clear(); }

@@ -218,7 +218,7 @@ namespace Autodesk.Revit.DB
     public class ProjectInformation : Element { }
 
     public enum UnitSystem { Metric, Imperial }
-    public class Units
+    public partial class Units
     {
         public Units(UnitSystem system) { System = system; }
         public UnitSystem System { get; }

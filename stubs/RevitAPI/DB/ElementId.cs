@@ -109,21 +109,24 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
-        OST_Walls = -2001000, OST_StructuralColumns, OST_Columns, OST_StructuralFraming, OST_Floors, OST_Rooms, OST_Grids, OST_Levels,
-        OST_Doors, OST_Windows, OST_PipeCurves, OST_DuctCurves, OST_CableTray, OST_Conduit, OST_Dimensions, OST_GenericModel, OST_Lines,
+        OST_Walls = -2001000, OST_StructuralColumns, OST_Columns,  OST_Floors, OST_Rooms, OST_Grids, OST_Levels,
+        OST_Doors, OST_Windows, OST_PipeCurves, OST_DuctCurves, OST_CableTray, OST_Conduit, OST_Dimensions, OST_GenericModel, 
         OST_RoomTags, OST_Views, OST_Roofs, OST_Stairs, OST_Furniture, OST_PipeFitting, OST_DuctFitting, OST_Sprinklers,
         OST_MechanicalEquipment, OST_PlumbingFixtures, OST_TextNotes, OST_IOSModelGroups, OST_Sheets, OST_RvtLinks, OST_MEPSpaces,
         OST_GenericAnnotation, OST_BuildingPad, OST_CLines, OST_CableTrayFitting, OST_ConduitFitting, OST_CurtainGrids, OST_DuctAccessory,
         OST_DuctTerminal, OST_ElectricalCircuit, OST_FabricReinforcement, OST_FabricationDuctwork, OST_FabricationPipework, OST_Fascia,
-        OST_IOSAttachedDetailGroups, OST_MechanicalFixtures, OST_PipeAccessory, OST_Rebar, OST_SWallRectOpening, OST_ShaftOpening,
+        OST_IOSAttachedDetailGroups, OST_MechanicalFixtures,  OST_Rebar, OST_SWallRectOpening, OST_ShaftOpening,
         OST_SketchLines, OST_Wire, OST_Materials, OST_WallTags, OST_DoorTags, OST_WindowTags, OST_PipeTags, OST_DuctTags, OST_CableTrayTags,
         OST_StructuralFramingTags, OST_StructuralColumnTags, OST_FloorTags, OST_ImportObjectStyles, OST_Topography, OST_Site, OST_Ceilings,
         OST_Parking, OST_Planting, OST_Railings, OST_Ramps, OST_StairsRailing, OST_Casework, OST_LightingFixtures, OST_ElectricalEquipment,
         OST_ElectricalFixtures, OST_Areas, OST_DetailComponents, OST_FlexDuctCurves, OST_FlexPipeCurves, OST_CurtainWallPanels,
         OST_CurtainWallMullions, OST_StructuralFoundation, OST_Entourage, OST_SpecialityEquipment, OST_Mass, OST_FilledRegion,
-        OST_Viewports, OST_TitleBlocks, OST_SectionBox, OST_Cameras, OST_Elev, OST_ReferencePlanes, OST_RoomSeparationLines,
+        OST_Viewports, OST_TitleBlocks, OST_SectionBox, OST_Cameras, OST_Elev, OST_ReferencePlanes, 
         OST_MEPSpaceSeparationLines, OST_SpotElevations, OST_GenericModelTags, OST_MultiCategoryTags, OST_PipeInsulations, OST_DuctInsulations,
         OST_LinesHiddenLines, OST_CurveByPointsLines,
+        // ids that the project's code compares as numbers
+        OST_Lines = -2000051, OST_RoomSeparationLines = -2000066, OST_AreaSchemeLines = -2000079, OST_StructuralFraming = -2001320,
+        OST_PipeAccessory = -2008055,
     }
 
     public enum BuiltInParameter

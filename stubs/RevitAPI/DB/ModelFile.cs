@@ -43,21 +43,20 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
         static string Kind(Element e) =>
-            e is Level || e is Grid || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D ? e.GetType().Name
-            : ModelKinds.Contains(e.GetType().Name) ? e.GetType().Name : null;
-
-        /// <summary>Element classes of other areas that the file keeps through their creation hooks.</summary>
-        internal static readonly HashSet<string> ModelKinds = new HashSet<string>();
-        internal static readonly Dictionary<string, Func<Document, Dictionary<string, string>, Element>> Readers = new Dictionary<string, Func<Document, Dictionary<string, string>, Element>>();
-        internal static readonly Dictionary<string, Action<Element, List<string>>> Writers = new Dictionary<string, Action<Element, List<string>>>();
+            e is Level || e is Grid || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
+            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
         {
             var f = new List<string>();
-            if (!(e is FamilyInstance)) f.Add("Name=" + e.Name);
+            if (!(e is FamilyInstance) && !(e is Wall) && !(e is CurveElement)) f.Add("Name=" + e.Name);
             if (e.Category != null && (e is Family || e is FamilySymbol)) f.Add("Category=" + e.Category.BuiltInCategory);
             if (e is Family fam && fam.FamilyCategory != null) f.Add("Category=" + fam.FamilyCategory.BuiltInCategory);
+            if (e is WallType wt) { f.Add("Kind=" + wt.Kind); }
+            if (e is ViewFamilyType vft) { f.Add("Family=" + vft.ViewFamily); }
+            if (e is Wall wl) { f.Add("Type=" + wl.GetTypeId()); f.Add("Level=" + wl.LevelId); if (wl.Flipped) f.Add("Flipped=True"); }
+            if (e is CurveElement ce) { if (ce.lineStyleId != ElementId.InvalidElementId) f.Add("Style=" + ce.lineStyleId); if (ce.Category.BuiltInCategory != BuiltInCategory.OST_Lines) f.Add("Category=" + ce.Category.BuiltInCategory); }
             if (e is Level l) f.Add("Elevation=" + Mm(l.Elevation));
             if (e is Grid g) f.Add("Curve=" + CurveText(g.Curve));
             if (e is FamilySymbol s) f.Add("Family=" + s.familyId);
@@ -71,8 +70,6 @@ namespace Autodesk.Revit.DB
             }
             if (!(e is Grid) && e.Location is LocationCurve lc) f.Add("Curve=" + CurveText(lc.Curve));
             if (e.Location is LocationPoint lp) { f.Add("Point=" + Point(lp.Point)); if (Math.Abs(lp.Rotation) > 1e-12) f.Add("Rotation=" + lp.Rotation.ToString("R", Inv)); }
-            Action<Element, List<string>> w;
-            if (Writers.TryGetValue(e.GetType().Name, out w)) w(e, f);
             return f;
         }
 
@@ -216,6 +213,26 @@ namespace Autodesk.Revit.DB
                 case "View3D":
                     e = View3D.CreateIsometric(doc, ElementId.InvalidElementId);
                     break;
+                case "WallType":
+                    e = WallType.Make(doc, fields["Name"], fields.ContainsKey("Width") ? Ft(fields["Width"]) : 200 / 304.8, fields.ContainsKey("Kind") ? (WallKind)Enum.Parse(typeof(WallKind), fields["Kind"]) : WallKind.Basic);
+                    break;
+                case "Wall":
+                    var wall = Wall.Create(doc, ParseCurve(fields["Curve"]), idOf("Type"), idOf("Level"), 10.0, 0, fields.ContainsKey("Flipped"), false);
+                    e = wall;
+                    break;
+                case "ViewFamilyType":
+                    e = doc.AddElement(new ViewFamilyType { ViewFamily = (ViewFamily)Enum.Parse(typeof(ViewFamily), fields["Family"]) });
+                    break;
+                case "GraphicsStyle":
+                    e = doc.AddElement(new GraphicsStyle { GraphicsStyleCategory = Category.Of(BuiltInCategory.OST_Lines) });
+                    break;
+                case "ModelLine":
+                case "ModelArc":
+                    var mc = doc.Create.NewModelCurve(ParseCurve(fields["Curve"]), null);
+                    if (fields.ContainsKey("Style")) mc.lineStyleId = idOf("Style");
+                    if (fields.ContainsKey("Category")) mc.Category = Category.Of((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), fields["Category"]));
+                    e = mc;
+                    break;
                 case "Family":
                     var family = doc.AddElement(new Family());
                     if (fields.ContainsKey("Category")) family.FamilyCategory = Category.Of((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), fields["Category"]));
@@ -235,10 +252,7 @@ namespace Autodesk.Revit.DB
                     e = doc.Create.Place(sym, loc, doc.GetElement(idOf("Level")) as Level, st, doc.GetElement(idOf("Host")));
                     break;
                 default:
-                    Func<Document, Dictionary<string, string>, Element> reader;
-                    if (!Readers.TryGetValue(kind, out reader)) throw new FormatException("unknown element kind " + kind);
-                    e = reader(doc, fields);
-                    break;
+                    throw new FormatException("unknown element kind " + kind);
             }
             if (fields.ContainsKey("Name") && e.Name != fields["Name"]) e.Name = fields["Name"];
             foreach (var kv in parms) SetParameter(e, kv.Key, kv.Value);

@@ -76,8 +76,35 @@ namespace Autodesk.Revit.DB.Architecture
     }
 }
 
+namespace Autodesk.Revit.DB.Architecture
+{
+    public class RoomTag : Element
+    {
+        internal RoomTag() { Category = Category.Of(BuiltInCategory.OST_RoomTags); }
+        internal ElementId roomId = ElementId.InvalidElementId;
+        public Room Room => doc?.GetElement(roomId) as Room;
+        public XYZ TagHeadPosition { get { return ((LocationPoint)Location).Point; } set { ((LocationPoint)Location).Point = value; } }
+        public bool HasLeader { get; set; }
+        internal override bool DependsOn(ElementId id) => roomId == id || OwnerViewId == id || base.DependsOn(id);
+    }
+
+    /// <summary>The element filter that passes rooms.</summary>
+    public class RoomFilter : ElementSlowFilter
+    {
+        public RoomFilter() : base(false) { }
+        internal override bool Test(Element e) => e is Room;
+    }
+}
+
 namespace Autodesk.Revit.DB.Mechanical
 {
+    /// <summary>The element filter that passes spaces.</summary>
+    public class SpaceFilter : ElementSlowFilter
+    {
+        public SpaceFilter() : base(false) { }
+        internal override bool Test(Element e) => e is Space;
+    }
+
     public class Space : SpatialElement
     {
         internal Space() { Category = Category.Of(BuiltInCategory.OST_MEPSpaces); }

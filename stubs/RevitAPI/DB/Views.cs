@@ -43,8 +43,14 @@ namespace Autodesk.Revit.DB
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
         public BoundingBoxUV Outline => new BoundingBoxUV(0, 0, 1, 1);
         public override string ToString() => Name;
-        internal override bool DependsOn(ElementId id) => false;
+
+        internal readonly HashSet<ElementId> hidden = new HashSet<ElementId>();
+        public void HideElements(ICollection<ElementId> ids) { var add = ids.Where(i => !hidden.Contains(i)).ToList(); Changed(() => hidden.ExceptWith(add)); hidden.UnionWith(add); }
+        public void UnhideElements(ICollection<ElementId> ids) { var gone = ids.Where(hidden.Contains).ToList(); Changed(() => hidden.UnionWith(gone)); hidden.ExceptWith(gone); }
+        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) => !hidden.Contains(id);
     }
+
+    public enum TemporaryViewMode { TemporaryHideIsolate, RevealHiddenElements, WorksharingDisplay }
 
     public class ViewPlan : View
     {

@@ -46,13 +46,62 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(Reference reference, XYZ location, XYZ referenceDirection, FamilySymbol symbol) => Place(symbol, new LocationPoint(location), null, StructuralType.NonStructural, doc.GetElement(reference.ElementId));
         public FamilyInstance NewFamilyInstance(Reference reference, Line position, FamilySymbol symbol) => Place(symbol, new LocationCurve(position), null, StructuralType.NonStructural, doc.GetElement(reference.ElementId));
 
+        public Autodesk.Revit.DB.Architecture.RoomTag NewRoomTag(LinkElementId roomId, UV point, ElementId viewId)
+        {
+            var room = doc.GetElement(roomId.HostElementId) as Autodesk.Revit.DB.Architecture.Room ?? throw new Autodesk.Revit.Exceptions.ArgumentException("roomId is not a room.");
+            var tag = doc.AddElement(new Autodesk.Revit.DB.Architecture.RoomTag { roomId = room.Id, OwnerViewId = viewId });
+            tag.Location = new LocationPoint(new XYZ(point.U, point.V, (room.Level?.Elevation ?? 0)));
+            return tag;
+        }
+
+        public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
+        {
+            var mc = doc.AddElement(curve is Arc ? (ModelCurve)new ModelArc() : new ModelLine());
+            mc.Location = new LocationCurve(curve);
+            mc.SketchPlane = sketchPlane;
+            return mc;
+        }
+
+        public DetailCurve NewDetailCurve(View view, Curve curve)
+        {
+            var dc = doc.AddElement(curve is Arc ? (DetailCurve)new DetailArc() : new DetailLine());
+            dc.Location = new LocationCurve(curve);
+            dc.OwnerViewId = view.Id;
+            return dc;
+        }
+
+        public ModelCurveArray NewRoomBoundaryLines(SketchPlane sketchPlane, CurveArray curves, View view) => Lines(sketchPlane, curves, BuiltInCategory.OST_RoomSeparationLines);
+        public ModelCurveArray NewAreaBoundaryLine(SketchPlane sketchPlane, Curve curve, ViewPlan view) => Lines(sketchPlane, new CurveArray { curve }, BuiltInCategory.OST_AreaSchemeLines);
+
+        ModelCurveArray Lines(SketchPlane sketchPlane, CurveArray curves, BuiltInCategory category)
+        {
+            var result = new ModelCurveArray();
+            foreach (Curve c in curves)
+            {
+                var mc = NewModelCurve(c, sketchPlane);
+                mc.Category = Category.Of(category);
+                result.Append(mc);
+            }
+            return result;
+        }
+
+        public Autodesk.Revit.DB.Architecture.Room NewRoom(Level level, UV point)
+        {
+            var room = doc.AddElement(new Autodesk.Revit.DB.Architecture.Room());
+            room.LevelId = level.Id;
+            room.Location = new LocationPoint(new XYZ(point.U, point.V, level.Elevation));
+            room.Name = "房间";
+            room.Number = (doc.All.OfType<Autodesk.Revit.DB.Architecture.Room>().Count()).ToString();
+            return room;
+        }
+
         public Grid NewGrid(Line line) => Grid.Create(doc, line);
         public Grid NewGrid(Arc arc) => Grid.Create(doc, arc);
         public Level NewLevel(double elevation) => Level.Create(doc, elevation);
         public ViewPlan NewViewPlan(string name, Level level, ViewPlanType type) { var v = ViewPlan.Create(doc, ElementId.InvalidElementId, level.Id); if (name != null) v.Name = name; return v; }
     }
 
-    public enum ViewPlanType { FloorPlan, CeilingPlan }
+
 
     public class FamilyItemFactory : Document
     {

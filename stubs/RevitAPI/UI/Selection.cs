@@ -32,14 +32,15 @@ namespace Autodesk.Revit.UI.Selection
 
         public ICollection<ElementId> GetElementIds() => selected.ToList();
         public void SetElementIds(ICollection<ElementId> ids) { selected = ids.ToList(); }
-        public ElementSet Elements
-        {
-            get { var s = new ElementSet(); foreach (var id in selected) { var e = doc.GetElement(id); if (e != null) s.Insert(e); } return s; }
-        }
+        /// <summary>The old API's live selection set: adding to it or clearing it changes the selection.</summary>
+        public SelElementSet Elements => new SelElementSet(this, selected.Select(doc.GetElement).Where(e => e != null));
+
+        internal List<ElementId> Selected => selected;
 
         static Exception Cancel() => new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
 
-        List<Element> NextGroup(ISelectionFilter filter)
+        /// <summary>The next group of picks that the filter lets through; references are asked about only when the pick is not of whole elements.</summary>
+        List<Element> NextGroup(ISelectionFilter filter, ObjectType objectType = ObjectType.Element)
         {
             if (HostPicks.Elements.Count == 0) throw Cancel();
             var found = new List<Element>();
@@ -48,7 +49,7 @@ namespace Autodesk.Revit.UI.Selection
                 var e = doc.GetElement(id);
                 if (e == null) continue;
                 if (filter != null && !filter.AllowElement(e)) continue;
-                if (filter != null && !filter.AllowReference(new Reference(e.Id, PointOf(e)), PointOf(e))) continue;
+                if (filter != null && objectType != ObjectType.Element && !filter.AllowReference(new Reference(e.Id, PointOf(e)), PointOf(e))) continue;
                 found.Add(e);
             }
             return found;
@@ -68,7 +69,7 @@ namespace Autodesk.Revit.UI.Selection
         {
             while (true)
             {
-                var group = NextGroup(selectionFilter);
+                var group = NextGroup(selectionFilter, objectType);
                 if (group.Count > 0) return new Reference(group[0].Id, PointOf(group[0]));
             }
         }
@@ -77,7 +78,7 @@ namespace Autodesk.Revit.UI.Selection
         public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => PickObjects(objectType, selectionFilter, "");
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) =>
-            NextGroup(selectionFilter).Select(e => new Reference(e.Id, PointOf(e))).ToList();
+            NextGroup(selectionFilter, objectType).Select(e => new Reference(e.Id, PointOf(e))).ToList();
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, IList<Reference> pPreSelected) =>
             PickObjects(objectType, selectionFilter, statusPrompt);
 
@@ -97,6 +98,15 @@ namespace Autodesk.Revit.UI.Selection
 
         public PickedBox PickBox(PickBoxStyle style) => PickBox(style, "");
         public PickedBox PickBox(PickBoxStyle style, string statusPrompt) => new PickedBox(PickPoint(), PickPoint());
+    }
+
+    public class SelElementSet : ElementSet
+    {
+        readonly Selection owner;
+        internal SelElementSet(Selection owner, IEnumerable<Element> elements) { this.owner = owner; foreach (var e in elements) base.Insert(e); }
+        public void Add(Element e) { base.Insert(e); if (!owner.Selected.Contains(e.Id)) owner.Selected.Add(e.Id); }
+        public new void Insert(Element e) => Add(e);
+        public new void Clear() { base.Clear(); owner.Selected.Clear(); }
     }
 
     public enum PickBoxStyle { Crossing, Enclosing, Directional }

@@ -1,0 +1,105 @@
+// Stand-in for Revit's API (not Revit): geometry objects of elements. Solid geometry is Revit's engine, so the stand-in's elements carry none and these types only hold what they are given.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Solid : GeometryObject
+    {
+        public FaceArray Faces { get; } = new FaceArray();
+        public EdgeArray Edges { get; } = new EdgeArray();
+        public double Volume => 0;
+        public double SurfaceArea => Faces.Sum(f => f.Area);
+        public XYZ ComputeCentroid() => XYZ.Zero;
+        public BoundingBoxXYZ GetBoundingBox() => new BoundingBoxXYZ();
+        public SolidCurveIntersection IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options) => new SolidCurveIntersection();
+    }
+
+    public class SolidCurveIntersection : StandInCollection<Curve>
+    {
+        internal SolidCurveIntersection() { }
+        public int SegmentCount => Size;
+        public Curve GetCurveSegment(int index) => items[index];
+    }
+
+    public class SolidCurveIntersectionOptions { }
+
+    public abstract class Face : GeometryObject
+    {
+        public double Area { get; internal set; }
+        public Reference Reference => null;
+        public EdgeArrayArray EdgeLoops { get; } = new EdgeArrayArray();
+        public IList<CurveLoop> GetEdgesAsCurveLoops() => new List<CurveLoop>();
+        public IntersectionResult Project(XYZ point) => null;
+        public XYZ Evaluate(UV uv) => XYZ.Zero;
+        public XYZ ComputeNormal(UV uv) => XYZ.BasisZ;
+        public bool IsInside(UV uv) => false;
+        public Mesh Triangulate() => new Mesh();
+        public SetComparisonResult Intersect(Curve curve) => SetComparisonResult.Disjoint;
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results) { results = null; return SetComparisonResult.Disjoint; }
+        public BoundingBoxUV GetBoundingBox() => new BoundingBoxUV(0, 0, 0, 0);
+    }
+
+    public class PlanarFace : Face
+    {
+        public XYZ FaceNormal { get; internal set; } = XYZ.BasisZ;
+        public XYZ Normal => FaceNormal;
+        public XYZ Origin { get; internal set; } = XYZ.Zero;
+        public XYZ XVector { get; internal set; } = XYZ.BasisX;
+        public XYZ YVector { get; internal set; } = XYZ.BasisY;
+    }
+
+    public class CylindricalFace : Face { public XYZ Origin { get; internal set; } = XYZ.Zero; public XYZ Axis { get; internal set; } = XYZ.BasisZ; }
+
+    public class Edge : GeometryObject
+    {
+        readonly Curve curve;
+        internal Edge(Curve curve) { this.curve = curve; }
+        public Curve AsCurve() => curve;
+        public IList<XYZ> Tessellate() => curve.Tessellate();
+        public Reference Reference => null;
+        public Reference GetEndPointReference(int index) => null;
+        public double ApproximateLength => curve.Length;
+    }
+
+    public class FaceArray : StandInCollection<Face> { internal FaceArray() { } public Face get_Item(int index) => items[index]; }
+    public class EdgeArray : StandInCollection<Edge> { internal EdgeArray() { } public Edge get_Item(int index) => items[index]; }
+    public class EdgeArrayArray : StandInCollection<EdgeArray> { internal EdgeArrayArray() { } public EdgeArray get_Item(int index) => items[index]; }
+
+    public class Mesh : GeometryObject
+    {
+        public IList<XYZ> Vertices { get; } = new List<XYZ>();
+        public int NumTriangles => 0;
+        public MeshTriangle get_Triangle(int index) => throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException("index");
+    }
+
+    public class MeshTriangle { public XYZ get_Vertex(int index) => XYZ.Zero; }
+
+    public class PolyLine : GeometryObject
+    {
+        readonly IList<XYZ> points;
+        PolyLine(IList<XYZ> points) { this.points = points; }
+        public static PolyLine Create(IList<XYZ> coordinates) => new PolyLine(coordinates.ToList());
+        public IList<XYZ> GetCoordinates() => points.ToList();
+        public int NumberOfCoordinates => points.Count;
+        public XYZ GetCoordinate(int index) => points[index];
+    }
+
+    public class Point : GeometryObject
+    {
+        Point(XYZ coord) { Coord = coord; }
+        public XYZ Coord { get; }
+        public static Point Create(XYZ coord) => new Point(coord);
+    }
+
+    public class GeometryInstance : GeometryObject
+    {
+        public Transform Transform { get; internal set; } = Transform.Identity;
+        public GeometryElement GetInstanceGeometry() => new GeometryElement();
+        public GeometryElement GetInstanceGeometry(Transform transform) => new GeometryElement();
+        public GeometryElement GetSymbolGeometry() => new GeometryElement();
+        public GeometryElement SymbolGeometry => new GeometryElement();
+        public Element Symbol => null;
+    }
+}

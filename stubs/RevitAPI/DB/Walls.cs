@@ -1,0 +1,179 @@
+// Stand-in for Revit's API (not Revit): walls and wall types, host objects, unit format options, import instances.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public enum WallKind { Unknown = -1, Basic, Curtain, Stacked }
+    public enum WallFunction { Interior, Exterior, Foundation, Retaining, Soffit, CoreShaft }
+    public enum WallLocationLine { WallCenterline, CoreCenterline, FinishFaceExterior, FinishFaceInterior, CoreExterior, CoreInterior }
+
+    public class HostObject : Element
+    {
+        public IList<Reference> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts) => new List<Reference>();
+    }
+
+    public class HostObjAttributes : ElementType { }
+
+    public class WallType : HostObjAttributes
+    {
+        WallType()
+        {
+            Category = Category.Of(BuiltInCategory.OST_Walls);
+            AddParameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM, 200 / 304.8);
+            AddParameter(BuiltInParameter.FUNCTION_PARAM, 0);
+            AddParameter(BuiltInParameter.ALL_MODEL_TYPE_MARK);
+            AddParameter(BuiltInParameter.SYMBOL_NAME_PARAM, () => Name, v => Name = (string)v);
+        }
+
+        public WallKind Kind { get; internal set; }
+        public double Width => get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble();
+        public WallFunction Function { get { return (WallFunction)get_Parameter(BuiltInParameter.FUNCTION_PARAM).AsInteger(); } set { get_Parameter(BuiltInParameter.FUNCTION_PARAM).Set((int)value); } }
+        internal override void CopyTo(Element copy) { ((WallType)copy).Kind = Kind; }
+
+        /// <summary>A wall type of a model file (or made by a test): the basic kind with the given width.</summary>
+        internal static WallType Make(Document doc, string name, double width, WallKind kind)
+        {
+            var t = doc.AddElement(new WallType { Kind = kind });
+            t.Name = name;
+            t.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).Set(width);
+            return t;
+        }
+    }
+
+    public class Wall : HostObject
+    {
+        bool flipped;
+
+        Wall()
+        {
+            Category = Category.Of(BuiltInCategory.OST_Walls);
+            AddParameter(BuiltInParameter.WALL_BASE_CONSTRAINT, () => LevelId, v => LevelId = (ElementId)v);
+            AddParameter(BuiltInParameter.WALL_HEIGHT_TYPE, ElementId.InvalidElementId);
+            AddParameter(BuiltInParameter.WALL_BASE_OFFSET, 0.0);
+            AddParameter(BuiltInParameter.WALL_TOP_OFFSET, 0.0);
+            AddParameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM, 10.0);
+            AddParameter(BuiltInParameter.WALL_KEY_REF_PARAM, (int)WallLocationLine.WallCenterline);
+            AddParameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT, 0);
+            AddParameter(BuiltInParameter.CURVE_ELEM_LENGTH, () => (Location as LocationCurve)?.Curve.Length, null);
+            AddParameter(BuiltInParameter.ELEM_TYPE_PARAM, () => GetTypeId(), v => ChangeTypeId((ElementId)v));
+            AddParameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
+            AddParameter(BuiltInParameter.ALL_MODEL_MARK);
+        }
+
+        public WallType WallType { get { return doc?.GetElement(GetTypeId()) as WallType; } set { ChangeTypeId(value.Id); } }
+        public override string Name { get { return WallType?.Name ?? base.Name; } set { base.Name = value; } }
+        public double Width => WallType?.Width ?? 0;
+        public bool Flipped => flipped;
+        public void Flip() { Changed(() => flipped = !flipped); flipped = !flipped; }
+        public bool Structural { get { return StructuralUsage; } set { get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT).Set(value ? 1 : 0); } }
+        public bool StructuralUsage => get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT).AsInteger() != 0;
+        public XYZ Orientation
+        {
+            get
+            {
+                var c = ((LocationCurve)Location).Curve;
+                var d = c is Line l ? l.Direction : c.ComputeDerivatives(0, true).BasisX.Normalize();
+                var n = new XYZ(d.Y, -d.X, 0);
+                return flipped ? n.Negate() : n;
+            }
+        }
+        public CurtainGrid CurtainGrid => null;
+
+        internal override double Height()
+        {
+            var top = doc?.GetElement(get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId()) as Level;
+            var bottom = doc?.GetElement(LevelId) as Level;
+            if (top != null && bottom != null) return top.Elevation + get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDouble() - bottom.Elevation - get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
+            return get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
+        }
+
+        internal override bool Extent(out XYZ min, out XYZ max)
+        {
+            if (!base.Extent(out min, out max)) return false;
+            var bottom = doc?.GetElement(LevelId) as Level;
+            double z = (bottom?.Elevation ?? 0) + get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
+            double w = Width / 2;
+            min = new XYZ(min.X - w, min.Y - w, z);
+            max = new XYZ(max.X + w, max.Y + w, z + Height());
+            return true;
+        }
+
+        static WallType DefaultType(Document doc) =>
+            doc.All.OfType<WallType>().FirstOrDefault(t => t.Kind == WallKind.Basic) ?? throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has no basic wall type.");
+
+        public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural) =>
+            Create(document, curve, DefaultType(document).Id, levelId, 10.0, 0, false, structural);
+
+        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
+        {
+            if (!(document.GetElement(levelId) is Level)) throw new Autodesk.Revit.Exceptions.ArgumentException("levelId is not a level.");
+            if (!(document.GetElement(wallTypeId) is WallType)) throw new Autodesk.Revit.Exceptions.ArgumentException("wallTypeId is not a wall type.");
+            if (!curve.IsBound) throw new Autodesk.Revit.Exceptions.ArgumentException("The curve is unbound.");
+            var w = document.AddElement(new Wall());
+            w.ChangeTypeId(wallTypeId);
+            w.LevelId = levelId;
+            w.Location = new LocationCurve(curve);
+            w.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).Set(height);
+            w.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(offset);
+            w.get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT).Set(structural ? 1 : 0);
+            if (flip) w.flipped = true;
+            return w;
+        }
+
+        public static Wall Create(Document document, IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural)
+        {
+            var pts = profile.SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            double zMin = pts.Min(p => p.Z), zMax = pts.Max(p => p.Z);
+            var bottom = profile.Where(c => Math.Abs(c.GetEndPoint(0).Z - zMin) < 1e-6 && Math.Abs(c.GetEndPoint(1).Z - zMin) < 1e-6).FirstOrDefault() ?? profile[0];
+            var level = (Level)document.GetElement(levelId);
+            return Create(document, bottom, wallTypeId, levelId, zMax - zMin, zMin - level.Elevation, false, structural);
+        }
+    }
+
+    public class CurtainGrid { }
+
+    public class ImportInstance : Element
+    {
+        public bool IsLinked { get; internal set; }
+        public Transform GetTransform() => Transform.Identity;
+        public Transform GetTotalTransform() => Transform.Identity;
+    }
+
+    public enum UnitType { UT_Undefined = -2, UT_Custom = -1, UT_Length = 0, UT_Area, UT_Volume, UT_Angle, UT_Number, UT_Slope }
+
+    public class FormatOptions
+    {
+        public FormatOptions(DisplayUnitType units) { DisplayUnits = units; }
+        public DisplayUnitType DisplayUnits { get; set; }
+        public double Accuracy { get; set; } = 1;
+        public bool UseDefault { get; set; }
+    }
+
+    public partial class Units
+    {
+        public FormatOptions GetFormatOptions(UnitType unitType)
+        {
+            switch (unitType)
+            {
+                case UnitType.UT_Length: return new FormatOptions(DisplayUnitType.DUT_MILLIMETERS);
+                case UnitType.UT_Area: return new FormatOptions(DisplayUnitType.DUT_SQUARE_METERS);
+                case UnitType.UT_Volume: return new FormatOptions(DisplayUnitType.DUT_CUBIC_METERS);
+                case UnitType.UT_Angle: return new FormatOptions(DisplayUnitType.DUT_DECIMAL_DEGREES);
+                default: return new FormatOptions(DisplayUnitType.DUT_GENERAL);
+            }
+        }
+    }
+
+    public enum ViewPlanType { FloorPlan = 1, CeilingPlan = 2 }
+
+    public class LinkElementId
+    {
+        public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; }
+        public LinkElementId(ElementId linkInstanceId, ElementId linkedElementId) { LinkInstanceId = linkInstanceId; LinkedElementId = linkedElementId; HostElementId = ElementId.InvalidElementId; }
+        public ElementId HostElementId { get; }
+        public ElementId LinkInstanceId { get; } = ElementId.InvalidElementId;
+        public ElementId LinkedElementId { get; } = ElementId.InvalidElementId;
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for Revit's API (not Revit): the IFC exporter utilities that the project calls. Wall joins are Revit's engine: the stand-in knows none.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB.IFC
+{
+    public enum IFCConnectedWallDataLocation { Start, End, Middle, NotJoined }
+
+    public class IFCConnectedWallData
+    {
+        public ElementId ElementId { get; internal set; }
+        public IFCConnectedWallDataLocation Location { get; internal set; }
+    }
+
+    public static class ExporterIFCUtils
+    {
+        public static IList<IFCConnectedWallData> GetConnectedWalls(Wall wall, IFCConnectedWallDataLocation location) => new List<IFCConnectedWallData>();
+    }
+}
