@@ -5,7 +5,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
-using MiraDor.Resource;
 
 /// <summary>
 /// Reads and writes the two extensible-storage schemas: the free-edition mark on model types and

@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -6,9 +11,11 @@ using Autodesk.Revit.UI.Selection;
 /// <summary>A stand-in document made the way the host makes one, with helpers to add elements inside a transaction.</summary>
 class TestModel
 {
-    public readonly Application App = new Application();
+    public readonly Autodesk.Revit.ApplicationServices.Application App = new Autodesk.Revit.ApplicationServices.Application();
     public readonly UIApplication UIApp;
     public readonly Document Doc;
+    /// <summary>The task dialogs the code showed, as "title: instruction"; each is answered OK.</summary>
+    public readonly List<string> TaskDialogs = new List<string>();
 
     public TestModel(string model = null)
     {
@@ -16,7 +23,7 @@ class TestModel
         Doc = model == null ? App.NewProjectDocument(UnitSystem.Metric) : App.OpenDocumentFile(model);
         UIApp.Activate(Doc);
         HostPicks.Clear();
-        TaskDialog.Answer = d => TaskDialogResult.Ok;
+        TaskDialog.Answer = d => { TaskDialogs.Add(d.Title + ": " + d.MainInstruction); return TaskDialogResult.Ok; };
     }
 
     public ExternalCommandData CommandData => new ExternalCommandData(UIApp);
@@ -33,4 +40,26 @@ class TestModel
     }
 
     public static double Mm(double mm) => mm / 304.8;
+}
+
+/// <summary>Closes the Windows Forms dialogs (message boxes) that the code under test opens, counting them.</summary>
+class Dialogs : IDisposable
+{
+    readonly System.Threading.Timer timer;
+    readonly HashSet<Form> closed = new HashSet<Form>();
+    public int Closed { get { lock (closed) return closed.Count; } }
+
+    public Dialogs() { timer = new System.Threading.Timer(_ => Sweep(), null, 200, 200); }
+
+    void Sweep()
+    {
+        try
+        {
+            foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+                if (form.IsHandleCreated && form.Visible) form.BeginInvoke((Action)(() => { lock (closed) closed.Add(form); form.Close(); }));
+        }
+        catch (Exception) { }   // the list changes while the code under test opens and closes forms
+    }
+
+    public void Dispose() => timer.Dispose();
 }

@@ -6,9 +6,8 @@ namespace ColumnGrid
     using Autodesk.Revit.UI;
     using Autodesk.Revit.UI.Selection;
     using Autodesk.Revit.DB.Mechanical;
-    using GLSDAC;
     using NorviRen;
-    using TalteNix.GLSCommon1;
+    using TalteNix.GlsCommon2;
     using System.Windows.Forms;
 
     /// <summary>

@@ -8,9 +8,8 @@ namespace ColumnGrid
     using System;
     using System.Linq;
     using Autodesk.Revit.DB.Mechanical;
-    using GLSDAC;
     using NorviRen;
-    using TalteNix.GLSCommon1;
+    using TalteNix.GlsCommon2;
     using System.Windows.Forms;
 
     /// <summary>

@@ -1,4 +1,4 @@
-using TalteNix.GLSCommon1;
+using TalteNix.GlsCommon2;
 using System;
 using System.Windows.Forms;
 
@@ -10,14 +10,14 @@ namespace NorviRen
         {
             GLSCommon glsCom = new GLSCommon();
             // Failures are not caught here and reach the caller.
-            return glsCom.VitalDB_CheckAC(sn, hd, ac, pswd);
+            return glsCom.IsACUsed(sn, hd, ac, pswd);
         }
         public static DateTime GetCurrentTime()
         {
             try
             {
                 GLSCommon glsCom = new GLSCommon();
-                return glsCom.Service_Time();
+                return glsCom.GetCurrentTime();
             }
             catch (Exception ex)
             {

@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB
             Create = new Autodesk.Revit.Creation.Document(this);
             FamilyCreate = new Autodesk.Revit.Creation.FamilyItemFactory(this);
             if (isFamily) FamilyManager = new FamilyManager(this);
+            ParameterBindings.Owner = this;
         }
 
         public Application Application { get; }
@@ -40,7 +41,8 @@ namespace Autodesk.Revit.DB
         public bool IsModifiable => openScopes.OfType<Transaction>().Any();
         public Settings Settings { get; } = new Settings();
         public View ActiveView { get; set; }
-        public ProjectInformation ProjectInformation => elements.Values.OfType<ProjectInformation>().FirstOrDefault();
+        public ProjectInfo ProjectInformation => elements.Values.OfType<ProjectInfo>().FirstOrDefault();
+        public BindingMap ParameterBindings { get; } = new BindingMap();
         public bool IsValidObject => !closed;
         internal bool closed;
 
@@ -80,6 +82,7 @@ namespace Autodesk.Revit.DB
             element.Id = new ElementId(id);
             element.doc = this;
             elements[id] = element;
+            ParameterBindings.Apply(element);
             Record(() => { elements.Remove(id); element.doc = null; });
             return element;
         }
@@ -122,7 +125,14 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public void Save() => ModelFile.Write(this, PathName);
+        public void Save()
+        {
+            var args = new Events.DocumentSavingEventArgs(this);
+            Application.RaiseSaving(args);
+            if (args.Cancelled) throw new Autodesk.Revit.Exceptions.OperationCanceledException("The save was cancelled.");
+            ModelFile.Write(this, PathName);
+            IsModified = false;
+        }
         public void Save(SaveOptions options) => Save();
         public void SaveAs(string path) => SaveAs(path, new SaveAsOptions());
         public void SaveAs(string path, SaveAsOptions options)
@@ -139,7 +149,7 @@ namespace Autodesk.Revit.DB
 
         public bool Export(string folder, string name, ICollection<ElementId> views, DWGExportOptions options)
         {
-            var args = new Events.DocumentExportingEventArgs(this, Path.Combine(folder, name));
+            var args = new Events.FileExportingEventArgs(this, Path.Combine(folder, name));
             Application.RaiseExporting(args);
             return !args.Cancelled;
         }
@@ -215,7 +225,14 @@ namespace Autodesk.Revit.DB
         public Phase get_Item(int index) => items[index];
     }
 
-    public class ProjectInformation : Element { }
+    public class ProjectInfo : Element
+    {
+        internal ProjectInfo()
+        {
+            Category = Category.Of(BuiltInCategory.OST_ProjectInformation);
+            Name = "项目信息";
+        }
+    }
 
     public enum UnitSystem { Metric, Imperial }
     public partial class Units

@@ -85,6 +85,10 @@ namespace Autodesk.Revit.DB
 
     public class Categories : IEnumerable<Category>
     {
+        [System.Runtime.CompilerServices.IndexerName("Indexed")]
+        public Category this[BuiltInCategory builtIn] => get_Item(builtIn);
+        [System.Runtime.CompilerServices.IndexerName("Indexed")]
+        public Category this[string name] => get_Item(name);
         public Category get_Item(BuiltInCategory builtIn) => Category.Of(builtIn);
         public Category get_Item(string name)
         {
@@ -123,7 +127,7 @@ namespace Autodesk.Revit.DB
         OST_CurtainWallMullions, OST_StructuralFoundation, OST_Entourage, OST_SpecialityEquipment, OST_Mass, OST_FilledRegion,
         OST_Viewports, OST_TitleBlocks, OST_SectionBox, OST_Cameras, OST_Elev, OST_ReferencePlanes, 
         OST_MEPSpaceSeparationLines, OST_SpotElevations, OST_GenericModelTags, OST_MultiCategoryTags, OST_PipeInsulations, OST_DuctInsulations,
-        OST_LinesHiddenLines, OST_CurveByPointsLines,
+        OST_LinesHiddenLines, OST_CurveByPointsLines, OST_ProjectInformation,
         // ids that the project's code compares as numbers
         OST_Lines = -2000051, OST_RoomSeparationLines = -2000066, OST_AreaSchemeLines = -2000079, OST_StructuralFraming = -2001320,
         OST_PipeAccessory = -2008055,

@@ -15,8 +15,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Schema { get; }
     }
 
-    public class Schema
+    public class Schema : IDisposable
     {
+        public void Dispose() { }
         static readonly List<Schema> all = new List<Schema>();
         internal readonly List<Field> fields = new List<Field>();
 

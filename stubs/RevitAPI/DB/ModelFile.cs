@@ -155,6 +155,7 @@ namespace Autodesk.Revit.DB
                     throw new Autodesk.Revit.Exceptions.InvalidOperationException(path + ":" + number + ": " + ex.Message);
                 }
             }
+            if (!family && doc.ProjectInformation == null) { doc.nextId = doc.elements.Keys.DefaultIfEmpty(0).Max() + 1; doc.AddElement(new ProjectInfo()); }
             doc.loading = false;
             doc.IsModified = false;
             if (doc.ActiveView == null) doc.ActiveView = doc.All.OfType<ViewPlan>().FirstOrDefault() ?? (View)doc.All.OfType<View>().FirstOrDefault();
@@ -219,6 +220,9 @@ namespace Autodesk.Revit.DB
                 case "Wall":
                     var wall = Wall.Create(doc, ParseCurve(fields["Curve"]), idOf("Type"), idOf("Level"), 10.0, 0, fields.ContainsKey("Flipped"), false);
                     e = wall;
+                    break;
+                case "ProjectInfo":
+                    e = doc.AddElement(new ProjectInfo());
                     break;
                 case "ViewFamilyType":
                     e = doc.AddElement(new ViewFamilyType { ViewFamily = (ViewFamily)Enum.Parse(typeof(ViewFamily), fields["Family"]) });

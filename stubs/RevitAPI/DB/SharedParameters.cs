@@ -129,3 +129,71 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Parameters bound to categories: each element of a bound category carries the parameter (instances or types, as bound).</summary>
+    public class BindingMap : IEnumerable<KeyValuePair<Definition, Binding>>
+    {
+        readonly List<KeyValuePair<Definition, ElementBinding>> items = new List<KeyValuePair<Definition, ElementBinding>>();
+        Document doc;
+        internal Document Owner { set { doc = value; } }
+
+        public int Size => items.Count;
+        public bool IsEmpty => items.Count == 0;
+        public bool Contains(Definition definition) => items.Any(kv => kv.Key.Name == definition.Name);
+        public Binding get_Item(Definition definition) => items.FirstOrDefault(kv => kv.Key.Name == definition.Name).Value;
+        [System.Runtime.CompilerServices.IndexerName("Indexed")]
+        public Binding this[Definition definition] => get_Item(definition);
+
+        public bool Insert(Definition definition, Binding binding) => Insert(definition, binding, BuiltInParameterGroup.PG_DATA);
+        public bool Insert(Definition definition, Binding binding, BuiltInParameterGroup group)
+        {
+            if (Contains(definition)) return false;
+            doc.CheckModifiable();
+            var kv = new KeyValuePair<Definition, ElementBinding>(definition, (ElementBinding)binding);
+            items.Add(kv);
+            doc.Record(() => items.Remove(kv));
+            foreach (var e in doc.All.ToList()) Apply(e);
+            return true;
+        }
+
+        public bool ReInsert(Definition definition, Binding binding) => ReInsert(definition, binding, BuiltInParameterGroup.PG_DATA);
+        public bool ReInsert(Definition definition, Binding binding, BuiltInParameterGroup group)
+        {
+            var old = items.FirstOrDefault(kv => kv.Key.Name == definition.Name);
+            if (old.Key == null) return false;
+            doc.CheckModifiable();
+            items.Remove(old);
+            doc.Record(() => items.Add(old));
+            return Insert(definition, binding, group);
+        }
+
+        public bool Remove(Definition definition)
+        {
+            var old = items.FirstOrDefault(kv => kv.Key.Name == definition.Name);
+            if (old.Key == null) return false;
+            doc.CheckModifiable();
+            items.Remove(old);
+            doc.Record(() => items.Add(old));
+            return true;
+        }
+
+        /// <summary>Gives an element the bound parameters of its category that it does not carry yet.</summary>
+        internal void Apply(Element e)
+        {
+            if (e.Category == null) return;
+            foreach (var kv in items)
+            {
+                bool wanted = kv.Value is TypeBinding ? e is ElementType : !(e is ElementType);
+                if (!wanted || !kv.Value.Categories.Contains(e.Category) || e.LookupParameter(kv.Key.Name) != null) continue;
+                var storage = kv.Key.ParameterType == ParameterType.Text || kv.Key.ParameterType == ParameterType.URL ? StorageType.String
+                    : kv.Key.ParameterType == ParameterType.Integer || kv.Key.ParameterType == ParameterType.YesNo ? StorageType.Integer : StorageType.Double;
+                e.AddParameter(kv.Key, storage);
+            }
+        }
+
+        public IEnumerator<KeyValuePair<Definition, Binding>> GetEnumerator() => items.Select(kv => new KeyValuePair<Definition, Binding>(kv.Key, kv.Value)).GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

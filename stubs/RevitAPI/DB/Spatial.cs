@@ -40,6 +40,8 @@ namespace Autodesk.Revit.DB
         public ElementId LinkElementId => ElementId.InvalidElementId;
     }
 
+    public class MEPCurveType : ElementType { }
+
     public abstract class MEPCurve : Element
     {
         internal MEPCurve()
@@ -143,6 +145,11 @@ namespace Autodesk.Revit.DB.Plumbing
             return p;
         }
     }
+}
+
+namespace Autodesk.Revit.DB.Plumbing
+{
+    public class PipeType : MEPCurveType { PipeType() { Category = Category.Of(BuiltInCategory.OST_PipeCurves); } }
 }
 
 namespace Autodesk.Revit.DB.Electrical

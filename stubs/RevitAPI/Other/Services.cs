@@ -21,7 +21,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving { add { app.DocumentSaving += value; } remove { app.DocumentSaving -= value; } }
         public event EventHandler<DocumentSavingAsEventArgs> DocumentSavingAs { add { app.DocumentSavingAs += value; } remove { app.DocumentSavingAs -= value; } }
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral { add { app.DocumentSynchronizingWithCentral += value; } remove { app.DocumentSynchronizingWithCentral -= value; } }
-        public event EventHandler<DocumentExportingEventArgs> DocumentExporting { add { app.DocumentExporting += value; } remove { app.DocumentExporting -= value; } }
+        public event EventHandler<FileExportingEventArgs> FileExporting { add { app.FileExporting += value; } remove { app.FileExporting -= value; } }
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened { add { app.DocumentOpened += value; } remove { app.DocumentOpened -= value; } }
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged { add { app.DocumentChanged += value; } remove { app.DocumentChanged -= value; } }
     }
@@ -48,18 +48,37 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
         public event EventHandler<DocumentSavingAsEventArgs> DocumentSavingAs;
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
-        public event EventHandler<DocumentExportingEventArgs> DocumentExporting;
+        public event EventHandler<FileExportingEventArgs> FileExporting;
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
 
-        internal void RaiseSaving(DocumentSavingEventArgs e) => DocumentSaving?.Invoke(this, e);
-        internal void RaiseSavingAs(DocumentSavingAsEventArgs e) => DocumentSavingAs?.Invoke(this, e);
-        internal void RaiseExporting(DocumentExportingEventArgs e) => DocumentExporting?.Invoke(this, e);
+        internal void RaiseSaving(DocumentSavingEventArgs e) => Raise(DocumentSaving, e);
+        internal void RaiseSavingAs(DocumentSavingAsEventArgs e) => Raise(DocumentSavingAs, e);
+        internal void RaiseExporting(FileExportingEventArgs e) => Raise(FileExporting, e);
+
+        /// <summary>Calls each handler; one that throws is reported, and a cancellable operation is then cancelled, so that no check a handler makes is passed by its failure.</summary>
+        void Raise<T>(EventHandler<T> handlers, T args) where T : EventArgs
+        {
+            if (handlers == null) return;
+            foreach (EventHandler<T> h in handlers.GetInvocationList())
+            {
+                try { h(this, args); }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("An event handler of " + h.Method.DeclaringType + " failed: " + ex.GetType().Name + ": " + ex.Message);
+                    var pre = args as RevitAPIPreDocEventArgs;
+                    if (pre != null && pre.Cancellable) pre.Cancel();
+                }
+            }
+        }
 
         public Document NewProjectDocument(string templateFileName) => NewProjectDocument(UnitSystem.Metric);
         public Document NewProjectDocument(UnitSystem unitSystem)
         {
             var d = new Document(this, false);
+            d.loading = true;
+            d.AddElement(new ProjectInfo());
+            d.loading = false;
             documents.Add(d);
             return d;
         }
@@ -121,7 +140,7 @@ namespace Autodesk.Revit.DB.Events
         public bool IsSavingAsCentralFile => false;
     }
     public class DocumentSynchronizingWithCentralEventArgs : RevitAPIPreDocEventArgs { internal DocumentSynchronizingWithCentralEventArgs(Document d) : base(d) { } public string Location => Document.PathName; public string Comments => ""; }
-    public class DocumentExportingEventArgs : RevitAPIPreDocEventArgs { internal DocumentExportingEventArgs(Document d, string path) : base(d) { Path = path; } public string Path { get; } }
+    public class FileExportingEventArgs : RevitAPIPreDocEventArgs { internal FileExportingEventArgs(Document d, string path) : base(d) { Path = path; } public string Path { get; } public string Format => "DWG"; }
     public class DocumentOpenedEventArgs : RevitAPIEventArgs { internal DocumentOpenedEventArgs(Document d) { Document = d; } public Document Document { get; } public EventStatus Status => EventStatus.Succeeded; }
     public class DocumentChangedEventArgs : RevitAPIEventArgs
     {

@@ -1,4 +1,4 @@
-namespace TalteNix.GLSCommon {
+namespace TalteNix.GlsCommon2 {
   using System;
   using System.ComponentModel;
   using System.Diagnostics;
