@@ -80,7 +80,8 @@ namespace Autodesk.Revit.DB
         public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema)
         {
             ExtensibleStorage.Entity e;
-            return entities.TryGetValue(schema.GUID, out e) ? new ExtensibleStorage.Entity(e) : new ExtensibleStorage.Entity();
+            // no schema (none of that GUID is loaded): the element carries no entity of it
+            return schema != null && entities.TryGetValue(schema.GUID, out e) ? new ExtensibleStorage.Entity(e) : new ExtensibleStorage.Entity();
         }
 
         public void SetEntity(ExtensibleStorage.Entity entity)
