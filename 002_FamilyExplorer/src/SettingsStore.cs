@@ -30,10 +30,8 @@ sealed class SettingsStore
     public static string ReadSetting(string key)
     {
         Assembly assmeb = null;
-        Uri uri;
         ExeConfigurationFileMap map = new ExeConfigurationFileMap();
         assmeb = System.Reflection.Assembly.GetCallingAssembly();
-        uri = new Uri(Path.GetDirectoryName(assmeb.CodeBase));
         map.ExeConfigFilename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal),
             @"Autodesk\Revit\Addins\2018\" + assmeb.GetName().Name + ".dll.config");
         string value = ConfigurationManager.OpenMappedExeConfiguration
@@ -43,9 +41,7 @@ sealed class SettingsStore
     public static void WriteSetting(string key, string val)
     {
         Assembly assmeb = null;
-        Uri uri;
         assmeb = System.Reflection.Assembly.GetCallingAssembly();
-        uri = new Uri(Path.GetDirectoryName(assmeb.CodeBase));
         ExeConfigurationFileMap _map = new ExeConfigurationFileMap();
         _map.ExeConfigFilename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal),
             @"Autodesk\Revit\Addins\2018\" + assmeb.GetName().Name + ".dll.config");
