@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using FamilyExplorer;
+using RevitUtils;
+using Xunit;
+
+public class ExplorerTests : IDisposable
+{
+    readonly string library = Path.Combine(Path.GetTempPath(), "library-" + Guid.NewGuid().ToString("N"));
+    readonly Document project;
+    readonly FormMain form;
+
+    public ExplorerTests()
+    {
+        Directory.CreateDirectory(library);
+        foreach (string name in new[] { "椅子", "桌子" })
+            File.WriteAllText(Path.Combine(library, name + ".rfa"), "RevitStandIn 2018 family OST_Furniture\n0\tFamilyParameter\tName=宽度\tType=Length\tInstance=0\n0\tFamilyType\tName=标准\t@宽度=600\n");
+
+        // the add-in's settings: the default file, with the library folder added and no server
+        string addins = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Autodesk", "Revit", "Addins", "2018");
+        Directory.CreateDirectory(addins);
+        string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "002_FamilyExplorer", "FamilyExplorer.dll.config"));
+        File.WriteAllText(Path.Combine(addins, "FamilyExplorer.dll.config"), config
+            .Replace("key=\"LocalDirectories\" value=\"\"", "key=\"LocalDirectories\" value=\"" + library + "\"")
+            .Replace("127.0.0.1:8088", "127.0.0.1:9"));
+
+        var app = new Autodesk.Revit.ApplicationServices.Application();
+        project = app.NewProjectDocument(UnitSystem.Metric);
+        var uiApp = new UIApplication(app);
+        uiApp.Activate(project);
+        RevitTools.RevitUIApp = uiApp;
+        TaskDialog.Answer = d => TaskDialogResult.Ok;
+        string message = "";
+        form = new FormMain(new ExternalCommandData(uiApp), ref message, new ElementSet());
+        Call("FormMain_Load", null, EventArgs.Empty);
+    }
+
+    public void Dispose()
+    {
+        form.Dispose();
+        Directory.Delete(library, true);
+    }
+
+    object Call(string handler, params object[] args) =>
+        typeof(FormMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+
+    T Field<T>(string name) => (T)typeof(FormMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+    [Fact]
+    public void ALocalFolderIsBrowsedAndItsFamilyLoadedIntoTheProject()
+    {
+        var tree = Field<TreeView>("tvExploer");
+        var list = Field<ListView>("lvSearchResult");
+        TreeNode folder = tree.Nodes[0].Nodes.Cast<TreeNode>().Single();
+        Assert.Equal(library, folder.Tag);
+
+        tree.SelectedNode = folder;
+        Call("tvExploer_AfterSelect", tree, new TreeViewEventArgs(folder));
+        Assert.Equal(new[] { "椅子", "桌子" }.OrderBy(t => t), list.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(t => t));
+
+        Assert.NotEqual(IntPtr.Zero, list.Handle);   // a list view selects only once it has its window
+        list.Items.Cast<ListViewItem>().Single(i => i.Text == "椅子").Selected = true;
+        Assert.Equal(1, list.SelectedItems.Count);
+        Call("btnLoadToProject_Click", null, EventArgs.Empty);
+
+        var family = new FilteredElementCollector(project).OfClass(typeof(Family)).Cast<Family>().Single();
+        Assert.Equal("椅子", family.Name);
+        Assert.Equal("标准", FamilyTools.GetFamilySymbolsFromFamily(family).Single().Name);
+    }
+}
