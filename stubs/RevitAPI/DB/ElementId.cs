@@ -40,6 +40,7 @@ namespace Autodesk.Revit.DB
             { BuiltInCategory.OST_Sprinklers, "喷头" }, { BuiltInCategory.OST_MechanicalEquipment, "机械设备" }, { BuiltInCategory.OST_PlumbingFixtures, "卫浴装置" },
             { BuiltInCategory.OST_TextNotes, "文字注释" }, { BuiltInCategory.OST_IOSModelGroups, "组 (Group)" }, { BuiltInCategory.OST_Sheets, "图纸" },
             { BuiltInCategory.OST_RvtLinks, "RVT 链接" }, { BuiltInCategory.OST_MEPSpaces, "空间" }, { BuiltInCategory.OST_GenericAnnotation, "常规注释" },
+            { BuiltInCategory.OST_ProjectInformation, "项目信息" },
         };
 
         Category(BuiltInCategory builtIn)
