@@ -38,7 +38,7 @@ public class ExplorerTests : IDisposable
         TaskDialog.Answer = d => TaskDialogResult.Ok;
         string message = "";
         form = new FormMain(new ExternalCommandData(uiApp), ref message, new ElementSet());
-        Call("FormMain_Load", null, EventArgs.Empty);
+        Call("FormMain_Load", form, EventArgs.Empty);
     }
 
     public void Dispose()
@@ -48,7 +48,7 @@ public class ExplorerTests : IDisposable
     }
 
     object Call(string handler, params object[] args) =>
-        typeof(FormMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+        typeof(FormMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, args.Select(a => a == null ? typeof(object) : a.GetType()).ToArray(), null).Invoke(form, args);
 
     T Field<T>(string name) => (T)typeof(FormMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
 
@@ -67,10 +67,57 @@ public class ExplorerTests : IDisposable
         Assert.NotEqual(IntPtr.Zero, list.Handle);   // a list view selects only once it has its window
         list.Items.Cast<ListViewItem>().Single(i => i.Text == "椅子").Selected = true;
         Assert.Equal(1, list.SelectedItems.Count);
-        Call("btnLoadToProject_Click", null, EventArgs.Empty);
+        Call("btnLoadToProject_Click", form, EventArgs.Empty);
 
         var family = new FilteredElementCollector(project).OfClass(typeof(Family)).Cast<Family>().Single();
         Assert.Equal("椅子", family.Name);
         Assert.Equal("标准", FamilyTools.GetFamilySymbolsFromFamily(family).Single().Name);
+    }
+
+    TreeNode Browse()
+    {
+        var tree = Field<TreeView>("tvExploer");
+        TreeNode folder = tree.Nodes[0].Nodes.Cast<TreeNode>().Single();
+        tree.SelectedNode = folder;
+        Call("tvExploer_AfterSelect", tree, new TreeViewEventArgs(folder));
+        return folder;
+    }
+
+    [Fact]
+    public void LocalSearchListsOnlyTheFamiliesWhoseNameHasTheKeyWord()
+    {
+        TreeNode folder = Browse();
+        Call("RefreshTree", "椅", folder);
+        Assert.Equal(new[] { "椅子" }, Field<ListView>("lvSearchResult").Items.Cast<ListViewItem>().Select(i => i.Text));
+    }
+
+    [Fact]
+    public void RenamingALocalFamilyMovesItsFileAndAnEmptyNameIsRefused()
+    {
+        Browse();
+        var list = Field<ListView>("lvSearchResult");
+        int index = list.Items.Cast<ListViewItem>().Single(i => i.Text == "椅子").Index;
+        File.WriteAllText(Path.Combine(library, "椅子.png"), "");
+
+        var refused = new LabelEditEventArgs(index, "");
+        Call("lvSearchResult_AfterLabelEdit", list, refused);
+        Assert.True(refused.CancelEdit);
+        Assert.True(File.Exists(Path.Combine(library, "椅子.rfa")));
+
+        Call("lvSearchResult_AfterLabelEdit", list, new LabelEditEventArgs(index, "座椅"));
+        Assert.True(File.Exists(Path.Combine(library, "座椅.rfa")));
+        Assert.True(File.Exists(Path.Combine(library, "座椅.png")));
+        Assert.False(File.Exists(Path.Combine(library, "椅子.rfa")));
+    }
+
+    [Fact]
+    public void RemovingALocalFolderForgetsItAndKeepsItOnDisk()
+    {
+        var tree = Field<TreeView>("tvExploer");
+        tree.SelectedNode = Browse();
+        Call("miRemoveLocalDirectory_Click", form, EventArgs.Empty);
+        Assert.Empty(tree.Nodes[0].Nodes);
+        Assert.Empty(DirectoryService.GetAllDirectories());
+        Assert.True(Directory.Exists(library));
     }
 }

@@ -2473,7 +2473,7 @@ namespace FamilyExplorer
 			if (nodeSel == null || !nodeSel.FullPath.StartsWith("本地库") || nodeSel.Level != 1) return;
 			// Removes the folder from the tree and the saved list only. Nothing is deleted from
 			// disk.
-			tvExploer.Nodes.Remove(nodeSel);
+			nodeSel.Remove();
 			try
 			{
 				DirectoryService.RemoveDirectory(nodeSel.Tag.ToString());
