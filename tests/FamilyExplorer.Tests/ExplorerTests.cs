@@ -66,7 +66,7 @@ public class ExplorerTests : IDisposable
 
         Assert.NotEqual(IntPtr.Zero, list.Handle);   // a list view selects only once it has its window
         list.Items.Cast<ListViewItem>().Single(i => i.Text == "椅子").Selected = true;
-        Assert.Equal(1, list.SelectedItems.Count);
+        Assert.Single(list.SelectedItems);
         Call("btnLoadToProject_Click", form, EventArgs.Empty);
 
         var family = new FilteredElementCollector(project).OfClass(typeof(Family)).Cast<Family>().Single();
@@ -120,4 +120,66 @@ public class ExplorerTests : IDisposable
         Assert.Empty(DirectoryService.GetAllDirectories());
         Assert.True(Directory.Exists(library));
     }
+
+    ListView Select(string name)
+    {
+        Browse();
+        var list = Field<ListView>("lvSearchResult");
+        Assert.NotEqual(IntPtr.Zero, list.Handle);
+        list.Items.Cast<ListViewItem>().Single(i => i.Text == name).Selected = true;
+        return list;
+    }
+
+    [Fact]
+    public void PreviewShowsTheTypesAndOpeningMakesTheFamilyTheActiveDocument()
+    {
+        Select("椅子");
+        Call("btnLoadFamily_Click", form, EventArgs.Empty);
+        var grid = Field<DataGridView>("dtvParameters");
+        Assert.Equal(new[] { "类别名称", "宽度" }, grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
+        Assert.Equal("600", grid.Rows[0].Cells[1].Value);
+
+        Call("btnOpenFamily_Click", form, EventArgs.Empty);
+        Document active = RevitTools.RevitUIApp.ActiveUIDocument.Document;
+        Assert.True(active.IsFamilyDocument);
+        Assert.Equal(Path.Combine(library, "椅子.rfa"), active.PathName);
+    }
+
+    [Fact]
+    public void DeletingALocalFamilyAsksFirstThenRemovesItsFile()
+    {
+        var list = Select("桌子");
+        using (new Answer("No"))
+            Call("miDeleteFile_Click", form, EventArgs.Empty);
+        Assert.True(File.Exists(Path.Combine(library, "桌子.rfa")));
+        using (new Answer("Yes"))
+            Call("miDeleteFile_Click", form, EventArgs.Empty);
+        Assert.False(File.Exists(Path.Combine(library, "桌子.rfa")));
+        Assert.DoesNotContain("桌子", list.Items.Cast<ListViewItem>().Select(i => i.Text));
+    }
+}
+
+/// <summary>Answers the message boxes that the code under test shows by pressing the button of that text.</summary>
+class Answer : IDisposable
+{
+    readonly System.Threading.Timer timer;
+
+    public Answer(string button)
+    {
+        timer = new System.Threading.Timer(_ =>
+        {
+            try
+            {
+                foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.IsHandleCreated).ToList())
+                    box.BeginInvoke((Action)(() =>
+                    {
+                        var b = box.Controls.OfType<Button>().FirstOrDefault(c => c.Text.Replace("&", "") == button);
+                        if (b != null) b.PerformClick();
+                    }));
+            }
+            catch (Exception) { }   // the list changes while boxes open and close
+        }, null, 200, 200);
+    }
+
+    public void Dispose() => timer.Dispose();
 }

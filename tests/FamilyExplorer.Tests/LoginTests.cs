@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using FamilyExplorer;
+using Xunit;
+
+public class LoginTests : IDisposable
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "familyserver-" + Guid.NewGuid().ToString("N"));
+    readonly FamilyServer.Server server;
+    readonly FormLogin form = new FormLogin();
+
+    public LoginTests()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        server = new FamilyServer.Server(data);
+        server.Start(port);
+        Field<FamilyExplorer.RemoteFamilyService.WebService>("remoteservice").Url = server.Url + "WebService.asmx";
+    }
+
+    public void Dispose()
+    {
+        form.Dispose();
+        server.Stop();
+        Directory.Delete(data, true);
+    }
+
+    T Field<T>(string name) => (T)typeof(FormLogin).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+    void Call(string handler)
+    {
+        using (new Answer("OK"))
+            typeof(FormLogin).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+    }
+
+    void CreateUser(string name, string password, string repeat)
+    {
+        Field<TextBox>("txt_NewUserName").Text = name;
+        Field<TextBox>("txt_NewPwd").Text = password;
+        Field<TextBox>("txt_RepeatPassword").Text = repeat;
+        Call("originalUI_btU_OkCreateUser_Click");
+    }
+
+    void LogIn(string name, string password)
+    {
+        Field<TextBox>("txtUserName").Text = name;
+        Field<TextBox>("txtPassword").Text = password;
+        Call("originalUI_btU_Login_Click");
+    }
+
+    [Fact]
+    public void ANewUserLogsInWithHisRightsAndAWrongPasswordIsRefused()
+    {
+        CreateUser("张三", "secret", "secret");
+
+        LogIn("张三", "wrong");
+        Assert.NotEqual(DialogResult.OK, form.DialogResult);
+        Assert.Null(form.GetUser);
+
+        LogIn("张三", "secret");
+        Assert.Equal(DialogResult.OK, form.DialogResult);
+        Assert.Equal("张三", form.GetUser.UserName);
+        Assert.True(form.GetUser.At_Brouse);
+        Assert.False(form.GetUser.At_Upload);
+    }
+
+    [Fact]
+    public void CreatingAUserChecksTheNameAndThatBothPasswordsAgree()
+    {
+        var errors = Field<ErrorProvider>("error_CreateUser");
+        CreateUser("", "a", "a");
+        Assert.NotEmpty(errors.GetError(Field<TextBox>("txt_NewUserName")));
+        CreateUser("李四", "a", "b");
+        Assert.NotEmpty(errors.GetError(Field<TextBox>("txt_NewPwd")));
+        Assert.DoesNotContain("李四", File.ReadAllText(Path.Combine(data, "users.txt")));
+    }
+}
