@@ -9,12 +9,10 @@ using Xunit;
 
 public class BaseTests
 {
-    static readonly string ExampleModel = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "RevitHost", "example.rvt");
-
     [Fact]
     public void SelectionFiltersPassOnlyTheirElements()
     {
-        var m = new TestModel(ExampleModel);
+        var m = new TestModel(TestModel.ExampleModel);
         var level = (Level)m.Doc.GetElement(new ElementId(1));
         var structural = m.Make(d => VerTools.CreateWall(d, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), (WallType)d.GetElement(new ElementId(5)), level, 10, 0, false, true));
         var room = m.Make(d => d.Create.NewRoom(level, new UV(3, 3)));
@@ -62,7 +60,7 @@ public class BaseTests
     [Fact]
     public void VerToolsMakeNamedViewsAndDeleteWithDependents()
     {
-        var m = new TestModel(ExampleModel);
+        var m = new TestModel(TestModel.ExampleModel);
         var level2 = (Level)m.Doc.GetElement(new ElementId(2));
         var plan = m.Make(d => VerTools.CreateViewPlan(d, "二层平面", level2, ViewPlanType.FloorPlan));
         Assert.Equal("二层平面", plan.Name);
@@ -91,7 +89,7 @@ public class BaseTests
     {
         string ini = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ini");
         OTSetting.mConfigFilePath = ini;
-        var m = new TestModel(ExampleModel);
+        var m = new TestModel(TestModel.ExampleModel);
         string message = "";
 
         Assert.Equal(Result.Succeeded, new SwitchViewCommand().Execute(m.CommandData, ref message, new ElementSet()));

@@ -8,8 +8,6 @@ using Xunit;
 
 public class LicenceTests
 {
-    static readonly string ExampleModel = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "RevitHost", "example.rvt");
-
     [Fact]
     public void ChecksRefuseWhenTheLicenceServiceRefuses()
     {
@@ -31,7 +29,7 @@ public class LicenceTests
     [Fact]
     public void GatedCommandStopsAtTheCheckBeforeItsPick()
     {
-        var m = new TestModel(ExampleModel);
+        var m = new TestModel(TestModel.ExampleModel);
         HostPicks.Elements.Enqueue(new[] { new ElementId(9) });
         string message = "";
         using (new Dialogs())
@@ -41,7 +39,7 @@ public class LicenceTests
 
     static TestModel ModelWithWalls(int count, bool marked)
     {
-        var m = new TestModel(ExampleModel);
+        var m = new TestModel(TestModel.ExampleModel);
         var type = (WallType)m.Doc.GetElement(new ElementId(5));
         var level = (Level)m.Doc.GetElement(new ElementId(1));
         m.Make(d =>
@@ -114,6 +112,6 @@ public class LicenceTests
 
         m.Make(d => d.ProjectInformation.LookupParameter("保存状态").Set("1"));
         Assert.True(SaveDetectTool.DetecImportFileLicensed(m.Doc));
-        Assert.True(SaveDetectTool.DetecImportFileLicensed(new TestModel(ExampleModel).Doc));
+        Assert.True(SaveDetectTool.DetecImportFileLicensed(new TestModel(TestModel.ExampleModel).Doc));
     }
 }

@@ -17,6 +17,9 @@ class TestModel
     /// <summary>The task dialogs the code showed, as "title: instruction"; each is answered OK.</summary>
     public readonly List<string> TaskDialogs = new List<string>();
 
+    /// <summary>The host example's model: levels 1-2, plans 3-4, wall type 5, grids 6-8, wall 9, column 10-12.</summary>
+    public static readonly string ExampleModel = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "RevitHost", "example.rvt");
+
     public TestModel(string model = null)
     {
         UIApp = new UIApplication(App);

@@ -61,6 +61,13 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ModificationOutsideTransactionException("Attempt to modify the model outside of transaction.");
         }
 
+        /// <summary>Checks that a transaction is open and keeps the undo of a change for its roll-back.</summary>
+        internal void Changed(Action undo)
+        {
+            CheckModifiable();
+            Record(undo);
+        }
+
         internal void Record(Action undo)
         {
             if (loading) return;

@@ -108,13 +108,8 @@ namespace Autodesk.Revit.DB
 
         public override string ToString() => GetType().FullName;
 
-        /// <summary>Checks that a transaction is open and keeps the undo of a change for its roll-back.</summary>
-        internal void Changed(Action undo)
-        {
-            if (doc == null) return;
-            doc.CheckModifiable();
-            doc.Record(undo);
-        }
+        /// <summary>A change of an element in a document: see Document.Changed.</summary>
+        internal void Changed(Action undo) => doc?.Changed(undo);
 
         internal Parameter AddParameter(BuiltInParameter bip, object value = null, bool readOnly = false)
         {
@@ -181,7 +176,7 @@ namespace Autodesk.Revit.DB
         internal Element owner;
         public virtual bool Move(XYZ translation) => false;
         public virtual bool Rotate(Line axis, double angle) => false;
-        internal void Changed(Action undo) { owner?.doc?.CheckModifiable(); owner?.doc?.Record(undo); }
+        internal void Changed(Action undo) => owner?.Changed(undo);
     }
 
     public class LocationPoint : Location

@@ -151,7 +151,7 @@ namespace Autodesk.Revit.DB
             return current = t;
         }
 
-        public void RenameCurrentType(string typeName) { var t = current; var old = t.Name; doc.CheckModifiable(); doc.Record(() => t.Name = old); t.Name = typeName; }
+        public void RenameCurrentType(string typeName) { var t = current; var old = t.Name; doc.Changed(() => t.Name = old); t.Name = typeName; }
 
         public FamilyParameter AddParameter(string parameterName, BuiltInParameterGroup group, ParameterType type, bool isInstance)
         {
@@ -168,14 +168,13 @@ namespace Autodesk.Revit.DB
 
         public FamilyParameter AddParameter(ExternalDefinition definition, BuiltInParameterGroup group, bool isInstance)
         {
-            doc.CheckModifiable();
             var fp = new FamilyParameter(definition, definition.ParameterType == ParameterType.Text ? StorageType.String : StorageType.Double, isInstance);
+            doc.Changed(() => parameters.Remove(fp));
             parameters.Add(fp);
-            doc.Record(() => parameters.Remove(fp));
             return fp;
         }
 
-        public void RemoveParameter(FamilyParameter parameter) { doc.CheckModifiable(); parameters.Remove(parameter); doc.Record(() => parameters.Add(parameter)); }
+        public void RemoveParameter(FamilyParameter parameter) { doc.Changed(() => parameters.Add(parameter)); parameters.Remove(parameter); }
 
         void SetValue(FamilyParameter p, object v)
         {

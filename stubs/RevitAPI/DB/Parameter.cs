@@ -100,10 +100,9 @@ namespace Autodesk.Revit.DB
         bool Store(object v)
         {
             if (IsReadOnly) throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter is read-only.");
-            Element?.Document?.CheckModifiable();
             object old = Raw;
+            Element?.Changed(() => { if (setter != null) setter(old); else value = old; });
             if (setter != null) setter(v); else value = v;
-            Element?.Document?.Record(() => { if (setter != null) setter(old); else value = old; });
             return true;
         }
 

@@ -150,10 +150,9 @@ namespace Autodesk.Revit.DB
         public bool Insert(Definition definition, Binding binding, BuiltInParameterGroup group)
         {
             if (Contains(definition)) return false;
-            doc.CheckModifiable();
             var kv = new KeyValuePair<Definition, ElementBinding>(definition, (ElementBinding)binding);
+            doc.Changed(() => items.Remove(kv));
             items.Add(kv);
-            doc.Record(() => items.Remove(kv));
             foreach (var e in doc.All.ToList()) Apply(e);
             return true;
         }
@@ -163,9 +162,8 @@ namespace Autodesk.Revit.DB
         {
             var old = items.FirstOrDefault(kv => kv.Key.Name == definition.Name);
             if (old.Key == null) return false;
-            doc.CheckModifiable();
+            doc.Changed(() => items.Add(old));
             items.Remove(old);
-            doc.Record(() => items.Add(old));
             return Insert(definition, binding, group);
         }
 
@@ -173,9 +171,8 @@ namespace Autodesk.Revit.DB
         {
             var old = items.FirstOrDefault(kv => kv.Key.Name == definition.Name);
             if (old.Key == null) return false;
-            doc.CheckModifiable();
+            doc.Changed(() => items.Add(old));
             items.Remove(old);
-            doc.Record(() => items.Add(old));
             return true;
         }
 
