@@ -288,7 +288,8 @@ namespace FamilyServer
 		static byte[] Thumbnail(string rfa, int width, int height)
 		{
 			string picture = Picture(rfa);
-			if (picture == null) return new byte[0];
+			// No picture, no thumbnail: the client's Bitmap then fails as it does on an empty answer under .NET (Mono's does not).
+			if (picture == null) return null;
 			using (var stream = new MemoryStream(File.ReadAllBytes(picture)))
 			using (Image source = Image.FromStream(stream))
 			using (var bitmap = new Bitmap(width > 0 ? width : source.Width, height > 0 ? height : source.Height))

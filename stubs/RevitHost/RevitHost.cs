@@ -124,6 +124,9 @@ static class RevitHost
                 return 1;
             }
         }
+        // Ends here, as Revit does: forms an add-in left undisposed would otherwise be finalized by Mono's
+        // shutdown after their fonts, which throws.
+        Environment.Exit(0);
         return 0;
     }
 }

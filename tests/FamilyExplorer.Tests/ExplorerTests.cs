@@ -22,14 +22,13 @@ public class ExplorerTests : IDisposable
         foreach (string name in new[] { "椅子", "桌子" })
             File.WriteAllText(Path.Combine(library, name + ".rfa"), "RevitStandIn 2018 family OST_Furniture\n0\tFamilyParameter\tName=宽度\tType=Length\tInstance=0\n0\tFamilyType\tName=标准\t@宽度=600\n");
 
-        // the add-in's settings: the default file, with the library folder added and no server
-        string addins = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Autodesk", "Revit", "Addins", "2018");
-        Directory.CreateDirectory(addins);
-        string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "002_FamilyExplorer", "FamilyExplorer.dll.config"));
-        File.WriteAllText(Path.Combine(addins, "FamilyExplorer.dll.config"), config
-            .Replace("key=\"LocalDirectories\" value=\"\"", "key=\"LocalDirectories\" value=\"" + library + "\"")
-            .Replace("127.0.0.1:8088", "127.0.0.1:9"));
+        form = Open(library, out project);
+    }
 
+    /// <summary>The explorer shown as its start command shows it, on a new project, with the library folder in the settings.</summary>
+    internal static FormMain Open(string library, out Document project)
+    {
+        TestServer.WriteSettings(TestServer.Server.Url, library);
         var app = new Autodesk.Revit.ApplicationServices.Application();
         project = app.NewProjectDocument(UnitSystem.Metric);
         var uiApp = new UIApplication(app);
@@ -37,8 +36,9 @@ public class ExplorerTests : IDisposable
         RevitTools.RevitUIApp = uiApp;
         TaskDialog.Answer = d => TaskDialogResult.Ok;
         string message = "";
-        form = new FormMain(new ExternalCommandData(uiApp), ref message, new ElementSet());
-        Call("FormMain_Load", form, EventArgs.Empty);
+        var form = new FormMain(new ExternalCommandData(uiApp), ref message, new ElementSet());
+        form.Show();
+        return form;
     }
 
     public void Dispose()
@@ -159,27 +159,31 @@ public class ExplorerTests : IDisposable
     }
 }
 
-/// <summary>Answers the message boxes that the code under test shows by pressing the button of that text.</summary>
+/// <summary>Answers the dialogs that the code under test shows: fills them when asked, then presses the button of that text.</summary>
 class Answer : IDisposable
 {
     readonly System.Threading.Timer timer;
 
-    public Answer(string button)
+    public Answer(string button, Action<Form> fill = null)
     {
         timer = new System.Threading.Timer(_ =>
         {
             try
             {
-                foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.IsHandleCreated).ToList())
+                foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.IsHandleCreated && f.Modal).ToList())
                     box.BeginInvoke((Action)(() =>
                     {
-                        var b = box.Controls.OfType<Button>().FirstOrDefault(c => c.Text.Replace("&", "") == button);
+                        fill?.Invoke(box);
+                        var b = Buttons(box).FirstOrDefault(c => c.Text.Replace("&", "") == button);
                         if (b != null) b.PerformClick();
                     }));
             }
             catch (Exception) { }   // the list changes while boxes open and close
         }, null, 200, 200);
     }
+
+    static System.Collections.Generic.IEnumerable<Button> Buttons(Control parent) =>
+        parent.Controls.OfType<Button>().Concat(parent.Controls.Cast<Control>().SelectMany(Buttons));
 
     public void Dispose() => timer.Dispose();
 }

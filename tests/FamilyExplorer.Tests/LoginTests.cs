@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using FamilyExplorer;
@@ -9,27 +7,15 @@ using Xunit;
 
 public class LoginTests : IDisposable
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "familyserver-" + Guid.NewGuid().ToString("N"));
-    readonly FamilyServer.Server server;
+    readonly string data = TestServer.Data;
     readonly FormLogin form = new FormLogin();
 
     public LoginTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        server = new FamilyServer.Server(data);
-        server.Start(port);
-        Field<FamilyExplorer.RemoteFamilyService.WebService>("remoteservice").Url = server.Url + "WebService.asmx";
+        TestServer.Reset("", "");
     }
 
-    public void Dispose()
-    {
-        form.Dispose();
-        server.Stop();
-        Directory.Delete(data, true);
-    }
+    public void Dispose() => form.Dispose();
 
     T Field<T>(string name) => (T)typeof(FormLogin).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
 

@@ -41,9 +41,11 @@ namespace FamilyExplorer
 		/// <summary>
 		/// The chosen folder
 		/// </summary>
-		public string SelectedPath
+		public string SelectedPath { get; private set; }
+
+		void tvFolders_AfterSelect(object sender, TreeViewEventArgs e)
 		{
-			get { return tvFolders.SelectedNode == null ? null : tvFolders.SelectedNode.Tag as string; }
+			SelectedPath = e.Node.Tag as string;
 		}
 
 		void AddChildren(TreeNode parent, string[] dirs)
@@ -75,6 +77,7 @@ namespace FamilyExplorer
 			this.tvFolders.Name = "tvFolders";
 			this.tvFolders.Size = new System.Drawing.Size(300, 300);
 			this.tvFolders.BeforeExpand += new TreeViewCancelEventHandler(this.tvFolders_BeforeExpand);
+			this.tvFolders.AfterSelect += new TreeViewEventHandler(this.tvFolders_AfterSelect);
 			this.btnOk.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.btnOk.Location = new System.Drawing.Point(156, 322);
 			this.btnOk.Name = "btnOk";

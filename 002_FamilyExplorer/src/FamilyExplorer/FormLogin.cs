@@ -139,7 +139,7 @@ namespace FamilyExplorer
 
         private void txtPassword_TextChanged(object sender, EventArgs e)
         {
-            if (NewPassword != null
+            if (!string.IsNullOrEmpty(NewPassword)
                 && !string.IsNullOrEmpty(txtPassword.Text))
             {
                 txtPassword.Clear();

@@ -1545,7 +1545,7 @@ namespace FamilyExplorer
 			string desDirectory = Path.GetDirectoryName(desFile);
 			// Uses the third path segment as the category. "D:\Lib\Doors\Wood" gives "Doors", so
 			// the remote root must sit one folder below the drive.
-			string category = desDirectory.Split('\\')[2];
+			string category = desDirectory.Split('\\', Path.DirectorySeparatorChar)[2];
 			string desPath = string.Empty;
 			_dbService.InsertData(Path.GetFileName(desFile), desFile, category, desPath, FamilyTools.GetVersion(srcFiles).ToString());
 		}
@@ -2502,7 +2502,9 @@ namespace FamilyExplorer
 		{
 			if (tvExploer.SelectedNode == null) return;
 			if (tvExploer.SelectedNode.Level <= 0 || !tvExploer.SelectedNode.FullPath.StartsWith("远程库")) return;
-			string treeNodeTag = tvExploer.SelectedNode.Tag.ToString();
+			// Kept here: expanding below runs AfterExpand, which clears the selection.
+			TreeNode parentNode = tvExploer.SelectedNode;
+			string treeNodeTag = parentNode.Tag.ToString();
 			
 			RemoteDirDialog rd = new RemoteDirDialog(_webService,treeNodeTag);
 			if (rd.ShowDialog() != System.Windows.Forms.DialogResult.OK) return;
@@ -2511,9 +2513,9 @@ namespace FamilyExplorer
 			{
 				// Expanding first replaces the placeholder. Otherwise the new node would sit next
 				// to it, and AfterExpand would no longer load the real subfolders.
-				tvExploer.SelectedNode.Expand();
+				parentNode.Expand();
 				_webService.CreateDir(path);
-				var tempTn = tvExploer.SelectedNode.Nodes.Add(rd.NewDirName);
+				var tempTn = parentNode.Nodes.Add(rd.NewDirName);
 				tempTn.ContextMenuStrip = cmRoot;
 				tempTn.Tag = path;
 			}
