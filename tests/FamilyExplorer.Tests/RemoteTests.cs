@@ -246,7 +246,7 @@ static class TestServer
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        var server = new FamilyServer.Server(Path.Combine(Path.GetTempPath(), "familyserver-" + Guid.NewGuid().ToString("N")));
+        var server = new FamilyServer.Server(Path.Combine(Path.GetTempPath(), "familyexplorer-tests-server"));   // one folder, emptied by each test
         server.Start(port);
         WriteSettings(server.Url, "");
         return server;
