@@ -47,10 +47,9 @@ public class ExplorerTests : IDisposable
         Directory.Delete(library, true);
     }
 
-    object Call(string handler, params object[] args) =>
-        typeof(FormMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, args.Select(a => a == null ? typeof(object) : a.GetType()).ToArray(), null).Invoke(form, args);
+    object Call(string handler, params object[] args) => Private.Call(form, handler, args);
 
-    T Field<T>(string name) => (T)typeof(FormMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+    T Field<T>(string name) => Private.Field<T>(form, name);
 
     [Fact]
     public void ALocalFolderIsBrowsedAndItsFamilyLoadedIntoTheProject()
@@ -157,6 +156,15 @@ public class ExplorerTests : IDisposable
         Assert.False(File.Exists(Path.Combine(library, "桌子.rfa")));
         Assert.DoesNotContain("桌子", list.Items.Cast<ListViewItem>().Select(i => i.Text));
     }
+}
+
+/// <summary>The private handlers and fields of a form, as the tests reach them.</summary>
+static class Private
+{
+    internal static object Call(object owner, string handler, params object[] args) =>
+        owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, args.Select(a => a == null ? typeof(object) : a.GetType()).ToArray(), null).Invoke(owner, args);
+
+    internal static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 }
 
 /// <summary>Answers the dialogs that the code under test shows: fills them when asked, then presses the button of that text.</summary>

@@ -17,12 +17,12 @@ public class LoginTests : IDisposable
 
     public void Dispose() => form.Dispose();
 
-    T Field<T>(string name) => (T)typeof(FormLogin).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+    T Field<T>(string name) => Private.Field<T>(form, name);
 
     void Call(string handler)
     {
         using (new Answer("OK"))
-            typeof(FormLogin).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+            Private.Call(form, handler, form, EventArgs.Empty);
     }
 
     void CreateUser(string name, string password, string repeat)

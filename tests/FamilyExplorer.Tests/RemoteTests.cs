@@ -47,12 +47,11 @@ public class RemoteTests : IDisposable
         Directory.Delete(library, true);
     }
 
-    object Call(string handler, params object[] args) =>
-        typeof(FormMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(form, args);
+    object Call(string handler, params object[] args) => Private.Call(form, handler, args);
 
-    static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+    static T Field<T>(object owner, string name) => Private.Field<T>(owner, name);
 
-    T Field<T>(string name) => Field<T>(form, name);
+    T Field<T>(string name) => Private.Field<T>(form, name);
 
     string OnServer(string path) => Path.Combine(data, "families", path);
 
