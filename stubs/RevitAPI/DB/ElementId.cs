@@ -40,7 +40,9 @@ namespace Autodesk.Revit.DB
             { BuiltInCategory.OST_Sprinklers, "喷头" }, { BuiltInCategory.OST_MechanicalEquipment, "机械设备" }, { BuiltInCategory.OST_PlumbingFixtures, "卫浴装置" },
             { BuiltInCategory.OST_TextNotes, "文字注释" }, { BuiltInCategory.OST_IOSModelGroups, "组 (Group)" }, { BuiltInCategory.OST_Sheets, "图纸" },
             { BuiltInCategory.OST_RvtLinks, "RVT 链接" }, { BuiltInCategory.OST_MEPSpaces, "空间" }, { BuiltInCategory.OST_GenericAnnotation, "常规注释" },
-            { BuiltInCategory.OST_ProjectInformation, "项目信息" },
+            { BuiltInCategory.OST_ProjectInformation, "项目信息" }, { BuiltInCategory.OST_FireAlarmDevices, "火警设备" },
+            { BuiltInCategory.OST_ElectricalEquipment, "电气设备" }, { BuiltInCategory.OST_ElectricalFixtures, "电气装置" },
+            { BuiltInCategory.OST_LightingFixtures, "照明设备" }, { BuiltInCategory.OST_ElectricalCircuit, "电路" }, { BuiltInCategory.OST_PipeAccessory, "管路附件" },
         };
 
         Category(BuiltInCategory builtIn)
@@ -128,7 +130,7 @@ namespace Autodesk.Revit.DB
         OST_CurtainWallMullions, OST_StructuralFoundation, OST_Entourage, OST_SpecialityEquipment, OST_Mass, OST_FilledRegion,
         OST_Viewports, OST_TitleBlocks, OST_SectionBox, OST_Cameras, OST_Elev, OST_ReferencePlanes, 
         OST_MEPSpaceSeparationLines, OST_SpotElevations, OST_GenericModelTags, OST_MultiCategoryTags, OST_PipeInsulations, OST_DuctInsulations,
-        OST_LinesHiddenLines, OST_CurveByPointsLines, OST_ProjectInformation,
+        OST_LinesHiddenLines, OST_CurveByPointsLines, OST_ProjectInformation, OST_FireAlarmDevices,
         // ids that the project's code compares as numbers
         OST_Lines = -2000051, OST_RoomSeparationLines = -2000066, OST_AreaSchemeLines = -2000079, OST_StructuralFraming = -2001320,
         OST_PipeAccessory = -2008055,

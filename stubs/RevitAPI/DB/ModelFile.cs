@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.DB
@@ -44,19 +45,20 @@ namespace Autodesk.Revit.DB
         /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
         static string Kind(Element e) =>
             e is Level || e is Grid || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
-            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle ? e.GetType().Name : null;
+            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
         {
             var f = new List<string>();
-            if (!(e is FamilyInstance) && !(e is Wall) && !(e is CurveElement)) f.Add("Name=" + e.Name);
+            if (!(e is FamilyInstance) && !(e is Wall) && !(e is CurveElement) && !(e is MEPCurve)) f.Add("Name=" + e.Name);
             if (e.Category != null && (e is Family || e is FamilySymbol)) f.Add("Category=" + e.Category.BuiltInCategory);
             if (e is Family fam && fam.FamilyCategory != null) f.Add("Category=" + fam.FamilyCategory.BuiltInCategory);
             if (e is WallType wt) { f.Add("Kind=" + wt.Kind); }
             if (e is ViewFamilyType vft) { f.Add("Family=" + vft.ViewFamily); }
             if (e is Wall wl) { f.Add("Type=" + wl.GetTypeId()); f.Add("Level=" + wl.LevelId); if (wl.Flipped) f.Add("Flipped=True"); }
             if (e is CurveElement ce) { if (ce.lineStyleId != ElementId.InvalidElementId) f.Add("Style=" + ce.lineStyleId); if (ce.Category.BuiltInCategory != BuiltInCategory.OST_Lines) f.Add("Category=" + ce.Category.BuiltInCategory); }
+            if (e is MEPCurve m) { f.Add("Type=" + m.GetTypeId()); f.Add("Level=" + m.LevelId); }
             if (e is Level l) f.Add("Elevation=" + Mm(l.Elevation));
             if (e is Grid g) f.Add("Curve=" + CurveText(g.Curve));
             if (e is FamilySymbol s) f.Add("Family=" + s.familyId);
@@ -254,6 +256,10 @@ namespace Autodesk.Revit.DB
                         : new LocationPoint(ParsePoint(fields["Point"]), fields.ContainsKey("Rotation") ? double.Parse(fields["Rotation"], Inv) : 0);
                     var st = fields.ContainsKey("Structural") ? (StructuralType)Enum.Parse(typeof(StructuralType), fields["Structural"]) : StructuralType.NonStructural;
                     e = doc.Create.Place(sym, loc, doc.GetElement(idOf("Level")) as Level, st, doc.GetElement(idOf("Host")));
+                    break;
+                case "Pipe":
+                    var axis = ParseCurve(fields["Curve"]);
+                    e = Pipe.Create(doc, ElementId.InvalidElementId, idOf("Type"), idOf("Level"), axis.GetEndPoint(0), axis.GetEndPoint(1));
                     break;
                 default:
                     throw new FormatException("unknown element kind " + kind);
