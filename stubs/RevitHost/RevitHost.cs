@@ -96,6 +96,7 @@ static class RevitHost
             {
                 result = Result.Failed;
                 message = ex.GetType().FullName + ": " + ex.Message;
+                if (Environment.GetEnvironmentVariable("REVITHOST_TRACE") != null) Console.Error.WriteLine(ex);
             }
             if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
             {
@@ -103,6 +104,8 @@ static class RevitHost
             }
             Console.WriteLine("Result: " + result);
             Console.WriteLine("Message: " + message);
+            var selected = uiApp.ActiveUIDocument.Selection.GetElementIds();
+            if (selected.Count > 0) Console.WriteLine("Selected: " + string.Join(",", selected));
         }
 
         doc = uiApp.ActiveUIDocument.Document;

@@ -38,9 +38,7 @@ public class BaseTests
     [Fact]
     public void BaseCurveFilterTellsLineKindsAndLayersApart()
     {
-        string file = Path.GetTempFileName();
-        File.WriteAllText(file, "RevitStandIn 2018 project\n1\tGraphicsStyle\tName=基线\n2\tModelLine\tCurve=L(0,0,0;3000,0,0)\tStyle=1\n3\tModelLine\tCurve=L(0,0,0;3000,0,0)\n");
-        var m = new TestModel(file);
+        var m = TestModel.Of("1\tGraphicsStyle\tName=基线\n2\tModelLine\tCurve=L(0,0,0;3000,0,0)\tStyle=1\n3\tModelLine\tCurve=L(0,0,0;3000,0,0)\n");
         var model = m.Doc.GetElement(new ElementId(2));
         var otherLayer = m.Doc.GetElement(new ElementId(3));
         var separator = m.Make(d => d.Create.NewRoomBoundaryLines(null, new CurveArray { Line.CreateBound(XYZ.Zero, XYZ.BasisX) }, null).get_Item(0));

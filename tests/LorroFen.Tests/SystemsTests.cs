@@ -8,13 +8,9 @@ public class SystemsTests
 {
     static TestModel ModelWithSystems()
     {
-        string file = Path.GetTempFileName();
-        File.WriteAllText(file, "RevitStandIn 2018 project\n1\tLevel\tName=标高 1\tElevation=0\n2\tFamily\tName=喷头\tCategory=OST_Sprinklers\n3\tFamilySymbol\tName=K80\tFamily=2\n"
+        return TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tFamily\tName=喷头\tCategory=OST_Sprinklers\n3\tFamilySymbol\tName=K80\tFamily=2\n"
             + "4\tFamilyInstance\tSymbol=3\tLevel=1\tPoint=1000,0,2800\n5\tFamilyInstance\tSymbol=3\tLevel=1\tPoint=4000,0,2800\n6\tPipe\tLevel=1\tCurve=L(1000,0,3000;4000,0,3000)\n"
             + "7\tFamily\tName=烟感\tCategory=OST_FireAlarmDevices\n8\tFamilySymbol\tName=点型\tFamily=7\n9\tFamilyInstance\tSymbol=8\tLevel=1\tPoint=0,0,2900\n");
-        var m = new TestModel(file);
-        File.Delete(file);
-        return m;
     }
 
     static string Run(IExternalCommand command, TestModel m)

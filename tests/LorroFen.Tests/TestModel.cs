@@ -29,6 +29,16 @@ class TestModel
         TaskDialog.Answer = d => { TaskDialogs.Add(d.Title + ": " + d.MainInstruction); return TaskDialogResult.Ok; };
     }
 
+    /// <summary>A model from the lines of a model file (written to a file that is gone once read; its path does not end in .rvt).</summary>
+    public static TestModel Of(string modelFile)
+    {
+        string file = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(file, "RevitStandIn 2018 project\n" + modelFile);
+        var m = new TestModel(file);
+        System.IO.File.Delete(file);
+        return m;
+    }
+
     public ExternalCommandData CommandData => new ExternalCommandData(UIApp);
 
     public T Make<T>(System.Func<Document, T> create)
@@ -43,23 +53,30 @@ class TestModel
     }
 
     public static double Mm(double mm) => mm / 304.8;
+
+    /// <summary>The controls of a form of the given type, however deep.</summary>
+    public static IEnumerable<T> Controls<T>(Control parent) where T : Control =>
+        parent.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(Controls<T>(c)));
+
+    public static void Press(Control form, string text) => Controls<Button>(form).First(b => b.Text == text).PerformClick();
 }
 
-/// <summary>Closes the Windows Forms dialogs (message boxes) that the code under test opens, counting them.</summary>
+/// <summary>Closes the Windows Forms dialogs (message boxes) that the code under test opens, counting them; or answers each once as told.</summary>
 class Dialogs : IDisposable
 {
     readonly System.Threading.Timer timer;
     readonly HashSet<Form> closed = new HashSet<Form>();
+    readonly Action<Form> answer;
     public int Closed { get { lock (closed) return closed.Count; } }
 
-    public Dialogs() { timer = new System.Threading.Timer(_ => Sweep(), null, 200, 200); }
+    public Dialogs(Action<Form> answer = null) { this.answer = answer ?? (f => f.Close()); timer = new System.Threading.Timer(_ => Sweep(), null, 200, 200); }
 
     void Sweep()
     {
         try
         {
             foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
-                if (form.IsHandleCreated && form.Visible) form.BeginInvoke((Action)(() => { lock (closed) closed.Add(form); form.Close(); }));
+                if (form.IsHandleCreated && form.Visible && !closed.Contains(form)) form.BeginInvoke((Action)(() => { lock (closed) if (!closed.Add(form)) return; answer(form); }));
         }
         catch (Exception) { }   // the list changes while the code under test opens and closes forms
     }

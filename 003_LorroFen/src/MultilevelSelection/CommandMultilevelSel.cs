@@ -98,7 +98,7 @@ namespace MultilevelSelection
             }
             
 
-            Line line1 = Line.CreateBound(X1, new XYZ(X1.X, X1.Y, X1.Z + 0.1));
+            Line line1 = Line.CreateBound(new XYZ(X1.X, X1.Y, X1.Z + 0.1), X1);
             Line line2 = Line.CreateBound(X2, new XYZ(X2.X, X2.Y, X2.Z + 0.1));
             Line line3 = Line.CreateBound(X1, X2);
             Line line4 = Line.CreateBound(new XYZ(X2.X, X2.Y, X2.Z + 0.1), new XYZ(X1.X, X1.Y, X1.Z + 0.1));
@@ -155,7 +155,7 @@ namespace MultilevelSelection
                 // An element matches by its own category or by its symbol's category. The
                 // right-hand test casts to FamilyInstance, so it throws for an element that has no
                 // category and is not an instance.
-                if ( (elm.Category!=null&& elm.Category.Id.Equals(ele.Category.Id))|| ((elm as FamilyInstance).Symbol.Category.Id.Equals(ele.Category.Id)))
+                if ( (elm.Category!=null&& elm.Category.Id.Equals(ele.Category.Id))|| (elm is FamilyInstance && (elm as FamilyInstance).Symbol.Category.Id.Equals(ele.Category.Id)))
                 {
                     // Family symbols must also match the picked type id. Other types, such as
                     // system types, match by category alone.
@@ -427,7 +427,6 @@ namespace MultilevelSelection
             this.Controls.Add(this.button_AllChose);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.checkedListBox1);
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "FormMultiLevelSelection";
             this.Text = "楼层多选工具";
             this.Load += new System.EventHandler(this.FormMultiLevelSelection_Load);

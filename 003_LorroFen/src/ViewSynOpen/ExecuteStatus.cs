@@ -24,6 +24,6 @@ namespace ViewSynOpen
         /// <summary>
         /// 窗体对象
         /// </summary>
-        public static FormCloseViewSyn closeForm { get; set; }
+        public static FormViewSyn closeForm { get; set; }
     }
 }

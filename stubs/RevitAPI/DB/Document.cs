@@ -238,7 +238,19 @@ namespace Autodesk.Revit.DB
         {
             Category = Category.Of(BuiltInCategory.OST_ProjectInformation);
             Name = "项目信息";
+            AddParameter(BuiltInParameter.PROJECT_BUILDING_NAME, "");
         }
+
+        public string BuildingName { get { return get_Parameter(BuiltInParameter.PROJECT_BUILDING_NAME).AsString(); } set { get_Parameter(BuiltInParameter.PROJECT_BUILDING_NAME).Set(value); } }
+    }
+
+    public class Color
+    {
+        public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
+        public byte Red { get; }
+        public byte Green { get; }
+        public byte Blue { get; }
+        public bool IsValid => true;
     }
 
     public enum UnitSystem { Metric, Imperial }

@@ -44,6 +44,8 @@ namespace Autodesk.Revit.DB
         public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition || (p.Definition.Name == definition.Name && p.Definition.GetType() == definition.GetType()));
         public Parameter get_Parameter(string name) => LookupParameter(name);
 
+        public bool IsHidden(View view) => view.Hides(Id);
+
         public virtual BoundingBoxXYZ get_BoundingBox(View view)
         {
             XYZ min, max;

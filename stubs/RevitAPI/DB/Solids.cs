@@ -12,8 +12,31 @@ namespace Autodesk.Revit.DB
         public double Volume => 0;
         public double SurfaceArea => Faces.Sum(f => f.Area);
         public XYZ ComputeCentroid() => XYZ.Zero;
-        public BoundingBoxXYZ GetBoundingBox() => new BoundingBoxXYZ();
+        /// <summary>The box a solid made from a profile sweeps; elements' solids have none.</summary>
+        internal Outline extent;
+        public BoundingBoxXYZ GetBoundingBox() => extent == null ? new BoundingBoxXYZ() : new BoundingBoxXYZ { Min = extent.MinimumPoint, Max = extent.MaximumPoint };
         public SolidCurveIntersection IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options) => new SolidCurveIntersection();
+    }
+
+    /// <summary>Solids from profiles: the stand-in keeps only the box that the profile sweeps.</summary>
+    public static class GeometryCreationUtilities
+    {
+        public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
+        {
+            var pts = profileLoops.SelectMany(l => l).SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            var box = new Outline(pts[0], pts[0]);
+            foreach (var p in pts) { box.AddPoint(p); box.AddPoint(p + extrusionDir.Normalize() * extrusionDist); }
+            return new Solid { extent = box };
+        }
+    }
+
+    /// <summary>Passes the elements whose extent meets the box of a solid made from a profile.</summary>
+    public class ElementIntersectsSolidFilter : ElementSlowFilter
+    {
+        readonly Solid solid;
+        public ElementIntersectsSolidFilter(Solid solid) : this(solid, false) { }
+        public ElementIntersectsSolidFilter(Solid solid, bool inverted) : base(inverted) { this.solid = solid; }
+        internal override bool Test(Element e) { XYZ a, b; return solid.extent != null && e.Extent(out a, out b) && solid.extent.Intersects(new Outline(a, b), 0); }
     }
 
     public class SolidCurveIntersection : StandInCollection<Curve>

@@ -23,6 +23,20 @@ namespace Autodesk.Revit.DB
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options) => new List<IList<BoundarySegment>>();
     }
 
+    public class Area : SpatialElement
+    {
+        internal Area() { Category = Category.Of(BuiltInCategory.OST_Areas); }
+    }
+
+    /// <summary>The element filter that passes areas.</summary>
+    public class AreaFilter : ElementSlowFilter
+    {
+        public AreaFilter() : base(false) { }
+        internal override bool Test(Element e) => e is Area;
+    }
+
+    public class Opening : Element { internal Opening() { Category = Category.Of(BuiltInCategory.OST_SWallRectOpening); } }
+
     public class SpatialElementBoundaryOptions
     {
         public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; }

@@ -47,6 +47,7 @@ namespace Autodesk.Revit.DB
         internal readonly HashSet<ElementId> hidden = new HashSet<ElementId>();
         public void HideElements(ICollection<ElementId> ids) { var add = ids.Where(i => !hidden.Contains(i)).ToList(); Changed(() => hidden.ExceptWith(add)); hidden.UnionWith(add); }
         public void UnhideElements(ICollection<ElementId> ids) { var gone = ids.Where(hidden.Contains).ToList(); Changed(() => hidden.UnionWith(gone)); hidden.ExceptWith(gone); }
+        internal bool Hides(ElementId id) => hidden.Contains(id);
         public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) => !hidden.Contains(id);
     }
 
@@ -65,8 +66,12 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    public class TextNote : Element { internal TextNote() { Category = Category.Of(BuiltInCategory.OST_TextNotes); } }
+    public class Dimension : Element { internal Dimension() { Category = Category.Of(BuiltInCategory.OST_Dimensions); } }
+
     public class View3D : View
     {
+        View3D() { AddParameter(BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, () => CropBoxVisible ? 1 : 0, v => CropBoxVisible = (int)v != 0); }
         public bool IsPerspective => false;
         public bool IsSectionBoxActive => sectionBox != null;
         BoundingBoxXYZ sectionBox;

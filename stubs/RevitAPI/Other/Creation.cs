@@ -8,6 +8,7 @@ using Autodesk.Revit.DB.Structure;
 namespace Autodesk.Revit.DB.Structure
 {
     public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+    public class Rebar : Element { internal Rebar() { Category = Category.Of(BuiltInCategory.OST_Rebar); } }
 }
 
 namespace Autodesk.Revit.Creation
@@ -113,6 +114,7 @@ namespace Autodesk.Revit.Creation
         readonly Autodesk.Revit.ApplicationServices.Application app;
         internal Application(Autodesk.Revit.ApplicationServices.Application app) { this.app = app; }
         public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
+        public ElementSet NewElementSet() => new ElementSet();
         public Line NewLineBound(XYZ a, XYZ b) => Line.CreateBound(a, b);
         public Line NewLineUnbound(XYZ origin, XYZ direction) => Line.CreateUnbound(origin, direction);
         public Arc NewArc(XYZ end0, XYZ end1, XYZ pointOnArc) => Arc.Create(end0, end1, pointOnArc);

@@ -41,6 +41,7 @@ namespace Autodesk.Revit.ApplicationServices
         public ProductType Product => ProductType.Revit;
         public string Username { get; set; } = Environment.UserName;
         public string SharedParametersFilename { get; set; } = "";
+        public Color BackgroundColor { get; set; } = new Color(255, 255, 255);
         public bool IsValidObject => true;
         public Autodesk.Revit.Creation.Application Create => new Autodesk.Revit.Creation.Application(this);
         public DocumentSet Documents => new DocumentSet(documents);

@@ -38,7 +38,10 @@ namespace Autodesk.Revit.UI
     {
         internal UIDocument active;
 
-        public UIApplication(Application application) { Application = application; }
+        public UIApplication(Application application) { Application = application; current = this; }
+
+        /// <summary>The UI application that external events hand to their handlers.</summary>
+        internal static UIApplication current;
 
         public Application Application { get; }
         public UIDocument ActiveUIDocument => active;
@@ -85,25 +88,70 @@ namespace Autodesk.Revit.UI
         public UIDocument(Document document) { Document = document; Selection = new Selection.Selection(document); }
         public Document Document { get; }
         public Selection.Selection Selection { get; }
-        public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
+        public View ActiveView { get { return Document.ActiveView; } set { GetOpenUIViews(); Document.ActiveView = value; GetOpenUIViews(); } }
         public View ActiveGraphicalView => Document.ActiveView;
         public void RefreshActiveView() { }
         public void ShowElements(ElementId id) { }
         public void ShowElements(ICollection<ElementId> ids) { }
         public void ShowElements(Element e) { }
-        public IList<UIView> GetOpenUIViews() => new List<UIView> { new UIView(Document.ActiveView) };
+        /// <summary>The views open in windows: each view made active stays open until its UIView is closed.</summary>
+        public IList<UIView> GetOpenUIViews()
+        {
+            if (Document.ActiveView != null && !open.Any(v => v.ViewId == Document.ActiveView.Id)) open.Add(new UIView(this, Document.ActiveView));
+            return open.ToList();
+        }
+        internal readonly List<UIView> open = new List<UIView>();
         public bool SaveAndClose() { Document.Save(); return Document.Close(false); }
         public void PromptForFamilyInstancePlacement(FamilySymbol symbol) { }
     }
 
     public class UIView
     {
-        internal UIView(View view) { ViewId = view?.Id ?? ElementId.InvalidElementId; }
+        readonly UIDocument owner;
+        IList<XYZ> corners = new List<XYZ> { new XYZ(-100, -100, 0), new XYZ(100, 100, 0) };
+        internal UIView(UIDocument owner, View view) { this.owner = owner; ViewId = view.Id; }
         public ElementId ViewId { get; }
-        public void ZoomToFit() { }
-        public void ZoomAndCenterRectangle(XYZ a, XYZ b) { }
-        public IList<XYZ> GetZoomCorners() => new List<XYZ> { new XYZ(-100, -100, 0), new XYZ(100, 100, 0) };
-        public void Close() { }
+
+        /// <summary>Zooms to the extent of the elements that have a bounding box (levels, shown edge-on in elevations only, aside).</summary>
+        public void ZoomToFit()
+        {
+            var boxes = owner.Document.All.Where(e => !(e is Level)).Select(e => e.get_BoundingBox(null)).Where(b => b != null).ToList();
+            if (boxes.Count > 0)
+                corners = new List<XYZ> { new XYZ(boxes.Min(b => b.Min.X), boxes.Min(b => b.Min.Y), boxes.Min(b => b.Min.Z)), new XYZ(boxes.Max(b => b.Max.X), boxes.Max(b => b.Max.Y), boxes.Max(b => b.Max.Z)) };
+        }
+        public void ZoomAndCenterRectangle(XYZ a, XYZ b) { corners = new List<XYZ> { a, b }; }
+        public IList<XYZ> GetZoomCorners() => corners.ToList();
+
+        /// <summary>Closes the view's window; the active view moves to another open view.</summary>
+        public bool Close()
+        {
+            owner.open.Remove(this);
+            if (owner.Document.ActiveView?.Id == ViewId && owner.open.Count > 0) owner.Document.ActiveView = owner.Document.GetElement(owner.open[0].ViewId) as View;
+            return true;
+        }
+    }
+
+    public interface IExternalEventHandler
+    {
+        void Execute(UIApplication app);
+        string GetName();
+    }
+
+    public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+
+    /// <summary>An external event: Revit calls its handler when it is idle; the stand-in calls it when raised.</summary>
+    public class ExternalEvent : IDisposable
+    {
+        readonly IExternalEventHandler handler;
+        ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
+        public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
+        public bool IsPending => false;
+        public ExternalEventRequest Raise()
+        {
+            handler.Execute(UIApplication.current);
+            return ExternalEventRequest.Accepted;
+        }
+        public void Dispose() { }
     }
 
     public class RevitCommandId { public int Id => 0; public string Name => ""; }
@@ -150,4 +198,9 @@ namespace Autodesk.Revit.UI
         public UIView UIView { get; }
         public void Dispose() { }
     }
+}
+
+namespace Autodesk.Revit.UI.Events
+{
+    public class IdlingEventArgs : EventArgs { }
 }

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+public static class LevelTools
+{
+    /// <summary>
+    /// 文档中的全部标高，按标高从低到高排列
+    /// </summary>
+    public static List<Level> getLevelsInOrder(Document doc)
+    {
+        return new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
+    }
+}
