@@ -7,7 +7,6 @@ using DB = Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using System.Runtime.InteropServices;
-using SAPIII;
 using System.Windows.Forms;
 
 

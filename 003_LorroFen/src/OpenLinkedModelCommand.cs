@@ -4,7 +4,6 @@ using System.Diagnostics;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB.Events;
 using System.IO;
-using SAPIII;
 using System.Windows.Forms;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI.Selection;

@@ -89,6 +89,7 @@ static class RevitHost
                 while (System.Windows.Forms.Application.OpenForms.Count > 0)
                 {
                     System.Windows.Forms.Application.DoEvents();
+                    uiApp.Idle();
                     System.Threading.Thread.Sleep(20);
                 }
             }

@@ -58,6 +58,9 @@ class TestModel
     public static IEnumerable<T> Controls<T>(Control parent) where T : Control =>
         parent.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(Controls<T>(c)));
 
+    /// <summary>The text of a message box (Mono draws it itself and keeps it in a field).</summary>
+    public static string MessageText(Form box) => (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box);
+
     public static void Press(Control form, string text) => Controls<Button>(form).First(b => b.Text == text).PerformClick();
 }
 

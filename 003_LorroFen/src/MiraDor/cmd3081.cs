@@ -6,8 +6,6 @@ using DA = Autodesk.Revit.DB.Architecture;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using SYVEFEN;
-using PvLogiciels.dotNetProtector.Runtime;
-using PvLogiciels.dotNetProtector.Loader;
 
 
 namespace MiraDor

@@ -3,10 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System.Runtime.CompilerServices;
-using MiraDor.cmd310;
 using SYVEFEN;
-using PvLogiciels.dotNetProtector.Runtime;
-using PvLogiciels.dotNetProtector.Loader;
 using System.Windows.Forms;
 
 namespace MiraDor

@@ -30,7 +30,7 @@ namespace UpdateARXByCopy
                 { continue; }
                 // The name keeps its leading backslash, so "C:\pkg\a.dll" becomes installPath +
                 // "\a.dll".
-                var targetFile = installPath + item.Substring(item.LastIndexOf("\\"));
+                var targetFile = installPath + item.Substring(item.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }));
                 if (File.Exists(targetFile))
                 {
                     DateTime date1 = File.GetLastWriteTime(item);
@@ -50,7 +50,7 @@ namespace UpdateARXByCopy
             }
             foreach (var item in Directory.EnumerateDirectories(bundlePath))
             {
-                var workingFolder = installPath + item.Substring(item.LastIndexOf("\\"));
+                var workingFolder = installPath + item.Substring(item.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }));
                 // Each missing subfolder is created before descending, so the recursive copies
                 // have somewhere to land.
                 if (!Directory.Exists(workingFolder))
@@ -73,7 +73,7 @@ namespace UpdateARXByCopy
             {
                 if (item.Contains("description.xml"))
                 { continue; }
-                var targetFile = toFolder + item.Substring(item.LastIndexOf("\\"));
+                var targetFile = toFolder + item.Substring(item.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }));
                 if (File.Exists(targetFile))
                 {
                     var hashItem = GetMD5HashFromFile(item);
@@ -95,7 +95,7 @@ namespace UpdateARXByCopy
             }
             foreach (var item in Directory.EnumerateDirectories(fromFolder))
             {
-                var workingFolder = toFolder + item.Substring(item.LastIndexOf("\\"));
+                var workingFolder = toFolder + item.Substring(item.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }));
                 if (!Directory.Exists(workingFolder))
                 {
                     Directory.CreateDirectory(workingFolder);//我一般都习惯用绝对的路径，不过这里只要文件名，相对路径也可以试试看

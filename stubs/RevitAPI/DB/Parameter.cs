@@ -207,6 +207,9 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, "自标高的高度偏移", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM, "默认的厚度", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.STRUCTURAL_FLOOR_CORE_THICKNESS, "核心层厚度", StorageType.Double, ParameterType.Length);
+            Add(BuiltInParameter.PROJECT_BUILDING_NAME, "建筑名称", StorageType.String);
+            Add(BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, "裁剪区域可见", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID, "基线", StorageType.ElementId);
             Add(BuiltInParameter.ROOM_NAME, "名称", StorageType.String);
             Add(BuiltInParameter.ROOM_NUMBER, "编号", StorageType.String);
             Add(BuiltInParameter.ROOM_AREA, "面积", StorageType.Double, ParameterType.Area);

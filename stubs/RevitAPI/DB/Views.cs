@@ -55,6 +55,8 @@ namespace Autodesk.Revit.DB
 
     public class ViewPlan : View
     {
+        ViewPlan() { AddParameter(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID); }
+
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
             var level = document.GetElement(levelId) as Level ?? throw new Autodesk.Revit.Exceptions.ArgumentException("levelId is not a level.");
@@ -197,4 +199,10 @@ namespace Autodesk.Revit.DB
     }
 
     public enum DatumExtentType { Model, ViewSpecific }
+}
+
+namespace Autodesk.Revit.DB.Analysis
+{
+    /// <summary>Keeps the namespace that the add-in's using lines name; nothing in it is called.</summary>
+    static class NamespaceHolder { }
 }

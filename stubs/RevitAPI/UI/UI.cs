@@ -59,6 +59,11 @@ namespace Autodesk.Revit.UI
         /// <summary>Makes a document the active one (the host's part).</summary>
         public UIDocument Activate(Document document) { active = new UIDocument(document); return active; }
 
+        public event EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs> Idling;
+
+        /// <summary>Raises Idling, as Revit does while it waits for the user (the host's part).</summary>
+        public void Idle() { Idling?.Invoke(this, new Autodesk.Revit.UI.Events.IdlingEventArgs()); }
+
         public void PostCommand(RevitCommandId commandId) { }
         public static RevitCommandId LookupPostableCommandId(PostableCommand command) => new RevitCommandId();
     }
@@ -87,6 +92,7 @@ namespace Autodesk.Revit.UI
     {
         public UIDocument(Document document) { Document = document; Selection = new Selection.Selection(document); }
         public Document Document { get; }
+        public UIApplication Application => UIApplication.current;
         public Selection.Selection Selection { get; }
         public View ActiveView { get { return Document.ActiveView; } set { GetOpenUIViews(); Document.ActiveView = value; GetOpenUIViews(); } }
         public View ActiveGraphicalView => Document.ActiveView;

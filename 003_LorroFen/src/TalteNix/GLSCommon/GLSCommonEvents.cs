@@ -84,5 +84,14 @@ namespace TalteNix.My {
         return ((string)(this["TalteNix_GLSCommon_GLSCommon"]));
       }
     }
+    
+    [System.Configuration.ApplicationScopedSettingAttribute()]
+    [System.Configuration.SpecialSettingAttribute(System.Configuration.SpecialSetting.WebServiceUrl)]
+    [System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8079/WebService.asmx")]
+    public string TestGetMessageFromServer_WebReference_WebService {
+      get {
+        return ((string)(this["TestGetMessageFromServer_WebReference_WebService"]));
+      }
+    }
   }
 }

@@ -1,11 +1,14 @@
-/* Stand-in for the INI-file functions of Windows' kernel32 (not Windows): GetPrivateProfileString and
- * WritePrivateProfileString over a text file, so that code calling them through P/Invoke runs under Mono.
- * Paths may use backslashes; sections and keys match case-insensitively; the file is made on write, its folder is not. */
+/* Stand-in for the functions of Windows' kernel32 that the add-in calls through P/Invoke (not Windows), so that they run
+ * under Mono: GetPrivateProfileString and WritePrivateProfileString over a text file (sections and keys match
+ * case-insensitively; the file is made on write, its folder is not), CopyFile, and _lopen/CloseHandle, which open a file
+ * for reading and writing and close it. Paths may use backslashes. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
 #include <ctype.h>
+#include <fcntl.h>
+#include <unistd.h>
 
 typedef struct { char *text; size_t len; } Buf;
 
@@ -150,4 +153,37 @@ long WritePrivateProfileString(const char *section, const char *key, const char 
     fclose(f);
     free_lines(lines, count);
     return 1;
+}
+
+int CopyFile(const char *src, const char *dst, int failIfExists)
+{
+    char *s = unix_path(src), *d = unix_path(dst), buf[65536];
+    int in = open(s, O_RDONLY), out = -1, ok = 0;
+    size_t n;
+    if (in >= 0) out = open(d, O_WRONLY | O_CREAT | O_TRUNC | (failIfExists ? O_EXCL : 0), 0644);
+    if (out >= 0) {
+        ssize_t r;
+        ok = 1;
+        while ((r = read(in, buf, sizeof buf)) > 0)
+            for (n = 0; n < (size_t)r; ) { ssize_t w = write(out, buf + n, r - n); if (w <= 0) { ok = 0; break; } n += w; }
+        if (r < 0) ok = 0;
+        close(out);
+    }
+    if (in >= 0) close(in);
+    free(s);
+    free(d);
+    return ok;
+}
+
+long _lopen(const char *path, int mode)
+{
+    char *p = unix_path(path);
+    int fd = open(p, (mode & 3) == 2 ? O_RDWR : (mode & 3) == 1 ? O_WRONLY : O_RDONLY);
+    free(p);
+    return fd;
+}
+
+int CloseHandle(long handle)
+{
+    return close((int)handle) == 0;
 }
