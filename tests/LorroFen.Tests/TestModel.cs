@@ -41,6 +41,12 @@ class TestModel
 
     public ExternalCommandData CommandData => new ExternalCommandData(UIApp);
 
+    public Result Run(IExternalCommand command)
+    {
+        string message = "";
+        return command.Execute(CommandData, ref message, new ElementSet());
+    }
+
     public T Make<T>(System.Func<Document, T> create)
     {
         using (var t = new Transaction(Doc, "test"))
@@ -79,10 +85,21 @@ class Dialogs : IDisposable
         try
         {
             foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
-                if (form.IsHandleCreated && form.Visible && !closed.Contains(form)) form.BeginInvoke((Action)(() => { lock (closed) if (!closed.Add(form)) return; answer(form); }));
+                if (form.IsHandleCreated && form.Visible && !closed.Contains(form)) form.BeginInvoke((Action)(() =>
+                {
+                    lock (closed) if (!closed.Add(form)) return;
+                    try { answer(form); }
+                    catch (Exception ex) { failure = failure ?? ex; form.Close(); }   // a failed answer must not leave the dialog open
+                }));
         }
         catch (Exception) { }   // the list changes while the code under test opens and closes forms
     }
 
-    public void Dispose() => timer.Dispose();
+    Exception failure;
+
+    public void Dispose()
+    {
+        timer.Dispose();
+        if (failure != null) throw new Exception("answering a dialog failed", failure);
+    }
 }

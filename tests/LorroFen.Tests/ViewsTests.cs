@@ -20,12 +20,6 @@ public class ViewsTests
             + "14\tFamilyInstance\tSymbol=11\tLevel=3\tPoint=6000,3000,7200\t@ALL_MODEL_INSTANCE_COMMENTS:S=北\n");
     }
 
-    static Result Run(IExternalCommand command, TestModel m)
-    {
-        string message = "";
-        return command.Execute(m.CommandData, ref message, new ElementSet());
-    }
-
     static long[] Selected(TestModel m) => m.UIApp.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value).OrderBy(v => v).ToArray();
 
     [Fact]
@@ -42,7 +36,7 @@ public class ViewsTests
             TestModel.Controls<TextBox>(f).Single().Text = "北";
             TestModel.Press(f, "确定");
         }))
-            Assert.Equal(Result.Succeeded, Run(new FineFiltering.ElementFilterCommand(), m));
+            Assert.Equal(Result.Succeeded, m.Run(new FineFiltering.ElementFilterCommand()));
         Assert.Equal(new long[] { 14 }, Selected(m));
     }
 
@@ -68,7 +62,7 @@ public class ViewsTests
         var m = ThreeLevels();
         HostPicks.Elements.Enqueue(new[] { new ElementId(8) });
         using (new Dialogs(f => { TestModel.Press(f, "全部选择"); TestModel.Press(f, "确认"); }))
-            Assert.Equal(Result.Succeeded, Run(new MultilevelSelection.CommandMultilevelSel(), m));
+            Assert.Equal(Result.Succeeded, m.Run(new MultilevelSelection.CommandMultilevelSel()));
         Assert.Equal(new long[] { 8 }, Selected(m));
     }
 
@@ -77,10 +71,10 @@ public class ViewsTests
     {
         var m = ThreeLevels();
         m.Make(d => d.ProjectInformation.BuildingName = "NEWS");
-        Assert.Equal(Result.Succeeded, Run(new QuickSWitchBackGround(), m));
+        Assert.Equal(Result.Succeeded, m.Run(new QuickSWitchBackGround()));
         Assert.Equal(0, m.App.BackgroundColor.Red);
         m.Make(d => d.ProjectInformation.BuildingName = "");
-        Assert.Equal(Result.Succeeded, Run(new QuickSWitchBackGround(), m));
+        Assert.Equal(Result.Succeeded, m.Run(new QuickSWitchBackGround()));
         Assert.Equal(255, m.App.BackgroundColor.Red);
     }
 
@@ -91,7 +85,7 @@ public class ViewsTests
         var uiDoc = m.UIApp.ActiveUIDocument;
         uiDoc.ActiveView = (View)m.Doc.GetElement(new ElementId(5));
         uiDoc.ActiveView = (View)m.Doc.GetElement(new ElementId(6));
-        Assert.Equal(Result.Succeeded, Run(new ViewSynOpen.CommandViewSynOpen(), m));
+        Assert.Equal(Result.Succeeded, m.Run(new ViewSynOpen.CommandViewSynOpen()));
         var form = ViewSynOpen.ExecuteStatus.closeForm;
         Assert.True(form.Visible);
         var list = TestModel.Controls<CheckedListBox>(form).Single();

@@ -929,7 +929,6 @@ namespace AddSharedParameters
             this.Controls.Add(this.parasGroupComboBox);
             this.Controls.Add(this.openButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Margin = new System.Windows.Forms.Padding(2, 2, 2, 2);
             this.Name = "AddSharedParametersForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;

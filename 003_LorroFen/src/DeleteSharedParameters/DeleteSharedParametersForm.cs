@@ -351,7 +351,6 @@ namespace DeleteSharedParameters
 			base.Controls.Add(this.searchBox);
 			base.Controls.Add(this.label1);
 			base.FormBorderStyle = FormBorderStyle.FixedDialog;
-			base.Icon = (System.Drawing.Icon)componentResourceManager.GetObject("$this.Icon");
 			base.MaximizeBox = false;
 			base.MinimizeBox = false;
 			base.Name = "DeleteSharedParametersForm";

@@ -9,7 +9,7 @@ namespace Modify_FamilySymbol_Name
     /// Window driven by the type command. The command fills biaoGeRowLists and reads and edits
     /// dataGridView1 directly.
     /// </summary>
-    public class Form1 : Form
+    public partial class Form1 : Form
     {
         private bool tag_bei_replace;
         private bool tag_replace;

@@ -276,6 +276,7 @@ namespace Modify_FamilySymbol_Name
             // change.
             for (int i = 0; i < dataGridViewCount; i++)
             {
+                if (!modifyForm.dataGridView1.Rows[i].Visible) continue;   // a type deleted above
                 string id = modifyForm.dataGridView1.Rows[i].Cells[4].Value.ToString();
                 string name = modifyForm.dataGridView1.Rows[i].Cells[3].Value.ToString();
                 Element ele = VerTools.GetElement(doc, id);

@@ -74,10 +74,13 @@ namespace Modify_Family_Name
                 // str1 holds the category name and str2 the family name.
                 BiaoGerows.str1 = fs.FamilyCategory.Name;
                 BiaoGerows.str2 = fs.Name;
+                BiaoGerows.str3 = fs.Id.ToString();
                 modifyForm.biaoGeRowLists.Add(BiaoGerows);
             }
             // Sorted once, after every row has been added.
             modifyForm.dataSort();
+            modifyForm.button3.Click += sureButton_Click;
+            modifyForm.button7.Click += deleteButton_Click;
             modifyForm.ShowDialog();
         }
         #endregion
@@ -256,6 +259,7 @@ namespace Modify_Family_Name
                         Form1.BiaoGeRow BiaoGerows = new Form1.BiaoGeRow();
                         BiaoGerows.str1 = fs.FamilyCategory.Name;
                         BiaoGerows.str2 = fs.Name;
+                        BiaoGerows.str3 = fs.Id.ToString();
                         modifyForm.biaoGeRowLists.Add(BiaoGerows);
 
                     }

@@ -1,6 +1,7 @@
 // Stand-in for Revit's API (not Revit): the plain-text model file that stands for .rvt and .rfa files.
 // First line: "RevitStandIn <version> project" or "RevitStandIn <version> family <BuiltInCategory>".
 // Then one element per line, tab-separated: <id> <Kind> <field>=<value>... @<parameter>:<D|I|S|E>=<value>...
+// A parameter binding is a line "0 Binding Name= Guid= Type=<ParameterType> Kind=Instance|Type Categories=<BuiltInCategory>,...".
 // Lengths (coordinates, elevations, length parameters) are in millimetres; the document keeps Revit's feet.
 using System;
 using System.Collections.Generic;
@@ -121,6 +122,9 @@ namespace Autodesk.Revit.DB
                     sb.Append('\n');
                 }
             }
+            foreach (var kv in doc.ParameterBindings)
+                sb.Append("0\tBinding\tName=" + kv.Key.Name + (kv.Key is ExternalDefinition x ? "\tGuid=" + x.GUID : "") + "\tType=" + kv.Key.ParameterType
+                    + "\tKind=" + (kv.Value is TypeBinding ? "Type" : "Instance") + "\tCategories=" + string.Join(",", ((ElementBinding)kv.Value).Categories.Cast<Category>().Select(c => c.BuiltInCategory)) + "\n");
             foreach (var e in doc.All)
             {
                 string kind = Kind(e);
@@ -146,15 +150,16 @@ namespace Autodesk.Revit.DB
                 doc.OwnerFamily = new Family { Name = Path.GetFileNameWithoutExtension(path) };
                 doc.OwnerFamily.FamilyCategory = Category.Of(head.Length > 3 ? (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), head[3]) : BuiltInCategory.OST_GenericModel);
             }
-            int number = 1;
-            foreach (var raw in lines.Skip(1))
+            // Bindings last: the shared parameters they add to the project take ids after the file's elements.
+            var numbered = lines.Select((raw, i) => new { raw, number = i + 1 }).Skip(1).Where(l => l.raw.Trim().Length > 0 && !l.raw.StartsWith("#"))
+                .OrderBy(l => l.raw.Contains("\tBinding\t") ? 1 : 0).ToList();
+            foreach (var line in numbered)
             {
-                number++;
-                if (raw.Trim().Length == 0 || raw.StartsWith("#")) continue;
-                try { ReadLine(doc, raw); }
+                if (line.raw.Contains("\tBinding\t") && doc.elements.Count > 0) doc.nextId = Math.Max(doc.nextId, doc.elements.Keys.Max() + 1);
+                try { ReadLine(doc, line.raw); }
                 catch (Exception ex) when (!(ex is Autodesk.Revit.Exceptions.ApplicationException))
                 {
-                    throw new Autodesk.Revit.Exceptions.InvalidOperationException(path + ":" + number + ": " + ex.Message);
+                    throw new Autodesk.Revit.Exceptions.InvalidOperationException(path + ":" + line.number + ": " + ex.Message);
                 }
             }
             if (!family && doc.ProjectInformation == null) { doc.nextId = doc.elements.Keys.DefaultIfEmpty(0).Max() + 1; doc.AddElement(new ProjectInfo()); }
@@ -202,6 +207,12 @@ namespace Autodesk.Revit.DB
                             default: mgr.Set(fp, kv.Value); break;
                         }
                     }
+                    return;
+                case "Binding":
+                    var definition = new ExternalDefinition { Name = fields["Name"], GUID = fields.ContainsKey("Guid") ? new Guid(fields["Guid"]) : Guid.NewGuid(), ParameterType = (ParameterType)Enum.Parse(typeof(ParameterType), fields["Type"]) };
+                    var categories = new CategorySet();
+                    foreach (var c in fields["Categories"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) categories.Insert(Category.Of((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), c)));
+                    doc.ParameterBindings.Insert(definition, fields["Kind"] == "Type" ? (Binding)new TypeBinding(categories) : new InstanceBinding(categories));
                     return;
                 case "Level":
                     e = Level.Create(doc, Ft(fields["Elevation"]));

@@ -17,6 +17,20 @@ namespace Autodesk.Revit.DB
         PG_ANALYSIS_RESULTS, PG_VISIBILITY, PG_FIRE_PROTECTION,
     }
 
+    public static class LabelUtils
+    {
+        static readonly Dictionary<BuiltInParameterGroup, string> groups = new Dictionary<BuiltInParameterGroup, string>
+        {
+            { BuiltInParameterGroup.PG_CONSTRAINTS, "限制条件" }, { BuiltInParameterGroup.PG_GEOMETRY, "尺寸标注" }, { BuiltInParameterGroup.PG_IDENTITY_DATA, "标识数据" },
+            { BuiltInParameterGroup.PG_TEXT, "文字" }, { BuiltInParameterGroup.PG_DATA, "数据" }, { BuiltInParameterGroup.PG_GENERAL, "常规" },
+            { BuiltInParameterGroup.PG_MATERIALS, "材质和装饰" }, { BuiltInParameterGroup.PG_CONSTRUCTION, "构造" }, { BuiltInParameterGroup.PG_STRUCTURAL, "结构" },
+            { BuiltInParameterGroup.PG_GRAPHICS, "图形" }, { BuiltInParameterGroup.PG_PHASING, "阶段化" }, { BuiltInParameterGroup.PG_OTHER, "其他" },
+        };
+
+        /// <summary>The name the user sees for a parameter group (the group's own name where the stand-in has no label).</summary>
+        public static string GetLabelFor(BuiltInParameterGroup group) { string label; return groups.TryGetValue(group, out label) ? label : group.ToString(); }
+    }
+
     public abstract class Definition
     {
         public string Name { get; internal set; }

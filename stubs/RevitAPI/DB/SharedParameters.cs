@@ -132,6 +132,24 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB
 {
+    public class DefinitionBindingMapIterator
+    {
+        readonly List<KeyValuePair<Definition, Binding>> items;
+        int index = -1;
+        internal DefinitionBindingMapIterator(List<KeyValuePair<Definition, Binding>> items) { this.items = items; }
+        public bool MoveNext() => ++index < items.Count;
+        public void Reset() { index = -1; }
+        public Definition Key => items[index].Key;
+        public object Current => items[index].Value;
+    }
+
+    /// <summary>A shared parameter that the project holds (made when its definition is first bound).</summary>
+    public class SharedParameterElement : Element
+    {
+        internal SharedParameterElement() { }
+        public Guid GuidValue { get; internal set; }
+    }
+
     /// <summary>Parameters bound to categories: each element of a bound category carries the parameter (instances or types, as bound).</summary>
     public class BindingMap : IEnumerable<KeyValuePair<Definition, Binding>>
     {
@@ -153,9 +171,13 @@ namespace Autodesk.Revit.DB
             var kv = new KeyValuePair<Definition, ElementBinding>(definition, (ElementBinding)binding);
             doc.Changed(() => items.Remove(kv));
             items.Add(kv);
+            if (definition is ExternalDefinition x && !doc.All.OfType<SharedParameterElement>().Any(p => p.GuidValue == x.GUID))
+                doc.AddElement(new SharedParameterElement { GuidValue = x.GUID, Name = x.Name });
             foreach (var e in doc.All.ToList()) Apply(e);
             return true;
         }
+
+        public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(items.Select(kv => new KeyValuePair<Definition, Binding>(kv.Key, kv.Value)).ToList());
 
         public bool ReInsert(Definition definition, Binding binding) => ReInsert(definition, binding, BuiltInParameterGroup.PG_DATA);
         public bool ReInsert(Definition definition, Binding binding, BuiltInParameterGroup group)
