@@ -52,6 +52,13 @@ namespace Autodesk.Revit.DB
             return id != null && elements.TryGetValue(id.Value, out e) ? e : null;
         }
 
+        /// <summary>The first type of the group that the document holds.</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup group)
+        {
+            var type = group == ElementTypeGroup.TextNoteType ? typeof(TextNoteType) : group == ElementTypeGroup.LinearDimensionType ? typeof(DimensionType) : group == ElementTypeGroup.WallType ? typeof(WallType) : typeof(ElementType);
+            return elements.Values.FirstOrDefault(e => type.IsInstanceOfType(e))?.Id ?? ElementId.InvalidElementId;
+        }
+
         public Element GetElement(string uniqueId) => elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
         public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
 

@@ -25,7 +25,8 @@ namespace Autodesk.Revit.DB
         public virtual ElementId LevelId { get { return levelId; } internal set { var old = levelId; Changed(() => levelId = old); levelId = value; } }
         public Location Location { get { return location; } internal set { location = value; if (value != null) value.owner = this; } }
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
-        public ElementId GroupId => ElementId.InvalidElementId;
+        internal ElementId groupId = ElementId.InvalidElementId;
+        public ElementId GroupId => groupId;
         public ElementId AssemblyInstanceId => ElementId.InvalidElementId;
         public WorksetId WorksetId => WorksetId.InvalidWorksetId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;

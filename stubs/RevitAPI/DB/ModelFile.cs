@@ -46,13 +46,14 @@ namespace Autodesk.Revit.DB
         /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
         static string Kind(Element e) =>
             e is Level || e is Grid || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
-            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe ? e.GetType().Name : null;
+            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
+            || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
         {
             var f = new List<string>();
-            if (!(e is FamilyInstance) && !(e is Wall) && !(e is CurveElement) && !(e is MEPCurve)) f.Add("Name=" + e.Name);
+            if (!(e is FamilyInstance) && !(e is Wall) && !(e is CurveElement) && !(e is MEPCurve) && !(e is Dimension)) f.Add("Name=" + e.Name);
             if (e.Category != null && (e is Family || e is FamilySymbol)) f.Add("Category=" + e.Category.BuiltInCategory);
             if (e is Family fam && fam.FamilyCategory != null) f.Add("Category=" + fam.FamilyCategory.BuiltInCategory);
             if (e is WallType wt) { f.Add("Kind=" + wt.Kind); }
@@ -60,10 +61,25 @@ namespace Autodesk.Revit.DB
             if (e is Wall wl) { f.Add("Type=" + wl.GetTypeId()); f.Add("Level=" + wl.LevelId); if (wl.Flipped) f.Add("Flipped=True"); }
             if (e is CurveElement ce) { if (ce.lineStyleId != ElementId.InvalidElementId) f.Add("Style=" + ce.lineStyleId); if (ce.Category.BuiltInCategory != BuiltInCategory.OST_Lines) f.Add("Category=" + ce.Category.BuiltInCategory); }
             if (e is MEPCurve m) { f.Add("Type=" + m.GetTypeId()); f.Add("Level=" + m.LevelId); }
+            if (e is ViewSchedule vs) { f.Add("Category=" + Category.GetCategory(e.Document, vs.Definition.CategoryId).BuiltInCategory); f.Add("Fields=" + string.Join(",", vs.Definition.fields.Select(x => x.name))); }
+            if (e is TextNote || e is Dimension) { f.Add("View=" + e.OwnerViewId); if (e.GetTypeId() != ElementId.InvalidElementId) f.Add("Type=" + e.GetTypeId()); }
+            if (e is Dimension dim)
+            {
+                f.Add("Curve=" + CurveText(dim.Curve));
+                f.Add("Refs=" + string.Join(",", dim.References.Cast<Reference>().Select(r => r.ElementId)));
+                f.Add("Values=" + (dim.Segments.Size > 0 ? string.Join("|", dim.Segments.Cast<DimensionSegment>().Select(s => s.ValueString)) : dim.ValueString));
+                var parts = new[] { dim.whole }.Concat(dim.Segments.Cast<DimensionSegment>()).ToList();
+                foreach (var text in new[] { "Above", "Suffix", "Override" })
+                {
+                    var values = parts.Select(s => text == "Above" ? s.Above : text == "Suffix" ? s.Suffix : s.ValueOverride).ToList();
+                    if (values.Any(v => v.Length > 0)) f.Add(text + "=" + string.Join("|", values));
+                }
+            }
             if (e is Level l) f.Add("Elevation=" + Mm(l.Elevation));
             if (e is Grid g) f.Add("Curve=" + CurveText(g.Curve));
             if (e is FamilySymbol s) f.Add("Family=" + s.familyId);
             if (e is View v && v.LevelId != ElementId.InvalidElementId) f.Add("Level=" + v.LevelId);
+            if (e is View && e.Document.ActiveView == e) f.Add("Active=True");
             if (e is FamilyInstance fi)
             {
                 f.Add("Symbol=" + fi.GetTypeId());
@@ -214,6 +230,29 @@ namespace Autodesk.Revit.DB
                     foreach (var c in fields["Categories"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) categories.Insert(Category.Of((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), c)));
                     doc.ParameterBindings.Insert(definition, fields["Kind"] == "Type" ? (Binding)new TypeBinding(categories) : new InstanceBinding(categories));
                     return;
+                case "ViewSchedule":
+                    var schedule = ViewSchedule.CreateSchedule(doc, new ElementId((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), fields["Category"])));
+                    foreach (var field in fields["Fields"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) schedule.AddField(field);
+                    e = schedule;
+                    break;
+                case "TextNoteType":
+                case "DimensionType":
+                    e = doc.AddElement((Element)Activator.CreateInstance(kind == "TextNoteType" ? typeof(TextNoteType) : typeof(DimensionType), true));
+                    break;
+                case "TextNote":
+                    e = TextNote.Create(doc, idOf("View"), ParsePoint(fields["Point"]), fields["Name"], new TextNoteOptions(idOf("Type")) { Rotation = fields.ContainsKey("Rotation") ? double.Parse(fields["Rotation"], Inv) : 0 });
+                    break;
+                case "Dimension":
+                    var refs = new ReferenceArray();
+                    foreach (var r in fields["Refs"].Split(',')) refs.Append(new Reference(doc.GetElement(new ElementId(long.Parse(r)))));
+                    var dimension = doc.Create.NewDimension(doc.GetElement(idOf("View")) as View, (Line)ParseCurve(fields["Curve"]), refs, doc.GetElement(idOf("Type")) as DimensionType);
+                    var all = new[] { dimension.whole }.Concat(dimension.Segments.Cast<DimensionSegment>()).ToList();
+                    Action<string, Action<DimensionSegment, string>> texts = (key, set) => { if (fields.ContainsKey(key)) { var v = fields[key].Split('|'); for (int i = 0; i < v.Length && i < all.Count; i++) set(all[i], v[i]); } };
+                    texts("Above", (s, v) => s.Above = v);
+                    texts("Suffix", (s, v) => s.Suffix = v);
+                    texts("Override", (s, v) => s.ValueOverride = v);
+                    e = dimension;
+                    break;
                 case "Level":
                     e = Level.Create(doc, Ft(fields["Elevation"]));
                     break;
@@ -276,6 +315,7 @@ namespace Autodesk.Revit.DB
                     throw new FormatException("unknown element kind " + kind);
             }
             if (fields.ContainsKey("Name") && e.Name != fields["Name"]) e.Name = fields["Name"];
+            if (fields.ContainsKey("Active")) doc.ActiveView = (View)e;
             foreach (var kv in parms) SetParameter(e, kv.Key, kv.Value);
         }
 

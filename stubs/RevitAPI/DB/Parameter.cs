@@ -248,6 +248,10 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.VIEW_SCALE, "视图比例", StorageType.Integer, ParameterType.Integer);
             Add(BuiltInParameter.TEXT_SIZE, "文字大小", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.TEXT_FONT, "文字字体", StorageType.String);
+            Add(BuiltInParameter.TEXT_STYLE_BOLD, "粗体", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.TEXT_STYLE_ITALIC, "斜体", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.TEXT_STYLE_UNDERLINE, "下划线", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.TEXT_TAB_SIZE, "标签尺寸", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.TEXT_WIDTH_SCALE, "宽度系数", StorageType.Double, ParameterType.Number);
             Add(BuiltInParameter.DIM_VALUE_LENGTH, "值", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.SHEET_NUMBER, "图纸编号", StorageType.String);

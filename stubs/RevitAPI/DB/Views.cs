@@ -48,6 +48,7 @@ namespace Autodesk.Revit.DB
         public void HideElements(ICollection<ElementId> ids) { var add = ids.Where(i => !hidden.Contains(i)).ToList(); Changed(() => hidden.ExceptWith(add)); hidden.UnionWith(add); }
         public void UnhideElements(ICollection<ElementId> ids) { var gone = ids.Where(hidden.Contains).ToList(); Changed(() => hidden.UnionWith(gone)); hidden.ExceptWith(gone); }
         internal bool Hides(ElementId id) => hidden.Contains(id);
+        public bool GetVisibility(Category category) => true;
         public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) => !hidden.Contains(id);
     }
 
@@ -67,9 +68,6 @@ namespace Autodesk.Revit.DB
             return v;
         }
     }
-
-    public class TextNote : Element { internal TextNote() { Category = Category.Of(BuiltInCategory.OST_TextNotes); } }
-    public class Dimension : Element { internal Dimension() { Category = Category.Of(BuiltInCategory.OST_Dimensions); } }
 
     public class View3D : View
     {

@@ -63,6 +63,21 @@ namespace Autodesk.Revit.Creation
             return mc;
         }
 
+        public Dimension NewDimension(View view, Line line, ReferenceArray references) => NewDimension(view, line, references, null);
+        public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType)
+        {
+            if (references.Size < 2) throw new Autodesk.Revit.Exceptions.ArgumentException("A dimension needs two references.");
+            var dim = doc.AddElement((Dimension)Activator.CreateInstance(typeof(Dimension), true));
+            dim.OwnerViewId = view.Id;
+            dim.line = line;
+            foreach (Reference r in references) dim.References.Append(r);
+            dim.ChangeTypeId((dimensionType ?? doc.All.OfType<DimensionType>().FirstOrDefault())?.Id ?? ElementId.InvalidElementId);
+            dim.Measure();
+            return dim;
+        }
+
+        public Group NewGroup(ICollection<ElementId> elementIds) => Group.Make(doc, elementIds);
+
         public DetailCurve NewDetailCurve(View view, Curve curve)
         {
             var dc = doc.AddElement(curve is Arc ? (DetailCurve)new DetailArc() : new DetailLine());

@@ -27,6 +27,8 @@ namespace NorviRen.Cmds
             Autodesk.Revit.UI.UIApplication UiApp = commandData.Application;
             Autodesk.Revit.ApplicationServices.Application rApp = UiApp.Application;
             Autodesk.Revit.DB.Document doc = UiApp.ActiveUIDocument.Document;
+            Transaction t = new Transaction(doc, "createSchedule");
+            t.Start();
             ViewSchedule inst = ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_ElectricalCircuit));
             ScheduleDefinition sche = inst.Definition;
             IList<FieldParameterType> fields = new List<FieldParameterType>();
@@ -37,8 +39,6 @@ namespace NorviRen.Cmds
             string ColCal = "";
             string RowCal = "";
             bool bRet=false;
-            Transaction t = new Transaction(doc, "createSchedule");
-            t.Start();
             FilteredElementCollector fec=new FilteredElementCollector(doc);
             List<string> cships =new List<string>();
             List<string> cshapes = new List<string>();

@@ -54,11 +54,14 @@ namespace RevitXZ.Cmds
                 }
                 // Every collected dimension gets the same fixed string, both above the value and
                 // as its suffix.
+                Transaction t = new Transaction(_doc, "修改尺寸文字");
+                t.Start();
                 foreach (Dimension dim in dims)
                 {
                     dim.Above = "<>qqqqqq>>";
                     dim.Suffix= "<>qqqqqq>>";
                 }
+                t.Commit();
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
             catch (Exception ex)

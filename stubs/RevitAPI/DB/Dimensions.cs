@@ -1,0 +1,131 @@
+// Stand-in for Revit's API (not Revit): dimensions, text notes and their types, groups. A linear dimension measures, along
+// its line, between the points where its references stand (a grid's or line's start, an element's location point); one
+// with more than two references has a segment between each pair.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public enum DimensionShape { Linear, Angular, Radial, ArcLength, SpotElevation, SpotCoordinate, Diameter, SpotSlope }
+    public enum ElementTypeGroup { TextNoteType, LinearDimensionType, WallType, FloorType, RoofType }
+
+    public abstract class TextElementType : ElementType
+    {
+        internal TextElementType()
+        {
+            AddParameter(BuiltInParameter.TEXT_FONT, "Arial");
+            AddParameter(BuiltInParameter.TEXT_SIZE, 2.5 / 304.8);
+            foreach (var p in new[] { BuiltInParameter.TEXT_STYLE_BOLD, BuiltInParameter.TEXT_STYLE_ITALIC, BuiltInParameter.TEXT_STYLE_UNDERLINE }) AddParameter(p, 0);
+            AddParameter(BuiltInParameter.TEXT_TAB_SIZE, 12.7 / 304.8);
+            AddParameter(BuiltInParameter.TEXT_WIDTH_SCALE, 1.0);
+        }
+    }
+
+    public class TextNoteType : TextElementType { TextNoteType() { Category = Category.Of(BuiltInCategory.OST_TextNotes); } }
+    public class DimensionType : TextElementType { DimensionType() { Category = Category.Of(BuiltInCategory.OST_Dimensions); } }
+
+    public class TextNoteOptions
+    {
+        public TextNoteOptions() { }
+        public TextNoteOptions(ElementId typeId) { TypeId = typeId; }
+        public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+        public double Rotation { get; set; }
+    }
+
+    public class TextNote : Element
+    {
+        TextNote() { Category = Category.Of(BuiltInCategory.OST_TextNotes); }
+        public string Text { get { return Name; } set { Name = value; } }
+        public XYZ Coord => ((LocationPoint)Location).Point;
+
+        public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options)
+        {
+            var note = document.AddElement(new TextNote { OwnerViewId = viewId });
+            note.ChangeTypeId(options.TypeId);
+            note.Location = new LocationPoint(position, options.Rotation);
+            note.Text = text;
+            return note;
+        }
+    }
+
+    public class DimensionSegment
+    {
+        internal Dimension owner;
+        internal double value;
+        string valueOverride = "", above = "", suffix = "";
+        public XYZ Origin { get; internal set; }
+        public double? Value => value;
+        public string ValueString => Dimension.Text(value);
+        public XYZ TextPosition => Origin;
+        public string ValueOverride { get { return valueOverride; } set { var old = valueOverride; owner.Edit(() => valueOverride = old); valueOverride = value ?? ""; } }
+        public string Above { get { return above; } set { var old = above; owner.Edit(() => above = old); above = value ?? ""; } }
+        public string Suffix { get { return suffix; } set { var old = suffix; owner.Edit(() => suffix = old); suffix = value ?? ""; } }
+    }
+
+    public class DimensionSegmentArray : StandInCollection<DimensionSegment> { internal DimensionSegmentArray() { } public DimensionSegment get_Item(int index) => items[index]; }
+
+    public class Dimension : Element
+    {
+        internal DimensionSegment whole;
+        internal Line line;
+        Dimension() { Category = Category.Of(BuiltInCategory.OST_Dimensions); }
+
+        public ReferenceArray References { get; } = new ReferenceArray();
+        public DimensionSegmentArray Segments { get; } = new DimensionSegmentArray();
+        public Curve Curve => line;
+        public DimensionShape DimensionShape => DimensionShape.Linear;
+        public DimensionType DimensionType => doc.GetElement(GetTypeId()) as DimensionType;
+        public View View => doc.GetElement(OwnerViewId) as View;
+        public int NumberOfSegments => Segments.Size;
+        public XYZ Origin => whole.Origin;
+        public XYZ TextPosition => whole.Origin;
+        public double? Value => Segments.Size > 0 ? (double?)null : whole.value;
+        public string ValueString => Segments.Size > 0 ? null : whole.ValueString;
+        public string ValueOverride { get { return whole.ValueOverride; } set { whole.ValueOverride = value; } }
+        public string Above { get { return whole.Above; } set { whole.Above = value; } }
+        public string Suffix { get { return whole.Suffix; } set { whole.Suffix = value; } }
+
+        internal void Edit(Action undo) => Changed(undo);
+        internal static string Text(double feet) => Math.Round(feet * 304.8).ToString(CultureInfo.InvariantCulture);
+
+        /// <summary>Where each reference stands along the line, in the order given.</summary>
+        internal void Measure()
+        {
+            var dir = line.Direction;
+            var start = line.GetEndPoint(0);
+            var along = References.Cast<Reference>().Select(r => (Anchor(doc.GetElement(r.ElementId)) - start).DotProduct(dir)).ToList();
+            Func<double, double, DimensionSegment> segment = (a, b) => new DimensionSegment { owner = this, value = Math.Abs(b - a), Origin = start + dir * ((a + b) / 2) };
+            whole = segment(along.First(), along.Last());
+            Segments.items.Clear();
+            if (along.Count > 2)
+                for (int i = 1; i < along.Count; i++) Segments.items.Add(segment(along[i - 1], along[i]));
+        }
+
+        static XYZ Anchor(Element e)
+        {
+            if (e is Grid g) return g.Curve.GetEndPoint(0);
+            if (e?.Location is LocationPoint lp) return lp.Point;
+            if (e?.Location is LocationCurve lc) return lc.Curve.GetEndPoint(0);
+            throw new Autodesk.Revit.Exceptions.ArgumentException("The reference cannot be measured.");
+        }
+    }
+
+    public class MultiSegmentGrid : Element { MultiSegmentGrid() { } }
+
+    public class Group : Element
+    {
+        internal readonly List<ElementId> members = new List<ElementId>();
+        Group() { Category = Category.Of(BuiltInCategory.OST_IOSModelGroups); }
+        public IList<ElementId> GetMemberIds() => members.ToList();
+
+        internal static Group Make(Document document, ICollection<ElementId> ids)
+        {
+            var group = document.AddElement(new Group { Name = "组 " + document.All.OfType<Group>().Count() });
+            group.members.AddRange(ids);
+            foreach (var id in ids) document.GetElement(id).groupId = group.Id;
+            return group;
+        }
+    }
+}
