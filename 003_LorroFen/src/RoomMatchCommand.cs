@@ -34,7 +34,7 @@ public class RoomMatchCommand : IExternalCommand
         Document doc = app.ActiveUIDocument.Document;
 
         Selection sel = commandData.Application.ActiveUIDocument.Selection;
-        MyRoomFilter roomFilter = new MyRoomFilter();
+        RoomFilter roomFilter = new RoomFilter();
         Reference ray = null;
         try
         {

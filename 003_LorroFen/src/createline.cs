@@ -6,7 +6,6 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.Structure;
 using System.Windows.Forms;
-using MiraDor.UI;
 #endregion
 
 /// <summary>

@@ -129,3 +129,49 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Text modelled in 3D (a generic model); its text is its name.</summary>
+    public class ModelText : Element
+    {
+        ModelText() { Category = Category.Of(BuiltInCategory.OST_GenericModel); }
+        public string Text { get { return Name; } set { Name = value; } }
+
+        internal static ModelText Make(Document document, string text, XYZ position)
+        {
+            var mt = document.AddElement(new ModelText());
+            mt.Text = text;
+            mt.Location = new LocationPoint(position);
+            return mt;
+        }
+    }
+
+    public class AnnotationSymbol : FamilyInstance { AnnotationSymbol() { } }
+    public class Mullion : FamilyInstance { Mullion() { } }
+    public class Panel : FamilyInstance { Panel() { } }
+
+    public static class ElementTransformUtils
+    {
+        public static void MoveElement(Document document, ElementId elementId, XYZ translation)
+        {
+            var e = document.GetElement(elementId);
+            if (e.Location is LocationPoint lp) lp.Point = lp.Point + translation;
+            else if (e.Location is LocationCurve lc) lc.Curve = lc.Curve.CreateTransformed(Transform.CreateTranslation(translation));
+        }
+
+        /// <summary>A copy of the element (its type, level, view, parameters) moved by the translation.</summary>
+        public static ICollection<ElementId> CopyElement(Document document, ElementId elementId, XYZ translation)
+        {
+            var e = document.GetElement(elementId);
+            var copy = e.MemberwiseCloneElement();
+            copy.Name = e.Name;
+            copy.ChangeTypeId(e.GetTypeId());
+            copy.LevelId = e.LevelId;
+            copy.OwnerViewId = e.OwnerViewId;
+            if (e.Location is LocationPoint lp) copy.Location = new LocationPoint(lp.Point + translation, lp.Rotation);
+            else if (e.Location is LocationCurve lc) copy.Location = new LocationCurve(lc.Curve.CreateTransformed(Transform.CreateTranslation(translation)));
+            return new List<ElementId> { copy.Id };
+        }
+    }
+}

@@ -52,6 +52,9 @@ namespace Autodesk.Revit.DB
             return id != null && elements.TryGetValue(id.Value, out e) ? e : null;
         }
 
+        public Autodesk.Revit.DB.Architecture.Room GetRoomAtPoint(XYZ point) => elements.Values.OfType<Autodesk.Revit.DB.Architecture.Room>().FirstOrDefault(r => r.IsPointInRoom(point));
+        public Autodesk.Revit.DB.Architecture.Room GetRoomAtPoint(XYZ point, Phase phase) => GetRoomAtPoint(point);
+
         /// <summary>The first type of the group that the document holds.</summary>
         public ElementId GetDefaultElementTypeId(ElementTypeGroup group)
         {

@@ -45,6 +45,22 @@ namespace Autodesk.Revit.DB
         public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition || (p.Definition.Name == definition.Name && p.Definition.GetType() == definition.GetType()));
         public Parameter get_Parameter(string name) => LookupParameter(name);
 
+        internal Element MemberwiseCloneElement()
+        {
+            var copy = (Element)Activator.CreateInstance(GetType(), true);
+            copy.Category = Category;
+            foreach (var p in parameters)
+            {
+                var q = copy.AddParameter(p.Definition, p.StorageType, p.getter == null ? p.Raw : null);
+                q.IsReadOnly = p.IsReadOnly;
+            }
+            CopyTo(copy);
+            doc.AddElement(copy);
+            return copy;
+        }
+
+        internal virtual void CopyTo(Element copy) { }
+
         public bool IsHidden(View view) => view.Hides(Id);
 
         public virtual BoundingBoxXYZ get_BoundingBox(View view)
@@ -150,21 +166,6 @@ namespace Autodesk.Revit.DB
             return copy;
         }
 
-        internal Element MemberwiseCloneElement()
-        {
-            var copy = (Element)Activator.CreateInstance(GetType(), true);
-            copy.Category = Category;
-            foreach (var p in parameters)
-            {
-                var q = copy.AddParameter(p.Definition, p.StorageType, p.getter == null ? p.Raw : null);
-                q.IsReadOnly = p.IsReadOnly;
-            }
-            CopyTo(copy);
-            doc.AddElement(copy);
-            return copy;
-        }
-
-        internal virtual void CopyTo(Element copy) { }
     }
 
     public class WorksetId

@@ -130,7 +130,7 @@ namespace Autodesk.Revit.DB
         OST_CurtainWallMullions, OST_StructuralFoundation, OST_Entourage, OST_SpecialityEquipment, OST_Mass, OST_FilledRegion,
         OST_Viewports, OST_TitleBlocks, OST_SectionBox, OST_Cameras, OST_Elev, OST_ReferencePlanes, 
         OST_MEPSpaceSeparationLines, OST_SpotElevations, OST_GenericModelTags, OST_MultiCategoryTags, OST_PipeInsulations, OST_DuctInsulations,
-        OST_LinesHiddenLines, OST_CurveByPointsLines, OST_ProjectInformation, OST_FireAlarmDevices,
+        OST_LinesHiddenLines, OST_CurveByPointsLines, OST_ProjectInformation, OST_FireAlarmDevices, OST_Cornices,
         // ids that the project's code compares as numbers
         OST_Lines = -2000051, OST_RoomSeparationLines = -2000066, OST_AreaSchemeLines = -2000079, OST_StructuralFraming = -2001320,
         OST_PipeAccessory = -2008055,

@@ -84,7 +84,12 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.ELEM_FAMILY_PARAM, () => Symbol?.familyId, null);
             AddParameter(BuiltInParameter.FAMILY_LEVEL_PARAM, () => LevelId, v => LevelId = (ElementId)v);
             AddParameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, 0.0);
+            AddParameter(BuiltInParameter.ELEM_ROOM_NAME, () => Room?.Name ?? "", null);
+            AddParameter(BuiltInParameter.ELEM_ROOM_NUMBER, () => Room?.Number ?? "", null);
         }
+
+        /// <summary>The room the instance stands in (a little above its point).</summary>
+        public Autodesk.Revit.DB.Architecture.Room Room => Location is LocationPoint lp ? doc?.GetRoomAtPoint(lp.Point + new XYZ(0, 0, 0.1)) : null;
 
         public FamilySymbol Symbol { get { return doc?.GetElement(GetTypeId()) as FamilySymbol; } set { ChangeTypeId(value.Id); } }
         public override string Name { get { return Symbol?.Name ?? base.Name; } set { base.Name = value; } }
@@ -102,7 +107,6 @@ namespace Autodesk.Revit.DB
         public bool flipFacing() { FacingFlipped = !FacingFlipped; return true; }
         public Element SuperComponent => null;
         public ICollection<ElementId> GetSubComponentIds() => new List<ElementId>();
-        public Autodesk.Revit.DB.Architecture.Room Room => null;
         public Autodesk.Revit.DB.Architecture.Room FromRoom => null;
         public Autodesk.Revit.DB.Architecture.Room ToRoom => null;
         internal override bool DependsOn(ElementId id) => hostId == id || base.DependsOn(id);

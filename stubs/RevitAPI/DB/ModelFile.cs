@@ -47,7 +47,8 @@ namespace Autodesk.Revit.DB
         static string Kind(Element e) =>
             e is Level || e is Grid || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
             || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
-            || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule ? e.GetType().Name : null;
+            || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
+            || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
@@ -62,6 +63,8 @@ namespace Autodesk.Revit.DB
             if (e is CurveElement ce) { if (ce.lineStyleId != ElementId.InvalidElementId) f.Add("Style=" + ce.lineStyleId); if (ce.Category.BuiltInCategory != BuiltInCategory.OST_Lines) f.Add("Category=" + ce.Category.BuiltInCategory); }
             if (e is MEPCurve m) { f.Add("Type=" + m.GetTypeId()); f.Add("Level=" + m.LevelId); }
             if (e is ViewSchedule vs) { f.Add("Category=" + Category.GetCategory(e.Document, vs.Definition.CategoryId).BuiltInCategory); f.Add("Fields=" + string.Join(",", vs.Definition.fields.Select(x => x.name))); }
+            if (e is SpatialElement) f.Add("Level=" + e.LevelId);
+            if (e is Autodesk.Revit.DB.Architecture.RoomTag tag) { f.Add("Room=" + tag.roomId); f.Add("View=" + tag.OwnerViewId); }
             if (e is TextNote || e is Dimension) { f.Add("View=" + e.OwnerViewId); if (e.GetTypeId() != ElementId.InvalidElementId) f.Add("Type=" + e.GetTypeId()); }
             if (e is Dimension dim)
             {
@@ -230,6 +233,19 @@ namespace Autodesk.Revit.DB
                     foreach (var c in fields["Categories"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) categories.Insert(Category.Of((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), c)));
                     doc.ParameterBindings.Insert(definition, fields["Kind"] == "Type" ? (Binding)new TypeBinding(categories) : new InstanceBinding(categories));
                     return;
+                case "Room":
+                case "Space":
+                    var lv = (Level)doc.GetElement(idOf("Level"));
+                    var at = ParsePoint(fields["Point"]);
+                    e = kind == "Room" ? (Element)doc.Create.NewRoom(lv, new UV(at.X, at.Y)) : doc.Create.NewSpace(lv, new UV(at.X, at.Y));
+                    break;
+                case "RoomTag":
+                    var tagAt = ParsePoint(fields["Point"]);
+                    e = doc.Create.NewRoomTag(new LinkElementId(idOf("Room")), new UV(tagAt.X, tagAt.Y), idOf("View"));
+                    break;
+                case "ModelText":
+                    e = ModelText.Make(doc, fields["Name"], ParsePoint(fields["Point"]));
+                    break;
                 case "ViewSchedule":
                     var schedule = ViewSchedule.CreateSchedule(doc, new ElementId((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), fields["Category"])));
                     foreach (var field in fields["Fields"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) schedule.AddField(field);

@@ -27,6 +27,9 @@ namespace Autodesk.Revit.DB
             { BuiltInParameterGroup.PG_GRAPHICS, "图形" }, { BuiltInParameterGroup.PG_PHASING, "阶段化" }, { BuiltInParameterGroup.PG_OTHER, "其他" },
         };
 
+        /// <summary>The name the user sees for a built-in parameter.</summary>
+        public static string GetLabelFor(BuiltInParameter parameter) => BuiltIns.Name(parameter);
+
         /// <summary>The name the user sees for a parameter group (the group's own name where the stand-in has no label).</summary>
         public static string GetLabelFor(BuiltInParameterGroup group) { string label; return groups.TryGetValue(group, out label) ? label : group.ToString(); }
     }
@@ -224,6 +227,8 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.PROJECT_BUILDING_NAME, "建筑名称", StorageType.String);
             Add(BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, "裁剪区域可见", StorageType.Integer, ParameterType.YesNo);
             Add(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID, "基线", StorageType.ElementId);
+            Add(BuiltInParameter.ELEM_ROOM_NAME, "房间: 名称", StorageType.String);
+            Add(BuiltInParameter.ELEM_ROOM_NUMBER, "房间: 编号", StorageType.String);
             Add(BuiltInParameter.ROOM_NAME, "名称", StorageType.String);
             Add(BuiltInParameter.ROOM_NUMBER, "编号", StorageType.String);
             Add(BuiltInParameter.ROOM_AREA, "面积", StorageType.Double, ParameterType.Area);

@@ -9,9 +9,9 @@ namespace Autodesk.Revit.DB
     {
         public FaceArray Faces { get; } = new FaceArray();
         public EdgeArray Edges { get; } = new EdgeArray();
-        public double Volume => 0;
+        public double Volume => extent == null ? 0 : (extent.MaximumPoint.X - extent.MinimumPoint.X) * (extent.MaximumPoint.Y - extent.MinimumPoint.Y) * (extent.MaximumPoint.Z - extent.MinimumPoint.Z);
         public double SurfaceArea => Faces.Sum(f => f.Area);
-        public XYZ ComputeCentroid() => XYZ.Zero;
+        public XYZ ComputeCentroid() => extent == null ? XYZ.Zero : (extent.MinimumPoint + extent.MaximumPoint) / 2;
         /// <summary>The box a solid made from a profile sweeps; elements' solids have none.</summary>
         internal Outline extent;
         public BoundingBoxXYZ GetBoundingBox() => extent == null ? new BoundingBoxXYZ() : new BoundingBoxXYZ { Min = extent.MinimumPoint, Max = extent.MaximumPoint };

@@ -18,9 +18,66 @@ namespace Autodesk.Revit.DB
 
         public string Number { get { return get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString(); } set { get_Parameter(BuiltInParameter.ROOM_NUMBER).Set(value); } }
         public Level Level => doc?.GetElement(LevelId) as Level;
-        public virtual double Area => 0;
-        public double Perimeter => 0;
-        public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options) => new List<IList<BoundarySegment>>();
+        public virtual double Area { get { var b = Box(); return b == null ? 0 : (b[1].X - b[0].X) * (b[1].Y - b[0].Y); } }
+        public double Perimeter { get { var b = Box(); return b == null ? 0 : 2 * (b[1].X - b[0].X + b[1].Y - b[0].Y); } }
+        public double UnboundedHeight => get_Parameter(BuiltInParameter.ROOM_UPPER_OFFSET).AsDouble();
+
+        public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
+        {
+            var b = Box();
+            var result = new List<IList<BoundarySegment>>();
+            if (b == null) return result;
+            double z = Level?.Elevation ?? 0;
+            var c = new[] { new XYZ(b[0].X, b[0].Y, z), new XYZ(b[1].X, b[0].Y, z), new XYZ(b[1].X, b[1].Y, z), new XYZ(b[0].X, b[1].Y, z) };
+            result.Add(Enumerable.Range(0, 4).Select(i => new BoundarySegment(Line.CreateBound(c[i], c[(i + 1) % 4]), walls[i])).ToList<BoundarySegment>());
+            return result;
+        }
+
+        public bool IsPointInRoom(XYZ point)
+        {
+            var b = Box();
+            double z = Level?.Elevation ?? 0;
+            return b != null && point.X >= b[0].X && point.X <= b[1].X && point.Y >= b[0].Y && point.Y <= b[1].Y && point.Z >= z - 1e-9 && point.Z <= z + UnboundedHeight;
+        }
+
+        /// <summary>The room's shell: a box from its boundary up its height.</summary>
+        public GeometryElement ClosedShell
+        {
+            get
+            {
+                var g = new GeometryElement();
+                var b = Box();
+                double z = Level?.Elevation ?? 0;
+                if (b != null) g.items.Add(new Solid { extent = new Outline(new XYZ(b[0].X, b[0].Y, z), new XYZ(b[1].X, b[1].Y, z + UnboundedHeight)) });
+                return g;
+            }
+        }
+
+        readonly ElementId[] walls = new ElementId[4];
+
+        /// <summary>
+        /// The stand-in's room boundary: the nearest walls of the room's level on each side of its point (left, below, right,
+        /// above), straight and along the axes, that span it; null when a side has none.
+        /// </summary>
+        internal XYZ[] Box()
+        {
+            var p = (Location as LocationPoint)?.Point;
+            if (p == null || doc == null) return null;
+            var lines = doc.All.OfType<Wall>().Where(w => w.LevelId == LevelId).Select(w => new { w.Id, c = (w.Location as LocationCurve)?.Curve as Line }).Where(x => x.c != null).ToList();
+            Func<bool, int, KeyValuePair<ElementId, double>?> side = (vertical, sign) =>
+            {
+                var hits = lines.Where(x => vertical ? Math.Abs(x.c.Direction.X) < 1e-9 : Math.Abs(x.c.Direction.Y) < 1e-9)
+                    .Select(x => new { x.Id, a = x.c.GetEndPoint(0), b = x.c.GetEndPoint(1) })
+                    .Where(x => vertical ? Math.Min(x.a.Y, x.b.Y) <= p.Y && p.Y <= Math.Max(x.a.Y, x.b.Y) && sign * (x.a.X - p.X) > 0
+                                         : Math.Min(x.a.X, x.b.X) <= p.X && p.X <= Math.Max(x.a.X, x.b.X) && sign * (x.a.Y - p.Y) > 0)
+                    .OrderBy(x => Math.Abs(vertical ? x.a.X - p.X : x.a.Y - p.Y)).FirstOrDefault();
+                return hits == null ? (KeyValuePair<ElementId, double>?)null : new KeyValuePair<ElementId, double>(hits.Id, vertical ? hits.a.X : hits.a.Y);
+            };
+            var left = side(true, -1); var right = side(true, 1); var below = side(false, -1); var above = side(false, 1);
+            if (left == null || right == null || below == null || above == null) return null;
+            walls[0] = below.Value.Key; walls[1] = right.Value.Key; walls[2] = above.Value.Key; walls[3] = left.Value.Key;
+            return new[] { new XYZ(left.Value.Value, below.Value.Value, 0), new XYZ(right.Value.Value, above.Value.Value, 0) };
+        }
     }
 
     public class Area : SpatialElement
@@ -87,8 +144,6 @@ namespace Autodesk.Revit.DB.Architecture
     public class Room : SpatialElement
     {
         internal Room() { Category = Category.Of(BuiltInCategory.OST_Rooms); }
-        public double UnboundedHeight => get_Parameter(BuiltInParameter.ROOM_UPPER_OFFSET).AsDouble();
-        public bool IsPointInRoom(XYZ point) => false;
     }
 }
 

@@ -111,6 +111,35 @@ namespace Autodesk.Revit.Creation
             return room;
         }
 
+        public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, UV point)
+        {
+            var space = doc.AddElement((Autodesk.Revit.DB.Mechanical.Space)Activator.CreateInstance(typeof(Autodesk.Revit.DB.Mechanical.Space), true));
+            space.LevelId = level.Id;
+            space.Location = new LocationPoint(new XYZ(point.U, point.V, level.Elevation));
+            space.Name = "空间";
+            return space;
+        }
+
+        public ICollection<ElementId> NewRooms2(Level level, Phase phase) => NewRooms2(level);
+
+        /// <summary>A room in each closed region of the level that has none: the cells between the level's walls.</summary>
+        public ICollection<ElementId> NewRooms2(Level level)
+        {
+            var made = new List<ElementId>();
+            var walls = doc.All.OfType<Wall>().Where(w => w.LevelId == level.Id).Select(w => (w.Location as LocationCurve)?.Curve as Line).Where(c => c != null).ToList();
+            var xs = walls.Where(c => Math.Abs(c.Direction.X) < 1e-9).Select(c => c.GetEndPoint(0).X).Distinct().OrderBy(x => x).ToList();
+            var ys = walls.Where(c => Math.Abs(c.Direction.Y) < 1e-9).Select(c => c.GetEndPoint(0).Y).Distinct().OrderBy(y => y).ToList();
+            for (int i = 1; i < xs.Count; i++)
+                for (int j = 1; j < ys.Count; j++)
+                {
+                    var centre = new XYZ((xs[i - 1] + xs[i]) / 2, (ys[j - 1] + ys[j]) / 2, level.Elevation);
+                    if (doc.GetRoomAtPoint(centre) != null) continue;
+                    var room = NewRoom(level, new UV(centre.X, centre.Y));
+                    if (room.Area > 0) made.Add(room.Id); else doc.Delete(room.Id);
+                }
+            return made;
+        }
+
         public Grid NewGrid(Line line) => Grid.Create(doc, line);
         public Grid NewGrid(Arc arc) => Grid.Create(doc, arc);
         public Level NewLevel(double elevation) => Level.Create(doc, elevation);
