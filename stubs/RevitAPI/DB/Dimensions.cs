@@ -24,7 +24,28 @@ namespace Autodesk.Revit.DB
     }
 
     public class TextNoteType : TextElementType { TextNoteType() { Category = Category.Of(BuiltInCategory.OST_TextNotes); } }
-    public class DimensionType : TextElementType { DimensionType() { Category = Category.Of(BuiltInCategory.OST_Dimensions); } }
+    public enum DimensionStyleType { Linear, Angular, Radial, ArcLength, SpotElevation, SpotCoordinate, Diameter, SpotSlope, LinearFixed, AlignmentStationLabel }
+    public class DimensionType : TextElementType
+    {
+        DimensionType() { Category = Category.Of(BuiltInCategory.OST_Dimensions); }
+        public DimensionStyleType StyleType => DimensionStyleType.Linear;
+    }
+
+    public class ReferencePlane : Element
+    {
+        ReferencePlane() { Category = Category.Of(BuiltInCategory.OST_CLines); }
+        public XYZ BubbleEnd { get; internal set; }
+        public XYZ FreeEnd { get; internal set; }
+        public XYZ Normal { get; internal set; }
+        public Reference GetReference() => new Reference(this);
+
+        internal static ReferencePlane Make(Document document, XYZ bubbleEnd, XYZ freeEnd, XYZ cutVector, View view)
+        {
+            var plane = document.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, Normal = (freeEnd - bubbleEnd).CrossProduct(cutVector).Normalize() });
+            plane.OwnerViewId = view?.Id ?? ElementId.InvalidElementId;
+            return plane;
+        }
+    }
 
     public class TextNoteOptions
     {
@@ -95,6 +116,13 @@ namespace Autodesk.Revit.DB
         {
             var dir = line.Direction;
             var start = line.GetEndPoint(0);
+            foreach (Reference r in References)
+            {
+                var e = doc.GetElement(r.ElementId);
+                var along0 = e is ReferencePlane rp ? rp.FreeEnd - rp.BubbleEnd : e is Grid g && g.Curve is Line gl ? gl.Direction : null;
+                if (along0 != null && along0.Normalize().CrossProduct(dir).IsZeroLength())
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("A reference lies along the dimension line.");
+            }
             var along = References.Cast<Reference>().Select(r => (Anchor(doc.GetElement(r.ElementId)) - start).DotProduct(dir)).ToList();
             Func<double, double, DimensionSegment> segment = (a, b) => new DimensionSegment { owner = this, value = Math.Abs(b - a), Origin = start + dir * ((a + b) / 2) };
             whole = segment(along.First(), along.Last());
@@ -106,6 +134,7 @@ namespace Autodesk.Revit.DB
         static XYZ Anchor(Element e)
         {
             if (e is Grid g) return g.Curve.GetEndPoint(0);
+            if (e is ReferencePlane rp) return rp.BubbleEnd;
             if (e?.Location is LocationPoint lp) return lp.Point;
             if (e?.Location is LocationCurve lc) return lc.Curve.GetEndPoint(0);
             throw new Autodesk.Revit.Exceptions.ArgumentException("The reference cannot be measured.");

@@ -22,7 +22,7 @@ namespace Autodesk.Revit.DB
         public string GetName() => name;
         public void SetName(string value) { name = value; }
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
+        public bool HasStarted() => status == TransactionStatus.Started;
         public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
         public FailureHandlingOptions GetFailureHandlingOptions() => options;
         public void SetFailureHandlingOptions(FailureHandlingOptions value) { options = value; }
@@ -74,7 +74,7 @@ namespace Autodesk.Revit.DB
         TransactionStatus status = TransactionStatus.Uninitialized;
         public SubTransaction(Document document) { doc = document; }
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
+        public bool HasStarted() => status == TransactionStatus.Started;
         public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
         public TransactionStatus Start()
         {
@@ -95,9 +95,10 @@ namespace Autodesk.Revit.DB
         TransactionStatus status = TransactionStatus.Uninitialized;
         public TransactionGroup(Document document) : this(document, "") { }
         public TransactionGroup(Document document, string name) { doc = document; }
+        public bool IsValidObject => true;
         public bool IsFailureHandlingForcedModal { get; set; }
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
+        public bool HasStarted() => status == TransactionStatus.Started;
         public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
         public TransactionStatus Start(string name) => Start();
         public TransactionStatus Start()

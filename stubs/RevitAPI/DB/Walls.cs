@@ -69,6 +69,17 @@ namespace Autodesk.Revit.DB
         public void Flip() { Changed(() => flipped = !flipped); flipped = !flipped; }
         public bool Structural { get { return StructuralUsage; } set { get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT).Set(value ? 1 : 0); } }
         public bool StructuralUsage => get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT).AsInteger() != 0;
+        /// <summary>The wall's own frame: origin at its start, X along it, Y its orientation.</summary>
+        public Transform OrientationTransform
+        {
+            get
+            {
+                var curve = ((LocationCurve)Location).Curve;
+                var x = (curve.GetEndPoint(1) - curve.GetEndPoint(0)).Normalize();
+                return new Transform(Transform.Identity) { Origin = curve.GetEndPoint(0), BasisX = x, BasisY = XYZ.BasisZ.CrossProduct(x), BasisZ = XYZ.BasisZ };
+            }
+        }
+
         public XYZ Orientation
         {
             get

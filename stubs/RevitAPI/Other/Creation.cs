@@ -77,6 +77,7 @@ namespace Autodesk.Revit.Creation
         }
 
         public Group NewGroup(ICollection<ElementId> elementIds) => Group.Make(doc, elementIds);
+        public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) => ReferencePlane.Make(doc, bubbleEnd, freeEnd, cutVec, pView);
 
         public DetailCurve NewDetailCurve(View view, Curve curve)
         {
