@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 using Xunit;
 using View = Autodesk.Revit.DB.View;
 
@@ -179,5 +180,15 @@ public class MiraDorDocTests
         Assert.True(RecommendManager.IsValicatedString(code));
         Assert.False(RecommendManager.IsValicatedString(code.Substring(0, 5) + (char)(code[5] == '9' ? '0' : code[5] + 1)));
         Assert.False(RecommendManager.IsValicatedString("K3X9Q"));   // too short
+    }
+
+    [Fact]
+    public void PickToolsStopAtTheLicenceMarkBeforeTheirPick()
+    {
+        var m = TestModel.Of(Plans);
+        HostPicks.Elements.Enqueue(new[] { new ElementId(3) });
+        foreach (IExternalCommand command in new IExternalCommand[] { new MiraDor.cmd3081(), new MiraDor.cmd314(), new MiraDor.cmd316() })
+            Assert.Throws<UnauthorizedAccessException>(() => m.Run(command));
+        Assert.Single(HostPicks.Elements);
     }
 }
