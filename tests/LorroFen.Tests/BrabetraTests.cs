@@ -39,4 +39,38 @@ public class BrabetraTests
         Assert.Equal(3, dims.Count);   // one along each wall the picked line's box meets, between reference planes at its ends
         Assert.Equal(new[] { "744", "744", "7938" }, dims.Select(d => d.ValueString).OrderBy(v => v));
     }
+
+    [Fact]
+    public void OverlappingElementsAreMarkedOrDeletedAndListed()
+    {
+        System.Func<TestModel> model = () => TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\n3\tWallType\tName=常规 - 200mm\n"
+            + "4\tWall\tType=3\tLevel=1\tCurve=L(0,0,0;6000,0,0)\n5\tWall\tType=3\tLevel=1\tCurve=L(1000,0,0;5000,0,0)\n6\tWall\tType=3\tLevel=1\tCurve=L(0,3000,0;6000,3000,0)\n"
+            + "7\tFamily\tName=矩形柱\tCategory=OST_StructuralColumns\n8\tFamilySymbol\tName=500 x 500mm\tFamily=7\n"
+            + "9\tFamilyInstance\tSymbol=8\tLevel=1\tPoint=0,0,0\n10\tFamilyInstance\tSymbol=8\tLevel=1\tPoint=0,0,0\n");
+        System.Action<TestModel, string, string> run = (m, kind, mode) =>
+        {
+            using (new Dialogs(f =>
+            {
+                TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(0, true);
+                TestModel.Controls<CheckBox>(f).Single(c => c.Text == kind).Checked = true;
+                TestModel.Controls<RadioButton>(f).Single(r => r.Text == mode).Checked = true;
+                TestModel.Press(f, "确定");
+            }))
+                Assert.Equal(Result.Succeeded, m.Run(new BRABETRA.CheckOverlapElement()));
+        };
+
+        var marked = model();
+        run(marked, "墙", "标记重复图元");
+        Assert.Single(new Autodesk.Revit.DB.FilteredElementCollector(marked.Doc).OfClass(typeof(Autodesk.Revit.DB.ModelArc)));   // wall 5 lies within wall 4
+        Assert.NotNull(marked.Doc.GetElement(new Autodesk.Revit.DB.ElementId(5)));
+
+        System.Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
+        string list = Path.Combine(Path.GetTempPath(), "查重命令删除图元.ini");
+        File.Delete(list);
+        var deleted = model();
+        run(deleted, "柱", "删除重复图元");
+        Assert.Null(deleted.Doc.GetElement(new Autodesk.Revit.DB.ElementId(10)));
+        Assert.NotNull(deleted.Doc.GetElement(new Autodesk.Revit.DB.ElementId(9)));
+        Assert.Contains("类型：FamilyInstance，id：10", File.ReadAllText(list));
+    }
 }

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using XYRevit.Extend;
 namespace BRABETRA
 {
 	[Transaction(TransactionMode.Manual)]

@@ -23,6 +23,7 @@ namespace Autodesk.Revit.DB
             FamilyCreate = new Autodesk.Revit.Creation.FamilyItemFactory(this);
             if (isFamily) FamilyManager = new FamilyManager(this);
             ParameterBindings.Owner = this;
+            Settings.Categories.doc = this;
         }
 
         public Application Application { get; }

@@ -1,6 +1,7 @@
 // Stand-in for Revit's API (not Revit): element ids, categories and the built-in enumerations the project names.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -72,7 +73,21 @@ namespace Autodesk.Revit.DB
         public CategoryType CategoryType => BuiltInCategory == BuiltInCategory.OST_Dimensions || BuiltInCategory == BuiltInCategory.OST_TextNotes
             || BuiltInCategory == BuiltInCategory.OST_RoomTags || BuiltInCategory == BuiltInCategory.OST_GenericAnnotation ? CategoryType.Annotation : CategoryType.Model;
         public bool AllowsBoundParameters => true;
-        public Category Parent => null;
+        public Category Parent { get; private set; }
+        public Color LineColor { get; set; } = new Color(0, 0, 0);
+        int lineWeight = 1;
+        public int? GetLineWeight(GraphicsStyleType type) => lineWeight;
+        public void SetLineWeight(int weight, GraphicsStyleType type) { lineWeight = weight; }
+
+        static int subcategories;
+        /// <summary>A subcategory: its own name under a built-in category; its id is negative and its own.</summary>
+        internal Category(string name, Category parent)
+        {
+            Name = name;
+            Parent = parent;
+            BuiltInCategory = BuiltInCategory.INVALID;
+            Id = new ElementId(-1000 - ++subcategories);
+        }
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
         public bool HasMaterialQuantities => CategoryType == CategoryType.Model;
         public override string ToString() => Name;
@@ -88,6 +103,18 @@ namespace Autodesk.Revit.DB
 
     public class Categories : IEnumerable<Category>
     {
+        internal Document doc;
+
+        /// <summary>A subcategory of the parent, with the graphics style that lines of it draw with.</summary>
+        public Category NewSubcategory(Category parentCategory, string name)
+        {
+            if (doc.All.OfType<GraphicsStyle>().Any(g => g.Name == name)) throw new Autodesk.Revit.Exceptions.ArgumentException("The name is in use.");
+            var sub = new Category(name, parentCategory);
+            parentCategory.SubCategories.items[name] = sub;
+            doc.AddElement(new GraphicsStyle { Name = name, GraphicsStyleCategory = sub, GraphicsStyleType = GraphicsStyleType.Projection });
+            return sub;
+        }
+
         [System.Runtime.CompilerServices.IndexerName("Indexed")]
         public Category this[BuiltInCategory builtIn] => get_Item(builtIn);
         [System.Runtime.CompilerServices.IndexerName("Indexed")]
