@@ -85,7 +85,7 @@ class Dialogs : IDisposable
         try
         {
             foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
-                if (form.IsHandleCreated && form.Visible && !closed.Contains(form)) form.BeginInvoke((Action)(() =>
+                if (form.IsHandleCreated && form.Visible && !Answered(form)) form.BeginInvoke((Action)(() =>
                 {
                     lock (closed) if (!closed.Add(form)) return;
                     try { answer(form); }
@@ -96,6 +96,8 @@ class Dialogs : IDisposable
     }
 
     Exception failure;
+
+    bool Answered(Form form) { lock (closed) return closed.Contains(form); }
 
     public void Dispose()
     {

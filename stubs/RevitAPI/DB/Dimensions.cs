@@ -36,12 +36,11 @@ namespace Autodesk.Revit.DB
         ReferencePlane() { Category = Category.Of(BuiltInCategory.OST_CLines); }
         public XYZ BubbleEnd { get; internal set; }
         public XYZ FreeEnd { get; internal set; }
-        public XYZ Normal { get; internal set; }
         public Reference GetReference() => new Reference(this);
 
         internal static ReferencePlane Make(Document document, XYZ bubbleEnd, XYZ freeEnd, XYZ cutVector, View view)
         {
-            var plane = document.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd, Normal = (freeEnd - bubbleEnd).CrossProduct(cutVector).Normalize() });
+            var plane = document.AddElement(new ReferencePlane { BubbleEnd = bubbleEnd, FreeEnd = freeEnd });
             plane.OwnerViewId = view?.Id ?? ElementId.InvalidElementId;
             return plane;
         }
@@ -59,7 +58,6 @@ namespace Autodesk.Revit.DB
     {
         TextNote() { Category = Category.Of(BuiltInCategory.OST_TextNotes); }
         public string Text { get { return Name; } set { Name = value; } }
-        public XYZ Coord => ((LocationPoint)Location).Point;
 
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options)
         {
@@ -85,7 +83,7 @@ namespace Autodesk.Revit.DB
         public string Suffix { get { return suffix; } set { var old = suffix; owner.Edit(() => suffix = old); suffix = value ?? ""; } }
     }
 
-    public class DimensionSegmentArray : StandInCollection<DimensionSegment> { internal DimensionSegmentArray() { } public DimensionSegment get_Item(int index) => items[index]; }
+    public class DimensionSegmentArray : StandInCollection<DimensionSegment> { internal DimensionSegmentArray() { } }
 
     public class Dimension : Element
     {
@@ -98,8 +96,6 @@ namespace Autodesk.Revit.DB
         public Curve Curve => line;
         public DimensionShape DimensionShape => DimensionShape.Linear;
         public DimensionType DimensionType => doc.GetElement(GetTypeId()) as DimensionType;
-        public View View => doc.GetElement(OwnerViewId) as View;
-        public int NumberOfSegments => Segments.Size;
         public XYZ Origin => whole.Origin;
         public XYZ TextPosition => whole.Origin;
         public double? Value => Segments.Size > 0 ? (double?)null : whole.value;
@@ -116,14 +112,14 @@ namespace Autodesk.Revit.DB
         {
             var dir = line.Direction;
             var start = line.GetEndPoint(0);
-            foreach (Reference r in References)
+            var targets = References.Cast<Reference>().Select(r => doc.GetElement(r.ElementId)).ToList();
+            foreach (var e in targets)
             {
-                var e = doc.GetElement(r.ElementId);
-                var along0 = e is ReferencePlane rp ? rp.FreeEnd - rp.BubbleEnd : e is Grid g && g.Curve is Line gl ? gl.Direction : null;
-                if (along0 != null && along0.Normalize().CrossProduct(dir).IsZeroLength())
+                var lying = e is ReferencePlane rp ? rp.FreeEnd - rp.BubbleEnd : e is Grid g && g.Curve is Line gl ? gl.Direction : null;
+                if (lying != null && lying.Normalize().CrossProduct(dir).IsZeroLength())
                     throw new Autodesk.Revit.Exceptions.ArgumentException("A reference lies along the dimension line.");
             }
-            var along = References.Cast<Reference>().Select(r => (Anchor(doc.GetElement(r.ElementId)) - start).DotProduct(dir)).ToList();
+            var along = targets.Select(e => (Anchor(e) - start).DotProduct(dir)).ToList();
             Func<double, double, DimensionSegment> segment = (a, b) => new DimensionSegment { owner = this, value = Math.Abs(b - a), Origin = start + dir * ((a + b) / 2) };
             whole = segment(along.First(), along.Last());
             Segments.items.Clear();
@@ -184,9 +180,7 @@ namespace Autodesk.Revit.DB
     {
         public static void MoveElement(Document document, ElementId elementId, XYZ translation)
         {
-            var e = document.GetElement(elementId);
-            if (e.Location is LocationPoint lp) lp.Point = lp.Point + translation;
-            else if (e.Location is LocationCurve lc) lc.Curve = lc.Curve.CreateTransformed(Transform.CreateTranslation(translation));
+            document.GetElement(elementId).Location?.Move(translation);
         }
 
         /// <summary>A copy of the element (its type, level, view, parameters) moved by the translation.</summary>
@@ -198,8 +192,9 @@ namespace Autodesk.Revit.DB
             copy.ChangeTypeId(e.GetTypeId());
             copy.LevelId = e.LevelId;
             copy.OwnerViewId = e.OwnerViewId;
-            if (e.Location is LocationPoint lp) copy.Location = new LocationPoint(lp.Point + translation, lp.Rotation);
-            else if (e.Location is LocationCurve lc) copy.Location = new LocationCurve(lc.Curve.CreateTransformed(Transform.CreateTranslation(translation)));
+            if (e.Location is LocationPoint lp) copy.Location = new LocationPoint(lp.Point, lp.Rotation);
+            else if (e.Location is LocationCurve lc) copy.Location = new LocationCurve(lc.Curve);
+            copy.Location?.Move(translation);
             return new List<ElementId> { copy.Id };
         }
     }

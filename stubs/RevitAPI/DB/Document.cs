@@ -54,7 +54,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Autodesk.Revit.DB.Architecture.Room GetRoomAtPoint(XYZ point) => elements.Values.OfType<Autodesk.Revit.DB.Architecture.Room>().FirstOrDefault(r => r.IsPointInRoom(point));
-        public Autodesk.Revit.DB.Architecture.Room GetRoomAtPoint(XYZ point, Phase phase) => GetRoomAtPoint(point);
 
         /// <summary>The first type of the group that the document holds.</summary>
         public ElementId GetDefaultElementTypeId(ElementTypeGroup group)
@@ -261,7 +260,6 @@ namespace Autodesk.Revit.DB
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
-        public bool IsValid => true;
     }
 
     public enum UnitSystem { Metric, Imperial }

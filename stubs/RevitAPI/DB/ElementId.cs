@@ -75,9 +75,7 @@ namespace Autodesk.Revit.DB
         public bool AllowsBoundParameters => true;
         public Category Parent { get; private set; }
         public Color LineColor { get; set; } = new Color(0, 0, 0);
-        int lineWeight = 1;
-        public int? GetLineWeight(GraphicsStyleType type) => lineWeight;
-        public void SetLineWeight(int weight, GraphicsStyleType type) { lineWeight = weight; }
+        public void SetLineWeight(int weight, GraphicsStyleType type) { }
 
         static int subcategories;
         /// <summary>A subcategory: its own name under a built-in category; its id is negative and its own.</summary>

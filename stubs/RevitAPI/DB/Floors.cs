@@ -13,7 +13,6 @@ namespace Autodesk.Revit.DB
             Category = Category.Of(BuiltInCategory.OST_Floors);
             AddParameter(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM, 100 / 304.8);
         }
-        public bool IsFoundationSlab => false;
     }
 
     public class Floor : HostObject
@@ -65,14 +64,11 @@ namespace Autodesk.Revit.DB
     public class WallSweep : Element
     {
         WallSweep() { Category = Category.Of(BuiltInCategory.OST_Cornices); }
-        public WallSweepInfo GetWallSweepInfo() => info;
-        WallSweepInfo info;
         ElementId wallId;
-        public IList<ElementId> GetHostIds() => new List<ElementId> { wallId };
 
         public static WallSweep Create(Wall wall, ElementId wallSweepTypeId, WallSweepInfo wallSweepInfo)
         {
-            var sweep = wall.Document.AddElement(new WallSweep { info = wallSweepInfo, wallId = wall.Id });
+            var sweep = wall.Document.AddElement(new WallSweep { wallId = wall.Id });
             sweep.ChangeTypeId(wallSweepTypeId ?? ElementId.InvalidElementId);
             sweep.LevelId = wall.LevelId;
             sweep.Location = new LocationCurve(((LocationCurve)wall.Location).Curve);

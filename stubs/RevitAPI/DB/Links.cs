@@ -8,7 +8,6 @@ namespace Autodesk.Revit.DB
     public abstract class ModelPath
     {
         internal string path;
-        public bool Empty => string.IsNullOrEmpty(path);
     }
 
     public class FilePath : ModelPath { public FilePath(string path) { this.path = path; } }
@@ -21,8 +20,7 @@ namespace Autodesk.Revit.DB
 
     public class RevitLinkOptions
     {
-        public RevitLinkOptions(bool relative) { IsRelative = relative; }
-        public bool IsRelative { get; }
+        public RevitLinkOptions(bool relative) { }
     }
 
     public class RevitLinkLoadResult { public ElementId ElementId { get; internal set; } }
@@ -65,7 +63,6 @@ namespace Autodesk.Revit.DB
         Viewport() { Category = Category.Of(BuiltInCategory.OST_Viewports); }
         public ElementId SheetId { get; private set; }
         public ElementId ViewId { get; private set; }
-        public XYZ GetBoxCenter() => ((LocationPoint)Location).Point;
 
         /// <summary>A view stands on one sheet at most; schedules and sheets are not placed this way.</summary>
         public static bool CanAddViewToSheet(Document document, ElementId viewSheetId, ElementId viewId) =>

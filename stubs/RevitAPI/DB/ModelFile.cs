@@ -170,11 +170,11 @@ namespace Autodesk.Revit.DB
                 doc.OwnerFamily.FamilyCategory = Category.Of(head.Length > 3 ? (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), head[3]) : BuiltInCategory.OST_GenericModel);
             }
             // Bindings last: the shared parameters they add to the project take ids after the file's elements.
-            var numbered = lines.Select((raw, i) => new { raw, number = i + 1 }).Skip(1).Where(l => l.raw.Trim().Length > 0 && !l.raw.StartsWith("#"))
-                .OrderBy(l => l.raw.Contains("\tBinding\t") ? 1 : 0).ToList();
+            var numbered = lines.Select((raw, i) => new { raw, number = i + 1, binding = raw.Contains("\tBinding\t") }).Skip(1).Where(l => l.raw.Trim().Length > 0 && !l.raw.StartsWith("#"))
+                .OrderBy(l => l.binding ? 1 : 0).ToList();
             foreach (var line in numbered)
             {
-                if (line.raw.Contains("\tBinding\t") && doc.elements.Count > 0) doc.nextId = Math.Max(doc.nextId, doc.elements.Keys.Max() + 1);
+                if (line.binding && doc.elements.Count > 0) doc.nextId = Math.Max(doc.nextId, doc.elements.Keys.Max() + 1);
                 try { ReadLine(doc, line.raw); }
                 catch (Exception ex) when (!(ex is Autodesk.Revit.Exceptions.ApplicationException))
                 {

@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
         internal ScheduleDefinition owner;
         internal string name;
         public string GetName() => name;
-        public string ColumnHeading => name;
 
         /// <summary>The id of the parameter of that name on the category's elements or types.</summary>
         public ElementId ParameterId =>
@@ -24,7 +23,6 @@ namespace Autodesk.Revit.DB
         public ElementId CategoryId { get; internal set; }
         public int GetFieldCount() => fields.Count;
         public ScheduleField GetField(int index) => fields[index];
-        public IList<ScheduleField> GetFields() => fields.ToList();
     }
 
     public class ViewSchedule : View

@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
         public string Number { get { return get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString(); } set { get_Parameter(BuiltInParameter.ROOM_NUMBER).Set(value); } }
         public Level Level => doc?.GetElement(LevelId) as Level;
         public virtual double Area { get { var b = Box(); return b == null ? 0 : (b[1].X - b[0].X) * (b[1].Y - b[0].Y); } }
-        public double Perimeter { get { var b = Box(); return b == null ? 0 : 2 * (b[1].X - b[0].X + b[1].Y - b[0].Y); } }
+        public double Perimeter => 0;
         public double UnboundedHeight => get_Parameter(BuiltInParameter.ROOM_UPPER_OFFSET).AsDouble();
 
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)

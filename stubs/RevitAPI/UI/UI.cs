@@ -151,7 +151,6 @@ namespace Autodesk.Revit.UI
         readonly IExternalEventHandler handler;
         ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
-        public bool IsPending => false;
         public ExternalEventRequest Raise()
         {
             handler.Execute(UIApplication.current);
