@@ -8,7 +8,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI.Selection;
 using System.Diagnostics;
 using System.Windows.Forms;
-using MiraDor.UI;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 
 /// <summary>

@@ -231,6 +231,8 @@ namespace Autodesk.Revit.DB
     {
         readonly Func<string, bool> test;
         internal FilterStringRule(ElementId parameter, Func<string, bool> test) { this.parameter = parameter; this.test = test; }
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString, bool caseSensitive)
+            : this(valueProvider.Parameter, v => evaluator.Eval(v, ruleString, caseSensitive)) { }
         internal override bool Passes(Element e) { var p = Find(e); return p != null && test(p.StorageType == StorageType.String ? p.AsString() ?? "" : p.AsValueString() ?? ""); }
     }
 

@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
     public class IntersectionResultArray : StandInCollection<IntersectionResult>
     {
         public IntersectionResult get_Item(int index) => items[index];
+        [System.Runtime.CompilerServices.IndexerName("At")] public IntersectionResult this[int index] => items[index];
     }
 
     public abstract class Curve : GeometryObject

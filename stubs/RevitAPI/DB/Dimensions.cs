@@ -178,6 +178,11 @@ namespace Autodesk.Revit.DB
 
     public static class ElementTransformUtils
     {
+        public static void RotateElements(Document document, ICollection<ElementId> elementIds, Line axis, double angle)
+        {
+            foreach (var id in elementIds) document.GetElement(id).Location?.Rotate(axis, angle);
+        }
+
         public static void MoveElement(Document document, ElementId elementId, XYZ translation)
         {
             document.GetElement(elementId).Location?.Move(translation);

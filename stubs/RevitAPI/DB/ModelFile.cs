@@ -45,7 +45,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
         static string Kind(Element e) =>
-            e is Level || e is Grid || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
+            e is Level || e is Grid || e is GridType || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
             || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
             || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText ? e.GetType().Name : null;
@@ -79,7 +79,7 @@ namespace Autodesk.Revit.DB
                 }
             }
             if (e is Level l) f.Add("Elevation=" + Mm(l.Elevation));
-            if (e is Grid g) f.Add("Curve=" + CurveText(g.Curve));
+            if (e is Grid g) { f.Add("Curve=" + CurveText(g.Curve)); f.Add("Type=" + g.GetTypeId()); }
             if (e is FamilySymbol s) f.Add("Family=" + s.familyId);
             if (e is View v && v.LevelId != ElementId.InvalidElementId) f.Add("Level=" + v.LevelId);
             if (e is View && e.Document.ActiveView == e) f.Add("Active=True");
@@ -181,7 +181,9 @@ namespace Autodesk.Revit.DB
                     throw new Autodesk.Revit.Exceptions.InvalidOperationException(path + ":" + line.number + ": " + ex.Message);
                 }
             }
-            if (!family && doc.ProjectInformation == null) { doc.nextId = doc.elements.Keys.DefaultIfEmpty(0).Max() + 1; doc.AddElement(new ProjectInfo()); }
+            doc.nextId = doc.elements.Keys.DefaultIfEmpty(0).Max() + 1;
+            if (!family && doc.ProjectInformation == null) doc.AddElement(new ProjectInfo());
+            foreach (var g in doc.All.OfType<Grid>().Where(x => x.GridType == null).ToList()) g.GridType = GridType.Default(doc);
             doc.loading = false;
             doc.IsModified = false;
             if (doc.ActiveView == null) doc.ActiveView = doc.All.OfType<ViewPlan>().FirstOrDefault() ?? (View)doc.All.OfType<View>().FirstOrDefault();
@@ -275,6 +277,10 @@ namespace Autodesk.Revit.DB
                 case "Grid":
                     var curve = ParseCurve(fields["Curve"]);
                     e = curve is Arc a ? Grid.Create(doc, a) : Grid.Create(doc, (Line)curve);
+                    if (fields.ContainsKey("Type")) e.ChangeTypeId(idOf("Type"));
+                    break;
+                case "GridType":
+                    e = GridType.Make(doc, fields["Name"]);
                     break;
                 case "ViewPlan":
                     e = ViewPlan.Create(doc, ElementId.InvalidElementId, idOf("Level"));

@@ -196,6 +196,11 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.ELEM_TYPE_PARAM, "类型", StorageType.ElementId);
             Add(BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM, "族与类型", StorageType.ElementId);
             Add(BuiltInParameter.DATUM_TEXT, "名称", StorageType.String);
+            Add(BuiltInParameter.GRID_BUBBLE_START, "平面视图轴号端点 1", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.GRID_BUBBLE_END, "平面视图轴号端点 2", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.GRID_TOP_BUBBLE_VISIBLE, "顶部轴号", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.GRID_BOTTOM_BUBBLE_VISIBLE, "底部轴号", StorageType.Integer, ParameterType.YesNo);
+            Add(BuiltInParameter.INSTANCE_GRID_LWEIGHT_PARAM, "轴线线宽", StorageType.Integer, ParameterType.Integer);
             Add(BuiltInParameter.LEVEL_ELEV, "立面", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.LEVEL_PARAM, "标高", StorageType.ElementId);
             Add(BuiltInParameter.FAMILY_LEVEL_PARAM, "标高", StorageType.ElementId);

@@ -162,6 +162,7 @@ namespace Autodesk.Revit.DB
         }
 
         public Curve Curve => ((LocationCurve)Location).Curve;
+        public GridType GridType { get { return doc.GetElement(GetTypeId()) as GridType; } set { ChangeTypeId(value.Id); } }
         public bool IsCurved => Curve is Arc;
 
         public static Grid Create(Document document, Line line) => Make(document, line);
@@ -171,6 +172,7 @@ namespace Autodesk.Revit.DB
         {
             var g = document.AddElement(new Grid());
             g.Location = new LocationCurve(curve);
+            if (!document.loading) g.GridType = GridType.Default(document);
             int n = document.All.OfType<Grid>().Count();
             string name = n.ToString();
             while (document.All.OfType<Grid>().Any(x => x != g && x.Name == name)) name = (++n).ToString();
@@ -194,6 +196,21 @@ namespace Autodesk.Revit.DB
         public void SetVerticalExtents(double bottom, double top) { }
         public Outline GetExtents() { XYZ a, b; Extent(out a, out b); return new Outline(a, b); }
         public ElementId ExtendToAllLevels() => Id;
+    }
+
+    /// <summary>A grid type: which ends show their bubble (1 shown, 0 hidden) and the line weight.</summary>
+    public class GridType : ElementType
+    {
+        GridType()
+        {
+            Category = Category.Of(BuiltInCategory.OST_Grids);
+            foreach (var p in new[] { BuiltInParameter.GRID_BUBBLE_START, BuiltInParameter.GRID_BUBBLE_END, BuiltInParameter.GRID_TOP_BUBBLE_VISIBLE, BuiltInParameter.GRID_BOTTOM_BUBBLE_VISIBLE })
+                AddParameter(p, 1);
+            AddParameter(BuiltInParameter.INSTANCE_GRID_LWEIGHT_PARAM, 1);
+        }
+
+        internal static GridType Make(Document doc, string name) { var t = doc.AddElement(new GridType()); t.Name = name; return t; }
+        internal static GridType Default(Document doc) => doc.All.OfType<GridType>().FirstOrDefault() ?? Make(doc, "轴网");
     }
 
     public enum DatumExtentType { Model, ViewSpecific }
