@@ -5,6 +5,7 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
 using System.Web;
 using System.IO;
+using NorviRen;
 
 [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
 [Autodesk.Revit.Attributes.Regeneration(RegenerationOption.Manual)]

@@ -25,7 +25,7 @@ public class cmd403 : IExternalCommand
         {
             int count = 0;
             {
-                GroupPickFilter groupPickFilter = new GroupPickFilter();
+                TagPickFilter groupPickFilter = new TagPickFilter();
                 IList<Reference> groupedRef = null;
                 try
                 {
@@ -109,7 +109,7 @@ public class cmd403 : IExternalCommand
 /// Allows grids, framing, structural columns, rebar, conduit, fabric reinforcement, wire, fascia
 /// and curtain grids. Elements with no category are refused, and every reference is refused.
 /// </summary>
-public class GroupPickFilter : ISelectionFilter
+public class TagPickFilter : ISelectionFilter
 {
     public bool AllowElement(Element e)
     {

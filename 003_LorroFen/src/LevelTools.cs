@@ -11,4 +11,12 @@ public static class LevelTools
     {
         return new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
     }
+
+    /// <summary>
+    /// 按名称找标高，没有则返回 null
+    /// </summary>
+    public static Level getLevelByName(string name, Document doc)
+    {
+        return new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().FirstOrDefault(l => l.Name == name);
+    }
 }

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI.Selection;
 using System.Windows.Forms;
 using System.Collections;
-using MiraDor.UI;
 using System.Runtime.ExceptionServices;
 using Autodesk.Revit.DB.IFC;
 using System;
@@ -819,32 +818,6 @@ using Autodesk.Revit.DB.Structure;
     #endregion //万能格式刷
 
 
-  #region CategoryFilter 范围过滤器类型过滤
-  public class CategoryFilter : Autodesk.Revit.UI.Selection.ISelectionFilter
-    {
-      public static Autodesk.Revit.DB.Category currentCat = null;
-
-      public bool AllowElement(Autodesk.Revit.DB.Element elem)
-      {
-        bool allowit = false;
-        if (elem.Category != null)
-        {
-          // currentCat must be set before this filter is used. If it is null, any element with a
-          // category makes this throw.
-          if (elem.Category.Id.IntegerValue.Equals(currentCat.Id.IntegerValue))
-          {
-            allowit = true;
-          }
-        }
-          return allowit;//ture-接受。
-      }
-
-      public bool AllowReference(Autodesk.Revit.DB.Reference reference, Autodesk.Revit.DB.XYZ position)
-      {
-        return false;
-      }
-    }
-  #endregion
   #region UpgradeCommand 嵌套升级
   [Autodesk.Revit.Attributes.RegenerationAttribute(Autodesk.Revit.Attributes.RegenerationOption.Manual),
   Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Automatic)]

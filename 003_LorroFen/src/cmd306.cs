@@ -35,7 +35,7 @@ public class cmd306 : IExternalCommand
         {
             return Result.Cancelled;
         }
-        List<string> paramNames = form.SelectedParameterNames;
+        List<string> paramNames = form.selectParameterName;
         if (paramNames == null || paramNames.Count == 0)
         {
             return Result.Cancelled;

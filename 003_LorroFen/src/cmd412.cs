@@ -34,7 +34,7 @@ public class cmd412 : IExternalCommand
                     //Pick several columns for adding column
                     Selection sel = uiApp.ActiveUIDocument.Selection;
                     // The face must belong to structural framing; see ColumnSideFilter.
-                    Reference columnRef = sel.PickObject(ObjectType.Face, new ColumnSideFilter { doc = doc }, LanguageRepository.GetString("7"));
+                    Reference columnRef = sel.PickObject(ObjectType.Face, new BeamSideFilter { doc = doc }, LanguageRepository.GetString("7"));
                     XYZ picPoint = sel.PickPoint(LanguageRepository.GetString("5"));
 
                     FamilyInstance fi = doc.GetElement(columnRef) as FamilyInstance;

@@ -15,11 +15,6 @@ public class GridsTests
 
     static string[] Names(TestModel m, params int[] ids) => ids.Select(id => m.Doc.GetElement(new ElementId(id)).Name).ToArray();
 
-    static void Pick(params int[][] groups)
-    {
-        foreach (var g in groups) HostPicks.Elements.Enqueue(g.Select(id => new ElementId(id)).ToList());
-    }
-
     static void Type(Form f, string text)
     {
         TestModel.Controls<TextBox>(f).Single().Text = text;
@@ -30,7 +25,7 @@ public class GridsTests
     public void RenamingAGridShiftsTheFollowingNamesUp()
     {
         var m = TestModel.Of(Net);
-        Pick(new[] { 6 });
+        TestModel.Pick(new[] { 6 });
         using (new Dialogs(f => Type(f, "3")))
             Assert.Equal(Result.Succeeded, m.Run(new GridRenameCommand()));
         Assert.Equal(new[] { "1", "3", "4", "5" }, Names(m, 5, 6, 7, 8));
@@ -40,7 +35,7 @@ public class GridsTests
     public void TwoPointDimensionRenumbersTheRunLeftInAndDimensionsIt()
     {
         var m = TestModel.Of(Net);
-        Pick(new[] { 5 }, new[] { 8 }, new[] { 7 });   // first, last, then one left out
+        TestModel.Pick(new[] { 5 }, new[] { 8 }, new[] { 7 });   // first, last, then one left out
         using (new Dialogs(f =>
         {
             TestModel.Controls<NumericUpDown>(f).Single().Value = 11;
@@ -58,7 +53,7 @@ public class GridsTests
     public void TwoPointDimensionAsksBeforeTakingANameAnotherGridHolds()
     {
         var m = TestModel.Of(Net);
-        Pick(new[] { 5 }, new[] { 8 }, new[] { 7 });
+        TestModel.Pick(new[] { 5 }, new[] { 8 }, new[] { 7 });
         TaskDialog.Answer = d => TaskDialogResult.CommandLink1;   // rename the other grid
         using (new Dialogs(f => TestModel.Press(f, "确定")))
             Assert.Equal(Result.Succeeded, m.Run(new GridTwoPointDimension()));
@@ -69,13 +64,13 @@ public class GridsTests
     public void SuffixGoesOnEveryPickedGridAndEachPickedGridCanBeRenamed()
     {
         var m = TestModel.Of(Net);
-        Pick(new[] { 9, 10 });
+        TestModel.Pick(new[] { 9, 10 });
         using (new Dialogs(f => Type(f, "-1")))
             Assert.Equal(Result.Succeeded, m.Run(new cmd302()));
         Assert.Equal(new[] { "A-1", "B-1" }, Names(m, 9, 10));
 
         var names = new Queue<string>(new[] { "D", "2" });   // "2" is taken: the command stops there
-        Pick(new[] { 9, 10 });
+        TestModel.Pick(new[] { 9, 10 });
         using (new Dialogs(f => Type(f, names.Dequeue())))
             Assert.Equal(Result.Succeeded, m.Run(new cmd303()));
         Assert.Equal(new[] { "D", "B-1" }, Names(m, 9, 10));
@@ -109,7 +104,7 @@ public class GridsTests
     public void GatedGridCommandsStopAtTheLicenceCheck()
     {
         var m = TestModel.Of(Net);
-        Pick(new[] { 6 });
+        TestModel.Pick(new[] { 6 });
         using (new Dialogs())
         {
             Assert.Equal(Result.Cancelled, m.Run(new GridDeleteCommand()));

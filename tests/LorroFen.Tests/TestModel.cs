@@ -60,6 +60,12 @@ class TestModel
 
     public static double Mm(double mm) => mm / 304.8;
 
+    /// <summary>What the user picks, one group of element ids a pick.</summary>
+    public static void Pick(params int[][] groups)
+    {
+        foreach (var g in groups) HostPicks.Elements.Enqueue(g.Select(id => new ElementId(id)).ToList());
+    }
+
     /// <summary>The controls of a form of the given type, however deep.</summary>
     public static IEnumerable<T> Controls<T>(Control parent) where T : Control =>
         parent.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(Controls<T>(c)));

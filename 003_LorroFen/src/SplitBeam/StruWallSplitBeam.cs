@@ -26,7 +26,7 @@ namespace SplitBeam
         {
             // PickObjects throws if the user cancels the pick. The catch below turns that into
             // Failed, with the exception text as the message.
-            IList<Reference> list = selection.PickObjects(ObjectType.Element, new columnFilter(), "请拾取剪梁自定义族");
+            IList<Reference> list = selection.PickObjects(ObjectType.Element, new wallFilter(), "请拾取剪梁自定义族");
             if (list.Count<Reference>() == 0)
             {
                 return Autodesk.Revit.UI.Result.Cancelled;

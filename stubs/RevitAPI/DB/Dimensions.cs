@@ -144,13 +144,53 @@ namespace Autodesk.Revit.DB
         internal readonly List<ElementId> members = new List<ElementId>();
         Group() { Category = Category.Of(BuiltInCategory.OST_IOSModelGroups); }
         public IList<ElementId> GetMemberIds() => members.ToList();
+        public GroupType GroupType => doc.GetElement(GetTypeId()) as GroupType;
 
-        internal static Group Make(Document document, ICollection<ElementId> ids)
+        /// <summary>A group of the elements; its origin is the middle of their extent at its lowest point.</summary>
+        internal static Group Make(Document document, ICollection<ElementId> ids, GroupType type = null)
         {
-            var group = document.AddElement(new Group { Name = "组 " + document.All.OfType<Group>().Count() });
+            var group = document.AddElement(new Group { Name = type?.Name ?? "组 " + document.All.OfType<Group>().Count() });
             group.members.AddRange(ids);
             foreach (var id in ids) document.GetElement(id).groupId = group.Id;
+            group.ChangeTypeId((type ?? document.AddElement(new GroupType { Name = group.Name, Category = group.Category })).Id);
+            var extent = ids.Select(id => { XYZ a, b; return document.GetElement(id).Extent(out a, out b) ? new[] { a, b } : new XYZ[0]; }).SelectMany(p => p).ToList();
+            group.Location = new LocationPoint(extent.Count == 0 ? XYZ.Zero : new XYZ((extent.Min(p => p.X) + extent.Max(p => p.X)) / 2, (extent.Min(p => p.Y) + extent.Max(p => p.Y)) / 2, extent.Min(p => p.Z)));
             return group;
+        }
+
+        /// <summary>Copies of the members of a group of this type, moved so that the group's origin comes to the point.</summary>
+        internal static Group Place(Document document, XYZ location, GroupType type)
+        {
+            var model = document.All.OfType<Group>().First(g => g.GetTypeId() == type.Id);
+            var move = location - ((LocationPoint)model.Location).Point;
+            return Make(document, model.members.Select(id => ElementTransformUtils.CopyElement(document, id, move).First()).ToList(), type);
+        }
+    }
+
+    public class GroupType : ElementType { internal GroupType() { } }
+
+    public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
+    public enum TagOrientation { Horizontal, Vertical }
+    public enum LeaderEndCondition { Attached, Free }
+
+    /// <summary>A tag of an element in a view: its head at its location, its leader's end where set.</summary>
+    public class IndependentTag : Element
+    {
+        internal ElementId taggedId = ElementId.InvalidElementId;
+        IndependentTag() { }
+        public ElementId TaggedLocalElementId => taggedId;
+        public bool HasLeader { get; set; }
+        public LeaderEndCondition LeaderEndCondition { get; set; }
+        public XYZ LeaderEnd { get; set; }
+        public XYZ TagHeadPosition { get { return ((LocationPoint)Location).Point; } set { ((LocationPoint)Location).Point = value; } }
+        internal override bool DependsOn(ElementId id) => taggedId == id || OwnerViewId == id || base.DependsOn(id);
+
+        internal static IndependentTag Make(Document document, View view, Element tagged, bool addLeader, XYZ point)
+        {
+            var tag = document.AddElement(new IndependentTag { taggedId = tagged.Id, HasLeader = addLeader, OwnerViewId = view.Id });
+            tag.Category = Category.Of(BuiltInCategory.OST_StructuralFramingTags);
+            tag.Location = new LocationPoint(point);
+            return tag;
         }
     }
 }
@@ -181,6 +221,23 @@ namespace Autodesk.Revit.DB
         public static void RotateElements(Document document, ICollection<ElementId> elementIds, Line axis, double angle)
         {
             foreach (var id in elementIds) document.GetElement(id).Location?.Rotate(axis, angle);
+        }
+
+        public static void RotateElement(Document document, ElementId elementId, Line axis, double angle) => RotateElements(document, new List<ElementId> { elementId }, axis, angle);
+
+        /// <summary>Copies of the elements reflected in the plane (or the elements themselves moved there).</summary>
+        public static IList<ElementId> MirrorElements(Document document, ICollection<ElementId> elementsToMirror, Plane plane, bool mirrorCopies)
+        {
+            var reflection = Transform.CreateReflection(plane);
+            var result = new List<ElementId>();
+            foreach (var id in elementsToMirror)
+            {
+                var e = mirrorCopies ? document.GetElement(CopyElement(document, id, XYZ.Zero).First()) : document.GetElement(id);
+                if (e.Location is LocationCurve lc) lc.Curve = lc.Curve.CreateTransformed(reflection);
+                else if (e.Location is LocationPoint lp) lp.Point = reflection.OfPoint(lp.Point);
+                result.Add(e.Id);
+            }
+            return result;
         }
 
         public static void MoveElement(Document document, ElementId elementId, XYZ translation)

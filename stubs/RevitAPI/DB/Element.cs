@@ -92,7 +92,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The geometry a reference points at: elements of the stand-in carry no geometry of their own.</summary>
         public GeometryObject GetGeometryObjectFromReference(Reference reference) => null;
 
-        public virtual GeometryElement get_Geometry(Options options) => new GeometryElement();
+        public virtual GeometryElement get_Geometry(Options options) => new GeometryElement { owner = this };
 
         internal readonly Dictionary<Guid, ExtensibleStorage.Entity> entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
 

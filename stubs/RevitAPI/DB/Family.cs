@@ -74,6 +74,7 @@ namespace Autodesk.Revit.DB
 
     public class FamilyInstance : Element
     {
+        public GeometryElement GetOriginalGeometry(Options options) => get_Geometry(options);
         internal ElementId hostId = ElementId.InvalidElementId;
 
         internal FamilyInstance()

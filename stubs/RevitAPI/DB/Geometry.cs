@@ -109,6 +109,8 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
+        public XYZ get_Basis(int index) => index == 0 ? BasisX : index == 1 ? BasisY : BasisZ;
+        public Transform ScaleBasis(double scale) => new Transform { Origin = Origin, BasisX = BasisX * scale, BasisY = BasisY * scale, BasisZ = BasisZ * scale };
         public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
         public Transform Multiply(Transform right) => new Transform { Origin = OfPoint(right.Origin), BasisX = OfVector(right.BasisX), BasisY = OfVector(right.BasisY), BasisZ = OfVector(right.BasisZ) };
         public static Transform operator *(Transform a, Transform b) => a.Multiply(b);
@@ -265,7 +267,10 @@ namespace Autodesk.Revit.DB
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
         internal readonly List<GeometryObject> items = new List<GeometryObject>();
+        internal Element owner;
         public GeometryElement GetTransformed(Transform transform) => this;
+        /// <summary>The box of the element the geometry is of (the stand-in's elements carry no geometry of their own).</summary>
+        public BoundingBoxXYZ GetBoundingBox() => owner?.get_BoundingBox(null);
         public IEnumerator<GeometryObject> GetEnumerator() => items.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -39,6 +39,30 @@ namespace Autodesk.Revit.DB
         internal override bool Test(Element e) { XYZ a, b; return solid.extent != null && e.Extent(out a, out b) && solid.extent.Intersects(new Outline(a, b), 0); }
     }
 
+    /// <summary>Passes the elements whose extent meets the given element's extent.</summary>
+    public class ElementIntersectsElementFilter : ElementSlowFilter
+    {
+        readonly Element element;
+        public ElementIntersectsElementFilter(Element element, bool inverted) : base(inverted) { this.element = element; }
+        internal override bool Test(Element e) { XYZ a, b, c, d; return e != element && element.Extent(out a, out b) && e.Extent(out c, out d) && new Outline(a, b).Intersects(new Outline(c, d), 0); }
+    }
+
+    public enum BooleanOperationsType { Union, Difference, Intersect }
+
+    public static class BooleanOperationsUtils
+    {
+        /// <summary>The union's box holds both boxes; the other operations are left to Revit's engine (the first solid comes back).</summary>
+        public static Solid ExecuteBooleanOperation(Solid solid0, Solid solid1, BooleanOperationsType type)
+        {
+            if (type != BooleanOperationsType.Union || solid0.extent == null) return type == BooleanOperationsType.Union ? solid1 : solid0;
+            if (solid1.extent == null) return solid0;
+            var e = new Outline(solid0.extent.MinimumPoint, solid0.extent.MaximumPoint);
+            e.AddPoint(solid1.extent.MinimumPoint);
+            e.AddPoint(solid1.extent.MaximumPoint);
+            return new Solid { extent = e };
+        }
+    }
+
     public class SolidCurveIntersection : StandInCollection<Curve>
     {
         internal SolidCurveIntersection() { }
@@ -80,6 +104,7 @@ namespace Autodesk.Revit.DB
         readonly Curve curve;
         internal Edge(Curve curve) { this.curve = curve; }
         public Curve AsCurve() => curve;
+        public Curve AsCurveFollowingFace(Face face) => curve;
         public IList<XYZ> Tessellate() => curve.Tessellate();
         public Reference Reference => null;
         public Reference GetEndPointReference(int index) => null;
@@ -87,8 +112,18 @@ namespace Autodesk.Revit.DB
     }
 
     public class FaceArray : StandInCollection<Face> { internal FaceArray() { } public Face get_Item(int index) => items[index]; }
-    public class EdgeArray : StandInCollection<Edge> { internal EdgeArray() { } public Edge get_Item(int index) => items[index]; }
-    public class EdgeArrayArray : StandInCollection<EdgeArray> { internal EdgeArrayArray() { } public EdgeArray get_Item(int index) => items[index]; }
+    public class EdgeArray : StandInCollection<Edge>
+    {
+        internal EdgeArray() { }
+        public Edge get_Item(int index) => items[index];
+        [System.Runtime.CompilerServices.IndexerName("At")] public Edge this[int index] => items[index];
+    }
+    public class EdgeArrayArray : StandInCollection<EdgeArray>
+    {
+        internal EdgeArrayArray() { }
+        public EdgeArray get_Item(int index) => items[index];
+        [System.Runtime.CompilerServices.IndexerName("At")] public EdgeArray this[int index] => items[index];
+    }
 
     public class Mesh : GeometryObject
     {

@@ -46,6 +46,7 @@ namespace Autodesk.Revit.DB
             var accessor = new FailuresAccessor(doc, this);
             var pre = failureOptions.preprocessor;
             if (pre != null && pre.PreprocessFailures(accessor) == FailureProcessingResult.ProceedWithRollBack) return RollBack();
+            if (doc.Application?.RaiseFailuresProcessing(accessor) == FailureProcessingResult.ProceedWithRollBack) return RollBack();
             if (accessor.messages.Any(m => m.GetSeverity() == FailureSeverity.Error)) return RollBack();
             doc.openScopes.Remove(this);
             return status = TransactionStatus.Committed;
@@ -167,6 +168,15 @@ namespace Autodesk.Revit.DB
         public void ResolveFailure(FailureMessageAccessor message) { messages.Remove(message); }
         public void ResolveFailures(IList<FailureMessageAccessor> list) { foreach (var m in list) messages.Remove(m); }
         public void DeleteElements(IList<ElementId> ids) { doc.Delete(ids.ToList()); }
+        public bool IsFailureResolutionPermitted(FailureMessageAccessor message) => true;
+    }
+
+    /// <summary>The ids of the failures the add-in tells apart.</summary>
+    public static class BuiltInFailures
+    {
+        public static class GeneralFailures { public static FailureDefinitionId DuplicateValue { get; } = new FailureDefinitionId(new Guid("5f4c3c3e-0c2a-4b8e-9a51-6b0b5a3b7a01")); }
+        public static class OverlapFailures { public static FailureDefinitionId DuplicateInstances { get; } = new FailureDefinitionId(new Guid("5f4c3c3e-0c2a-4b8e-9a51-6b0b5a3b7a02")); }
+        public static class JoinElementsFailures { public static FailureDefinitionId CannotJoinElementsError { get; } = new FailureDefinitionId(new Guid("5f4c3c3e-0c2a-4b8e-9a51-6b0b5a3b7a03")); }
     }
 
     public class FailureMessageAccessor
@@ -178,7 +188,7 @@ namespace Autodesk.Revit.DB
         public FailureSeverity GetSeverity() => severity;
         public string GetDescriptionText() => description;
         public FailureDefinitionId GetFailureDefinitionId() => new FailureDefinitionId(Guid.Empty);
-        public ICollection<ElementId> GetFailingElementIds() => failing.ToList();
+        public IList<ElementId> GetFailingElementIds() => failing.ToList();
         public bool HasResolutions() => false;
         public void SetCurrentResolutionType(FailureResolutionType type) { }
     }

@@ -16,6 +16,33 @@ namespace Autodesk.Revit.DB
 
     public class HostObjAttributes : ElementType { }
 
+    public enum MaterialFunctionAssignment { None, Structure, Substrate, Insulation, Finish1, Finish2, Membrane, StructuralDeck }
+
+    public class CompoundStructureLayer
+    {
+        public CompoundStructureLayer(double width, MaterialFunctionAssignment function, ElementId materialId) { Width = width; Function = function; MaterialId = materialId; }
+        public double Width { get; set; }
+        public MaterialFunctionAssignment Function { get; set; }
+        public ElementId MaterialId { get; set; }
+    }
+
+    public class CompoundStructure
+    {
+        readonly List<CompoundStructureLayer> layers;
+        internal CompoundStructure(List<CompoundStructureLayer> layers) { this.layers = layers; }
+        public IList<CompoundStructureLayer> GetLayers() => layers.Select(l => new CompoundStructureLayer(l.Width, l.Function, l.MaterialId)).ToList();
+        public void SetLayerWidth(int index, double width) { layers[index].Width = width; }
+        public double GetWidth() => layers.Sum(l => l.Width);
+    }
+
+    /// <summary>Whether a wall may join others at each end (the stand-in keeps the setting; it joins nothing).</summary>
+    public static class WallUtils
+    {
+        public static bool IsWallJoinAllowedAtEnd(Wall wall, int end) => !wall.joinDisallowed[end];
+        public static void AllowWallJoinAtEnd(Wall wall, int end) { wall.joinDisallowed[end] = false; }
+        public static void DisallowWallJoinAtEnd(Wall wall, int end) { wall.joinDisallowed[end] = true; }
+    }
+
     public class WallType : HostObjAttributes
     {
         WallType()
@@ -32,6 +59,10 @@ namespace Autodesk.Revit.DB
         public WallFunction Function { get { return (WallFunction)get_Parameter(BuiltInParameter.FUNCTION_PARAM).AsInteger(); } set { get_Parameter(BuiltInParameter.FUNCTION_PARAM).Set((int)value); } }
         internal override void CopyTo(Element copy) { ((WallType)copy).Kind = Kind; }
 
+        /// <summary>The stand-in's wall types are one structure layer as wide as the type.</summary>
+        public CompoundStructure GetCompoundStructure() => new CompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(Width, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
+        public void SetCompoundStructure(CompoundStructure structure) { get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).Set(structure.GetWidth()); }
+
         /// <summary>A wall type of a model file (or made by a test): the basic kind with the given width.</summary>
         internal static WallType Make(Document doc, string name, double width, WallKind kind)
         {
@@ -45,6 +76,7 @@ namespace Autodesk.Revit.DB
     public class Wall : HostObject
     {
         bool flipped;
+        internal readonly bool[] joinDisallowed = new bool[2];
 
         Wall()
         {

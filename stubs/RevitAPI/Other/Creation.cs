@@ -77,6 +77,8 @@ namespace Autodesk.Revit.Creation
         }
 
         public Group NewGroup(ICollection<ElementId> elementIds) => Group.Make(doc, elementIds);
+        public Group PlaceGroup(XYZ location, GroupType groupType) => Group.Place(doc, location, groupType);
+        public IndependentTag NewTag(View view, Element elementToTag, bool addLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ point) => IndependentTag.Make(doc, view, elementToTag, addLeader, point);
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) => ReferencePlane.Make(doc, bubbleEnd, freeEnd, cutVec, pView);
 
         public DetailCurve NewDetailCurve(View view, Curve curve)

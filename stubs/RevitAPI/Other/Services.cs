@@ -52,6 +52,13 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<FileExportingEventArgs> FileExporting;
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
+        public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing;
+        internal FailureProcessingResult RaiseFailuresProcessing(FailuresAccessor accessor)
+        {
+            var e = new FailuresProcessingEventArgs(accessor);
+            Raise(FailuresProcessing, e);
+            return e.GetProcessingResult();
+        }
 
         internal void RaiseSaving(DocumentSavingEventArgs e) => Raise(DocumentSaving, e);
         internal void RaiseSavingAs(DocumentSavingAsEventArgs e) => Raise(DocumentSavingAs, e);
@@ -143,6 +150,17 @@ namespace Autodesk.Revit.DB.Events
     public class DocumentSynchronizingWithCentralEventArgs : RevitAPIPreDocEventArgs { internal DocumentSynchronizingWithCentralEventArgs(Document d) : base(d) { } public string Location => Document.PathName; public string Comments => ""; }
     public class FileExportingEventArgs : RevitAPIPreDocEventArgs { internal FileExportingEventArgs(Document d, string path) : base(d) { Path = path; } public string Path { get; } public string Format => "DWG"; }
     public class DocumentOpenedEventArgs : RevitAPIEventArgs { internal DocumentOpenedEventArgs(Document d) { Document = d; } public Document Document { get; } public EventStatus Status => EventStatus.Succeeded; }
+    /// <summary>Raised when a transaction commits, after its own failure preprocessor, with the failures still posted.</summary>
+    public class FailuresProcessingEventArgs : RevitAPIEventArgs
+    {
+        readonly FailuresAccessor accessor;
+        FailureProcessingResult result = FailureProcessingResult.Continue;
+        internal FailuresProcessingEventArgs(FailuresAccessor accessor) { this.accessor = accessor; }
+        public FailuresAccessor GetFailuresAccessor() => accessor;
+        public void SetProcessingResult(FailureProcessingResult value) { result = value; }
+        public FailureProcessingResult GetProcessingResult() => result;
+    }
+
     public class DocumentChangedEventArgs : RevitAPIEventArgs
     {
         public Document GetDocument() => null;

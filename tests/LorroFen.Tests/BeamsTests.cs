@@ -1,0 +1,104 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Xunit;
+
+public class BeamsTests
+{
+    const string Frame = "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3600\n3\tViewPlan\tName=标高 1\tLevel=1\n"
+        + "5\tGrid\tName=1\tCurve=L(0,-1000,0;0,7000,0)\n"
+        + "10\tFamily\tName=混凝土-矩形梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\n"
+        + "12\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,0,3600;6000,0,3600)\tStructural=Beam\t@ALL_MODEL_MARK:S=KL1\n"
+        + "13\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,6000,3600;6000,6000,3600)\tStructural=Beam\n"
+        + "14\tTextNoteType\tName=3.5mm\n15\tTextNote\tView=3\tType=14\tPoint=3000,3000,0\tName=7\n16\tTextNote\tView=3\tType=14\tPoint=0,0,0\tName=KL\n";
+
+    static string Mark(TestModel m, int id) => m.Doc.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
+
+    [Fact]
+    public void BeamsAreNumberedFromThePickedTextAndAWordIsRefused()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 12, 13 }, new[] { 16 }, new[] { 12, 13 }, new[] { 15 });   // "KL" is no number: asked again
+        Assert.Equal(Result.Succeeded, m.Run(new cmd4061()));
+        Assert.Equal(new[] { "JL7", "JL8" }, new[] { Mark(m, 12), Mark(m, 13) });
+        Assert.Single(m.TaskDialogs);
+    }
+
+    [Fact]
+    public void PickedLinearElementsAreTaggedWithALeaderToTheirMiddle()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 12, 13, 5, 15 });   // the text note is not taggable
+        Assert.Equal(Result.Succeeded, m.Run(new cmd403()));
+        var tags = new FilteredElementCollector(m.Doc).OfClass(typeof(IndependentTag)).Cast<IndependentTag>().ToList();
+        Assert.Equal(new[] { 12, 13, 5 }, tags.Select(t => t.TaggedLocalElementId.IntegerValue));
+        Assert.True(tags[0].LeaderEnd.IsAlmostEqualTo(new XYZ(TestModel.Mm(3000), 0, TestModel.Mm(3600))));
+        Assert.Equal("TS: 已标注 3 个构件", m.TaskDialogs.Single());
+    }
+
+    [Fact]
+    public void SuperBrushCopiesTheTickedParametersToElementsOfTheSameCategory()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 12 }, new[] { 13, 5 });
+        using (new Dialogs(f =>
+        {
+            var list = TestModel.Controls<CheckedListBox>(f).Single();
+            list.SetItemChecked(list.Items.IndexOf("标记"), true);
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new cmd306()));
+        Assert.Equal("KL1", Mark(m, 13));
+    }
+
+    [Fact]
+    public void BeamSettingsAreKeptForTheNextTime()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(OTSetting.GetConfigFile().Replace('\\', '/')));
+        var m = TestModel.Of(Frame);
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<TextBox>(f).Single().Text = "-50";
+            TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(1, true);
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new cmd406()));
+        var form = new InsertBeamForm(m.Doc);
+        Assert.Equal(("混凝土-矩形梁", "300 x 600mm", "-50"), (form.familyName, form.familyType, form.vOffset));
+        Assert.Equal(CurveDriveInsertMode.ByCurrentSegment, form.mAxisOrSegment);
+        Assert.Equal(new BeamAlignment().getOneAlignment(BeamAlignmentType.Middle), form.mOffset);
+        Assert.Equal(new[] { "标高 1" }, form.CLBLevel.CheckedItems.Cast<string>());   // levels start from the plan's own
+    }
+
+    [Fact]
+    public void GatedBeamCommandsStopAtTheLicenceCheck()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 12 });
+        using (new Dialogs())
+            foreach (IExternalCommand c in new IExternalCommand[] { new CreateBeamByGridCommand(), new ChangeBeamSizeByTextCommand(), new PlaceGroupOnLevelsCommand(),
+                new SuperBrushCommand(), new UnderlayCommand(), new CollectFamilyGeometryCommand(), new ColumnCutBeamCommand(), new Crop_Beam.BeamCropCommand(),
+                new AlignColumnsToWall(), new AlignWallToColumns() })
+                Assert.NotEqual(Result.Succeeded, m.Run(c));
+        Assert.Single(HostPicks.Elements);
+    }
+
+    [Fact]
+    public void GroupLevelsLeaveOutTheGroupsOwnLevel()
+    {
+        var m = TestModel.Of(Frame);
+        var form = new FormSelectLevels(m.Doc, (Level)m.Doc.GetElement(new ElementId(1)));
+        using (new Dialogs(f =>
+        {
+            var list = TestModel.Controls<CheckedListBox>(f).Single();
+            Assert.Equal(new[] { "标高 2" }, list.Items.Cast<string>());
+            list.SetItemChecked(0, true);
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(DialogResult.OK, form.ShowDialog());
+        Assert.Equal(2, form.selectedLevels.Single().Id.IntegerValue);
+    }
+}
