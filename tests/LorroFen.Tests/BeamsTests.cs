@@ -74,6 +74,39 @@ public class BeamsTests
     }
 
     [Fact]
+    public void FramingAndColumnsAreCopiedOntoPickedWalls()
+    {
+        var m = TestModel.Of(Frame.Replace("Family=10\n", "Family=10\t@b:L=300\t@h:L=600\n") + "17\tWallType\tName=常规 - 200mm\n"
+            + "18\tWall\tType=17\tLevel=1\tCurve=L(3000,-500,0;3000,6500,0)\n19\tWall\tType=17\tLevel=1\tCurve=L(0,0,0;0,5000,0)\n"
+            + "20\tFamily\tName=矩形柱\tCategory=OST_StructuralColumns\n21\tFamilySymbol\tName=500 x 500mm\tFamily=20\t@b:L=500\t@h:L=500\n"
+            + "22\tFamilyInstance\tSymbol=21\tLevel=1\tPoint=0,0,0\tStructural=Column\n");
+        TaskDialog.Answer = d => d.Title.StartsWith("Revit软件正在执行") ? TaskDialogResult.CommandLink2 : TaskDialogResult.Ok;   // go on, then leave
+        TestModel.Pick(new[] { 12 }, new[] { 18 });
+        HostPicks.Points.Enqueue(XYZ.Zero);
+        Assert.Equal(Result.Succeeded, m.Run(new cmd412()));
+        TestModel.Pick(new[] { 19 }, new[] { 22 });
+        Assert.Equal(Result.Succeeded, m.Run(new cmd402()));
+        var copies = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(f => f.Host != null).ToList();
+        Assert.Equal(new[] { 18, 19 }, copies.Select(f => f.Host.Id.IntegerValue));
+        Assert.True(((LocationPoint)copies[0].Location).Point.IsAlmostEqualTo(new XYZ(TestModel.Mm(3000), TestModel.Mm(-150), 0)));   // the framing's top edge meets the wall line
+        Assert.True(((LocationPoint)copies[1].Location).Point.IsAlmostEqualTo(new XYZ(0, TestModel.Mm(150), 0)));   // where the wall leaves the column's circle
+    }
+
+    [Fact]
+    public void BeamsLyingInAPickedWallAreMirroredInItsPlane()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n3\tViewPlan\tName=标高 1\tLevel=1\n4\tWallType\tName=常规 - 200mm\n"
+            + "5\tWall\tType=4\tLevel=1\tCurve=L(3000,0,0;3000,6000,0)\n10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n"
+            + "11\tFamilySymbol\tName=50 x 300mm\tFamily=10\t@b:L=50\t@h:L=300\n"
+            + "12\tFamilyInstance\tSymbol=11\tLevel=1\tCurve=L(3050,1000,2000;3050,5000,2000)\tStructural=Beam\n"
+            + "13\tFamilyInstance\tSymbol=11\tLevel=1\tCurve=L(0,3000,2000;6000,3000,2000)\tStructural=Beam\n");
+        TestModel.Pick(new[] { 5 });
+        Assert.Equal(Result.Succeeded, m.Run(new SplitBeam.StruWallSplitBeam()));
+        Assert.True(((LocationCurve)m.Doc.GetElement(new ElementId(12)).Location).Curve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(TestModel.Mm(2950), TestModel.Mm(1000), TestModel.Mm(2000))));
+        Assert.True(((LocationCurve)m.Doc.GetElement(new ElementId(13)).Location).Curve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(0, TestModel.Mm(3000), TestModel.Mm(2000))));   // a beam across the wall stays
+    }
+
+    [Fact]
     public void GatedBeamCommandsStopAtTheLicenceCheck()
     {
         var m = TestModel.Of(Frame);

@@ -89,8 +89,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Whether deleting the element with this id deletes this one too (its type, level or host).</summary>
         internal virtual bool DependsOn(ElementId id) => typeId == id || levelId == id;
 
-        /// <summary>The geometry a reference points at: elements of the stand-in carry no geometry of their own.</summary>
-        public GeometryObject GetGeometryObjectFromReference(Reference reference) => null;
+        /// <summary>The face or edge a reference points at (walls and sized family instances have box solids).</summary>
+        public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference.geometry;
 
         public virtual GeometryElement get_Geometry(Options options) => new GeometryElement { owner = this };
 

@@ -75,6 +75,25 @@ namespace Autodesk.Revit.DB
     public class FamilyInstance : Element
     {
         public GeometryElement GetOriginalGeometry(Options options) => get_Geometry(options);
+
+        /// <summary>A family instance whose type gives its section (b, h): a beam's box hangs below its line; a column's stands on its point.</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = base.get_Geometry(options);
+            Parameter b = Symbol?.LookupParameter("b"), h = Symbol?.LookupParameter("h");
+            if (b == null || h == null) return g;
+            if ((Location as LocationCurve)?.Curve is Line line)
+            {
+                var side = XYZ.BasisZ.CrossProduct(line.Direction).Normalize();
+                g.items.Add(Boxes.Make(this, line.GetEndPoint(0) - side * (b.AsDouble() / 2) - XYZ.BasisZ * h.AsDouble(), line.Direction, side, line.Length, b.AsDouble(), h.AsDouble()));
+            }
+            else if (Location is LocationPoint lp)
+            {
+                var t = GetTransform();
+                g.items.Add(Boxes.Make(this, lp.Point - t.BasisX * (b.AsDouble() / 2) - t.BasisY * (h.AsDouble() / 2), t.BasisX, t.BasisY, b.AsDouble(), h.AsDouble(), Height()));
+            }
+            return g;
+        }
         internal ElementId hostId = ElementId.InvalidElementId;
 
         internal FamilyInstance()

@@ -290,6 +290,8 @@ namespace Autodesk.Revit.DB
         public Reference(Element element) { ElementId = element.Id; }
         internal Reference(ElementId id, XYZ point) { ElementId = id; GlobalPoint = point; }
         public ElementId ElementId { get; }
+        /// <summary>The face or edge the reference is of, where it is of one.</summary>
+        internal GeometryObject geometry;
         public ElementId LinkedElementId => ElementId.InvalidElementId;
         public XYZ GlobalPoint { get; internal set; }
         public ElementReferenceType ElementReferenceType => ElementReferenceType.REFERENCE_TYPE_NONE;

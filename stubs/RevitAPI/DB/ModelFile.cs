@@ -1,6 +1,6 @@
 // Stand-in for Revit's API (not Revit): the plain-text model file that stands for .rvt and .rfa files.
 // First line: "RevitStandIn <version> project" or "RevitStandIn <version> family <BuiltInCategory>".
-// Then one element per line, tab-separated: <id> <Kind> <field>=<value>... @<parameter>:<D|I|S|E>=<value>...
+// Then one element per line, tab-separated: <id> <Kind> <field>=<value>... @<parameter>:<D|I|S|E|L>=<value>... (L: a length in mm)
 // A parameter binding is a line "0 Binding Name= Guid= Type=<ParameterType> Kind=Instance|Type Categories=<BuiltInCategory>,...".
 // Lengths (coordinates, elevations, length parameters) are in millimetres; the document keeps Revit's feet.
 using System;
@@ -106,14 +106,16 @@ namespace Autodesk.Revit.DB
 
         static string ParamValue(Parameter p)
         {
-            if (p.StorageType == StorageType.Double && p.Definition.ParameterType == ParameterType.Length) return Mm(p.AsDouble());
+            if (p.StorageType == StorageType.Double && IsLength(p.Definition)) return Mm(p.AsDouble());
             return p.Text();
         }
 
         /// <summary>The parameters whose values are stored (not derived from the element's own fields).</summary>
         public static IEnumerable<string> ParameterTexts(Element e) =>
             e.parameters.Where(p => p.getter == null && p.Raw != null && !(p.Raw is string str && str.Length == 0))
-                .Select(p => "@" + ParamKey(p) + ":" + "NIDSE"[(int)p.StorageType] + "=" + ParamValue(p));
+                .Select(p => "@" + ParamKey(p) + ":" + (IsLength(p.Definition) ? 'L' : "NIDSE"[(int)p.StorageType]) + "=" + ParamValue(p));
+
+        static bool IsLength(Definition def) => def.ParameterType == ParameterType.Length;
 
         /// <summary>One line describing an element: id, class, category, name, location, parameters.</summary>
         public static string Describe(Element e)
@@ -346,7 +348,8 @@ namespace Autodesk.Revit.DB
         {
             int colon = key.LastIndexOf(':');
             var storage = StorageType.String;
-            if (colon > 0) { storage = (StorageType)"NIDSE".IndexOf(key[colon + 1]); key = key.Substring(0, colon); }
+            bool length = colon > 0 && key[colon + 1] == 'L';   // a length in millimetres
+            if (colon > 0) { storage = length ? StorageType.Double : (StorageType)"NIDSE".IndexOf(key[colon + 1]); key = key.Substring(0, colon); }
             Parameter p;
             BuiltInParameter bip;
             if (key.StartsWith("{"))
@@ -357,8 +360,8 @@ namespace Autodesk.Revit.DB
             else if (Enum.TryParse(key, out bip) && !key.Any(char.IsLower))
                 p = e.get_Parameter(bip) ?? e.AddParameter(bip);
             else
-                p = e.LookupParameter(key) ?? e.AddParameter(new InternalDefinition { Name = key }, storage);
-            if (p.StorageType == StorageType.Double && p.Definition.ParameterType == ParameterType.Length) text = (double.Parse(text, Inv) / 304.8).ToString("R", Inv);
+                p = e.LookupParameter(key) ?? e.AddParameter(new InternalDefinition { Name = key, ParameterType = length ? ParameterType.Length : ParameterType.Text }, storage);
+            if (p.StorageType == StorageType.Double && IsLength(p.Definition)) text = (double.Parse(text, Inv) / 304.8).ToString("R", Inv);
             p.Parse(text);
         }
     }

@@ -51,11 +51,12 @@ namespace Autodesk.Revit.DB
 
     public static class BooleanOperationsUtils
     {
-        /// <summary>The union's box holds both boxes; the other operations are left to Revit's engine (the first solid comes back).</summary>
+        /// <summary>The union of a box with one inside it is the outer box; else the union's box holds both (without faces). The other operations are left to Revit's engine (the first solid comes back).</summary>
         public static Solid ExecuteBooleanOperation(Solid solid0, Solid solid1, BooleanOperationsType type)
         {
             if (type != BooleanOperationsType.Union || solid0.extent == null) return type == BooleanOperationsType.Union ? solid1 : solid0;
-            if (solid1.extent == null) return solid0;
+            if (solid1.extent == null || solid0.extent.Contains(solid1.extent.MinimumPoint, 1e-9) && solid0.extent.Contains(solid1.extent.MaximumPoint, 1e-9)) return solid0;
+            if (solid1.extent.Contains(solid0.extent.MinimumPoint, 1e-9) && solid1.extent.Contains(solid0.extent.MaximumPoint, 1e-9)) return solid1;
             var e = new Outline(solid0.extent.MinimumPoint, solid0.extent.MaximumPoint);
             e.AddPoint(solid1.extent.MinimumPoint);
             e.AddPoint(solid1.extent.MaximumPoint);
@@ -72,10 +73,41 @@ namespace Autodesk.Revit.DB
 
     public class SolidCurveIntersectionOptions { }
 
+    /// <summary>The box solids the stand-in gives walls and sized family instances: six planar faces, each with its loop of edges.</summary>
+    internal static class Boxes
+    {
+        /// <summary>A box from a bottom corner along two plan directions and up; its outer side along +y comes first, then -y, the ends, bottom and top.</summary>
+        internal static Solid Make(Element owner, XYZ origin, XYZ x, XYZ y, double lx, double ly, double lz)
+        {
+            XYZ X = x * lx, Y = y * ly, Z = XYZ.BasisZ * lz;
+            var solid = new Solid { extent = new Outline(origin, origin) };
+            foreach (var p in new[] { X, Y, Z, X + Y + Z }) solid.extent.AddPoint(origin + p);
+            Face(solid, owner, origin + Y, X, Z, y);
+            Face(solid, owner, origin, X, Z, y.Negate());
+            Face(solid, owner, origin, Y, Z, x.Negate());
+            Face(solid, owner, origin + X, Y, Z, x);
+            Face(solid, owner, origin, X, Y, XYZ.BasisZ.Negate());
+            Face(solid, owner, origin + Z, X, Y, XYZ.BasisZ);
+            return solid;
+        }
+
+        static void Face(Solid solid, Element owner, XYZ o, XYZ u, XYZ v, XYZ normal)
+        {
+            var face = new PlanarFace { Origin = o, XVector = u.Normalize(), YVector = v.Normalize(), FaceNormal = normal, Area = u.GetLength() * v.GetLength(), owner = owner };
+            var loop = new EdgeArray();
+            var corners = new[] { o, o + u, o + u + v, o + v, o };
+            for (int i = 0; i < 4; i++) { var edge = new Edge(Line.CreateBound(corners[i], corners[i + 1])); loop.items.Add(edge); solid.Edges.items.Add(edge); }
+            face.EdgeLoops.items.Add(loop);
+            solid.Faces.items.Add(face);
+        }
+    }
+
     public abstract class Face : GeometryObject
     {
+        internal Element owner;
         public double Area { get; internal set; }
-        public Reference Reference => null;
+        /// <summary>A reference to this face of its element, at its middle.</summary>
+        public Reference Reference => owner == null ? null : new Reference(owner.Id, (this as PlanarFace)?.Middle) { geometry = this };
         public EdgeArrayArray EdgeLoops { get; } = new EdgeArrayArray();
         public IList<CurveLoop> GetEdgesAsCurveLoops() => new List<CurveLoop>();
         public IntersectionResult Project(XYZ point) => null;
@@ -90,6 +122,7 @@ namespace Autodesk.Revit.DB
 
     public class PlanarFace : Face
     {
+        internal XYZ Middle => EdgeLoops.Size == 0 ? Origin : EdgeLoops.get_Item(0).Select(e => e.AsCurve().GetEndPoint(0)).Aggregate((a, b) => a + b) / 4;
         public XYZ FaceNormal { get; internal set; } = XYZ.BasisZ;
         public XYZ Normal => FaceNormal;
         public XYZ Origin { get; internal set; } = XYZ.Zero;

@@ -124,6 +124,19 @@ namespace Autodesk.Revit.DB
         }
         public CurtainGrid CurtainGrid => null;
 
+        /// <summary>A straight wall's box: its sides, ends, bottom and top.</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = base.get_Geometry(options);
+            if ((Location as LocationCurve)?.Curve is Line line)
+            {
+                XYZ min, max, n = Orientation;
+                Extent(out min, out max);
+                g.items.Add(Boxes.Make(this, new XYZ(line.GetEndPoint(0).X, line.GetEndPoint(0).Y, min.Z) - n * (Width / 2), line.Direction, n, line.Length, Width, Height()));
+            }
+            return g;
+        }
+
         internal override double Height()
         {
             var top = doc?.GetElement(get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId()) as Level;

@@ -39,18 +39,25 @@ namespace Autodesk.Revit.UI.Selection
 
         static Exception Cancel() => new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
 
-        /// <summary>The next group of picks that the filter lets through; references are asked about only when the pick is not of whole elements.</summary>
-        List<Element> NextGroup(ISelectionFilter filter, ObjectType objectType = ObjectType.Element)
+        /// <summary>The next group of picks that the filter lets through; references are asked about only when the pick is not of whole elements.
+        /// A face pick takes the first face of the element's solid that the filter lets through (an element without faces stands for itself).</summary>
+        List<Reference> NextGroup(ISelectionFilter filter, ObjectType objectType = ObjectType.Element)
         {
             if (HostPicks.Elements.Count == 0) throw Cancel();
-            var found = new List<Element>();
+            var found = new List<Reference>();
             foreach (var id in HostPicks.Elements.Dequeue())
             {
                 var e = doc.GetElement(id);
                 if (e == null) continue;
                 if (filter != null && !filter.AllowElement(e)) continue;
-                if (filter != null && objectType != ObjectType.Element && !filter.AllowReference(new Reference(e.Id, PointOf(e)), PointOf(e))) continue;
-                found.Add(e);
+                var candidates = new List<Reference> { new Reference(e.Id, PointOf(e)) };
+                if (objectType == ObjectType.Face)
+                {
+                    var faces = e.get_Geometry(new Options()).OfType<Solid>().SelectMany(s => s.Faces).Select(f => f.Reference).ToList();
+                    if (faces.Count > 0) candidates = faces;
+                }
+                var pick = objectType == ObjectType.Element || filter == null ? candidates[0] : candidates.FirstOrDefault(r => filter.AllowReference(r, r.GlobalPoint));
+                if (pick != null) found.Add(pick);
             }
             return found;
         }
@@ -70,22 +77,21 @@ namespace Autodesk.Revit.UI.Selection
             while (true)
             {
                 var group = NextGroup(selectionFilter, objectType);
-                if (group.Count > 0) return new Reference(group[0].Id, PointOf(group[0]));
+                if (group.Count > 0) return group[0];
             }
         }
 
         public IList<Reference> PickObjects(ObjectType objectType) => PickObjects(objectType, null, "");
         public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => PickObjects(objectType, selectionFilter, "");
-        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) =>
-            NextGroup(selectionFilter, objectType).Select(e => new Reference(e.Id, PointOf(e))).ToList();
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => NextGroup(selectionFilter, objectType);
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, IList<Reference> pPreSelected) =>
             PickObjects(objectType, selectionFilter, statusPrompt);
 
         public IList<Element> PickElementsByRectangle() => PickElementsByRectangle(null, "");
         public IList<Element> PickElementsByRectangle(string statusPrompt) => PickElementsByRectangle(null, statusPrompt);
         public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter) => PickElementsByRectangle(selectionFilter, "");
-        public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter, string statusPrompt) => NextGroup(selectionFilter);
+        public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter, string statusPrompt) => NextGroup(selectionFilter).Select(r => doc.GetElement(r)).ToList();
 
         public XYZ PickPoint() => PickPoint(ObjectSnapTypes.None, "");
         public XYZ PickPoint(string statusPrompt) => PickPoint(ObjectSnapTypes.None, statusPrompt);
