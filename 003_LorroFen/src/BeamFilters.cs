@@ -53,7 +53,7 @@ public class WallSideFilter : ISelectionFilter
         }
         Element e = doc.GetElement(reference);
         GeometryObject go = e == null || !AllowElement(e) ? null : e.GetGeometryObjectFromReference(reference);
-        return go is Face && !(go is PlanarFace pf && pf.Normal.AngleTo(XYZ.BasisZ) <= 0.1);
+        return go is Face && !(go is PlanarFace pf && System.Math.Abs(pf.FaceNormal.Z) > System.Math.Cos(0.1));
     }
 }
 

@@ -181,12 +181,12 @@ public class ForGridArc : GridNetDialog
         rayStartName = textRayStart.Text.Trim().ToUpper();
         strXPrefix = textXPrefix.Text;
         strXSuffix = textXSuffix.Text;
-        rayLetterIncreaseOption = (AxisNameRule)comboXIncrease.SelectedIndex;
+        rayLetterIncreaseOption = XAxisLabelMode == AxisNameRule.Custom ? (AxisNameRule)comboXIncrease.SelectedIndex : XAxisLabelMode;
         YAxisLabelMode = (AxisNameRule)comboYMode.SelectedIndex;
         arcStartName = textArcStart.Text.Trim().ToUpper();
         strYPrefix = textYPrefix.Text;
         strYSuffix = textYSuffix.Text;
-        arcLetterIncreaseOption = (AxisNameRule)comboYIncrease.SelectedIndex;
+        arcLetterIncreaseOption = YAxisLabelMode == AxisNameRule.Custom ? (AxisNameRule)comboYIncrease.SelectedIndex : YAxisLabelMode;
         skipLetters = textSkip.Text.ToUpper().Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
         insertPos = (InsertPositionArc)comboInsert.SelectedIndex;
         selectedGridHead = comboGridType.SelectedItem as string;

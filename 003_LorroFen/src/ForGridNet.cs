@@ -166,7 +166,7 @@ public class ForGridNet : GridNetDialog
         strVStartName = textYStart.Text.Trim().ToUpper();
         strYPrefix = YAxisLabelMode == 2 ? textYPrefix.Text : "";
         strYSuffix = YAxisLabelMode == 2 ? textYSuffix.Text : "";
-        axisVerticalIncreaseOption = comboIncrease.SelectedIndex;
+        axisVerticalIncreaseOption = YAxisLabelMode == 2 ? comboIncrease.SelectedIndex : YAxisLabelMode;
         skipLetters = textSkip.Text.ToUpper().Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
         insertPos = (InsertPosition)comboInsert.SelectedIndex;
         selectedGridHead = comboGridType.SelectedItem as string;

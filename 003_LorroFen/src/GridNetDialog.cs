@@ -35,7 +35,7 @@ public abstract class GridNetDialog : Form
     }
 
     /// <summary>
-    /// 拾取按钮（读回输入后以 Retry 关闭，pick 说明拾取什么）和确定、取消
+    /// 排好拾取按钮（各自读回输入后以 Retry 关闭），加上确定、取消
     /// </summary>
     protected void AddButtons(string title, params Button[] pickButtons)
     {

@@ -45,6 +45,7 @@ public class InsertBeamForm : Form
         comboMode.SelectedIndex = int.Parse(OTSetting.Read(Section, "mode", "0", 10));
         comboOffset.Text = OTSetting.Read(Section, "mOffset", alignment.getOneAlignment(BeamAlignmentType.Middle), 255);
         textVOffset.Text = OTSetting.Read(Section, "vOffset", "0", 255);
+        escapeBySelectMode = false;   // setting the saved mode above is no switch by the user
     }
 
     public string familyName => comboFamily.SelectedItem as string;

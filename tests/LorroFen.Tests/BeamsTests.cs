@@ -57,19 +57,21 @@ public class BeamsTests
     [Fact]
     public void BeamSettingsAreKeptForTheNextTime()
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(OTSetting.GetConfigFile().Replace('\\', '/')));
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
         var m = TestModel.Of(Frame);
         using (new Dialogs(f =>
         {
+            var combos = TestModel.Controls<ComboBox>(f).ToList();   // family, type, way of picking, offset
+            combos[2].SelectedIndex = 2;
+            combos[3].Text = "100";
             TestModel.Controls<TextBox>(f).Single().Text = "-50";
-            TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(1, true);
             TestModel.Press(f, "确定");
         }))
             Assert.Equal(Result.Succeeded, m.Run(new cmd406()));
         var form = new InsertBeamForm(m.Doc);
-        Assert.Equal(("混凝土-矩形梁", "300 x 600mm", "-50"), (form.familyName, form.familyType, form.vOffset));
-        Assert.Equal(CurveDriveInsertMode.ByCurrentSegment, form.mAxisOrSegment);
-        Assert.Equal(new BeamAlignment().getOneAlignment(BeamAlignmentType.Middle), form.mOffset);
+        Assert.Equal(("混凝土-矩形梁", "300 x 600mm", "100", "-50"), (form.familyName, form.familyType, form.mOffset, form.vOffset));
+        Assert.Equal(CurveDriveInsertMode.ByExtireNet, form.mAxisOrSegment);
+        Assert.False(form.escapeBySelectMode);   // opening it is no switch of the way of picking
         Assert.Equal(new[] { "标高 1" }, form.CLBLevel.CheckedItems.Cast<string>());   // levels start from the plan's own
     }
 

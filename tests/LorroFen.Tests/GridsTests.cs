@@ -130,6 +130,7 @@ public class GridsTests
                 TestModel.Press(f, "确定");
                 stayed = f.Visible;
                 boxes[1].Text = "";
+                TestModel.Controls<ComboBox>(f).ElementAt(1).SelectedIndex = 1;   // rows lettered A, B … AA
                 TestModel.Press(f, "拾取角度");
             }
             else f.Close();   // the message about the bad span
@@ -139,6 +140,7 @@ public class GridsTests
         Assert.Equal(new[] { "6000x2", "4500x1" }, form.xSpanUps.Select(s => s.span + "x" + s.repeat));
         Assert.Empty(form.xSpanDowns);
         Assert.Equal("6.5mm 编号", form.selectedGridHead);
+        Assert.Equal(1, form.axisVerticalIncreaseOption);   // the lettering carries its own increase
     }
 
     [Fact]

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum SetComparisonResult { LeftEmpty = 0, RightEmpty = 1, Disjoint = 2, Overlap = 4, Subset = 8, Superset = 16, Equal = 64 }
+    public enum SetComparisonResult { RightEmpty = 1, Disjoint = 2, Overlap = 4, Subset = 8, Superset = 16, Equal = 64 }
 
     public class IntersectionResult
     {

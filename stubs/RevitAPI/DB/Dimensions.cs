@@ -179,15 +179,13 @@ namespace Autodesk.Revit.DB
         internal ElementId taggedId = ElementId.InvalidElementId;
         IndependentTag() { }
         public ElementId TaggedLocalElementId => taggedId;
-        public bool HasLeader { get; set; }
         public LeaderEndCondition LeaderEndCondition { get; set; }
         public XYZ LeaderEnd { get; set; }
-        public XYZ TagHeadPosition { get { return ((LocationPoint)Location).Point; } set { ((LocationPoint)Location).Point = value; } }
         internal override bool DependsOn(ElementId id) => taggedId == id || OwnerViewId == id || base.DependsOn(id);
 
         internal static IndependentTag Make(Document document, View view, Element tagged, bool addLeader, XYZ point)
         {
-            var tag = document.AddElement(new IndependentTag { taggedId = tagged.Id, HasLeader = addLeader, OwnerViewId = view.Id });
+            var tag = document.AddElement(new IndependentTag { taggedId = tagged.Id, OwnerViewId = view.Id });
             tag.Category = Category.Of(BuiltInCategory.OST_StructuralFramingTags);
             tag.Location = new LocationPoint(point);
             return tag;
