@@ -84,4 +84,23 @@ public class RoomsTests
         Assert.True(new ModelTextFilter().AllowElement(m.Doc.GetElement(new ElementId(13))));
         Assert.True(new RoomFilter().AllowElement(room));
     }
+    [Fact]
+    public void FinishSettingsComeInTheUnitsTheFinishesUseAndCancelLeavesNothing()
+    {
+        var m = Model();
+        var form = new AutoDecorateRooms.FormProperty(new[] { "常规 - 200mm" }.ToList(), new[] { "楼板" }.ToList(), new[] { "楼板" }.ToList(), new[] { "吊顶" }.ToList(), new[] { "吊顶" }.ToList(),
+            new[] { "标高 1", "标高 2" }.ToList(), new[] { "0", "3.6" }.ToList(), 0, 0, "/tmp/rooms.rvt", m.Doc);
+        using (new Dialogs(f => TestModel.Press(f, "确定")))
+            form.ShowDialog();
+        Assert.True(form.isPressOK);
+        Assert.Equal(3600 / 304.8, form.outDecoWallElevation, 6);   // finish walls up to the next level
+        Assert.Equal(2800 / 304.8, form.outCeilingElevation, 6);
+        Assert.Equal(3, form.outFloorBoundaryLocation);
+        Assert.True(form.outIsDefaultSweep);   // the model has no profile family
+
+        var jump = new AutoDecorateRooms.FormJumpView(new[] { "标高 1" }.ToList());
+        using (new Dialogs(f => TestModel.Press(f, "取消")))
+            jump.ShowDialog();
+        Assert.True(jump.IsDisposed && !jump.isPressOK);   // the command stops there
+    }
 }

@@ -19,6 +19,11 @@ namespace MyFuntions_struct_class
             this.pt1 = pt1;
             this.pt2 = pt2;
         }
+
+        public double Length()
+        {
+            return pt1.DistanceTo(pt2);
+        }
     }
 
     public class MyFuntions

@@ -10,6 +10,8 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Analysis;
 using System.Windows.Forms;
 using MyFuntions_struct_class;
+using PipeBend;
+using static PipeBend.PipeBend;
 using View = Autodesk.Revit.DB.View;
 
 namespace AutoDecorateRooms

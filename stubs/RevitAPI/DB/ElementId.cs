@@ -158,7 +158,7 @@ namespace Autodesk.Revit.DB
         OST_LinesHiddenLines, OST_CurveByPointsLines, OST_ProjectInformation, OST_FireAlarmDevices, OST_Cornices,
         // ids that the project's code compares as numbers
         OST_Lines = -2000051, OST_RoomSeparationLines = -2000066, OST_AreaSchemeLines = -2000079, OST_StructuralFraming = -2001320,
-        OST_PipeAccessory = -2008055,
+        OST_PipeAccessory = -2008055, OST_ProfileFamilies = -2003000,
     }
 
     public enum BuiltInParameter

@@ -76,6 +76,10 @@ namespace Autodesk.Revit.DB
     {
         public GeometryElement GetOriginalGeometry(Options options) => get_Geometry(options);
 
+        internal List<Connector> connectors;
+        /// <summary>A family instance's connectors: a fitting has one for each run it joins, a terminal one, all at its point.</summary>
+        public MEPModel MEPModel => new MEPModel(new ConnectorManager(connectors ?? (connectors = new List<Connector> { new Connector(this, () => (Location as LocationPoint)?.Point) })));
+
         /// <summary>A family instance whose type gives its section (b, h): a beam's box hangs below its line; a column's stands on its point.</summary>
         public override GeometryElement get_Geometry(Options options)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Revit's API (not Revit): geometry objects of elements. Solid geometry is Revit's engine, so the stand-in's elements carry none and these types only hold what they are given.
+// Stand-in for Revit's API (not Revit): geometry objects of elements. Solid geometry is Revit's engine: the stand-in gives straight walls and sized family instances box solids (faces, edges), and solids made from profiles keep the box they sweep.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,6 +62,47 @@ namespace Autodesk.Revit.DB
             e.AddPoint(solid1.extent.MaximumPoint);
             return new Solid { extent = e };
         }
+    }
+
+    public class ReferenceWithContext
+    {
+        readonly Reference reference;
+        internal ReferenceWithContext(Reference reference, double proximity) { this.reference = reference; Proximity = proximity; }
+        public double Proximity { get; }
+        public Reference GetReference() => reference;
+    }
+
+    /// <summary>Casts a ray against the faces of the box solids in the view's document, nearest first.</summary>
+    public class ReferenceIntersector
+    {
+        readonly View3D view;
+        public ReferenceIntersector(View3D view) { this.view = view; }
+
+        public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
+        {
+            var d = direction.Normalize();
+            var hits = new List<ReferenceWithContext>();
+            foreach (var face in view.Document.All.SelectMany(e => e.get_Geometry(new Options()).OfType<Solid>()).SelectMany(s => s.Faces).OfType<PlanarFace>())
+            {
+                double along = d.DotProduct(face.FaceNormal);
+                if (Math.Abs(along) < 1e-12) continue;
+                double t = (face.Origin - origin).DotProduct(face.FaceNormal) / along;
+                var p = origin + d * t - face.Origin;
+                double u = p.DotProduct(face.XVector), v = p.DotProduct(face.YVector);
+                var loop = face.EdgeLoops.get_Item(0);
+                if (t >= 0 && u >= -1e-9 && v >= -1e-9 && u <= loop.get_Item(0).ApproximateLength + 1e-9 && v <= loop.get_Item(1).ApproximateLength + 1e-9)
+                    hits.Add(new ReferenceWithContext(face.Reference, t));
+            }
+            return hits.OrderBy(h => h.Proximity).ToList();
+        }
+
+        public ReferenceWithContext FindNearest(XYZ origin, XYZ direction) => Find(origin, direction).FirstOrDefault();
+    }
+
+    /// <summary>Joining geometry changes how Revit draws and cuts elements; the stand-in's box solids stay as they are.</summary>
+    public static class JoinGeometryUtils
+    {
+        public static void JoinGeometry(Document document, Element firstElement, Element secondElement) { }
     }
 
     public class SolidCurveIntersection : StandInCollection<Curve>

@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB
             if (b == null) return result;
             double z = Level?.Elevation ?? 0;
             var c = new[] { new XYZ(b[0].X, b[0].Y, z), new XYZ(b[1].X, b[0].Y, z), new XYZ(b[1].X, b[1].Y, z), new XYZ(b[0].X, b[1].Y, z) };
-            result.Add(Enumerable.Range(0, 4).Select(i => new BoundarySegment(Line.CreateBound(c[i], c[(i + 1) % 4]), walls[i])).ToList<BoundarySegment>());
+            result.Add(Enumerable.Range(0, 4).Select(i => new BoundarySegment(Line.CreateBound(c[i], c[(i + 1) % 4]), walls[i], doc)).ToList<BoundarySegment>());
             return result;
         }
 
@@ -104,7 +104,11 @@ namespace Autodesk.Revit.DB
 
     public class BoundarySegment
     {
-        internal BoundarySegment(Curve curve, ElementId elementId) { this.curve = curve; ElementId = elementId; }
+        internal BoundarySegment(Curve curve, ElementId elementId, Document document) { this.curve = curve; ElementId = elementId; doc = document; }
+        readonly Document doc;
+        /// <summary>The old API's names for the bounding element and the curve.</summary>
+        public Element Element => doc.GetElement(ElementId);
+        public Curve Curve => curve;
         readonly Curve curve;
         public Curve GetCurve() => curve;
         public ElementId ElementId { get; }
@@ -123,6 +127,9 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
         }
 
+        List<Connector> ends;
+        /// <summary>Its two connectors, at the ends of its line.</summary>
+        public ConnectorManager ConnectorManager => new ConnectorManager(ends ?? (ends = Enumerable.Range(0, 2).Select(i => new Connector(this, () => ((LocationCurve)Location).Curve.GetEndPoint(i))).ToList()));
         public double Diameter => get_Parameter(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM)?.AsDouble() ?? 0;
         public double Width => get_Parameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM)?.AsDouble() ?? 0;
         public double Height => get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM)?.AsDouble() ?? 0;
@@ -238,4 +245,63 @@ namespace Autodesk.Revit.DB.Electrical
 namespace Autodesk.Revit.DB.Structure.StructuralSections
 {
     public enum StructuralSectionShape { NotDefined, IWideFlange, RectangleParameterized, RoundBar, RectangularBar, PipeStandard }
+}
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A connector of a duct, pipe, tray or conduit (at an end of its line) or of a fitting; it knows what it is connected to.</summary>
+    public class Connector
+    {
+        readonly Func<XYZ> origin;
+        internal readonly List<Connector> refs = new List<Connector>();
+        internal Connector(Element owner, Func<XYZ> origin) { Owner = owner; this.origin = origin; }
+        public Element Owner { get; }
+        public XYZ Origin => origin();
+        public bool IsConnected => refs.Count > 0;
+        public ConnectorSet AllRefs => new ConnectorSet(refs);
+        public void ConnectTo(Connector other) { if (!refs.Contains(other)) { refs.Add(other); other.refs.Add(this); } }
+    }
+
+    public class ConnectorSet : StandInCollection<Connector> { internal ConnectorSet(IEnumerable<Connector> items) : base(items) { } }
+
+    public class ConnectorManager
+    {
+        readonly List<Connector> connectors;
+        internal ConnectorManager(List<Connector> connectors) { this.connectors = connectors; }
+        public ConnectorSet Connectors => new ConnectorSet(connectors);
+    }
+
+    /// <summary>The MEP side of a family instance: a fitting's connectors.</summary>
+    public class MEPModel
+    {
+        internal MEPModel(ConnectorManager manager) { ConnectorManager = manager; }
+        public ConnectorManager ConnectorManager { get; }
+    }
+}
+
+namespace Autodesk.Revit.DB.Mechanical
+{
+    public static class MechanicalUtils
+    {
+        /// <summary>Connects the air terminal to the duct: its connector to the duct's end nearest it.</summary>
+        public static bool ConnectAirTerminalOnDuct(Document document, ElementId airTerminalId, ElementId ductId)
+        {
+            var terminal = document.GetElement(airTerminalId) as FamilyInstance;
+            var duct = document.GetElement(ductId) as MEPCurve;
+            if (terminal?.Location is LocationPoint lp && duct != null)
+            {
+                var end = duct.ConnectorManager.Connectors.OrderBy(c => c.Origin.DistanceTo(lp.Point)).First();
+                terminal.MEPModel.ConnectorManager.Connectors.First().ConnectTo(end);
+                return true;
+            }
+            return false;
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB.Electrical
+{
+    public class Conduit : MEPCurve
+    {
+        Conduit() { Category = Category.Of(BuiltInCategory.OST_Conduit); }
+    }
 }

@@ -27,6 +27,7 @@ namespace Autodesk.Revit.DB
         }
 
         public ViewType ViewType => viewType;
+        public string ViewName => Name;
         public virtual bool CanBePrinted => !IsTemplate && viewType != ViewType.Internal && viewType != ViewType.ProjectBrowser && viewType != ViewType.SystemBrowser;
         public bool IsTemplate { get; internal set; }
         public Level GenLevel => doc?.GetElement(LevelId) as Level;

@@ -78,6 +78,20 @@ namespace Autodesk.Revit.Creation
 
         public Group NewGroup(ICollection<ElementId> elementIds) => Group.Make(doc, elementIds);
         public Group PlaceGroup(XYZ location, GroupType groupType) => Group.Place(doc, location, groupType);
+        public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal) => Floor.Make(doc, profile, floorType, level, structural);
+
+        /// <summary>An elbow between two runs: a fitting at the middle of the two connectors, connected to both.</summary>
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
+        {
+            var fitting = doc.AddElement(new FamilyInstance());
+            fitting.Category = Category.Of(connector1.Owner.Category.BuiltInCategory == BuiltInCategory.OST_DuctCurves ? BuiltInCategory.OST_DuctFitting
+                : connector1.Owner.Category.BuiltInCategory == BuiltInCategory.OST_PipeCurves ? BuiltInCategory.OST_PipeFitting : BuiltInCategory.OST_CableTrayFitting);
+            fitting.Location = new LocationPoint((connector1.Origin + connector2.Origin) / 2);
+            fitting.connectors = new List<Connector> { new Connector(fitting, () => connector1.Origin), new Connector(fitting, () => connector2.Origin) };
+            fitting.connectors[0].ConnectTo(connector1);
+            fitting.connectors[1].ConnectTo(connector2);
+            return fitting;
+        }
         public IndependentTag NewTag(View view, Element elementToTag, bool addLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ point) => IndependentTag.Make(doc, view, elementToTag, addLeader, point);
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) => ReferencePlane.Make(doc, bubbleEnd, freeEnd, cutVec, pView);
 
