@@ -304,4 +304,16 @@ namespace Autodesk.Revit.DB.Electrical
     {
         Conduit() { Category = Category.Of(BuiltInCategory.OST_Conduit); }
     }
+
+    public class Wire : MEPCurve { Wire() { Category = Category.Of(BuiltInCategory.OST_Wire); } }
+}
+
+namespace Autodesk.Revit.DB.Plumbing
+{
+    public class FlexPipe : MEPCurve { FlexPipe() { Category = Category.Of(BuiltInCategory.OST_FlexPipeCurves); } }
+}
+
+namespace Autodesk.Revit.DB.Mechanical
+{
+    public class FlexDuct : MEPCurve { FlexDuct() { Category = Category.Of(BuiltInCategory.OST_FlexDuctCurves); } }
 }

@@ -34,9 +34,12 @@ namespace Autodesk.Revit.DB
             if (status == TransactionStatus.Started) throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has already been started.");
             if (doc.openScopes.OfType<Transaction>().Any()) throw new Autodesk.Revit.Exceptions.InvalidOperationException("Starting a transaction while another transaction is open is not permitted.");
             mark = doc.undoLog.Count;
+            firstNewId = doc.nextId;
             doc.openScopes.Add(this);
             return status = TransactionStatus.Started;
         }
+
+        long firstNewId;
 
         public TransactionStatus Commit() => Commit(options);
 
@@ -49,7 +52,9 @@ namespace Autodesk.Revit.DB
             if (doc.Application?.RaiseFailuresProcessing(accessor) == FailureProcessingResult.ProceedWithRollBack) return RollBack();
             if (accessor.messages.Any(m => m.GetSeverity() == FailureSeverity.Error)) return RollBack();
             doc.openScopes.Remove(this);
-            return status = TransactionStatus.Committed;
+            status = TransactionStatus.Committed;
+            doc.Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(doc, doc.elements.Keys.Where(id => id >= firstNewId).Select(id => new ElementId(id)).ToList()));
+            return status;
         }
 
         public TransactionStatus RollBack() => RollBack(options);

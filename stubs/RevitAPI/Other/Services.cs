@@ -61,6 +61,7 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         internal void RaiseSaving(DocumentSavingEventArgs e) => Raise(DocumentSaving, e);
+        internal void RaiseDocumentChanged(DocumentChangedEventArgs e) => Raise(DocumentChanged, e);
         internal void RaiseSavingAs(DocumentSavingAsEventArgs e) => Raise(DocumentSavingAs, e);
         internal void RaiseExporting(FileExportingEventArgs e) => Raise(FileExporting, e);
 
@@ -161,10 +162,14 @@ namespace Autodesk.Revit.DB.Events
         public FailureProcessingResult GetProcessingResult() => result;
     }
 
+    /// <summary>Raised when a transaction commits, with the elements it added.</summary>
     public class DocumentChangedEventArgs : RevitAPIEventArgs
     {
-        public Document GetDocument() => null;
-        public ICollection<ElementId> GetAddedElementIds() => new List<ElementId>();
+        readonly Document doc;
+        readonly List<ElementId> added;
+        internal DocumentChangedEventArgs(Document document, List<ElementId> added) { doc = document; this.added = added; }
+        public Document GetDocument() => doc;
+        public ICollection<ElementId> GetAddedElementIds() => added.ToList();
         public ICollection<ElementId> GetModifiedElementIds() => new List<ElementId>();
         public ICollection<ElementId> GetDeletedElementIds() => new List<ElementId>();
     }
