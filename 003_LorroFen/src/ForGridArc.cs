@@ -7,7 +7,7 @@ using System.Windows.Forms;
 /// 弧形轴网：射线的夹角（度，"夹角*个数"）、圆弧的间距（毫米）、内弧半径、起始角、轴号、轴号端、插入点、轴线类型和标注。
 /// "拾取起始角"和"拾取边界轴线"关闭对话框并返回 Retry（interactionMode 说明要拾取什么），命令拾取后再打开。
 /// </summary>
-public class ForGridArc : GridNetDialog
+public class ForGridArc : SettingsDialog
 {
     public enum InteractionMode
     {

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 /// 矩形轴网：四边的跨度（毫米，"跨度*个数"）、轴号、轴号端、插入点、转角、轴线类型和标注。
 /// "拾取角度"关闭对话框并返回 Retry，命令拾取两点后设置 rotateAngle 再打开。
 /// </summary>
-public class ForGridNet : GridNetDialog
+public class ForGridNet : SettingsDialog
 {
     public List<StandardSpan> xSpanUps = StandardSpan.Parse("6000*3");
     public List<StandardSpan> xSpanDowns = new List<StandardSpan>();

@@ -1,3 +1,6 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using Xunit;
 
@@ -26,5 +29,53 @@ public class MepTests
             Assert.Equal(Result.Succeeded, m.Run(new DeleteMepTag.DeleteMepTagCmd()));
         Assert.NotNull(m.Doc.GetElement(before.Id));
         Assert.Null(m.Doc.GetElement(during.Id));
+    }
+    [Fact]
+    public void HoleSettingsComeBackFromTheDialogAndABadSizeKeepsItOpen()
+    {
+        var form = new FormHole();
+        bool stayed = false;
+        using (new Dialogs(f =>
+        {
+            if (!(f is FormHole)) { f.Close(); return; }   // the message about the bad size
+            var combos = TestModel.Controls<ComboBox>(f).ToList();
+            combos[0].SelectedIndex = 1;   // pipes
+            combos.Last().SelectedIndex = 1;   // the sleeve two sizes up
+            var boxes = TestModel.Controls<TextBox>(f).ToList();
+            boxes[6].Text = "x";   // the sleeve diameter
+            TestModel.Press(f, "确定");
+            stayed = f.Visible;
+            boxes[6].Text = "200";
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(DialogResult.OK, form.ShowDialog());
+        Assert.True(stayed);
+        Assert.Equal((TargetMEPCurveType.Pipe, 2, 200.0), (form.pipeOrDuct, form.upperPipeLevel, form.casingDiameter));
+    }
+
+    [Fact]
+    public void PipeDialogReadsTheDiameterTableAndKeepsItsSettings()
+    {
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        var m = new TestModel(TestModel.ExampleModel);
+        var form = new InsertPipeForm(m.Doc);
+        Assert.True(form.bLoadDiameter);   // config\PipeList.xml beside the add-in's folder
+        Assert.Equal(100, form.lastDiameter);   // DN100 at first
+        form.SetLayerName("给水");
+        form.WriteSettings();
+        Assert.Equal("给水", new InsertPipeForm(m.Doc).lastLayerName);
+        Assert.False(form.escapeBySelectMode);
+    }
+
+    [Fact]
+    public void GatedMepCommandsStopAtTheirChecks()
+    {
+        var m = new TestModel(TestModel.ExampleModel);
+        using (new Dialogs())
+        {
+            Assert.Equal(Result.Cancelled, m.Run(new AddHoleCommand()));
+            Assert.Equal(Result.Cancelled, m.Run(new ExportScheduleToCsv()));
+            Assert.Equal(Result.Failed, m.Run(new CreatePipesAlongBaseLines()));   // Revit MEP only
+        }
     }
 }

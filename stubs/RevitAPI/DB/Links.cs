@@ -56,6 +56,8 @@ namespace Autodesk.Revit.DB
         }
 
         public Document GetLinkDocument() => (doc.GetElement(GetTypeId()) as RevitLinkType)?.linked;
+        /// <summary>Links are placed origin to origin in the stand-in.</summary>
+        public Transform GetTransform() => Transform.Identity;
     }
 
     public class Viewport : Element

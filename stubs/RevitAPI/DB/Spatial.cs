@@ -226,6 +226,7 @@ namespace Autodesk.Revit.DB.Plumbing
 namespace Autodesk.Revit.DB.Plumbing
 {
     public class PipeType : MEPCurveType { PipeType() { Category = Category.Of(BuiltInCategory.OST_PipeCurves); } }
+    public class PipingSystemType : ElementType { PipingSystemType() { } }
 }
 
 namespace Autodesk.Revit.DB.Electrical

@@ -35,6 +35,15 @@ namespace Autodesk.Revit.DB
         public double GetWidth() => layers.Sum(l => l.Width);
     }
 
+    public enum ShellLayerType { Exterior, Interior }
+
+    public static class HostObjectUtils
+    {
+        /// <summary>The side face of a straight wall on that side (exterior: the way its orientation points).</summary>
+        public static IList<Reference> GetSideFaces(HostObject hostObject, ShellLayerType shellLayerType) =>
+            hostObject.get_Geometry(new Options()).OfType<Solid>().Select(s => s.Faces.get_Item(shellLayerType == ShellLayerType.Exterior ? 0 : 1).Reference).ToList();
+    }
+
     /// <summary>Whether a wall may join others at each end (the stand-in keeps the setting; it joins nothing).</summary>
     public static class WallUtils
     {

@@ -80,16 +80,19 @@ namespace Autodesk.Revit.Creation
         public Group PlaceGroup(XYZ location, GroupType groupType) => Group.Place(doc, location, groupType);
         public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal) => Floor.Make(doc, profile, floorType, level, structural);
 
-        /// <summary>An elbow between two runs: a fitting at the middle of the two connectors, connected to both.</summary>
-        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => Fitting(connector1, connector2);
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => Fitting(connector1, connector2, connector3);
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) => Fitting(connector1, connector2, connector3, connector4);
+
+        /// <summary>A fitting joining the runs: at the middle of the connectors (a tee or cross at the first two's), one connector of its own connected to each.</summary>
+        FamilyInstance Fitting(params Connector[] runs)
         {
             var fitting = doc.AddElement(new FamilyInstance());
-            fitting.Category = Category.Of(connector1.Owner.Category.BuiltInCategory == BuiltInCategory.OST_DuctCurves ? BuiltInCategory.OST_DuctFitting
-                : connector1.Owner.Category.BuiltInCategory == BuiltInCategory.OST_PipeCurves ? BuiltInCategory.OST_PipeFitting : BuiltInCategory.OST_CableTrayFitting);
-            fitting.Location = new LocationPoint((connector1.Origin + connector2.Origin) / 2);
-            fitting.connectors = new List<Connector> { new Connector(fitting, () => connector1.Origin), new Connector(fitting, () => connector2.Origin) };
-            fitting.connectors[0].ConnectTo(connector1);
-            fitting.connectors[1].ConnectTo(connector2);
+            var kind = runs[0].Owner.Category.BuiltInCategory;
+            fitting.Category = Category.Of(kind == BuiltInCategory.OST_DuctCurves ? BuiltInCategory.OST_DuctFitting : kind == BuiltInCategory.OST_PipeCurves ? BuiltInCategory.OST_PipeFitting : BuiltInCategory.OST_CableTrayFitting);
+            fitting.Location = new LocationPoint((runs[0].Origin + runs[1].Origin) / 2);
+            fitting.connectors = runs.Select(run => new Connector(fitting, () => run.Origin)).ToList();
+            for (int i = 0; i < runs.Length; i++) fitting.connectors[i].ConnectTo(runs[i]);
             return fitting;
         }
         public IndependentTag NewTag(View view, Element elementToTag, bool addLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ point) => IndependentTag.Make(doc, view, elementToTag, addLeader, point);

@@ -9,7 +9,7 @@ using Autodesk.Revit.DB.Events;
 namespace Autodesk.Revit.ApplicationServices
 {
     public enum LanguageType { Unknown = -1, English_USA = 0, Chinese_Simplified = 9 }
-    public enum ProductType { Unknown, Revit, MEP, Architecture, Structure, LT }
+    public enum ProductType { Unknown, Revit, MEP, Architecture, Structure, LT, MEPSystemBrowser }
 
     public class ControlledApplication
     {

@@ -2,14 +2,14 @@ using System;
 using System.Windows.Forms;
 
 /// <summary>
-/// 矩形、弧形轴网对话框共用：两列排布的输入项，拾取按钮和确定、取消；每次显示时填入字段，确定或拾取时读回
+/// 设置对话框（矩形、弧形轴网，开洞）共用：两列排布的输入项，拾取按钮和确定、取消；每次显示时填入字段，确定或拾取时读回
 /// </summary>
-public abstract class GridNetDialog : Form
+public abstract class SettingsDialog : Form
 {
     readonly int rowsPerColumn;
     int row;
 
-    protected GridNetDialog(int rowsPerColumn)
+    protected SettingsDialog(int rowsPerColumn)
     {
         this.rowsPerColumn = rowsPerColumn;
         this.VisibleChanged += delegate { if (Visible) ShowFields(); };
