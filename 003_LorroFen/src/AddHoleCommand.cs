@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
+using HoleUtilities = HoleTools.HoleUtilities;
 
 [Transaction(TransactionMode.Manual)]
 public class AddHoleCommand : IExternalCommand
@@ -32,7 +33,7 @@ public class AddHoleCommand : IExternalCommand
             Transaction trans = new Transaction(doc);
             trans.Start("AddHole");
             // Static setting read by the cut routines, so it must be set before any cut runs.
-            HoleUtilities.HoleUtilities.heightRelative0 = form.heightRelative0;
+            HoleUtilities.heightRelative0 = form.heightRelative0;
             //如果用户选择的是管道所在的链接模型中的管道
             if (form.mepCurveLocation == MEPCurveModel.Linked)
             {
@@ -89,7 +90,7 @@ public class AddHoleCommand : IExternalCommand
                             // Form sizes are in millimetres and Revit works in feet, so each value
                             // is divided by 304.8; for example a 400 mm height becomes about 1.312
                             // ft.
-                            HoleUtilities.HoleUtilities.CutWallByDuctLinkedModel(doc, linkDoc, linkInstance, d, product, form.ductHeight / 304.8, form.ductWidth / 304.8, form.ductHeight / 304.8, (form.ductOffset) / 304.8);
+                            HoleUtilities.CutWallByDuctLinkedModel(doc, linkDoc, linkInstance, d, product, form.ductHeight / 304.8, form.ductWidth / 304.8, form.ductHeight / 304.8, (form.ductOffset) / 304.8);
                         }
                     }
                     else if (targetLinkElement is Pipe)
@@ -109,10 +110,10 @@ public class AddHoleCommand : IExternalCommand
                             }
                             // hasCasing is static state read by the pipe cut, so it is set before
                             // each call.
-                            HoleUtilities.HoleUtilities.hasCasing = form.hasCasing;
+                            HoleUtilities.hasCasing = form.hasCasing;
                             // casingDiameter and pipeOffset are converted from millimetres to
                             // feet; upperPipeLevel is passed unchanged.
-                            HoleUtilities.HoleUtilities.CutWallByPipeLinkedModel(doc, linkDoc, linkInstance, p, product, form.casingDiameter / 304.8, form.pipeOffset / 304.8, form.upperPipeLevel);
+                            HoleUtilities.CutWallByPipeLinkedModel(doc, linkDoc, linkInstance, p, product, form.casingDiameter / 304.8, form.pipeOffset / 304.8, form.upperPipeLevel);
                         }
                     }
                     else if (targetLinkElement is Autodesk.Revit.DB.Electrical.CableTray)
@@ -130,7 +131,7 @@ public class AddHoleCommand : IExternalCommand
                             {
                                 product = true;
                             }
-                            HoleUtilities.HoleUtilities.CutWallByTrayLinkedModel(doc, linkDoc, linkInstance, tray, product, form.trayHeight / 304.8, form.trayWidth / 304.8, (form.trayHeight ) / 304.8, (form.trayOffset ) / 304.8);
+                            HoleUtilities.CutWallByTrayLinkedModel(doc, linkDoc, linkInstance, tray, product, form.trayHeight / 304.8, form.trayWidth / 304.8, (form.trayHeight ) / 304.8, (form.trayOffset ) / 304.8);
                         }
                     }
                 }
@@ -170,7 +171,7 @@ public class AddHoleCommand : IExternalCommand
                         {
                             product = true;
                         }
-                        HoleUtilities.HoleUtilities.CutWallByDuct(doc, d, product, form.ductHeight / 304.8, form.ductWidth  / 304.8, (form.ductHeight) / 304.8, (form.ductOffset) / 304.8);
+                        HoleUtilities.CutWallByDuct(doc, d, product, form.ductHeight / 304.8, form.ductWidth  / 304.8, (form.ductHeight) / 304.8, (form.ductOffset) / 304.8);
                     }
                     else if (ele is Pipe)
                     {
@@ -184,8 +185,8 @@ public class AddHoleCommand : IExternalCommand
                         {
                             product = true;
                         }
-                        HoleUtilities.HoleUtilities.hasCasing = form.hasCasing;
-                        HoleUtilities.HoleUtilities.CutWallByPipe(doc, p, product, form.casingDiameter / 304.8, form.pipeOffset / 304.8, form.upperPipeLevel);
+                        HoleUtilities.hasCasing = form.hasCasing;
+                        HoleUtilities.CutWallByPipe(doc, p, product, form.casingDiameter / 304.8, form.pipeOffset / 304.8, form.upperPipeLevel);
                     }
                     else if (ele is Autodesk.Revit.DB.Electrical.CableTray)
                     {
@@ -199,7 +200,7 @@ public class AddHoleCommand : IExternalCommand
                         {
                             product = true;
                         }
-                        HoleUtilities.HoleUtilities.CutWallByTray(doc, tray, product, form.trayHeight / 304.8, form.trayWidth / 304.8, (form.trayHeight) / 304.8, (form.trayOffset) / 304.8);
+                        HoleUtilities.CutWallByTray(doc, tray, product, form.trayHeight / 304.8, form.trayWidth / 304.8, (form.trayHeight) / 304.8, (form.trayOffset) / 304.8);
                     }
                 }
             }

@@ -115,7 +115,8 @@ public class InsertPipeForm : Form
     public void WriteSettings()
     {
         OTSetting.Write(Section, "diameter", comboDiameter.SelectedItem as string ?? "");
-        OTSetting.Write(Section, "mode", comboMode.SelectedIndex.ToString());
+        if (mAxisOrSegment != CurveDriveInsertMode.ByNone)   // "结束" ends this run only
+            OTSetting.Write(Section, "mode", comboMode.SelectedIndex.ToString());
         OTSetting.Write(Section, "offset", textOffset.Text);
         OTSetting.Write(Section, "layerName", textLayer.Text);
     }

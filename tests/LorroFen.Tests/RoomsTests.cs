@@ -90,13 +90,20 @@ public class RoomsTests
         var m = Model();
         var form = new AutoDecorateRooms.FormProperty(new[] { "常规 - 200mm" }.ToList(), new[] { "楼板" }.ToList(), new[] { "楼板" }.ToList(), new[] { "吊顶" }.ToList(), new[] { "吊顶" }.ToList(),
             new[] { "标高 1", "标高 2" }.ToList(), new[] { "0", "3.6" }.ToList(), 0, 0, "/tmp/rooms.rvt", m.Doc);
-        using (new Dialogs(f => TestModel.Press(f, "确定")))
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<ComboBox>(f).Single(c => c.Items.Contains("墙中心")).SelectedIndex = 1;
+            var boxes = TestModel.Controls<TextBox>(f).ToList();   // wall base, floor offset, ceiling, skirting from wall and floor
+            for (int i = 0; i < boxes.Count; i++) boxes[i].Text = (100 * (i + 1)).ToString();
+            TestModel.Press(f, "确定");
+        }))
             form.ShowDialog();
         Assert.True(form.isPressOK);
         Assert.Equal(3600 / 304.8, form.outDecoWallElevation, 6);   // finish walls up to the next level
-        Assert.Equal(2800 / 304.8, form.outCeilingElevation, 6);
-        Assert.Equal(3, form.outFloorBoundaryLocation);
-        Assert.True(form.outIsDefaultSweep);   // the model has no profile family
+        Assert.Equal((100.0, 200.0), (form.outDecoWallBottomOffset, form.outOffset_Floor));   // these stay millimetres
+        Assert.Equal(300 / 304.8, form.outCeilingElevation, 6);
+        Assert.Equal((400 / 304.8, 500 / 304.8), (form.outDis_Wallsweep_and_Wall, form.outDis_Wallsweep_and_Floor));
+        Assert.Equal(2, form.outFloorBoundaryLocation);   // core boundary
 
         var jump = new AutoDecorateRooms.FormJumpView(new[] { "标高 1" }.ToList());
         using (new Dialogs(f => TestModel.Press(f, "取消")))

@@ -10,7 +10,7 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 
-namespace HoleUtilities
+namespace HoleTools
 {
     public class HoleUtilities
     {

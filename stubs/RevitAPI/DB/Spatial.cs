@@ -257,8 +257,6 @@ namespace Autodesk.Revit.DB
         internal Connector(Element owner, Func<XYZ> origin) { Owner = owner; this.origin = origin; }
         public Element Owner { get; }
         public XYZ Origin => origin();
-        public bool IsConnected => refs.Count > 0;
-        public ConnectorSet AllRefs => new ConnectorSet(refs);
         public void ConnectTo(Connector other) { if (!refs.Contains(other)) { refs.Add(other); other.refs.Add(this); } }
     }
 

@@ -89,7 +89,8 @@ namespace Autodesk.Revit.Creation
         {
             var fitting = doc.AddElement(new FamilyInstance());
             var kind = runs[0].Owner.Category.BuiltInCategory;
-            fitting.Category = Category.Of(kind == BuiltInCategory.OST_DuctCurves ? BuiltInCategory.OST_DuctFitting : kind == BuiltInCategory.OST_PipeCurves ? BuiltInCategory.OST_PipeFitting : BuiltInCategory.OST_CableTrayFitting);
+            fitting.Category = Category.Of(kind == BuiltInCategory.OST_DuctCurves ? BuiltInCategory.OST_DuctFitting : kind == BuiltInCategory.OST_PipeCurves ? BuiltInCategory.OST_PipeFitting
+                : kind == BuiltInCategory.OST_Conduit ? BuiltInCategory.OST_ConduitFitting : BuiltInCategory.OST_CableTrayFitting);
             fitting.Location = new LocationPoint((runs[0].Origin + runs[1].Origin) / 2);
             fitting.connectors = runs.Select(run => new Connector(fitting, () => run.Origin)).ToList();
             for (int i = 0; i < runs.Length; i++) fitting.connectors[i].ConnectTo(runs[i]);

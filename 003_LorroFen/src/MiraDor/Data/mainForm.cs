@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Form = System.Windows.Forms.Form;
