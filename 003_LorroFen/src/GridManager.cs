@@ -1,4 +1,3 @@
-using System.Linq;
 using Autodesk.Revit.DB;
 
 /// <summary>
@@ -30,7 +29,7 @@ public class GridUtils
     /// </summary>
     public static bool ValidateRename(Grid grid, string newName)
     {
-        return !string.IsNullOrWhiteSpace(newName) && !new FilteredElementCollector(grid.Document).OfClass(typeof(Grid))
-            .Any(e => e.Id != grid.Id && e.Name == newName);
+        Grid holder = Utils.GridTools.GetGridByName(grid.Document, newName);
+        return !string.IsNullOrWhiteSpace(newName) && (holder == null || holder.Id == grid.Id);
     }
 }

@@ -53,7 +53,7 @@ namespace Autodesk.Revit.DB
             if (accessor.messages.Any(m => m.GetSeverity() == FailureSeverity.Error)) return RollBack();
             doc.openScopes.Remove(this);
             status = TransactionStatus.Committed;
-            doc.Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(doc, doc.elements.Keys.Where(id => id >= firstNewId).Select(id => new ElementId(id)).ToList()));
+            doc.Application?.RaiseDocumentChanged(() => new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(doc, doc.elements.Keys.Where(id => id >= firstNewId).Select(id => new ElementId(id)).ToList()));
             return status;
         }
 

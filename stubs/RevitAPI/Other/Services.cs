@@ -61,7 +61,8 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         internal void RaiseSaving(DocumentSavingEventArgs e) => Raise(DocumentSaving, e);
-        internal void RaiseDocumentChanged(DocumentChangedEventArgs e) => Raise(DocumentChanged, e);
+        /// <summary>The added elements are gathered only when someone listens.</summary>
+        internal void RaiseDocumentChanged(Func<DocumentChangedEventArgs> args) { if (DocumentChanged != null) Raise(DocumentChanged, args()); }
         internal void RaiseSavingAs(DocumentSavingAsEventArgs e) => Raise(DocumentSavingAs, e);
         internal void RaiseExporting(FileExportingEventArgs e) => Raise(FileExporting, e);
 
