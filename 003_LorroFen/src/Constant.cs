@@ -9,4 +9,12 @@ public class Constant
     {
         return Math.PI;
     }
+
+    /// <summary>
+    /// 米换算为英尺
+    /// </summary>
+    public static double MToFeet(double m)
+    {
+        return m * 1000 / 304.8;
+    }
 }

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System.Windows.Forms;
 using Autodesk.Revit.DB.Architecture;
+using NorviRen;
 
 /// <summary>
 /// 按照轴线和层插入墙

@@ -13,6 +13,14 @@ public static class LevelTools
     }
 
     /// <summary>
+    /// 底、顶两个标高及其间的标高，从低到高
+    /// </summary>
+    public static List<Level> GetLevelsBetweenTopAndBottom(Document doc, Level bottom, Level top)
+    {
+        return getLevelsInOrder(doc).Where(l => l.Elevation >= bottom.Elevation && l.Elevation <= top.Elevation).ToList();
+    }
+
+    /// <summary>
     /// 按名称找标高，没有则返回 null
     /// </summary>
     public static Level getLevelByName(string name, Document doc)

@@ -40,6 +40,20 @@ namespace CropByLine
         /// Straight distance from wallPt0, e.g. 5 for (3,4,0) when wallPt0 is (0,0,0).
         /// </summary>
         private double afq(XYZ ao) => ao.DistanceTo(wallPt0);
+
+        /// <summary>
+        /// 把所选线移到墙线高度，以求平面交点
+        /// </summary>
+        private void modifyLineZ()
+        {
+            modifyLines = new List<Line>();
+            foreach (Line selectline in selectLines)
+            {
+                XYZ selectPt0 = selectline.GetEndPoint(0);
+                XYZ selectPt1 = selectline.GetEndPoint(1);
+                modifyLines.Add(Line.CreateBound(new XYZ(selectPt0.X, selectPt0.Y, wallPt0.Z), new XYZ(selectPt1.X, selectPt1.Y, wallPt0.Z)));
+            }
+        }
     }
 }
 

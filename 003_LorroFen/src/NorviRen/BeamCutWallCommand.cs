@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using ColumnGrid;
 
 
 namespace NorviRen
@@ -253,7 +254,7 @@ namespace NorviRen
             // The extra height comes from the stored setting EmptyDistance, default 4 ft. The
             // prism then reaches 4 ft above the current wall top, so beams just above the wall are
             // found. A setting that is not a number makes double.Parse throw.
-            double emptyDis =double.Parse( OTSetting.Read("WallAlignBeamFloor", "EmptyDistance", "4"));
+            double emptyDis =double.Parse( OTSetting.Read("WallAlignBeamFloor", "EmptyDistance", "4", 500));
             // Extrudes upward from the base square. The solid spans from the wall base to its top
             // plus emptyDis.
             Solid profileSolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, new XYZ(0, 0, 1), height + emptyDis);//拉伸之前的矩形。添加循环的目标是将最下面的矩形向上拉伸
@@ -486,7 +487,7 @@ namespace NorviRen
 
             IList<CurveLoop> curveLoopList = new List<CurveLoop>();
             curveLoopList.Add(baseLoop);
-            double emptyDis = double.Parse(OTSetting.Read("WallAlignBeamFloor", "EmptyDistance", "4"));
+            double emptyDis = double.Parse(OTSetting.Read("WallAlignBeamFloor", "EmptyDistance", "4", 500));
 
             Solid profileSolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, new XYZ(0, 0, 1), height + emptyDis);//拉伸矩形
 

@@ -289,6 +289,7 @@ namespace Autodesk.Revit.DB
         public void Insert(Curve c, int index) { items.Insert(index, c); }
         public void Clear() { items.Clear(); }
         public Curve get_Item(int index) => items[index];
+        [System.Runtime.CompilerServices.IndexerName("At")] public Curve this[int index] => items[index];
     }
 
     public class CurveArrArray : StandInCollection<CurveArray>

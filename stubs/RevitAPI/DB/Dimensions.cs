@@ -37,6 +37,9 @@ namespace Autodesk.Revit.DB
         public XYZ BubbleEnd { get; internal set; }
         public XYZ FreeEnd { get; internal set; }
         public Reference GetReference() => new Reference(this);
+        public XYZ Direction => (FreeEnd - BubbleEnd).Normalize();
+        /// <summary>The plane's normal: its line turned about Z (the stand-in keeps vertical planes).</summary>
+        public XYZ Normal => XYZ.BasisZ.CrossProduct(Direction);
 
         internal static ReferencePlane Make(Document document, XYZ bubbleEnd, XYZ freeEnd, XYZ cutVector, View view)
         {

@@ -51,6 +51,14 @@ namespace Autodesk.Revit.DB
             copy.Category = Category;
             foreach (var p in parameters)
             {
+                // A built-in parameter the copy already has takes the value; one worked out from the element's state stays as it is.
+                var bip = (p.Definition as InternalDefinition)?.BuiltInParameter ?? BuiltInParameter.INVALID;
+                var own = bip == BuiltInParameter.INVALID ? null : copy.parameters.FirstOrDefault(x => (x.Definition as InternalDefinition)?.BuiltInParameter == bip);
+                if (own != null)
+                {
+                    if (own.getter == null) own.value = p.Raw;
+                    continue;
+                }
                 var q = copy.AddParameter(p.Definition, p.StorageType, p.getter == null ? p.Raw : null);
                 q.IsReadOnly = p.IsReadOnly;
             }

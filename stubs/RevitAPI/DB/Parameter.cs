@@ -50,7 +50,7 @@ namespace Autodesk.Revit.DB
 
     public class Parameter
     {
-        object value;
+        internal object value;
         internal Func<object> getter;
         internal Action<object> setter;
 

@@ -137,7 +137,7 @@ namespace Autodesk.Revit.DB
             var face = new PlanarFace { Origin = o, XVector = u.Normalize(), YVector = v.Normalize(), FaceNormal = normal, Area = u.GetLength() * v.GetLength(), owner = owner };
             var loop = new EdgeArray();
             var corners = new[] { o, o + u, o + u + v, o + v, o };
-            for (int i = 0; i < 4; i++) { var edge = new Edge(Line.CreateBound(corners[i], corners[i + 1])); loop.items.Add(edge); solid.Edges.items.Add(edge); }
+            for (int i = 0; i < 4; i++) { var edge = new Edge(Line.CreateBound(corners[i], corners[i + 1])) { owner = owner }; loop.items.Add(edge); solid.Edges.items.Add(edge); }
             face.EdgeLoops.items.Add(loop);
             solid.Faces.items.Add(face);
         }
@@ -176,13 +176,16 @@ namespace Autodesk.Revit.DB
     public class Edge : GeometryObject
     {
         readonly Curve curve;
+        internal Element owner;
         internal Edge(Curve curve) { this.curve = curve; }
         public Curve AsCurve() => curve;
         public Curve AsCurveFollowingFace(Face face) => curve;
         public IList<XYZ> Tessellate() => curve.Tessellate();
-        public Reference Reference => null;
+        /// <summary>A reference to this edge of its element, at its middle.</summary>
+        public Reference Reference => owner == null ? null : new Reference(owner.Id, curve.Evaluate(0.5, true)) { geometry = this };
         public Reference GetEndPointReference(int index) => null;
         public double ApproximateLength => curve.Length;
+        public XYZ Evaluate(double param) => curve.Evaluate(param, true);
     }
 
     public class FaceArray : StandInCollection<Face> { internal FaceArray() { } public Face get_Item(int index) => items[index]; }

@@ -92,7 +92,22 @@ namespace Autodesk.Revit.DB
         internal override bool Test(Element e) => e is Area;
     }
 
-    public class Opening : Element { internal Opening() { Category = Category.Of(BuiltInCategory.OST_SWallRectOpening); } }
+    public class Opening : Element
+    {
+        internal ElementId hostId = ElementId.InvalidElementId;
+        internal Opening() { Category = Category.Of(BuiltInCategory.OST_SWallRectOpening); }
+        public Element Host => doc?.GetElement(hostId);
+        /// <summary>The two corners of a rectangular opening.</summary>
+        public IList<XYZ> BoundaryRect { get; internal set; } = new List<XYZ>();
+        internal override bool DependsOn(ElementId id) => hostId == id || base.DependsOn(id);
+
+        internal static Opening Make(Document document, Wall wall, XYZ start, XYZ end)
+        {
+            var opening = document.AddElement(new Opening { hostId = wall.Id, BoundaryRect = new List<XYZ> { start, end } });
+            opening.LevelId = wall.LevelId;
+            return opening;
+        }
+    }
 
     public class SpatialElementBoundaryOptions
     {

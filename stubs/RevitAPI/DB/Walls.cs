@@ -11,7 +11,9 @@ namespace Autodesk.Revit.DB
 
     public class HostObject : Element
     {
-        public IList<Reference> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts) => new List<Reference>();
+        /// <summary>The family instances the host holds, and its openings when asked.</summary>
+        public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts) =>
+            doc.All.Where(e => (e as FamilyInstance)?.hostId == Id || addRectOpenings && (e as Opening)?.hostId == Id).Select(e => e.Id).ToList();
     }
 
     public class HostObjAttributes : ElementType { }
@@ -42,6 +44,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The side face of a straight wall on that side (exterior: the way its orientation points).</summary>
         public static IList<Reference> GetSideFaces(HostObject hostObject, ShellLayerType shellLayerType) =>
             hostObject.get_Geometry(new Options()).OfType<Solid>().Select(s => s.Faces.get_Item(shellLayerType == ShellLayerType.Exterior ? 0 : 1).Reference).ToList();
+        /// <summary>The bottom face of a box host.</summary>
+        public static IList<Reference> GetBottomFaces(HostObject hostObject) =>
+            hostObject.get_Geometry(new Options()).OfType<Solid>().SelectMany(s => s.Faces.OfType<PlanarFace>()).Where(f => f.FaceNormal.IsAlmostEqualTo(-XYZ.BasisZ)).Select(f => f.Reference).ToList();
     }
 
     /// <summary>Whether a wall may join others at each end (the stand-in keeps the setting; it joins nothing).</summary>

@@ -79,6 +79,9 @@ namespace Autodesk.Revit.Creation
         public Group NewGroup(ICollection<ElementId> elementIds) => Group.Make(doc, elementIds);
         public Group PlaceGroup(XYZ location, GroupType groupType) => Group.Place(doc, location, groupType);
         public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal) => Floor.Make(doc, profile, floorType, level, structural);
+        public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural) => Floor.Make(doc, profile, floorType, level, structural);
+        /// <summary>A rectangular opening in a wall between two corners.</summary>
+        public Opening NewOpening(Wall wall, XYZ pntStart, XYZ pntEnd) => Opening.Make(doc, wall, pntStart, pntEnd);
 
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => Fitting(connector1, connector2);
         public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => Fitting(connector1, connector2, connector3);
@@ -186,6 +189,7 @@ namespace Autodesk.Revit.Creation
         public CurveArray NewCurveArray() => new CurveArray();
         public CurveArrArray NewCurveArrArray() => new CurveArrArray();
         public ReferenceArray NewReferenceArray() => new ReferenceArray();
+        public Options NewGeometryOptions() => new Options();
         
         public Plane NewPlane(XYZ normal, XYZ origin) => new Plane(normal, origin);
         public ExternalDefinitionCreationOptions NewExternalDefinitionCreationOptions(string name, ParameterType type) => new ExternalDefinitionCreationOptions(name, type);

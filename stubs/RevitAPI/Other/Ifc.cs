@@ -14,5 +14,6 @@ namespace Autodesk.Revit.DB.IFC
     public static class ExporterIFCUtils
     {
         public static IList<IFCConnectedWallData> GetConnectedWalls(Wall wall, IFCConnectedWallDataLocation location) => new List<IFCConnectedWallData>();
+        public static bool IsWallJoinedToTop(Wall wall) => false;
     }
 }

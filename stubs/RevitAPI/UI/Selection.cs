@@ -40,7 +40,7 @@ namespace Autodesk.Revit.UI.Selection
         static Exception Cancel() => new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
 
         /// <summary>The next group of picks that the filter lets through; references are asked about only when the pick is not of whole elements.
-        /// A face pick takes the first face of the element's solid that the filter lets through (an element without faces stands for itself).</summary>
+        /// A face or edge pick takes the first face or edge of the element's solid that the filter lets through (an element without faces stands for itself).</summary>
         List<Reference> NextGroup(ISelectionFilter filter, ObjectType objectType = ObjectType.Element)
         {
             if (HostPicks.Elements.Count == 0) throw Cancel();
@@ -51,11 +51,14 @@ namespace Autodesk.Revit.UI.Selection
                 if (e == null) continue;
                 if (filter != null && !filter.AllowElement(e)) continue;
                 var candidates = new List<Reference> { new Reference(e.Id, PointOf(e)) };
-                if (objectType == ObjectType.Face)
+                if (objectType == ObjectType.Face || objectType == ObjectType.Edge)
                 {
-                    var faces = e.get_Geometry(new Options()).OfType<Solid>().SelectMany(s => s.Faces).Select(f => f.Reference).ToList();
+                    var solids = e.get_Geometry(new Options()).OfType<Solid>();
+                    var faces = objectType == ObjectType.Face ? solids.SelectMany(s => s.Faces).Select(f => f.Reference).ToList() : solids.SelectMany(s => s.Edges).Select(f => f.Reference).ToList();
                     if (faces.Count > 0) candidates = faces;
                 }
+                // A point on the element is the next point the host was given, where one is left.
+                if (objectType == ObjectType.PointOnElement && HostPicks.Points.Count > 0) candidates[0].GlobalPoint = HostPicks.Points.Dequeue();
                 var pick = objectType == ObjectType.Element || filter == null ? candidates[0] : candidates.FirstOrDefault(r => filter.AllowReference(r, r.GlobalPoint));
                 if (pick != null) found.Add(pick);
             }

@@ -33,11 +33,11 @@ namespace LorroFen.ClipWall
         }
         private void Read_Ini(string mypath)
         {
-            string smallHeight = DbHelper.ReadIni("门窗设置", "小于高度参数", "2000.0", mypath);
+            string smallHeight = OTSetting.Read("门窗设置", "小于高度参数", "2000.0", 500, mypath);
             // The stored value is scaled by 0.05. The default 2000.0 shows as 100.
             double sH = double.Parse(smallHeight) * 0.05;
             this.tbInpute1.Text = sH.ToString();
-            string clipNum = DbHelper.ReadIni("剪切设置", "剪切数量", "2", mypath);
+            string clipNum = OTSetting.Read("剪切设置", "剪切数量", "2", 500, mypath);
 
             this.tbInpute2.Text = clipNum;
         }
@@ -45,7 +45,7 @@ namespace LorroFen.ClipWall
         public void saveSetting(string mypath)
         {
 
-            DbHelper.WriteIni("剪切设置", "剪切数量", this.tbInpute2.Text, mypath);
+            OTSetting.Write("剪切设置", "剪切数量", this.tbInpute2.Text, mypath);
 
         }
         #endregion
@@ -107,7 +107,6 @@ namespace LorroFen.ClipWall
         }
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DisAndNumInputeFrm));
             this.tbInpute1 = new System.Windows.Forms.TextBox();
             this.lbIntro1 = new System.Windows.Forms.Label();
             this.lbUnit = new System.Windows.Forms.Label();
@@ -199,7 +198,6 @@ namespace LorroFen.ClipWall
             this.Controls.Add(this.tbInpute2);
             this.Controls.Add(this.tbInpute1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "UiInputeFrm";
             this.Load += new System.EventHandler(this.UiInputeFrm_Load);
             this.ResumeLayout(false);

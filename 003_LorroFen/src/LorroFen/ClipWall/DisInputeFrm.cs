@@ -32,7 +32,7 @@ namespace LorroFen.ClipWall
         }
         private void Read_Ini(string mypath)
         {
-            string smallHeight = DbHelper.ReadIni("门窗设置", "小于高度参数", "2000.0", mypath);
+            string smallHeight = OTSetting.Read("门窗设置", "小于高度参数", "2000.0", 500, mypath);
             // The value is scaled by 0.05, so a stored 2000.0 shows as 100.
             double sH = double.Parse(smallHeight) * 0.05;
             this.tbInpute.Text = sH.ToString();
@@ -79,7 +79,6 @@ namespace LorroFen.ClipWall
         }
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DisInputeFrm));
             this.tbInpute = new System.Windows.Forms.TextBox();
             this.lbIntro = new System.Windows.Forms.Label();
             this.lbUnit = new System.Windows.Forms.Label();
@@ -148,7 +147,6 @@ namespace LorroFen.ClipWall
             this.Controls.Add(this.lbIntro);
             this.Controls.Add(this.tbInpute);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "UiInputeFrm";
             this.Load += new System.EventHandler(this.UiInputeFrm_Load);
             this.ResumeLayout(false);

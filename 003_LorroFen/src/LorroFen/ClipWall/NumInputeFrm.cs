@@ -35,7 +35,7 @@ namespace LorroFen.ClipWall
         private void Read_Ini(string mypath)
         {
             // "2" is used when the file exists but has no entry for this key.
-            string clipNum = DbHelper.ReadIni("剪切设置", "剪切数量", "2", mypath);
+            string clipNum = OTSetting.Read("剪切设置", "剪切数量", "2", 500, mypath);
 
             this.tbInpute.Text = clipNum;
         }
@@ -47,7 +47,7 @@ namespace LorroFen.ClipWall
         /// </summary>
         public void saveSetting(string mypath)
         {
-            DbHelper.WriteIni("剪切设置", "剪切数量", this.tbInpute.Text, mypath);
+            OTSetting.Write("剪切设置", "剪切数量", this.tbInpute.Text, mypath);
         }
         #region 界面交互
         /// <summary>
@@ -84,7 +84,6 @@ namespace LorroFen.ClipWall
         }
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NumInputeFrm));
             this.tbInpute = new System.Windows.Forms.TextBox();
             this.lbIntro = new System.Windows.Forms.Label();
             this.btnOk = new System.Windows.Forms.Button();
@@ -142,7 +141,6 @@ namespace LorroFen.ClipWall
             this.Controls.Add(this.lbIntro);
             this.Controls.Add(this.tbInpute);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "UiInputeFrm";
             this.Load += new System.EventHandler(this.NumInputeFrm_Load);
             this.ResumeLayout(false);

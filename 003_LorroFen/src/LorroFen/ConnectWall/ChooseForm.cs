@@ -56,7 +56,6 @@ namespace LorroFen.ConnectWall
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void InitializeComponent()
 		{
-			ComponentResourceManager componentResourceManager = new ComponentResourceManager(typeof(ChooseForm));
 			this.btnYes = new Button();
 			this.btnNo = new Button();
 			this.lbIntro = new Label();
@@ -131,7 +130,6 @@ namespace LorroFen.ConnectWall
 			this.Controls.Add(this.lbIntro);
 			this.Controls.Add(this.btnNo);
 			this.Controls.Add(this.btnYes);
-			this.Icon = (Icon)componentResourceManager.GetObject("$this.Icon");
 			this.Margin = new Padding(4);
 			this.MaximizeBox = false;
 			this.Name = "ChooseForm";

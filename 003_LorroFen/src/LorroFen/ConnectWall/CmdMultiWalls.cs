@@ -75,7 +75,7 @@ namespace LorroFen.ConnectWall
 								List<Wall> current = enumerator.Current;
 								// All groups share this transaction, so a single commit applies
 								// every connection together.
-								new ConnectMultiWalls(this.doc, current).Setusy();
+								new ConnectMultiWalls(current).ExecuteConnect();
 							}
 						}
 						transaction.Commit();

@@ -44,7 +44,7 @@ namespace LorroVel.ClipFloor
         private void Read_Ini(string mypath)
         {
             // "20" is passed as the default, which matches the designer's initial text.
-            tbInpute.Text = Win32Api.ReadIniData("Set", "Num", "20", mypath);
+            tbInpute.Text = OTSetting.Read("Set", "Num", "20", 500, mypath);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace LorroVel.ClipFloor
         /// <param name="mypath">保存位置</param>
         public void saveSetting(string mypath)
         {
-            Win32Api.WriteIniData("Set", "Num", tbInpute.Text.Trim(), mypath);
+            OTSetting.Write("Set", "Num", tbInpute.Text.Trim(), mypath);
         }
 
         /// <summary>

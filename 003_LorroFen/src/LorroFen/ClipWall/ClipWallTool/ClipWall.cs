@@ -33,6 +33,14 @@ namespace LorroFen.ClipWall.ClipWallTool
             WallLinkService.SaveLinkWall(newWalls, LinkState.SaveClippedLinkInfo);
         }
         /// <summary>
+        /// 按子类参数重新构建位置线后执行剪断
+        /// </summary>
+        public void ExecuteCmd()
+        {
+            this.newLCList = CreateNewLocationCurves();
+            Execute();
+        }
+        /// <summary>
         /// 基类构造函数
         /// </summary>
         /// <param name="wall"></param>

@@ -16,6 +16,13 @@ namespace LorroFen.ClipWall.ClipWallTool
         //段数  
         int clipNumber;
 
+        public ClipWallByDisAndNum(Wall wall, Line baseLine, Line startEdge, double clipLength, int clipNumber) : base(wall)
+        {
+            this.startEdge = startEdge;
+            this.clipLength = clipLength;
+            this.clipNumber = clipNumber;
+        }
+
         #region  方法
         /// <summary>
         /// 构建新位置线方法

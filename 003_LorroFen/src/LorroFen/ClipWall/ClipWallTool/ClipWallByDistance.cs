@@ -13,6 +13,12 @@ namespace LorroFen.ClipWall.ClipWallTool
         Line startEdge;
         //划分间距  
         double clipLength;
+
+        public ClipWallByDistance(Wall wall, Line baseLine, Line startEdge, double clipLength) : base(wall)
+        {
+            this.startEdge = startEdge;
+            this.clipLength = clipLength;
+        }
         /// <summary>
         /// 构建新位置线方法
         /// </summary>

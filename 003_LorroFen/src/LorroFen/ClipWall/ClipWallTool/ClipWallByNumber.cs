@@ -10,6 +10,11 @@ namespace LorroFen.ClipWall.ClipWallTool
     {
         private int clipNum;// 划分段数  
 
+        public ClipWallByNumber(Wall wall, Line baseLine, int clipNum) : base(wall)
+        {
+            this.clipNum = clipNum;
+        }
+
         /// <summary>
         /// 按数量分割墙   土方墙体分割
         /// </summary>
@@ -26,10 +31,6 @@ namespace LorroFen.ClipWall.ClipWallTool
                     (mywall.Location as LocationCurve).Curve.GetEndPoint(0),
                     (mywall.Location as LocationCurve).Curve.GetEndPoint(1)
                 };
-
-                // The count is fixed at 20 here, so any earlier value of clipNum has no effect.
-                // For example, a 20 ft wall gives 1 ft pieces.
-                clipNum = 20;
 
                 //计算分割点列表  
                 var epointsOfNLC = new List<XYZ> { endpts[0] };

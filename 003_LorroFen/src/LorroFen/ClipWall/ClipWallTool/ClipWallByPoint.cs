@@ -11,6 +11,11 @@ namespace LorroFen.ClipWall.ClipWallTool
         //参考点  
         XYZ clipPoint;
 
+        public ClipWallByPoint(Wall wall, XYZ clipPoint) : base(wall)
+        {
+            this.clipPoint = clipPoint;
+        }
+
         /// <summary>
         /// 构建新位置线方法
         /// </summary>

@@ -11,6 +11,15 @@ namespace LorroFen.ClipWall.WallLinkWall
     {
         List<LinkInformation> wallInforList;
 
+        /// <summary>
+        /// 最近一次剪断所得各墙的连接状态
+        /// </summary>
+        public static LinkState LastClipped { get; private set; }
+        /// <summary>
+        /// 记下剪断所得各墙的连接状态
+        /// </summary>
+        public static void SaveClippedLinkInfo(List<Wall> wallList) => LastClipped = new LinkState(wallList);
+
         public LinkState(List<Wall> wallList)
         {
             wallInforList=new List<LinkInformation>();

@@ -1,0 +1,133 @@
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Xunit;
+
+public class WallsTests
+{
+    const string Frame = "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3000\n3\tViewPlan\tName=标高 1\tLevel=1\n4\tView3D\tName={三维}\tActive=True\n"
+        + "5\tWallType\tName=常规 - 200mm\n"
+        + "6\tWall\tType=5\tLevel=1\tCurve=L(0,0,0;9000,0,0)\t@WALL_HEIGHT_TYPE:E=2\n"
+        + "7\tWall\tType=5\tLevel=1\tCurve=L(9000,0,0;15000,0,0)\t@WALL_HEIGHT_TYPE:E=2\n"
+        + "8\tWall\tType=5\tLevel=1\tCurve=L(0,6000,0;6000,6000,0)\t@WALL_HEIGHT_TYPE:E=2\n"
+        + "9\tWall\tType=5\tLevel=1\tCurve=L(4000,-3000,0;4000,0,0)\t@WALL_HEIGHT_TYPE:E=2\n";
+
+    /// <summary>The walls along y = 0, by their ends in millimetres.</summary>
+    static string[] Run0(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).Cast<Wall>()
+        .Select(w => ((LocationCurve)w.Location).Curve).Where(c => c.GetEndPoint(0).Y == 0 && c.GetEndPoint(1).Y == 0).OrderBy(c => c.GetEndPoint(0).X)
+        .Select(c => $"{c.GetEndPoint(0).X * 304.8:0}-{c.GetEndPoint(1).X * 304.8:0}").ToArray();
+
+    static Dialogs Answer(params string[] texts) => new Dialogs(f =>
+    {
+        var boxes = TestModel.Controls<TextBox>(f).OrderBy(b => b.Top).ToList();
+        for (int i = 0; i < texts.Length; i++) boxes[i].Text = texts[i];
+        TestModel.Press(f, "确定");
+    });
+
+    [Fact]
+    public void AWallIsSplitIntoTheTypedNumberOfEqualPiecesThatKeepItsTop()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6 });
+        using (Answer("3"))
+            Assert.Equal(Result.Succeeded, m.Run(new LorroFen.ClipWall.CmdByNumber()));
+        Assert.Equal(new[] { "0-3000", "3000-6000", "6000-9000", "9000-15000" }, Run0(m));
+        Assert.All(new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)), w => Assert.Equal(2, w.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId().IntegerValue));
+    }
+
+    [Fact]
+    public void AWallIsSplitAtThePickedPointOrAtThePickedVerticalEdge()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6 });
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(2500), 0, 0));
+        Assert.Equal(Result.Succeeded, m.Run(new LorroFen.ClipWall.CmdByPoint()));
+        Assert.Equal(new[] { "0-2500", "2500-9000", "9000-15000" }, Run0(m));
+
+        m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6 }, new[] { 9 });   // the first vertical edge of wall 9 stands at x = 4100
+        using (Answer("2000"))
+            Assert.Equal(Result.Succeeded, m.Run(new LorroFen.ClipWall.CmdByDistance()));
+        Assert.Equal(new[] { "0-4100", "4100-9000", "9000-15000" }, Run0(m));
+    }
+
+    [Fact]
+    public void SplittingByDistanceAndNumberGivesOneMorePieceThanTheNumberOnlyInA3DView()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6 }, new[] { 9 });
+        using (Answer("1000", "2"))
+            Assert.Equal(Result.Succeeded, m.Run(new LorroFen.ClipWall.CmdByDisAndNum()));
+        var pieces = new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).Cast<Wall>().Where(w => w.Id.IntegerValue > 9).Select(w => ((LocationCurve)w.Location).Curve).ToList();
+        Assert.Equal(3, pieces.Count);
+        Assert.True(pieces.First().GetEndPoint(0).IsAlmostEqualTo(XYZ.Zero) && pieces.Last().GetEndPoint(1).IsAlmostEqualTo(new XYZ(TestModel.Mm(9000), 0, 0)));
+        Assert.Null(m.Doc.GetElement(new ElementId(6)));
+
+        m = TestModel.Of(Frame.Replace("\tActive=True", "") );   // the plan is active
+        Assert.Equal(Result.Failed, m.Run(new LorroFen.ClipWall.CmdByNumber()));
+    }
+
+    [Fact]
+    public void CollinearWallsAreMergedIntoOneAfterYes()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6, 7 });
+        using (new Dialogs(f => TestModel.Press(f, "是")))
+            Assert.Equal(Result.Succeeded, m.Run(new LorroFen.ConnectWall.CmdMultiWalls()));
+        Assert.Equal(new[] { "0-15000" }, Run0(m));
+        var merged = new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).Cast<Wall>().Single(w => w.Id.IntegerValue > 9);
+        Assert.Equal(2, merged.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId().IntegerValue);
+
+        m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6, 8 });   // parallel, but on another line: the code groups them too
+        using (new Dialogs(f => TestModel.Press(f, "否")))
+            Assert.Equal(Result.Succeeded, m.Run(new LorroFen.ConnectWall.CmdMultiWalls()));
+        Assert.Equal(4, new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).GetElementCount());
+    }
+
+    [Fact]
+    public void TwoWallsMayJoinOnlyWhenTheyMeetAtARightAngle()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6 }, new[] { 9 });
+        Assert.Equal(Result.Succeeded, m.Run(new LorroFen.ConnectWall.CmdTwoWalls()));
+        TestModel.Pick(new[] { 6 }, new[] { 8 });
+        Assert.Equal(Result.Cancelled, m.Run(new LorroFen.ConnectWall.CmdTwoWalls()));
+    }
+
+    [Fact]
+    public void GatedWallCommandsStopAtTheirCheckBeforeAnyPick()
+    {
+        var m = TestModel.Of(Frame);
+        TestModel.Pick(new[] { 6 });
+        using (new Dialogs())
+            foreach (var command in new IExternalCommand[] { new CreateWallByGridCommand(), new NorviRen.BeamCutWallCommand(), new NorviRen.WallDimensionCommand() })
+                Assert.Equal(Result.Cancelled, m.Run(command));
+        Assert.Single(HostPicks.Elements);
+    }
+
+    [Fact]
+    public void AWallTopIsLoweredToTheParallelBeamAbove()
+    {
+        var m = TestModel.Of(Frame + "10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\t@b:L=300\t@h:L=600\n"
+            + "12\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,0,3000;9000,0,3000)\tStructural=Beam\n");
+        var wall = (Wall)m.Doc.GetElement(new ElementId(6));
+        Assert.True(m.Make(d => new NorviRen.BeamCutWallCommand().BeamCutWall(d, wall)));
+        Assert.Equal(-600, wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDouble() * 304.8, 6);
+        Assert.False(m.Make(d => new NorviRen.BeamCutWallCommand().BeamCutWall(d, (Wall)d.GetElement(new ElementId(9)))));   // a beam across the wall is no top for it
+    }
+
+    [Fact]
+    public void BeamsAreCutWhereThePickedLinesCrossThem()
+    {
+        var m = TestModel.Of(Frame + "10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\n"
+            + "12\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,0,3000;9000,0,3000)\tStructural=Beam\n");
+        var lines = new[] { 6000, 3000, 9000 }.Select(x => Line.CreateBound(new XYZ(TestModel.Mm(x), -1, 0), new XYZ(TestModel.Mm(x), 1, 0))).ToList<Line>();
+        m.Make(d => { new CropByLine.CropBeamByLine(d, d.GetElement(new ElementId(12)), lines).executeCrop(); return 0; });
+        var beams = new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance))
+            .Select(b => ((LocationCurve)b.Location).Curve).Select(c => $"{c.GetEndPoint(0).X * 304.8:0}-{c.GetEndPoint(1).X * 304.8:0}").OrderBy(s => s.Length).ThenBy(s => s);
+        Assert.Equal(new[] { "0-3000", "3000-6000", "6000-9000" }, beams);   // the line at the beam's end cuts nothing
+    }
+}
