@@ -133,6 +133,18 @@ namespace Autodesk.Revit.DB
         internal override bool Test(Element e) => e.LevelId == level;
     }
 
+    /// <summary>The stand-in's models have no design options: every element is in the main model, which the active option's filter keeps.</summary>
+    public class DesignOption : Element
+    {
+        public static ElementId GetActiveDesignOptionId(Document document) => ElementId.InvalidElementId;
+    }
+
+    public class ElementDesignOptionFilter : ElementQuickFilter
+    {
+        public ElementDesignOptionFilter(ElementId designOptionId) : base(false) { }
+        internal override bool Test(Element e) => true;
+    }
+
     public class ElementOwnerViewFilter : ElementQuickFilter
     {
         readonly ElementId view;

@@ -42,6 +42,14 @@ namespace Autodesk.Revit.DB
             }
             return family;
         }
+
+        /// <summary>An instance of a family loaded from a file has the family's instance parameters, valued as the symbol's family type.</summary>
+        internal void AddInstanceParameters(FamilyInstance instance)
+        {
+            if (source == null) return;
+            var type = source.FamilyManager.types.FirstOrDefault(t => t.Name == instance.Symbol.Name);
+            foreach (var fp in source.FamilyManager.parameters.Where(p => p.IsInstance)) instance.AddParameter(fp.Definition, fp.StorageType, type?.Raw(fp));
+        }
     }
 
     public class FamilySymbolSet : StandInCollection<FamilySymbol>
@@ -108,6 +116,7 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.ELEM_FAMILY_PARAM, () => Symbol?.familyId, null);
             AddParameter(BuiltInParameter.FAMILY_LEVEL_PARAM, () => LevelId, v => LevelId = (ElementId)v);
             AddParameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, 0.0);
+            AddParameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM);
             AddParameter(BuiltInParameter.ELEM_ROOM_NAME, () => Room?.Name ?? "", null);
             AddParameter(BuiltInParameter.ELEM_ROOM_NUMBER, () => Room?.Number ?? "", null);
         }

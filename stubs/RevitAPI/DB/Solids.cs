@@ -99,10 +99,27 @@ namespace Autodesk.Revit.DB
         public ReferenceWithContext FindNearest(XYZ origin, XYZ direction) => Find(origin, direction).FirstOrDefault();
     }
 
-    /// <summary>Joining geometry changes how Revit draws and cuts elements; the stand-in's box solids stay as they are.</summary>
+    /// <summary>Joining geometry changes how Revit draws and cuts elements; the stand-in keeps which pairs are joined, and its box solids stay as they are.</summary>
     public static class JoinGeometryUtils
     {
-        public static void JoinGeometry(Document document, Element firstElement, Element secondElement) { }
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, HashSet<Tuple<long, long>>> joins = new System.Runtime.CompilerServices.ConditionalWeakTable<Document, HashSet<Tuple<long, long>>>();
+        static Tuple<long, long> Pair(Element a, Element b) => Tuple.Create(Math.Min(a.Id.Value, b.Id.Value), Math.Max(a.Id.Value, b.Id.Value));
+
+        public static void JoinGeometry(Document document, Element firstElement, Element secondElement)
+        {
+            var set = joins.GetOrCreateValue(document);
+            var pair = Pair(firstElement, secondElement);
+            if (!set.Contains(pair)) { document.Changed(() => set.Remove(pair)); set.Add(pair); }
+        }
+
+        public static void UnjoinGeometry(Document document, Element firstElement, Element secondElement)
+        {
+            var set = joins.GetOrCreateValue(document);
+            var pair = Pair(firstElement, secondElement);
+            if (set.Contains(pair)) { document.Changed(() => set.Add(pair)); set.Remove(pair); }
+        }
+
+        public static bool AreElementsJoined(Document document, Element firstElement, Element secondElement) => joins.GetOrCreateValue(document).Contains(Pair(firstElement, secondElement));
     }
 
     public class SolidCurveIntersection : StandInCollection<Curve>

@@ -137,6 +137,7 @@ namespace Autodesk.Revit.DB
             Category = Category.Of(BuiltInCategory.OST_Levels);
             AddParameter(BuiltInParameter.LEVEL_ELEV, () => Elevation, v => Elevation = (double)v);
             AddParameter(BuiltInParameter.DATUM_TEXT, () => Name, v => Name = (string)v);
+            AddParameter(BuiltInParameter.EXTENTS_BUILDING_HEIGHT, () => Elevation, null);
         }
 
         public double Elevation { get { return elevation; } set { var old = elevation; Changed(() => elevation = old); elevation = value; } }

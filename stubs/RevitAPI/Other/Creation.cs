@@ -24,6 +24,7 @@ namespace Autodesk.Revit.Creation
             if (!symbol.IsActive && !doc.loading) throw new Autodesk.Revit.Exceptions.ArgumentException("The symbol is not active.");
             var fi = doc.AddElement(new FamilyInstance());
             fi.ChangeTypeId(symbol.Id);
+            symbol.Family?.AddInstanceParameters(fi);
             fi.Location = location;
             fi.StructuralType = type;
             if (level != null) fi.LevelId = level.Id;
