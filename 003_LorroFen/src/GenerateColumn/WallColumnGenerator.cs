@@ -344,6 +344,11 @@ namespace GenerateColumn
                         unilateralColumnSymbols.Add(loadedSymbosl);
                     }
                 }
+                //族类型激活后才能放置
+                foreach (Autodesk.Revit.DB.FamilySymbol symbol in lColumnSymbols.Concat(tColumnSymbols).Concat(shiColumnSymbols).Concat(yiColumnSymbols).Concat(unilateralColumnSymbols))
+                {
+                    symbol.Activate();
+                }
                 transaction.Commit();
             }
         }
@@ -641,9 +646,8 @@ namespace GenerateColumn
                 Autodesk.Revit.DB.Curve curve2 = (wallInfo.elemWall.Location as LocationCurve).Curve;
                 XYZ pt3 = curve2.GetEndPoint(0);
                 XYZ pt4 = curve2.GetEndPoint(1);
-                // The scan stops as soon as either end has found a touching wall, so the other end
-                // keeps its default of needing a column.
-                if (if1 || if2)
+                // The scan stops once both ends have found a touching wall.
+                if (if1 && if2)
                 {
                     break;
                 }
@@ -707,9 +711,8 @@ namespace GenerateColumn
                     bool if2 = false;
                     foreach (Autodesk.Revit.DB.Wall tempWall in walls)
                     {
-                        // The loop stops as soon as either end has found its L partner, so a wall
-                        // with corners at both ends gets only the first one from this wall's side.
-                        if (if1 || if2)
+                        // The loop stops once both ends have found their L partner.
+                        if (if1 && if2)
                         {
                             break;
                         }
