@@ -300,4 +300,14 @@ public class VerTools
         }
         return null;
     }
+
+    public static XYZ Normal(PlanarFace face)
+    {
+        return face.FaceNormal;
+    }
+
+    public static XYZ Normal(CurveLoop loop)
+    {
+        return loop.GetPlane().Normal;
+    }
 }

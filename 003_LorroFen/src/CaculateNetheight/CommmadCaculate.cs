@@ -19,6 +19,71 @@ namespace CaculateNetheight
         //选项类
         private DTLOptions DTLOptions { get; set; }
 
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            UIDocument uidoc = commandData.Application.ActiveUIDocument;
+            doc = uidoc.Document;
+            app = commandData.Application.Application;
+            using (FormCaculate form = new FormCaculate())
+            {
+                if (form.ShowDialog() != DialogResult.OK) return Result.Cancelled;
+                DTLOptions = form.Options;
+            }
+            List<ElementFilter> filters = DTLData.mapToCategoryFilter.Values.ToList();
+            if (filters.Count == 0)
+            {
+                message = "未选择构件类别";
+                return Result.Cancelled;
+            }
+            ElementFilter catfilter = filters.Count == 1 ? filters[0] : new LogicalOrFilter(filters);
+            bool both = DTLOptions.isfloor && DTLOptions.isroom;
+            ISelectionFilter pickfilter = DTLOptions.boollinkcheck
+                ? (both ? new SelectBothFilterLink() : DTLOptions.isroom ? (ISelectionFilter)new SelectRoomFilterLink() : new SelectFloorFilterLink())
+                : (both ? new SelectBothFilter() : DTLOptions.isroom ? (ISelectionFilter)new SelectRoomFilter() : new SelectFloorFilter());
+            IList<Reference> refs;
+            try
+            {
+                refs = uidoc.Selection.PickObjects(DTLOptions.boollinkcheck ? ObjectType.LinkedElement : ObjectType.Element, pickfilter, "选择楼板或房间");
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
+            }
+            ElementId filltypeid = new FilteredElementCollector(doc).OfClass(typeof(FilledRegionType)).FirstElementId();
+            ElementId texttypeid = doc.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType);
+            foreach (Reference r in refs)
+            {
+                //链接中的楼板、房间取链接文档和变换
+                Transform trans = Transform.Identity;
+                Element e = doc.GetElement(r);
+                Document edoc = doc;
+                if (DTLOptions.boollinkcheck)
+                {
+                    RevitLinkInstance link = e as RevitLinkInstance;
+                    trans = link.GetTransform();
+                    edoc = link.GetLinkDocument();
+                    e = edoc.GetElement(r.LinkedElementId);
+                }
+                //楼板取顶面，房间取底面
+                double basez = e is Floor ? trans.OfPoint(e.get_BoundingBox(null).Max).Z : DTLOptions.boollinkcheck ? boxminlink(e, trans) : boxmin(e);
+                ElementFilter boxfilter = e is Floor
+                    ? (DTLOptions.boollinkcheck ? BLLGetBoxOrSolidUp.TopFaceBoxfilterLink(e, DTLOptions.toplimitheight, trans) : BLLGetBoxOrSolidUp.TopFaceBoxfilter(e, DTLOptions.toplimitheight))
+                    : (DTLOptions.boollinkcheck ? BLLGetBoxOrSolidUp.BottomFaceBoxfilterLink(e, DTLOptions.toplimitheight, trans) : BLLGetBoxOrSolidUp.BottomFaceBoxfilter(e, DTLOptions.toplimitheight));
+                //上方构件的最低点减去楼板顶（房间底）为净高，低于下限的不计
+                List<double> heights = new FilteredElementCollector(doc).WhereElementIsNotElementType().WherePasses(catfilter).WherePasses(boxfilter)
+                    .Where(o => o.Id != e.Id).Select(o => boxmin(o) - basez).Where(h => h >= DTLOptions.bottomlimitheight).ToList();
+                double height = heights.Count > 0 ? heights.Min() : double.MaxValue;
+                string text = heights.Count > 0 ? "净高" + Math.Round(height * 304.8) : "净高>" + Math.Round(DTLOptions.toplimitheight * 304.8);
+                IList<CurveLoop> loops = DTLOptions.boollinkcheck ? BLLPaintRegion.getCurveLoopsfromRoomOrFloorLink(e, edoc, trans) : BLLPaintRegion.getCurveLoopsfromRoomOrFloor(e, edoc);
+                FilledRegion region = BLLPaintRegion.paintRegionByLoops(loops, doc, filltypeid, texttypeid, text);
+                Transaction tran = new Transaction(doc, "净高着色");
+                tran.Start();
+                doc.ActiveView.SetElementOverrides(region.Id, new OverrideGraphicSettings().SetProjectionFillColor(getcolor(height, DTLOptions.toplimitheight, DTLOptions.color)));
+                tran.Commit();
+            }
+            return Result.Succeeded;
+        }
+
         //取包围盒最小点高度
         private double boxmin(Element e)
         {
@@ -243,6 +308,8 @@ namespace CaculateNetheight
         /// </summary>
         public static Dictionary<string, ElementFilter> mapToCategoryFilter { get; set; }
     }
+    //拾取链接中的构件或当前文档的构件
+    public enum LinkMode { Current, Link }
     //选项类
     public class DTLOptions
     {

@@ -311,6 +311,15 @@ namespace Autodesk.Revit.DB
         public bool IsOpen() => items.Count == 0 || !items[items.Count - 1].GetEndPoint(1).IsAlmostEqualTo(items[0].GetEndPoint(0), 1e-6);
         public double GetExactLength() => items.Sum(c => c.Length);
         public bool HasPlane() => true;
+        /// <summary>The loop's plane: its normal by the loop's turn (counter-clockwise seen from +Z gives +Z), through its first point.</summary>
+        public Plane GetPlane()
+        {
+            var p = items.Select(c => c.GetEndPoint(0)).ToList();
+            var n = XYZ.Zero;
+            for (int i = 0; i < p.Count; i++) { XYZ a = p[i], b = p[(i + 1) % p.Count]; n = n + new XYZ((a.Y - b.Y) * (a.Z + b.Z), (a.Z - b.Z) * (a.X + b.X), (a.X - b.X) * (a.Y + b.Y)); }
+            return new Plane(n, p[0]);
+        }
+        public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) { var l = new CurveLoop(); foreach (var c in loop.items) l.items.Add(c.CreateTransformed(transform)); return l; }
         public void Flip() { var r = items.Select(c => c.CreateReversed()).Reverse().ToList(); items.Clear(); items.AddRange(r); }
         public static CurveLoop CreateViaOffset(CurveLoop loop, double offset, XYZ normal)
         {

@@ -67,6 +67,35 @@ namespace Autodesk.Revit.DB
             note.Text = text;
             return note;
         }
+
+        public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, ElementId typeId) => Create(document, viewId, position, text, new TextNoteOptions(typeId));
+    }
+
+    public class FilledRegionType : ElementType { FilledRegionType() { Category = Category.Of(BuiltInCategory.OST_DetailComponents); } }
+
+    /// <summary>A filled region of a view: its boundary loops and its type.</summary>
+    public class FilledRegion : Element
+    {
+        FilledRegion() { Category = Category.Of(BuiltInCategory.OST_DetailComponents); }
+        readonly List<CurveLoop> boundaries = new List<CurveLoop>();
+        public IList<CurveLoop> GetBoundaries() => boundaries.ToList();
+
+        public static FilledRegion Create(Document document, ElementId typeId, ElementId viewId, IList<CurveLoop> boundaries)
+        {
+            if (boundaries.Count == 0 || boundaries.Any(l => l.IsOpen())) throw new Autodesk.Revit.Exceptions.ArgumentException("The boundaries are not closed loops.");
+            var region = document.AddElement(new FilledRegion { OwnerViewId = viewId });
+            region.ChangeTypeId(typeId);
+            region.boundaries.AddRange(boundaries);
+            return region;
+        }
+
+        internal override bool Extent(out XYZ min, out XYZ max)
+        {
+            var pts = boundaries.SelectMany(l => l).Select(c => c.GetEndPoint(0)).ToList();
+            min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z));
+            max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z));
+            return true;
+        }
     }
 
     public class DimensionSegment

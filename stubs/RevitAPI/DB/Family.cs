@@ -98,6 +98,16 @@ namespace Autodesk.Revit.DB
             }
             return g;
         }
+        /// <summary>The box of its solid where it has one (a beam's reaches below its line).</summary>
+        internal override bool Extent(out XYZ min, out XYZ max)
+        {
+            var solid = get_Geometry(new Options()).OfType<Solid>().FirstOrDefault();
+            if (solid == null) return base.Extent(out min, out max);
+            min = solid.extent.MinimumPoint;
+            max = solid.extent.MaximumPoint;
+            return true;
+        }
+
         internal ElementId hostId = ElementId.InvalidElementId;
 
         internal FamilyInstance()

@@ -38,6 +38,16 @@ namespace Autodesk.Revit.DB
             return floor;
         }
 
+        /// <summary>A box under the extent of its sketch (its top), as thick as its type.</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = base.get_Geometry(options);
+            XYZ min, max;
+            double t = FloorType?.get_Parameter(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM).AsDouble() ?? 0;
+            if (Extent(out min, out max) && t > 0) g.items.Add(Boxes.Make(this, new XYZ(min.X, min.Y, max.Z - t), XYZ.BasisX, XYZ.BasisY, max.X - min.X, max.Y - min.Y, t));
+            return g;
+        }
+
         internal override bool Extent(out XYZ min, out XYZ max)
         {
             var pts = sketch.SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();

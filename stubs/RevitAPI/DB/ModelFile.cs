@@ -48,7 +48,7 @@ namespace Autodesk.Revit.DB
             e is Level || e is Grid || e is GridType || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
             || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
-            || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText ? e.GetType().Name : null;
+            || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText || e is Floor || e is FloorType || e is FilledRegionType ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
@@ -64,6 +64,7 @@ namespace Autodesk.Revit.DB
             if (e is MEPCurve m) { f.Add("Type=" + m.GetTypeId()); f.Add("Level=" + m.LevelId); }
             if (e is ViewSchedule vs) { f.Add("Category=" + Category.GetCategory(e.Document, vs.Definition.CategoryId).BuiltInCategory); f.Add("Fields=" + string.Join(",", vs.Definition.fields.Select(x => x.name))); }
             if (e is SpatialElement) f.Add("Level=" + e.LevelId);
+            if (e is Floor fl) { f.Add("Type=" + fl.GetTypeId()); f.Add("Level=" + fl.LevelId); f.Add("Profile=" + string.Join("|", fl.sketch.Select(CurveText))); }
             if (e is Autodesk.Revit.DB.Architecture.RoomTag tag) { f.Add("Room=" + tag.roomId); f.Add("View=" + tag.OwnerViewId); }
             if (e is IndependentTag it) { f.Add("Tagged=" + it.taggedId); f.Add("View=" + it.OwnerViewId); }
             if (e is TextNote || e is Dimension) { f.Add("View=" + e.OwnerViewId); if (e.GetTypeId() != ElementId.InvalidElementId) f.Add("Type=" + e.GetTypeId()); }
@@ -258,7 +259,14 @@ namespace Autodesk.Revit.DB
                     break;
                 case "TextNoteType":
                 case "DimensionType":
-                    e = doc.AddElement((Element)Activator.CreateInstance(kind == "TextNoteType" ? typeof(TextNoteType) : typeof(DimensionType), true));
+                case "FloorType":
+                case "FilledRegionType":
+                    e = doc.AddElement((Element)Activator.CreateInstance(typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + kind), true));
+                    break;
+                case "Floor":
+                    var profile = new CurveArray();
+                    foreach (var c in fields["Profile"].Split('|')) profile.Append(ParseCurve(c));
+                    e = doc.Create.NewFloor(profile, doc.GetElement(idOf("Type")) as FloorType, doc.GetElement(idOf("Level")) as Level, false, XYZ.BasisZ);
                     break;
                 case "TextNote":
                     e = TextNote.Create(doc, idOf("View"), ParsePoint(fields["Point"]), fields["Name"], new TextNoteOptions(idOf("Type")) { Rotation = fields.ContainsKey("Rotation") ? double.Parse(fields["Rotation"], Inv) : 0 });

@@ -150,7 +150,7 @@ namespace Autodesk.Revit.DB
         /// <summary>A reference to this face of its element, at its middle.</summary>
         public Reference Reference => owner == null ? null : new Reference(owner.Id, (this as PlanarFace)?.Middle) { geometry = this };
         public EdgeArrayArray EdgeLoops { get; } = new EdgeArrayArray();
-        public IList<CurveLoop> GetEdgesAsCurveLoops() => new List<CurveLoop>();
+        public IList<CurveLoop> GetEdgesAsCurveLoops() => EdgeLoops.Select(l => CurveLoop.Create(l.Select(e => e.AsCurve()).ToList())).ToList();
         public IntersectionResult Project(XYZ point) => null;
         public XYZ Evaluate(UV uv) => XYZ.Zero;
         public XYZ ComputeNormal(UV uv) => XYZ.BasisZ;

@@ -151,6 +151,26 @@ namespace Autodesk.Revit.DB.Architecture
     public class Room : SpatialElement
     {
         internal Room() { Category = Category.Of(BuiltInCategory.OST_Rooms); }
+
+        /// <summary>Its shell as a box solid with faces.</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = base.get_Geometry(options);
+            XYZ min, max;
+            if (Box() != null && Extent(out min, out max)) g.items.Add(Boxes.Make(this, min, XYZ.BasisX, XYZ.BasisY, max.X - min.X, max.Y - min.Y, max.Z - min.Z));
+            return g;
+        }
+
+        /// <summary>From its boundary at its level up its height; its point where it has no boundary.</summary>
+        internal override bool Extent(out XYZ min, out XYZ max)
+        {
+            var b = Box();
+            if (b == null) return base.Extent(out min, out max);
+            double z = Level?.Elevation ?? 0;
+            min = new XYZ(b[0].X, b[0].Y, z);
+            max = new XYZ(b[1].X, b[1].Y, z + UnboundedHeight);
+            return true;
+        }
     }
 }
 

@@ -49,8 +49,23 @@ namespace Autodesk.Revit.DB
         public void HideElements(ICollection<ElementId> ids) { var add = ids.Where(i => !hidden.Contains(i)).ToList(); Changed(() => hidden.ExceptWith(add)); hidden.UnionWith(add); }
         public void UnhideElements(ICollection<ElementId> ids) { var gone = ids.Where(hidden.Contains).ToList(); Changed(() => hidden.UnionWith(gone)); hidden.ExceptWith(gone); }
         internal bool Hides(ElementId id) => hidden.Contains(id);
+        readonly Dictionary<ElementId, OverrideGraphicSettings> overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        public void SetElementOverrides(ElementId id, OverrideGraphicSettings settings)
+        {
+            OverrideGraphicSettings old;
+            bool had = overrides.TryGetValue(id, out old);
+            Changed(() => { if (had) overrides[id] = old; else overrides.Remove(id); });
+            overrides[id] = settings;
+        }
+        public OverrideGraphicSettings GetElementOverrides(ElementId id) { OverrideGraphicSettings s; return overrides.TryGetValue(id, out s) ? s : new OverrideGraphicSettings(); }
         public bool GetVisibility(Category category) => true;
         public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) => !hidden.Contains(id);
+    }
+
+    public class OverrideGraphicSettings
+    {
+        public Color ProjectionFillColor { get; private set; }
+        public OverrideGraphicSettings SetProjectionFillColor(Color color) { ProjectionFillColor = color; return this; }
     }
 
     public enum TemporaryViewMode { TemporaryHideIsolate, RevealHiddenElements, WorksharingDisplay }
