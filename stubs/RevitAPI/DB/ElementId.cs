@@ -39,7 +39,7 @@ namespace Autodesk.Revit.DB
             { BuiltInCategory.OST_Views, "视图" }, { BuiltInCategory.OST_Roofs, "屋顶" }, { BuiltInCategory.OST_Stairs, "楼梯" },
             { BuiltInCategory.OST_Furniture, "家具" }, { BuiltInCategory.OST_PipeFitting, "管件" }, { BuiltInCategory.OST_DuctFitting, "风管管件" },
             { BuiltInCategory.OST_Sprinklers, "喷头" }, { BuiltInCategory.OST_MechanicalEquipment, "机械设备" }, { BuiltInCategory.OST_PlumbingFixtures, "卫浴装置" },
-            { BuiltInCategory.OST_TextNotes, "文字注释" }, { BuiltInCategory.OST_IOSModelGroups, "组 (Group)" }, { BuiltInCategory.OST_Sheets, "图纸" },
+            { BuiltInCategory.OST_TextNotes, "文字注释" }, { BuiltInCategory.OST_DetailComponents, "详图项目" }, { BuiltInCategory.OST_IOSModelGroups, "组 (Group)" }, { BuiltInCategory.OST_Sheets, "图纸" },
             { BuiltInCategory.OST_RvtLinks, "RVT 链接" }, { BuiltInCategory.OST_MEPSpaces, "空间" }, { BuiltInCategory.OST_GenericAnnotation, "常规注释" },
             { BuiltInCategory.OST_ProjectInformation, "项目信息" }, { BuiltInCategory.OST_FireAlarmDevices, "火警设备" },
             { BuiltInCategory.OST_ElectricalEquipment, "电气设备" }, { BuiltInCategory.OST_ElectricalFixtures, "电气装置" },

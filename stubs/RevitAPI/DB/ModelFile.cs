@@ -67,7 +67,13 @@ namespace Autodesk.Revit.DB
             if (e is Floor fl) { f.Add("Type=" + fl.GetTypeId()); f.Add("Level=" + fl.LevelId); f.Add("Profile=" + string.Join("|", fl.sketch.Select(CurveText))); }
             if (e is Autodesk.Revit.DB.Architecture.RoomTag tag) { f.Add("Room=" + tag.roomId); f.Add("View=" + tag.OwnerViewId); }
             if (e is IndependentTag it) { f.Add("Tagged=" + it.taggedId); f.Add("View=" + it.OwnerViewId); }
-            if (e is TextNote || e is Dimension) { f.Add("View=" + e.OwnerViewId); if (e.GetTypeId() != ElementId.InvalidElementId) f.Add("Type=" + e.GetTypeId()); }
+            if (e is FilledRegion region)
+            {
+                f.Add("Boundary=" + string.Join("|", region.GetBoundaries().SelectMany(l => l).Select(CurveText)));
+                var fill = (e.Document.GetElement(e.OwnerViewId) as View)?.GetElementOverrides(e.Id).ProjectionFillColor;
+                if (fill != null) f.Add("Fill=" + fill.Red + "," + fill.Green + "," + fill.Blue);
+            }
+            if (e is TextNote || e is Dimension || e is FilledRegion) { f.Add("View=" + e.OwnerViewId); if (e.GetTypeId() != ElementId.InvalidElementId) f.Add("Type=" + e.GetTypeId()); }
             if (e is Dimension dim)
             {
                 f.Add("Curve=" + CurveText(dim.Curve));
