@@ -91,4 +91,31 @@ public class HeightTests
             Assert.Equal(new[] { "标高 1", "标高 2" }, form.CBlevel.Items.Cast<string>());
         }
     }
+
+    [Fact]
+    public void TwoRunStairsClimbFromTheBottomToTheTopLevelInTwoRunsWithALandingBetween()
+    {
+        var m = TestModel.Of(Model + "20\tStairsType\tName=整体浇筑楼梯\n21\tRailingType\tName=900mm\n");
+        var doc = m.Doc;
+        var data = new ClassLibrary1.AlmeTo.TwoRunData
+        {
+            Doc = doc, uiPtA = XYZ.Zero, uiPtC = new XYZ(TestModel.Mm(4000), TestModel.Mm(2500), 0),
+            SelectBottomLevel = (Level)doc.GetElement(new ElementId(1)), SelectTopLevel = (Level)doc.GetElement(new ElementId(2)),
+            SelectStairsType = (StairsType)doc.GetElement(new ElementId(20)), SelectRailingType = (RailingType)doc.GetElement(new ElementId(21)),
+            StepDeep = TestModel.Mm(280), StepWidth = TestModel.Mm(1200), WellWidth = TestModel.Mm(100), FirstStepNum = 12, SecondStepNum = 12,
+            RailingInside = true,
+        };
+        new ClassLibrary1.AlmeTo.StairsExternalEvent { TwoRunData = data }.Execute(m.UIApp);
+        var stairs = new FilteredElementCollector(doc).OfClass(typeof(Stairs)).Cast<Stairs>().Single();
+        Assert.Equal(20, stairs.GetTypeId().IntegerValue);
+        var runs = stairs.GetStairsRuns().Select(id => (StairsRun)doc.GetElement(id)).ToList();
+        Assert.Equal(new[] { 0, 1800.0 }, runs.Select(r => System.Math.Round(r.BaseElevation * 304.8, 6)));
+        Assert.Equal(new[] { 1800.0, 3600 }, runs.Select(r => System.Math.Round(r.TopElevation * 304.8, 6)));
+        // the second run starts beside the first's end across the well and comes back along x
+        var second = ((LocationCurve)runs[1].Location).Curve;
+        Assert.True(second.GetEndPoint(0).IsAlmostEqualTo(new XYZ(TestModel.Mm(3360), TestModel.Mm(1900), TestModel.Mm(1800)), 1e-9));
+        Assert.True(second.GetEndPoint(1).IsAlmostEqualTo(new XYZ(0, TestModel.Mm(1900), TestModel.Mm(1800)), 1e-9));
+        Assert.Single(stairs.GetStairsLandings());
+        Assert.Equal(2, new FilteredElementCollector(doc).OfClass(typeof(Railing)).GetElementCount());
+    }
 }

@@ -48,7 +48,7 @@ namespace Autodesk.Revit.DB
             e is Level || e is Grid || e is GridType || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
             || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
-            || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText || e is Floor || e is FloorType || e is FilledRegionType ? e.GetType().Name : null;
+            || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText || e is Floor || e is FloorType || e is FilledRegionType || e is Autodesk.Revit.DB.Architecture.StairsType || e is Autodesk.Revit.DB.Architecture.RailingType ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
@@ -267,7 +267,9 @@ namespace Autodesk.Revit.DB
                 case "DimensionType":
                 case "FloorType":
                 case "FilledRegionType":
-                    e = doc.AddElement((Element)Activator.CreateInstance(typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + kind), true));
+                case "StairsType":
+                case "RailingType":
+                    e = doc.AddElement((Element)Activator.CreateInstance(typeof(Element).Assembly.GetTypes().First(t => t.Name == kind && typeof(Element).IsAssignableFrom(t)), true));
                     break;
                 case "Floor":
                     var profile = new CurveArray();

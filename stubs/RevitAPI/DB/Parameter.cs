@@ -228,6 +228,8 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.HOST_VOLUME_COMPUTED, "体积", StorageType.Double, ParameterType.Volume);
             Add(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, "自标高的高度偏移", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM, "默认的厚度", StorageType.Double, ParameterType.Length);
+            Add(BuiltInParameter.STAIRS_BASE_OFFSET, "底部偏移", StorageType.Double, ParameterType.Length);
+            Add(BuiltInParameter.STAIRS_TOP_OFFSET, "顶部偏移", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.STRUCTURAL_FLOOR_CORE_THICKNESS, "核心层厚度", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.PROJECT_BUILDING_NAME, "建筑名称", StorageType.String);
             Add(BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, "裁剪区域可见", StorageType.Integer, ParameterType.YesNo);

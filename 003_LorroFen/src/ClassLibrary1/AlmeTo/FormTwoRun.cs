@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using WindowsFormsApp1;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB;
 
