@@ -15,6 +15,7 @@ using Autodesk.Revit.DB.Structure;
 using System.Xml;
 using System.IO;
 using Utils;
+using NorviRen;
 using System.Windows.Forms;
 
 public partial class DwgToRevitCommand : IExternalCommand
@@ -70,7 +71,15 @@ public partial class DwgToRevitCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return BuildModel(commandData);
+    }
 
+    /// <summary>
+    /// 授权检查之后：选中间文件，按对话框的设定生成模型，报告写在中间文件旁边
+    /// </summary>
+    internal Result BuildModel(ExternalCommandData commandData)
+    {
+        String rvtPath, brirodorPath;
         UIApplication uidoc = commandData.Application;
         Document curDoc = uidoc.ActiveUIDocument.Document;
 

@@ -31,14 +31,7 @@ public class SharedParameterTool
     {
         message = "";
         Autodesk.Revit.ApplicationServices.Application app = doc.Application;
-        if (string.IsNullOrEmpty(app.SharedParametersFilename) || !File.Exists(app.SharedParametersFilename))
-        {
-            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "BRABETRA", "SharedParameters.txt");
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            if (!File.Exists(path))
-                File.WriteAllText(path, "");
-            app.SharedParametersFilename = path;
-        }
+        SaveSharedParameterValue(doc);
         DefinitionFile file = app.OpenSharedParameterFile();
         if (file == null)
         {
@@ -63,5 +56,37 @@ public class SharedParameterTool
         if (!done)
             message = "参数 " + name + " 未能绑定到所选类别";
         return done;
+    }
+
+    /// <summary>
+    /// 共享参数保存在共享参数文件中：没有设定或文件不在时，用 我的文档\BRABETRA\SharedParameters.txt
+    /// </summary>
+    public static void SaveSharedParameterValue(Document doc)
+    {
+        Autodesk.Revit.ApplicationServices.Application app = doc.Application;
+        if (string.IsNullOrEmpty(app.SharedParametersFilename) || !File.Exists(app.SharedParametersFilename))
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "BRABETRA", "SharedParameters.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (!File.Exists(path))
+                File.WriteAllText(path, "");
+            app.SharedParametersFilename = path;
+        }
+    }
+
+    /// <summary>
+    /// 把保存状态 mark 写进项目信息（"0" 的模型不能保存），没有这个参数时先绑定它；文档没有打开的事务时自己开一个
+    /// </summary>
+    public static void AddMarkToProjectInfo(Document doc, string mark)
+    {
+        Transaction trans = doc.IsModifiable ? null : new Transaction(doc, "保存状态");
+        if (trans != null) trans.Start();
+        CategorySet categories = doc.Application.Create.NewCategorySet();
+        categories.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_ProjectInformation));
+        string message;
+        if (doc.ProjectInformation.LookupParameter(MarkParameterName) == null)
+            AddSharedParameter(categories, doc, MarkParameterName, BuiltInParameterGroup.PG_DATA, ParameterType.Text, "torteza", true, false, out message);
+        doc.ProjectInformation.LookupParameter(MarkParameterName).Set(mark);
+        if (trans != null) trans.Commit();
     }
 }

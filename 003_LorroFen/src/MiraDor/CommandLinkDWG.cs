@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using SYVEFEN;
-using PvLogiciels.dotNetProtector.Runtime;
-using PvLogiciels.dotNetProtector.Loader;
 
 
 namespace MiraDor

@@ -54,10 +54,14 @@ namespace Autodesk.Revit.DB
         public double Rotation { get; set; }
     }
 
+    public enum TextAlignFlags { TEF_ALIGN_LEFT = 1, TEF_ALIGN_RIGHT = 2, TEF_ALIGN_CENTER = 4, TEF_ALIGN_TOP = 8, TEF_ALIGN_BOTTOM = 16, TEF_ALIGN_MIDDLE = 32 }
+
     public class TextNote : Element
     {
         TextNote() { Category = Category.Of(BuiltInCategory.OST_TextNotes); }
         public string Text { get { return Name; } set { Name = value; } }
+        public double Width { get; set; }
+        public TextNoteType TextNoteType { get { return doc.GetElement(GetTypeId()) as TextNoteType; } set { ChangeTypeId(value.Id); } }
 
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options)
         {

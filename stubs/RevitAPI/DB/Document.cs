@@ -171,6 +171,16 @@ namespace Autodesk.Revit.DB
             return !args.Cancelled;
         }
 
+        /// <summary>Imports a DWG file into a view: an import instance named after the file; its drawing is not read (imports are Revit's).</summary>
+        public bool Import(string file, DWGImportOptions options, View view, out ElementId elementId)
+        {
+            CheckModifiable();
+            if (!File.Exists(file)) throw new Autodesk.Revit.Exceptions.FileNotFoundException("The file does not exist: " + file);
+            var import = AddElement(new ImportInstance { Name = Path.GetFileName(file), OwnerViewId = view.Id });
+            elementId = import.Id;
+            return true;
+        }
+
         /// <summary>Loads a family file (a stand-in model file holding a family) into this document.</summary>
         public bool LoadFamily(string filename, out Family family)
         {
@@ -228,6 +238,16 @@ namespace Autodesk.Revit.DB
     public class SaveOptions { }
     public class SaveAsOptions { public bool OverwriteExistingFile { get; set; } public bool Compact { get; set; } public int MaximumBackups { get; set; } }
     public class DWGExportOptions { }
+    public enum ImportColorMode { BlackAndWhite, Preserved, InvertColors }
+    public enum ImportPlacement { Centered, Origin, Shared, Site }
+    public enum ImportUnit { Default, Foot, Inch, Meter, Decimeter, Centimeter, Millimeter }
+    public class DWGImportOptions
+    {
+        public ImportColorMode ColorMode { get; set; }
+        public ImportPlacement Placement { get; set; }
+        public ImportUnit Unit { get; set; }
+        public bool OrientToView { get; set; }
+    }
     public interface IFamilyLoadOptions
     {
         bool OnFamilyFound(bool familyInUse, out bool overwriteParameterValues);

@@ -44,6 +44,20 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    /// <summary>A family document's extrusion: it keeps its profile and extent; its geometry is empty (family editing is Revit's).</summary>
+    public class Extrusion : Element
+    {
+        internal Extrusion(CurveArrArray profile, SketchPlane sketchPlane, double end)
+        {
+            Sketch = profile; SketchPlane = sketchPlane; EndOffset = end;
+            AddParameter(BuiltInParameter.MATERIAL_ID_PARAM, ElementId.InvalidElementId);
+        }
+        public CurveArrArray Sketch { get; }
+        public SketchPlane SketchPlane { get; }
+        public double StartOffset => 0;
+        public double EndOffset { get; }
+    }
+
     public class FamilySymbolSet : StandInCollection<FamilySymbol>
     {
         internal FamilySymbolSet(IEnumerable<FamilySymbol> symbols) : base(symbols) { }
@@ -201,6 +215,8 @@ namespace Autodesk.Revit.DB
             parameters.Add(fp);
             return fp;
         }
+
+        public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter) { doc.CheckModifiable(); }
 
         public void RemoveParameter(FamilyParameter parameter) { doc.Changed(() => parameters.Add(parameter)); parameters.Remove(parameter); }
 

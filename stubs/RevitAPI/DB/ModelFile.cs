@@ -1,6 +1,7 @@
 // Stand-in for Revit's API (not Revit): the plain-text model file that stands for .rvt and .rfa files.
 // First line: "RevitStandIn <version> project" or "RevitStandIn <version> family <BuiltInCategory>".
 // Then one element per line, tab-separated: <id> <Kind> <field>=<value>... @<parameter>:<D|I|S|E|L>=<value>... (L: a length in mm)
+// A family file's parameters are lines "0 FamilyParameter Name= Type=<ParameterType> [Instance=1] [Group=] [BuiltIn=<BuiltInParameter>]", its types "0 FamilyType Name= @<parameter>=<value>...".
 // A parameter binding is a line "0 Binding Name= Guid= Type=<ParameterType> Kind=Instance|Type Categories=<BuiltInCategory>,...".
 // Lengths (coordinates, elevations, length parameters) are in millimetres; the document keeps Revit's feet.
 using System;
@@ -216,7 +217,8 @@ namespace Autodesk.Revit.DB
                 case "FamilyParameter":
                     var type = (ParameterType)Enum.Parse(typeof(ParameterType), fields["Type"]);
                     var group = fields.ContainsKey("Group") ? (BuiltInParameterGroup)Enum.Parse(typeof(BuiltInParameterGroup), fields["Group"]) : BuiltInParameterGroup.PG_DATA;
-                    mgr.AddParameter(fields["Name"], group, type, fields.ContainsKey("Instance") && fields["Instance"] == "1");
+                    var fp0 = mgr.AddParameter(fields["Name"], group, type, fields.ContainsKey("Instance") && fields["Instance"] == "1");
+                    if (fields.ContainsKey("BuiltIn")) ((InternalDefinition)fp0.Definition).BuiltInParameter = (BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), fields["BuiltIn"]);
                     return;
                 case "FamilyType":
                     mgr.NewType(fields["Name"]);

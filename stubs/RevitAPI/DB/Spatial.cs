@@ -166,6 +166,8 @@ namespace Autodesk.Revit.DB.Architecture
         internal override bool DependsOn(ElementId id) => roomId == id || OwnerViewId == id || base.DependsOn(id);
     }
 
+    public class RoomTagType : FamilySymbol { }
+
     /// <summary>The element filter that passes rooms.</summary>
     public class RoomFilter : ElementSlowFilter
     {

@@ -55,6 +55,8 @@ namespace Autodesk.Revit.DB
 
     public enum TemporaryViewMode { TemporaryHideIsolate, RevealHiddenElements, WorksharingDisplay }
 
+    public class ViewSection : View { }
+
     public class ViewPlan : View
     {
         ViewPlan() { AddParameter(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID); }
@@ -141,6 +143,7 @@ namespace Autodesk.Revit.DB
 
         public double Elevation { get { return elevation; } set { var old = elevation; Changed(() => elevation = old); elevation = value; } }
         public double ProjectElevation => elevation;
+        public Reference PlaneReference => new Reference(this);
 
         public static Level Create(Document document, double elevation)
         {

@@ -18,6 +18,14 @@ namespace Autodesk.Revit.Creation
         internal readonly Autodesk.Revit.DB.Document doc;
         internal Document(Autodesk.Revit.DB.Document document) { doc = document; }
 
+        /// <summary>The older text-note call: a note in the view at the origin, its text along baseVec.</summary>
+        public TextNote NewTextNote(View view, XYZ origin, XYZ baseVec, XYZ upVec, double lineWidth, TextAlignFlags textAlign, string text)
+        {
+            var note = TextNote.Create(doc, view.Id, origin, text, new TextNoteOptions { Rotation = Math.Atan2(baseVec.Y, baseVec.X) });
+            note.Width = lineWidth;
+            return note;
+        }
+
         internal FamilyInstance Place(FamilySymbol symbol, Location location, Level level, StructuralType type, Element host)
         {
             if (symbol == null) throw new Autodesk.Revit.Exceptions.ArgumentNullException("symbol");
@@ -172,6 +180,9 @@ namespace Autodesk.Revit.Creation
     public class FamilyItemFactory : Document
     {
         internal FamilyItemFactory(Autodesk.Revit.DB.Document document) : base(document) { }
+        public Extrusion NewExtrusion(bool isSolid, CurveArrArray profile, SketchPlane sketchPlane, double end) => doc.AddElement(new Extrusion(profile, sketchPlane, end));
+        /// <summary>Locks a face to a plane in Revit; nothing moves in the stand-in.</summary>
+        public Dimension NewAlignment(View view, Reference reference1, Reference reference2) { doc.CheckModifiable(); return null; }
     }
 
     public class Application

@@ -45,6 +45,8 @@ namespace Autodesk.Revit.UI
 
         public Application Application { get; }
         public UIDocument ActiveUIDocument => active;
+        /// <summary>The add-in whose command runs (the host names none: an empty id).</summary>
+        public AddInId ActiveAddInId { get; internal set; } = new AddInId(Guid.Empty);
         public IntPtr MainWindowHandle => Autodesk.Windows.ComponentManager.ApplicationWindow;
         public bool IsValidObject => true;
 
@@ -109,6 +111,13 @@ namespace Autodesk.Revit.UI
         internal readonly List<UIView> open = new List<UIView>();
         public bool SaveAndClose() { Document.Save(); return Document.Close(false); }
         public void PromptForFamilyInstancePlacement(FamilySymbol symbol) { }
+    }
+
+    public class AddInId
+    {
+        readonly Guid guid;
+        public AddInId(Guid val) { guid = val; }
+        public Guid GetGUID() => guid;
     }
 
     public class UIView
