@@ -2361,6 +2361,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                             continue;
                         }
 
+                        fstc.Activate();   // 2016起族类型要先激活才能放置
                         String strType = mXItem.GetAttribute("S");
                         FamilyInstance column2 = null;
                         if (strType == "1" || (strType == "-1" && dtrDlg.createJiegouColumn))
@@ -2523,6 +2524,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                             beamCurve = arc1;
                         }
 
+                        fstc.Activate();   // 2016起族类型要先激活才能放置
                         FamilyInstance column2 = curDoc.Create.NewFamilyInstance(beamCurve, fstc, dtrDlg.mTopLevel,
                             Autodesk.Revit.DB.Structure.StructuralType.Beam);
                         //如果梁是虚梁
@@ -2865,6 +2867,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                                 resultReport.Add("门窗对象找不到主体：Host Id " + mOList + " 门窗本身的句柄是 :" + handleS + "不创建此门窗\r\n");
                                 continue;
                             }
+                            fs.Activate();   // 2016起族类型要先激活才能放置
                             FamilyInstance simPenetrateCase1 = curDoc.Create.NewFamilyInstance(
                               openPos, fs, hosteWall
                               , dtrDlg.mBottomLevel, StructuralType.NonStructural);
@@ -3114,6 +3117,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                                 continue;
                             }
 
+                            fs.Activate();   // 2016起族类型要先激活才能放置
                             FamilyInstance simPenetrateCase1 = curDoc.Create.NewFamilyInstance(
                               openPos, fs, hosteWall
                               , dtrDlg.mBottomLevel, StructuralType.NonStructural);

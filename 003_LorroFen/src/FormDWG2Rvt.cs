@@ -191,6 +191,10 @@ public class FormDWG2Rvt : Form
             wallTypes[i].symbol = type.Id;
             wallTypes[i].typeName = type.Name;
         }
+        foreach (WindowType wt in windowTypes)
+        {
+            wt.sill = -1;   // 不统一窗台高：各窗用中间文件里自己的窗台高
+        }
         mBottomLevel = (Level)comboBottom.SelectedItem;
         mTopLevel = (Level)comboTop.SelectedItem;
         drawGrid = checkGrid.Checked;

@@ -19,7 +19,14 @@ namespace MiraDor
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             HttpController.MarkLicUsed(0xfe);
-            
+            return ImportDwg(commandData);
+        }
+
+        /// <summary>
+        /// 授权检查之后：选DWG文件，导入到当前视图
+        /// </summary>
+        internal Result ImportDwg(ExternalCommandData commandData)
+        {
             Autodesk.Revit.ApplicationServices.Application uiApp = commandData.Application.Application;
             Document doc = commandData.Application.ActiveUIDocument.Document;
             OpenFileDialog fileDialog = new OpenFileDialog();

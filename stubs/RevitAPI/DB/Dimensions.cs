@@ -23,7 +23,15 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class TextNoteType : TextElementType { TextNoteType() { Category = Category.Of(BuiltInCategory.OST_TextNotes); } }
+    public class TextNoteType : TextElementType
+    {
+        TextNoteType()
+        {
+            Category = Category.Of(BuiltInCategory.OST_TextNotes);
+            AddParameter(BuiltInParameter.TEXT_BACKGROUND, 1);
+            AddParameter(BuiltInParameter.TEXT_BORDER_WIDTH, 2 / 304.8);
+        }
+    }
     public enum DimensionStyleType { Linear, Angular, Radial, ArcLength, SpotElevation, SpotCoordinate, Diameter, SpotSlope, LinearFixed, AlignmentStationLabel }
     public class DimensionType : TextElementType
     {

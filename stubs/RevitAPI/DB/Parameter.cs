@@ -258,6 +258,8 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.VIEW_SCALE, "视图比例", StorageType.Integer, ParameterType.Integer);
             Add(BuiltInParameter.TEXT_SIZE, "文字大小", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.TEXT_FONT, "文字字体", StorageType.String);
+            Add(BuiltInParameter.TEXT_BACKGROUND, "背景", StorageType.Integer, ParameterType.Integer);
+            Add(BuiltInParameter.TEXT_BORDER_WIDTH, "引线/边界偏移量", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.TEXT_STYLE_BOLD, "粗体", StorageType.Integer, ParameterType.YesNo);
             Add(BuiltInParameter.TEXT_STYLE_ITALIC, "斜体", StorageType.Integer, ParameterType.YesNo);
             Add(BuiltInParameter.TEXT_STYLE_UNDERLINE, "下划线", StorageType.Integer, ParameterType.YesNo);
