@@ -11,11 +11,11 @@ public class DwgTests
     const string Plans = "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3000\n3\tViewPlan\tName=标高 1\tLevel=1\n"
         + "5\tWallType\tName=常规 - 200mm\tKind=Basic\t@WALL_ATTR_WIDTH_PARAM:D=200\n6\tTextNoteType\tName=仿宋_3.5mm\n";
 
-    // Two walls, a window in the first and a door in the second, a column at each end.
+    // Two walls, a window in the first and a door in the second, a column at each end, a beam over the first wall.
     const string Drawing = "<Model Version=\"A3.0\" status=\"000000000\"><InsertPoint InsertPosition=\"0,0,0\" />"
         + "<WallTypes Count=\"1\"><WallType Index=\"1\" Width=\"200\" Material=\"砖\" /></WallTypes>"
         + "<ColumnTypes Count=\"1\"><ColumnType Index=\"1\" Shape=\"矩形\" Depth=\"500\" Width=\"400\" Material=\"混凝土\" Name=\"Z1\" /></ColumnTypes>"
-        + "<BeamTypes Count=\"0\" /><OpeningTypes Count=\"2\">"
+        + "<BeamTypes Count=\"1\"><BeamType Index=\"1\" Label=\"KL1\" Height1=\"600\" Height2=\"0\" Width=\"300\" /></BeamTypes><OpeningTypes Count=\"2\">"
         + "<OpeningType Type=\"W\" Index=\"1\" Width=\"1500\" Height=\"1500\" Label=\"C1515\" />"
         + "<OpeningType Type=\"D\" Index=\"2\" Width=\"900\" Height=\"2100\" Label=\"M0921\" /></OpeningTypes><Walls>"
         + "<Wall Id=\"A1\" Shape=\"1\" LeftW=\"100\" RightW=\"100\" Usage=\"一般墙\" TypeIndex=\"1\" Height=\"3000\" SPt=\"0,0,0\" EPt=\"6000,0,0\" />"
@@ -23,7 +23,7 @@ public class DwgTests
         + "</Walls><Openings>"
         + "<Opening Type=\"W\" TypeIndex=\"1\" HostId=\"A1\" Handle=\"B1\" Sill=\"900\" Pos=\"3000,0,0\" OpenDir=\"3000,500,0\" OpeningPt1=\"2250,0,0\" OpeningPt2=\"3750,0,0\" />"
         + "<Opening Type=\"D\" TypeIndex=\"2\" HostId=\"A2\" Handle=\"B2\" Sill=\"0\" Pos=\"6000,2000,0\" OpenDir=\"5500,2000,0\" OpeningPt1=\"6000,1550,0\" OpeningPt2=\"6000,2450,0\" />"
-        + "</Openings><Columns><Column Pos=\"0,0,0\" Rotation=\"0\" TypeIndex=\"1\" S=\"0\" /><Column Pos=\"6000,4000,0\" Rotation=\"0\" TypeIndex=\"1\" S=\"0\" /></Columns></Model>";
+        + "</Openings><Columns><Column Pos=\"0,0,0\" Rotation=\"0\" TypeIndex=\"1\" S=\"0\" /><Column Pos=\"6000,4000,0\" Rotation=\"0\" TypeIndex=\"1\" S=\"0\" /></Columns><Beams><Beam Shape=\"1\" TypeIndex=\"1\" SPt=\"0,0,0\" EPt=\"6000,0,0\" Up=\"0\" /></Beams></Model>";
 
     /// <summary>Answers the file dialog with the file and the type dialog with its defaults.</summary>
     static void Answer(Form f, string file)
@@ -41,12 +41,16 @@ public class DwgTests
     {
         string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".BrirodorA");
         File.WriteAllText(file, drawing);
-        using (new Dialogs(f => Answer(f, file)))
-            return new DwgToRevitCommand().BuildModel(m.CommandData);
+        try
+        {
+            using (new Dialogs(f => Answer(f, file)))
+                return new DwgToRevitCommand().BuildModel(m.CommandData);
+        }
+        finally { File.Delete(file); }
     }
 
     [Fact]
-    public void ConversionBuildsTheWallsColumnsAndOpeningsOfTheDrawingAndMarksTheUnlicensedModel()
+    public void ConversionBuildsTheWallsColumnsBeamsAndOpeningsOfTheDrawingAndMarksTheUnlicensedModel()
     {
         var m = TestModel.Of(Plans);
         Assert.Equal(Result.Succeeded, Convert(m, Drawing));
@@ -64,6 +68,9 @@ public class DwgTests
         Assert.Equal("C1515", window.Symbol.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_MARK).AsString());
         Assert.Equal("900", ModelFile.Mm(window.get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM).AsDouble()));
         Assert.Equal("1500", ModelFile.Mm(window.Symbol.get_Parameter(BuiltInParameter.GENERIC_WIDTH).AsDouble()));
+        var beam = instances.Single(i => i.Symbol.FamilyName == "矩形梁");
+        Assert.Equal("L(0,0,3000;6000,0,3000)", ModelFile.CurveText(((LocationCurve)beam.Location).Curve));   // at the top level
+        Assert.Equal("KL1", beam.Symbol.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_MARK).AsString());
         Assert.Equal("0", SharedParameterTool.GetMarkFromProjectInfo(m.Doc));   // made without a licence: the model is not saved
     }
 
