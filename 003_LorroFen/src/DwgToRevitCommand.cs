@@ -15,6 +15,7 @@ using Autodesk.Revit.DB.Structure;
 using System.Xml;
 using System.IO;
 using Utils;
+using NorviRen;
 using System.Windows.Forms;
 
 public partial class DwgToRevitCommand : IExternalCommand
@@ -70,7 +71,15 @@ public partial class DwgToRevitCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return BuildModel(commandData);
+    }
 
+    /// <summary>
+    /// 授权检查之后：选中间文件，按对话框的设定生成模型，报告写在中间文件旁边
+    /// </summary>
+    internal Result BuildModel(ExternalCommandData commandData)
+    {
+        String rvtPath, brirodorPath;
         UIApplication uidoc = commandData.Application;
         Document curDoc = uidoc.ActiveUIDocument.Document;
 
@@ -2352,6 +2361,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                             continue;
                         }
 
+                        fstc.Activate();   // 2016起族类型要先激活才能放置
                         String strType = mXItem.GetAttribute("S");
                         FamilyInstance column2 = null;
                         if (strType == "1" || (strType == "-1" && dtrDlg.createJiegouColumn))
@@ -2514,6 +2524,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                             beamCurve = arc1;
                         }
 
+                        fstc.Activate();   // 2016起族类型要先激活才能放置
                         FamilyInstance column2 = curDoc.Create.NewFamilyInstance(beamCurve, fstc, dtrDlg.mTopLevel,
                             Autodesk.Revit.DB.Structure.StructuralType.Beam);
                         //如果梁是虚梁
@@ -2856,6 +2867,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                                 resultReport.Add("门窗对象找不到主体：Host Id " + mOList + " 门窗本身的句柄是 :" + handleS + "不创建此门窗\r\n");
                                 continue;
                             }
+                            fs.Activate();   // 2016起族类型要先激活才能放置
                             FamilyInstance simPenetrateCase1 = curDoc.Create.NewFamilyInstance(
                               openPos, fs, hosteWall
                               , dtrDlg.mBottomLevel, StructuralType.NonStructural);
@@ -3105,6 +3117,7 @@ public partial class DwgToRevitCommand : IExternalCommand
                                 continue;
                             }
 
+                            fs.Activate();   // 2016起族类型要先激活才能放置
                             FamilyInstance simPenetrateCase1 = curDoc.Create.NewFamilyInstance(
                               openPos, fs, hosteWall
                               , dtrDlg.mBottomLevel, StructuralType.NonStructural);

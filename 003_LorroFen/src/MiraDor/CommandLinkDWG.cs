@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using SYVEFEN;
-using PvLogiciels.dotNetProtector.Runtime;
-using PvLogiciels.dotNetProtector.Loader;
 
 
 namespace MiraDor
@@ -21,7 +19,14 @@ namespace MiraDor
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             HttpController.MarkLicUsed(0xfe);
-            
+            return ImportDwg(commandData);
+        }
+
+        /// <summary>
+        /// 授权检查之后：选DWG文件，导入到当前视图
+        /// </summary>
+        internal Result ImportDwg(ExternalCommandData commandData)
+        {
             Autodesk.Revit.ApplicationServices.Application uiApp = commandData.Application.Application;
             Document doc = commandData.Application.ActiveUIDocument.Document;
             OpenFileDialog fileDialog = new OpenFileDialog();
