@@ -139,6 +139,20 @@ public class DllTool
         return Query() ? "0" : "1";
     }
 
+    /// <summary>
+    /// 模型检查所需的共享参数是否已绑定：文档中绑定了该单位类型的参数
+    /// </summary>
+    public bool CheckModelParameterBindingExist(Document doc, UnitType unitType)
+    {
+        DefinitionBindingMapIterator it = doc.ParameterBindings.ForwardIterator();
+        while (it.MoveNext())
+        {
+            if (it.Key.UnitType == unitType)
+                return true;
+        }
+        return false;
+    }
+
     public string lic_get_last_err_details()
     {
         return lastError;

@@ -41,5 +41,18 @@ namespace TorroTix
         /// Starts null. CableTraySystem and ArchModel each keep their own helper reference.
         /// </summary>
         LinkedDwgHelper m_linkdwgHelper = null;
+
+        public CableTraySystem(UIApplication uiapp, TransactionGroup transGroup) : this(uiapp, transGroup, false)
+        {
+        }
+
+        /// <summary>
+        /// 活动视图中的图纸；先做图纸帮助类的授权检查。measure为true时只测量，不生成
+        /// </summary>
+        public CableTraySystem(UIApplication uiapp, TransactionGroup transGroup, bool measure)
+        {
+            m_doc = uiapp.ActiveUIDocument.Document;
+            m_linkdwgHelper = new LinkedDwgHelper(m_doc, m_doc.ActiveView);
+        }
     }
 }

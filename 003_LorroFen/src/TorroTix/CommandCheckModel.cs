@@ -10,7 +10,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.Structure.StructuralSections;
 using Document = Autodesk.Revit.DB.Document;
 using System.Windows.Forms.VisualStyles;
-using MiraDor.UI;
 
 
 namespace TorroTix

@@ -11,11 +11,8 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB.Architecture;
 using SourceGrid;
-using SourceGrid.Cells.Editors;
-using SourceGrid.Cells.Views;
-using SourceGrid.Cells.Controllers;
 using System.Drawing.Drawing2D;
-using BrabeTra;
+using BRABETRA;
 using Autodesk.Revit.DB.Structure.StructuralSections;
 using Autodesk.Revit.DB.Events ;
 using Autodesk.Revit.DB.Mechanical;
@@ -77,18 +74,20 @@ namespace TorroTix
         }
         //文档
         public Document ActiveDoc { set { m_doc = value; } }
+        public Document Doc { set { m_doc = value; } }
 
         //模型用事件
         public ModalLessEventWrap ModalLessEventWrap { set { m_modelLessEvent = value; } }
 
         //由CAD文件导入Revit的对象实例
         public ImportInstance DwgInstance { get { return m_dwgInst; } }
+        public ImportInstance dwgInst { set { m_dwgInst = value; } }
 
         //CAD图纸所在视图
-        public Autodesk.Revit.DB.View ActiveView { get { return m_activeView; } }
+        public Autodesk.Revit.DB.View ActiveView { get { return m_activeView; } set { m_activeView = value; } }
 
         //隐藏的图层
-        public List<string> HideLayers { get { return m_HideLayers; } }
+        public List<string> HideLayers { get { return m_HideLayers; } set { m_HideLayers = value; } }
         //返回模型参数
         public Object ModelParas
         {

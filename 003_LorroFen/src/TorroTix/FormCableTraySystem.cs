@@ -12,7 +12,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB.Events;
 using ToolCommon;
-using BrabeTra;
+using BRABETRA;
 using UI.Public.Helper;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.DB.Electrical;

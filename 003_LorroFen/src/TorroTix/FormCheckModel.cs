@@ -7,13 +7,12 @@ using SourceGrid;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using ARDB = Autodesk.Revit.DB;
-using BrabeTra;
+using BRABETRA;
 using Document = Autodesk.Revit.DB.Document;
 using System.Linq;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Structure.StructuralSections;
 using Autodesk.Revit.ApplicationServices;
-using MiraDor.UI.GridView.Editors;
 using TorroTix;
 
 
@@ -712,6 +711,14 @@ namespace TorroTix
         #endregion
 
         #region 模型检查
+        /// <summary>
+        /// 显示选图纸时读出的图层
+        /// </summary>
+        private void UnHideLayers(Autodesk.Revit.UI.UIApplication uiapp)
+        {
+            new LinkedDwgHelper(m_doc, m_dwgInst).SetVisibleLayers(m_HideLayers, true);
+        }
+
         private void StartCheckModel(Autodesk.Revit.UI.UIApplication uiapp)
         {
             // UIDoc must be set before this runs.

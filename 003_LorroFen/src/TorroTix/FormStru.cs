@@ -12,7 +12,7 @@ using Settings = TorroTix.Properties.Settings;
 
 namespace TorroTix
 {
-    public partial class FormStru : BrabeTra.RenleVio
+    public partial class FormStru : BRABETRA.RenleVio
     {
         /// <summary>
         /// The grid is built by InitGrid at the end of FormStru_Load, so it is null until the form

@@ -10,7 +10,7 @@ using Settings = TorroTix.Properties.Settings;
 
 namespace TorroTix
 {
-    public partial class FormText : BrabeTra.RenleVio
+    public partial class FormText : BRABETRA.RenleVio
     {
         /// <summary>
         /// ActiveDoc and ModalLessEventWrap must be set before the form loads, because

@@ -652,7 +652,7 @@ namespace TorroTix
 
             m_view3D = View3D.CreateIsometric(m_doc, vft.Id);
 
-            m_view3D.DetailLevel = ViewDetailLevel.Low;
+            m_view3D.DetailLevel = ViewDetailLevel.Coarse;
             m_view3D.DisplayStyle = DisplayStyle.Wireframe;
             m_view3D.SetCategoryHidden(new ElementId(BuiltInCategory.OST_Roofs), true);
             m_view3D.SetCategoryHidden(new ElementId(BuiltInCategory.OST_Walls), true);

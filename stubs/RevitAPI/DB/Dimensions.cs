@@ -59,6 +59,8 @@ namespace Autodesk.Revit.DB
         TextNote() { Category = Category.Of(BuiltInCategory.OST_TextNotes); }
         public string Text { get { return Name; } set { Name = value; } }
 
+        public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, ElementId typeId) => Create(document, viewId, position, text, new TextNoteOptions(typeId));
+
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options)
         {
             var note = document.AddElement(new TextNote { OwnerViewId = viewId });

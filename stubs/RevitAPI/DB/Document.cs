@@ -172,6 +172,16 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Loads a family file (a stand-in model file holding a family) into this document.</summary>
+        /// <summary>Links a CAD drawing into the view: a link type for the file and its instance; the drawing itself is not read.</summary>
+        public bool Link(string file, DWGImportOptions options, View view, out ElementId elementId)
+        {
+            var type = AddElement(new CADLinkType { path = file, Name = System.IO.Path.GetFileName(file) });
+            var inst = AddElement(new ImportInstance { IsLinked = true, OwnerViewId = view?.Id ?? ElementId.InvalidElementId });
+            inst.ChangeTypeId(type.Id);
+            elementId = inst.Id;
+            return true;
+        }
+
         public bool LoadFamily(string filename, out Family family)
         {
             family = null;

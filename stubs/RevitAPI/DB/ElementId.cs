@@ -87,6 +87,13 @@ namespace Autodesk.Revit.DB
             Id = new ElementId(-1000 - ++subcategories);
         }
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+        public bool get_Visible(View view) => !view.hiddenCategories.Contains(Id);
+        public void set_Visible(View view, bool visible)
+        {
+            if (get_Visible(view) == visible) return;
+            view.Changed(() => set_Visible(view, !visible));
+            if (visible) view.hiddenCategories.Remove(Id); else view.hiddenCategories.Add(Id);
+        }
         public bool HasMaterialQuantities => CategoryType == CategoryType.Model;
         public override string ToString() => Name;
     }
@@ -97,6 +104,16 @@ namespace Autodesk.Revit.DB
         public bool Contains(string name) => items.ContainsKey(name);
         public Category get_Item(string name) { Category c; items.TryGetValue(name, out c); return c; }
         public IEnumerator<Category> GetEnumerator() => items.Values.GetEnumerator();
+        public CategoryNameMapIterator ForwardIterator() => new CategoryNameMapIterator(items.Values.ToList());
+    }
+
+    public class CategoryNameMapIterator
+    {
+        readonly List<Category> items;
+        int index = -1;
+        internal CategoryNameMapIterator(List<Category> items) { this.items = items; }
+        public bool MoveNext() => ++index < items.Count;
+        public object Current => items[index];
     }
 
     public class Categories : IEnumerable<Category>

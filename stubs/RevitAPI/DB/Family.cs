@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
+    public enum FamilyPlacementType { Invalid = -1, OneLevelBased, OneLevelBasedHosted, TwoLevelsBased, ViewBased, WorkPlaneBased, CurveBased, CurveBasedDetail, CurveDrivenStructural, Adaptive }
+
     public class Family : Element
     {
         internal Document source;
@@ -12,6 +14,7 @@ namespace Autodesk.Revit.DB
 
         public Category FamilyCategory { get { return familyCategory; } set { var old = familyCategory; Changed(() => familyCategory = old); familyCategory = value; } }
         public override Category Category { get { return null; } internal set { } }
+        public FamilyPlacementType FamilyPlacementType { get; internal set; } = FamilyPlacementType.OneLevelBased;
         public bool IsEditable => source != null;
         public bool IsInPlace => false;
         public bool IsUserCreated => true;

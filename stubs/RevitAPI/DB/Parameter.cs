@@ -39,6 +39,9 @@ namespace Autodesk.Revit.DB
         public string Name { get; internal set; }
         public BuiltInParameterGroup ParameterGroup { get; internal set; } = BuiltInParameterGroup.PG_DATA;
         public ParameterType ParameterType { get; internal set; } = ParameterType.Text;
+        public UnitType UnitType => ParameterType == ParameterType.Length ? UnitType.UT_Length : ParameterType == ParameterType.Area ? UnitType.UT_Area
+            : ParameterType == ParameterType.Volume ? UnitType.UT_Volume : ParameterType == ParameterType.Angle ? UnitType.UT_Angle
+            : ParameterType == ParameterType.Number ? UnitType.UT_Number : UnitType.UT_Undefined;
         public virtual bool VariesAcrossGroups => false;
     }
 

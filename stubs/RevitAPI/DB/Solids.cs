@@ -73,16 +73,24 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>Casts a ray against the faces of the box solids in the view's document, nearest first.</summary>
+    public enum FindReferenceTarget { Element, Mesh, Edge, Curve, Face, All }
+
     public class ReferenceIntersector
     {
         readonly View3D view;
         public ReferenceIntersector(View3D view) { this.view = view; }
+        ICollection<ElementId> targets;
+        ElementFilter filter;
+        public bool FindReferencesInRevitLinks { get; set; }
+        public FindReferenceTarget TargetType { get; set; } = FindReferenceTarget.Face;
+        public void SetTargetElementIds(ICollection<ElementId> ids) { targets = ids.ToList(); }
+        public void SetFilter(ElementFilter filter) { this.filter = filter; }
 
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
         {
             var d = direction.Normalize();
             var hits = new List<ReferenceWithContext>();
-            foreach (var face in view.Document.All.SelectMany(e => e.get_Geometry(new Options()).OfType<Solid>()).SelectMany(s => s.Faces).OfType<PlanarFace>())
+            foreach (var face in view.Document.All.Where(e => (targets == null || targets.Contains(e.Id)) && (filter == null || filter.PassesFilter(e))).SelectMany(e => e.get_Geometry(new Options()).OfType<Solid>()).SelectMany(s => s.Faces).OfType<PlanarFace>())
             {
                 double along = d.DotProduct(face.FaceNormal);
                 if (Math.Abs(along) < 1e-12) continue;
@@ -216,6 +224,13 @@ namespace Autodesk.Revit.DB
         public IList<XYZ> GetCoordinates() => points.ToList();
         public int NumberOfCoordinates => points.Count;
         public XYZ GetCoordinate(int index) => points[index];
+        /// <summary>The point at a parameter from 0 (first point) to 1 (last), even between the points.</summary>
+        public XYZ Evaluate(double parameter)
+        {
+            double at = parameter * (points.Count - 1);
+            int i = Math.Min((int)Math.Floor(at), points.Count - 2);
+            return points.Count == 1 ? points[0] : points[i] + (points[i + 1] - points[i]) * (at - i);
+        }
     }
 
     public class Point : GeometryObject

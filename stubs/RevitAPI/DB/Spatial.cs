@@ -148,6 +148,8 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Architecture
 {
+    public class RoomTagType : FamilySymbol { }
+
     public class Room : SpatialElement
     {
         internal Room() { Category = Category.Of(BuiltInCategory.OST_Rooms); }
@@ -231,6 +233,8 @@ namespace Autodesk.Revit.DB.Plumbing
 
 namespace Autodesk.Revit.DB.Electrical
 {
+    public class CableTrayType : MEPCurveType { }
+
     public class CableTray : MEPCurve
     {
         CableTray()

@@ -14,6 +14,11 @@ namespace Autodesk.Revit.DB
 
     public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, Elevation, Section, Detail, ThreeDimensional, Schedule, Drafting, Sheet, Legend, StructuralPlan, AreaPlan, Walkthrough }
 
+    public enum DisplayStyle { Undefined = -1, Wireframe, HLR, Shading, ShadingWithEdges, Rendering, Realistic, FlatColors, RealisticWithEdges }
+
+    /// <summary>The graphic overrides of an element in a view: the stand-in keeps none.</summary>
+    public class OverrideGraphicSettings { }
+
     public class View : Element
     {
         internal ViewType viewType;
@@ -33,6 +38,9 @@ namespace Autodesk.Revit.DB
         public Level GenLevel => doc?.GetElement(LevelId) as Level;
         public int Scale { get { return scale; } set { var old = scale; Changed(() => scale = old); scale = value; } }
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+        public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.HLR;
+        public void SetCategoryHidden(ElementId categoryId, bool hide) => Category.GetCategory(Document, categoryId).set_Visible(this, !hide);
+        public OverrideGraphicSettings GetElementOverrides(ElementId elementId) => new OverrideGraphicSettings();
         public XYZ ViewDirection => viewType == ViewType.ThreeD ? new XYZ(-1, 1, -1).Normalize() : XYZ.BasisZ;
         public XYZ UpDirection => XYZ.BasisY;
         public XYZ RightDirection => XYZ.BasisX;
@@ -46,6 +54,7 @@ namespace Autodesk.Revit.DB
         public override string ToString() => Name;
 
         internal readonly HashSet<ElementId> hidden = new HashSet<ElementId>();
+        internal readonly HashSet<ElementId> hiddenCategories = new HashSet<ElementId>();
         public void HideElements(ICollection<ElementId> ids) { var add = ids.Where(i => !hidden.Contains(i)).ToList(); Changed(() => hidden.ExceptWith(add)); hidden.UnionWith(add); }
         public void UnhideElements(ICollection<ElementId> ids) { var gone = ids.Where(hidden.Contains).ToList(); Changed(() => hidden.UnionWith(gone)); hidden.ExceptWith(gone); }
         internal bool Hides(ElementId id) => hidden.Contains(id);

@@ -199,11 +199,37 @@ namespace Autodesk.Revit.DB
 
     public class CurtainGrid { }
 
-    public class ImportInstance : Element
+    public abstract class Instance : Element
     {
-        public bool IsLinked { get; internal set; }
         public Transform GetTransform() => Transform.Identity;
         public Transform GetTotalTransform() => Transform.Identity;
+    }
+
+    /// <summary>An imported or linked CAD drawing: its category (the drawing's, with a subcategory per layer) is its type's.</summary>
+    public class ImportInstance : Instance
+    {
+        public bool IsLinked { get; internal set; }
+        public override Category Category { get { return (Document?.GetElement(GetTypeId()) as CADLinkType)?.Category; } internal set { } }
+        /// <summary>The linked drawing's file; null for an import, which keeps no file.</summary>
+        public ExternalFileReference GetExternalFileReference() => IsLinked ? new ExternalFileReference((Document.GetElement(GetTypeId()) as CADLinkType).path) : null;
+    }
+
+    public class ExternalFileReference
+    {
+        readonly string path;
+        internal ExternalFileReference(string path) { this.path = path; }
+        public ModelPath GetPath() => new FilePath(path);
+    }
+
+    public class DWGImportOptions { }
+
+    /// <summary>The type of an imported or linked CAD drawing; its category holds the drawing's layers as subcategories.</summary>
+    public class CADLinkType : ElementType
+    {
+        internal string path;
+        internal CADLinkType() { Category = Category.Of(BuiltInCategory.OST_ImportObjectStyles); }
+        /// <summary>Drawing units per internal unit of the link (1: the drawing is not scaled).</summary>
+        public double ScaleMultiplier => 1;
     }
 
     public enum UnitType { UT_Undefined = -2, UT_Custom = -1, UT_Length = 0, UT_Area, UT_Volume, UT_Angle, UT_Number, UT_Slope }

@@ -179,6 +179,7 @@ namespace Autodesk.Revit.Creation
         readonly Autodesk.Revit.ApplicationServices.Application app;
         internal Application(Autodesk.Revit.ApplicationServices.Application app) { this.app = app; }
         public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
+        public Options NewGeometryOptions() => new Options();
         public ElementSet NewElementSet() => new ElementSet();
         public Line NewLineBound(XYZ a, XYZ b) => Line.CreateBound(a, b);
         public Line NewLineUnbound(XYZ origin, XYZ direction) => Line.CreateUnbound(origin, direction);

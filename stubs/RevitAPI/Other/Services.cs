@@ -44,6 +44,8 @@ namespace Autodesk.Revit.ApplicationServices
         public Color BackgroundColor { get; set; } = new Color(255, 255, 255);
         public bool IsValidObject => true;
         public Autodesk.Revit.Creation.Application Create => new Autodesk.Revit.Creation.Application(this);
+        /// <summary>The shortest curve Revit makes (feet).</summary>
+        public double ShortCurveTolerance => 0.00256;
         public DocumentSet Documents => new DocumentSet(documents);
 
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
