@@ -65,6 +65,9 @@ namespace TorroTix
                     MessageBox.Show("缺乏设置检查模型功能的必要参数，请重新加载建模大师族库中参数文件 里的共享参数!", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return Autodesk.Revit.UI.Result.Failed;
                 }
+                m_frm.ActiveDoc = doc;
+                m_frm.UIDoc = uidoc;
+                m_frm.Show();
             }
             catch (UnlockExpiredException ex)
             {

@@ -48,7 +48,7 @@ namespace Autodesk.Revit.DB
             e is Level || e is Grid || e is GridType || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
             || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
-            || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText ? e.GetType().Name : null;
+            || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText || e is CADLinkType || e is ImportInstance ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
@@ -64,6 +64,8 @@ namespace Autodesk.Revit.DB
             if (e is MEPCurve m) { f.Add("Type=" + m.GetTypeId()); f.Add("Level=" + m.LevelId); }
             if (e is ViewSchedule vs) { f.Add("Category=" + Category.GetCategory(e.Document, vs.Definition.CategoryId).BuiltInCategory); f.Add("Fields=" + string.Join(",", vs.Definition.fields.Select(x => x.name))); }
             if (e is SpatialElement) f.Add("Level=" + e.LevelId);
+            if (e is CADLinkType cad && cad.path != null) f.Add("Path=" + cad.path);
+            if (e is ImportInstance imp) { f.Add("Type=" + imp.GetTypeId()); f.Add("View=" + imp.OwnerViewId); if (imp.IsLinked) f.Add("Linked=True"); }
             if (e is Autodesk.Revit.DB.Architecture.RoomTag tag) { f.Add("Room=" + tag.roomId); f.Add("View=" + tag.OwnerViewId); }
             if (e is IndependentTag it) { f.Add("Tagged=" + it.taggedId); f.Add("View=" + it.OwnerViewId); }
             if (e is TextNote || e is Dimension) { f.Add("View=" + e.OwnerViewId); if (e.GetTypeId() != ElementId.InvalidElementId) f.Add("Type=" + e.GetTypeId()); }
@@ -331,6 +333,13 @@ namespace Autodesk.Revit.DB
                         : new LocationPoint(ParsePoint(fields["Point"]), fields.ContainsKey("Rotation") ? double.Parse(fields["Rotation"], Inv) : 0);
                     var st = fields.ContainsKey("Structural") ? (StructuralType)Enum.Parse(typeof(StructuralType), fields["Structural"]) : StructuralType.NonStructural;
                     e = doc.Create.Place(sym, loc, doc.GetElement(idOf("Level")) as Level, st, doc.GetElement(idOf("Host")));
+                    break;
+                case "CADLinkType":
+                    e = doc.AddElement(new CADLinkType { path = fields.ContainsKey("Path") ? fields["Path"] : null });
+                    break;
+                case "ImportInstance":
+                    e = doc.AddElement(new ImportInstance { IsLinked = fields.ContainsKey("Linked"), OwnerViewId = idOf("View") });
+                    e.ChangeTypeId(idOf("Type"));
                     break;
                 case "Pipe":
                     var axis = ParseCurve(fields["Curve"]);
