@@ -93,9 +93,10 @@ namespace TorroTix
         public string[] CableFitingTypes { get; set; }
 
         /// <summary>上次绘制的桥架类型</summary>
-        public string DrawCableTrayType { get; set; }
+        public string DrawCableTrayType { get; set; } = "桥架";
         public string CableTrayType { get; set; }
-        public string CableTrayAlignType { get; set; }
+        /// <summary>对齐方式：直线或弯头</summary>
+        public string CableTrayAlignType { get; set; } = "直线";
         public string CableTrayLevel { get; set; }
 
         public View ActiveView { get; set; }

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using TorroTix;
+using Xunit;
+
+public class TorroTixTests
+{
+    const string Model = "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3000\n3\tViewPlan\tName=标高 1\tLevel=1\tActive=True\n"
+        + "5\tCADLinkType\tName=结构.dwg\tPath=/tmp/结构.dwg\n6\tImportInstance\tType=5\tView=3\tLinked=True\n";
+    const string Binding = "0\tBinding\tName=检查偏差\tType=Length\tKind=Instance\tCategories=OST_Walls\n";
+
+    static T F<T>(object form, string name) => (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+    /// <summary>Runs the message loop, as the host does, until the form is closed (at most a second while it stays).</summary>
+    static void Pump(Form form)
+    {
+        for (int i = 0; i < 50 && !form.IsDisposed; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+    }
+
+    /// <summary>Answers the form under test with the action and closes every message box, keeping its text.</summary>
+    static Dialogs Answer<TForm>(List<string> messages, Action<TForm> action) where TForm : Form =>
+        new Dialogs(f => { if (f is TForm t) action(t); else { messages.Add(TestModel.MessageText(f) ?? f.GetType().Name + ":" + f.Text); f.Close(); } });
+
+    static ModalLessEventWrap Wrap(TestModel m) => new ModalLessEventWrap { UIApplication = m.UIApp };
+
+    [Fact]
+    public void ModelCheckShowsItsFormAndOkPassesTheRefusedLicenceWithoutTheSearch()
+    {
+        var m = TestModel.Of(Model + Binding);
+        var messages = new List<string>();
+        FormCheckModel form = null;
+        using (Answer<FormCheckModel>(messages, f =>
+        {
+            form = f;
+            F<TextBox>(f, "textBox_upLevelValue").Text = "3000";
+            TestModel.Press(f, "确定");
+        }))
+        {
+            Assert.Equal(Result.Succeeded, m.Run(new CommandCheckModel()));
+            while (form == null) Application.DoEvents();
+            Pump(form);
+        }
+        Assert.Equal(new[] { "未找到可用单机或网络授权" }, messages);   // the licence service's refusal; the check of earlier results is skipped
+        Assert.Equal(DialogResult.OK, form.DialogResult);
+        Assert.True(form.IsDisposed);
+    }
+
+    [Fact]
+    public void ModelCheckStopsOutsideFloorPlansAndWithoutItsParameters()
+    {
+        var messages = new List<string>();
+        string message = "";
+        using (Answer<FormCheckModel>(messages, f => { }))
+        {
+            Assert.Equal(Result.Failed, TestModel.Of(Model).Run(new CommandCheckModel()));
+            var m = TestModel.Of(Model + Binding + "7\tView3D\tName={三维}\tActive=True\n");
+            Assert.Equal(Result.Failed, new CommandCheckModel().Execute(m.CommandData, ref message, new ElementSet()));
+        }
+        Assert.Equal(new[] { "缺乏设置检查模型功能的必要参数，请重新加载建模大师族库中参数文件 里的共享参数!" }, messages);
+        Assert.Equal("检查模型均需在平面视图操作", message);
+    }
+
+    [Fact]
+    public void ModelCheckKeepsItsFormOpenWhileTheUpperOffsetIsNotANumber()
+    {
+        var m = TestModel.Of(Model + Binding);
+        var form = new FormCheckModel { ActiveDoc = m.Doc, UIDoc = m.UIApp.ActiveUIDocument };
+        form.Show();
+        TestModel.Press(form, "确定");
+        Assert.False(form.IsDisposed);
+        Assert.Equal(new[] { "标高 1", "标高 2" }, F<ComboBox>(form, "comboBox_DownLevel").Items.Cast<string>());
+        form.Close();
+    }
+
+    [Fact]
+    public void BeamFormKeepsItsSettingsAndStopsWithoutTheLevelFile()
+    {
+        var m = TestModel.Of(Model);
+        StruParas.Instance.Levels = new FilteredElementCollector(m.Doc).OfClass(typeof(Level)).Cast<Level>().ToArray();
+        var form = new FormBeam { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        var messages = new List<string>();
+        using (Answer<FormBeam>(messages, f => { }))
+        {
+            form.Show();
+            F<Button>(form, "button_Add").PerformClick();
+            F<TextBox>(form, "textBox_LLSize").Text = "600,400";
+            F<Button>(form, "button_OK").PerformClick();
+            Pump(form);
+        }
+        // "CAD图纸文件已丢失" comes first, without stopping (Mono drops that box when a form's load failed earlier in the run)
+        Assert.Equal("设计标高json配置文件路径为空。", messages.Last());
+        Assert.Equal(400, StruParas.Instance.SizeLength);
+        Assert.Equal(600, StruParas.Instance.SizeWidth);
+        Assert.Equal("f标高 1", StruParas.Instance.LevelHeightCols.Single()[StruParas.TagTextKey]);
+        Assert.Equal(2, F<SourceGrid.Grid>(form, "m_grid").RowsCount);
+        form.Dispose();
+    }
+
+    [Fact]
+    public void StructureFormNeedsAGridLayerThenStopsAtTheDrawingCheck()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormStru { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        var messages = new List<string>();
+        using (Answer<FormStru>(messages, f => { }))
+        {
+            form.Show();
+            F<TextBox>(form, "textBox_GridLayer").Text = "";
+            TestModel.Press(form, "确定");
+            Pump(form);
+            Assert.Equal(new[] { "轴网图层设置不能为空" }, messages);
+            F<TextBox>(form, "textBox_GridLayer").Text = "轴网";
+            // the drawing helper's check finds no revitdllmanager.dll; the error log's folder D:\test is not there either
+            Assert.ThrowsAny<IOException>(() => TestModel.Press(form, "确定"));
+        }
+        Assert.Empty(new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_StructuralFraming).ToElements());
+        form.Dispose();
+    }
+
+    [Fact]
+    public void TextFormSavesItsChoiceThenStopsAtTheDrawingCheck()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormText { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        var messages = new List<string>();
+        File.Delete("TextConfig.xml");
+        using (Answer<FormText>(messages, f => { }))
+        {
+            form.Show();
+            Assert.Null(F<List<string>>(form, "m_HideLayers"));   // loading the layers stopped at the drawing helper's check
+            F<TextBox>(form, "textBox_TextLayer").Text = "文字";
+            F<Button>(form, "button_GenRevitModel").PerformClick();
+            Pump(form);
+        }
+        Assert.Contains("<TextLayer>文字</TextLayer>", File.ReadAllText("TextConfig.xml"));
+        Assert.True(F<Button>(form, "btn_Close").Enabled);
+        Assert.Empty(new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).ToElements());
+        form.Dispose();
+    }
+
+    [Fact]
+    public void CableTrayFormNeedsALineLayerThenStopsAtTheDrawingCheck()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormCableTraySystem { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        var messages = new List<string>();
+        using (Answer<FormCableTraySystem>(messages, f => { }))
+        {
+            form.Show();
+            Assert.Equal(new[] { "标高 1", "标高 2" }, F<ComboBox>(form, "comboBox_Level").Items.Cast<string>());
+            F<TextBox>(form, "textBox_CableLayer").Text = "";
+            F<Button>(form, "button_GenRevitModel").PerformClick();
+            F<TextBox>(form, "textBox_CableLayer").Text = "12";
+            F<Button>(form, "button_GenRevitModel").PerformClick();
+            Pump(form);
+        }
+        Assert.Equal("应包含CAD图层带有线的桥架。", messages[0]);
+        Assert.Contains("revitdllmanager.dll", messages[1]);
+        Assert.True(form.IsDisposed);
+        Assert.Empty(new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_CableTray).ToElements());
+    }
+}
