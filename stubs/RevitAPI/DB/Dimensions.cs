@@ -74,6 +74,8 @@ namespace Autodesk.Revit.DB
         public double Width { get; set; }
         public TextNoteType TextNoteType { get { return doc.GetElement(GetTypeId()) as TextNoteType; } set { ChangeTypeId(value.Id); } }
 
+        public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, ElementId typeId) => Create(document, viewId, position, text, new TextNoteOptions(typeId));
+
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options)
         {
             var note = document.AddElement(new TextNote { OwnerViewId = viewId });
@@ -83,7 +85,6 @@ namespace Autodesk.Revit.DB
             return note;
         }
 
-        public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, ElementId typeId) => Create(document, viewId, position, text, new TextNoteOptions(typeId));
     }
 
     public class FilledRegionType : ElementType { FilledRegionType() { Category = Category.Of(BuiltInCategory.OST_DetailComponents); } }

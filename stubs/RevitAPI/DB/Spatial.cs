@@ -163,6 +163,8 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Architecture
 {
+    public class RoomTagType : FamilySymbol { }
+
     public class Room : SpatialElement
     {
         internal Room() { Category = Category.Of(BuiltInCategory.OST_Rooms); }
@@ -200,8 +202,6 @@ namespace Autodesk.Revit.DB.Architecture
         public bool HasLeader { get; set; }
         internal override bool DependsOn(ElementId id) => roomId == id || OwnerViewId == id || base.DependsOn(id);
     }
-
-    public class RoomTagType : FamilySymbol { }
 
     /// <summary>The element filter that passes rooms.</summary>
     public class RoomFilter : ElementSlowFilter
@@ -268,6 +268,8 @@ namespace Autodesk.Revit.DB.Plumbing
 
 namespace Autodesk.Revit.DB.Electrical
 {
+    public class CableTrayType : MEPCurveType { }
+
     public class CableTray : MEPCurve
     {
         CableTray()

@@ -197,6 +197,7 @@ namespace Autodesk.Revit.Creation
         readonly Autodesk.Revit.ApplicationServices.Application app;
         internal Application(Autodesk.Revit.ApplicationServices.Application app) { this.app = app; }
         public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
+        public Options NewGeometryOptions() => new Options();
         public ElementSet NewElementSet() => new ElementSet();
         public Line NewLineBound(XYZ a, XYZ b) => Line.CreateBound(a, b);
         public Line NewLineUnbound(XYZ origin, XYZ direction) => Line.CreateUnbound(origin, direction);
@@ -204,7 +205,6 @@ namespace Autodesk.Revit.Creation
         public CurveArray NewCurveArray() => new CurveArray();
         public CurveArrArray NewCurveArrArray() => new CurveArrArray();
         public ReferenceArray NewReferenceArray() => new ReferenceArray();
-        public Options NewGeometryOptions() => new Options();
         
         public Plane NewPlane(XYZ normal, XYZ origin) => new Plane(normal, origin);
         public ExternalDefinitionCreationOptions NewExternalDefinitionCreationOptions(string name, ParameterType type) => new ExternalDefinitionCreationOptions(name, type);
