@@ -43,7 +43,7 @@ public class TorroTixTests
         }))
         {
             Assert.Equal(Result.Succeeded, m.Run(new CommandCheckModel()));
-            while (form == null) Application.DoEvents();
+            for (int i = 0; form == null && i < 500; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
             Pump(form);
         }
         Assert.Equal(new[] { "未找到可用单机或网络授权" }, messages);   // the licence service's refusal; the check of earlier results is skipped
@@ -142,6 +142,7 @@ public class TorroTixTests
         Assert.True(F<Button>(form, "btn_Close").Enabled);
         Assert.Empty(new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).ToElements());
         form.Dispose();
+        File.Delete("TextConfig.xml");
     }
 
     [Fact]

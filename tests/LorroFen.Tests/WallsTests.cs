@@ -120,10 +120,12 @@ public class WallsTests
     }
 
     [Fact]
-    public void BeamsAreCutWhereThePickedLinesCrossThem()
+    public void CropByLineReturnsAtOnceAndItsHelperCutsBeamsWhereLinesCrossThem()
     {
         var m = TestModel.Of(Frame + "10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\n"
             + "12\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,0,3000;9000,0,3000)\tStructural=Beam\n");
+        Assert.Equal(Result.Succeeded, m.Run(new CropByLine.CmdCropElem()));
+        Assert.Single(new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance)));
         var lines = new[] { 6000, 3000, 9000 }.Select(x => Line.CreateBound(new XYZ(TestModel.Mm(x), -1, 0), new XYZ(TestModel.Mm(x), 1, 0))).ToList<Line>();
         m.Make(d => { new CropByLine.CropBeamByLine(d, d.GetElement(new ElementId(12)), lines).executeCrop(); return 0; });
         var beams = new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance))

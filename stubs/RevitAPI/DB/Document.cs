@@ -181,7 +181,6 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        /// <summary>Loads a family file (a stand-in model file holding a family) into this document.</summary>
         /// <summary>Links a CAD drawing into the view: a link type for the file and its instance; the drawing itself is not read.</summary>
         public bool Link(string file, DWGImportOptions options, View view, out ElementId elementId)
         {
@@ -192,6 +191,7 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>Loads a family file (a stand-in model file holding a family) into this document.</summary>
         public bool LoadFamily(string filename, out Family family)
         {
             family = null;

@@ -205,7 +205,7 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.GRID_BOTTOM_BUBBLE_VISIBLE, "底部轴号", StorageType.Integer, ParameterType.YesNo);
             Add(BuiltInParameter.INSTANCE_GRID_LWEIGHT_PARAM, "轴线线宽", StorageType.Integer, ParameterType.Integer);
             Add(BuiltInParameter.LEVEL_ELEV, "立面", StorageType.Double, ParameterType.Length);
-            Add(BuiltInParameter.EXTENTS_BUILDING_HEIGHT, "立面", StorageType.Double, ParameterType.Length);
+            Add(BuiltInParameter.EXTENTS_BUILDING_HEIGHT, "建筑高度", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.LEVEL_PARAM, "标高", StorageType.ElementId);
             Add(BuiltInParameter.FAMILY_LEVEL_PARAM, "标高", StorageType.ElementId);
             Add(BuiltInParameter.SCHEDULE_LEVEL_PARAM, "标高", StorageType.ElementId);
