@@ -9,6 +9,8 @@ namespace SourceGrid
     public enum GridSelectionMode { Cell, Row, Column }
     public enum CellOptimizeMode { None, ForRows, ForColumns }
     [Flags] public enum GridSpecialKeys { None = 0, Default = 1 }
+    /// <summary>Whether a cell's editor opens: never, or on any key.</summary>
+    public enum EditableMode { None, AnyKey }
 
     public struct Position
     {
@@ -27,7 +29,12 @@ namespace SourceGrid
             ColumnHeadersVisible = false;
             Rows = new RowsCollection(this);
             Selection = new SelectionBase(this);
+            CellBeginEdit += (s, e) => { Cells.Editors.EditorBase ed = this[e.RowIndex, e.ColumnIndex]?.Editor; e.Cancel = ed == null || !ed.EnableEdit || ed.EditableMode == EditableMode.None; };
+            CellValidating += (s, e) => { Cells.Editors.EditorBase ed = this[e.RowIndex, e.ColumnIndex]?.Editor; e.Cancel = IsCurrentCellInEditMode && ed != null && !ed.IsValid(Convert.ToString(e.FormattedValue)); };
         }
+
+        /// <summary>Enter moves to the next cell, as Tab does.</summary>
+        public bool EnterAsTab { get; set; }
 
         public int ColumnsCount { get { return ColumnCount; } set { ColumnCount = value; } }
         public int RowsCount { get { return RowCount; } set { RowCount = value; } }
@@ -112,7 +119,16 @@ namespace SourceGrid.Cells
         public Cell(object value) { this.value = value; }
         public Cell(object value, Type type) : this(value) { }
 
+        Views.Cell view;
+
         public object Tag { get; set; }
+        /// <summary>The editor that edits the value in the grid; with none the cell is not edited.</summary>
+        public Editors.EditorBase Editor { get; set; }
+        public Views.Cell View
+        {
+            get { return view; }
+            set { view = value; if (cell != null && value != null) cell.Style.BackColor = value.BackColor; }
+        }
         public object Value
         {
             get { return cell != null ? cell.Value : value; }
@@ -123,6 +139,69 @@ namespace SourceGrid.Cells
         {
             this.cell = cell;
             cell.Value = value;
+            View = view;
         }
+    }
+}
+
+namespace SourceGrid.Cells.Views
+{
+    /// <summary>The look of a cell: its background colour.</summary>
+    public class Cell
+    {
+        public System.Drawing.Color BackColor { get; set; } = System.Drawing.SystemColors.Window;
+    }
+}
+
+namespace SourceGrid.Cells.Editors
+{
+    /// <summary>Edits a cell's value as text that must convert to the value type.</summary>
+    public abstract class EditorBase
+    {
+        protected EditorBase(Type valueType) { ValueType = valueType; }
+
+        public Type ValueType { get; }
+        public EditableMode EditableMode { get; set; } = EditableMode.AnyKey;
+        public bool EnableEdit { get; set; } = true;
+        public bool UseEnterAsTab { get; set; }
+        /// <summary>The property of the editing control whose changes are the new value.</summary>
+        public string ControlToHandleValueChanges { get; set; }
+
+        public virtual bool IsValid(string text)
+        {
+            try { Convert.ChangeType(text, ValueType, System.Globalization.CultureInfo.CurrentCulture); return true; }
+            catch (Exception) { return false; }
+        }
+    }
+
+    public class TextBox : EditorBase
+    {
+        public TextBox(Type type) : base(type) { }
+    }
+
+    /// <summary>Picks the value from a list; with limitToList nothing else is taken.</summary>
+    public class ComboBox : EditorBase
+    {
+        readonly bool limitToList;
+
+        public ComboBox(Type type, Array standardValues, bool limitToList) : base(type)
+        {
+            this.limitToList = limitToList;
+            Control.Items.AddRange(standardValues.Cast<object>().ToArray());
+        }
+
+        public DevAge.Windows.Forms.DevAgeComboBox Control { get; } = new DevAge.Windows.Forms.DevAgeComboBox();
+
+        public override bool IsValid(string text)
+        {
+            return base.IsValid(text) && (!limitToList || Control.Items.Contains(text));
+        }
+    }
+}
+
+namespace DevAge.Windows.Forms
+{
+    public class DevAgeComboBox : System.Windows.Forms.ComboBox
+    {
     }
 }

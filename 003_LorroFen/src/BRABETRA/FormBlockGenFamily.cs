@@ -16,6 +16,7 @@ using SourceGrid.Cells.Editors;
 using Control = System.Windows.Forms.Control;
 using SourceGrid.Cells.Views;
 using Autodesk.Revit.UI.Selection;
+using TorroTix;
 
 namespace BRABETRA
 {
@@ -26,6 +27,8 @@ namespace BRABETRA
         private LinkedDwgHelper m_likedDwgHelper = null;
         private readonly List<Level> m_LevelList = null;
         private SourceGrid.Grid m_grid = null;
+        private Dictionary<string, Family> dicFamily = new Dictionary<string, Family>();
+        private Dictionary<string, FamilySymbol> dicType = new Dictionary<string, FamilySymbol>();
 
         // 是否通过ExecCommand命令关闭的窗口
         private bool m_CloseByExecCommand = false;
@@ -58,6 +61,8 @@ namespace BRABETRA
         public FormBlockGenFamily(UIDocument uidoc)
         {
             InitializeComponent();
+            m_grid = new SourceGrid.Grid { Dock = DockStyle.Fill };
+            panel_SourceGrid.Controls.Add(m_grid);
 
             m_uidoc = uidoc;
             m_doc = uidoc.Document;
@@ -182,7 +187,7 @@ namespace BRABETRA
                 collector.WherePasses(param).OfClass(typeof(Family));
             }
 
-            Dictionary<string, Family> dicFamily = new Dictionary<string, Family>();
+            dicFamily = new Dictionary<string, Family>();
             collector.OfClass(typeof(Family));
             foreach (Family fa in collector)
             {
@@ -227,11 +232,10 @@ namespace BRABETRA
             // a ';' inside a family name shifts the parts.
             string typePart = comboBox_FamilyName.Text.Split(new char[] { ';' })[1];
 
-            Dictionary<string, Autodesk.Revit.DB.Family> dicFamily = new Dictionary<string, Family>();
             Autodesk.Revit.DB.Family FindFamily = null;
-            if (dicFamily.TryGetValue(comboBox_FamilyName.Text, out FindFamily))
+            if (dicFamily.TryGetValue(comboBox_FamilyName.Text.Split(new char[] { ';' })[0], out FindFamily))
             {
-                Dictionary<string, Autodesk.Revit.DB.FamilySymbol> dicType = new Dictionary<string, FamilySymbol>();
+                dicType = new Dictionary<string, FamilySymbol>();
                 //富族类型
                 comboBox_TypeName.SelectedIndexChanged -= new EventHandler(comboBox_TypeName_SelectedIndexChanged);
                 comboBox_TypeName.Items.Clear();
@@ -248,7 +252,6 @@ namespace BRABETRA
         }
         private void comboBox_TypeName_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Dictionary<string, Autodesk.Revit.DB.FamilySymbol> dicType = new Dictionary<string, FamilySymbol>();
             Autodesk.Revit.DB.FamilySymbol FindType = null;
             if (dicType.TryGetValue(comboBox_TypeName.Text, out FindType))
             {
@@ -541,6 +544,7 @@ namespace BRABETRA
                     Reference selecBlock = selection.PickObject(ObjectType.Element, new SelectDwgImport(), "请选择一个CAD块参照");
 
                     ImportInstance dwgImportInstance = doc.GetElement(selecBlock.ElementId) as ImportInstance;
+                    m_likedDwgHelper = new LinkedDwgHelper(dwgImportInstance);
                     Options opt = m_doc.Application.Create.NewGeometryOptions();
 
                     GeometryElement element = dwgImportInstance.get_Geometry(opt);
@@ -605,11 +609,10 @@ namespace BRABETRA
 
         private void button_Replace_Click(object sender, EventArgs e)
         {
-            string strFamilyName = comboBox_FamilyName.Text;
+            string strFamilyName = comboBox_TypeName.Text;
             string strLevelName = textBox_ProGress.Text;
-            Dictionary<string, FamilySymbol> dicType = new Dictionary<string, FamilySymbol>();
             FamilySymbol sym = null;
-            List<BriroDorRevitModel.InstanceParameter> instParaList = NeedModel.GetInstanceParameters(m_grid, "SourceGrid_TypeParaMap");
+            List<InstanceParameter> instParaList = NeedModel.GetInstanceParameters(m_grid, "SourceGrid_TypeParaMap");
             Level lv, tlv;
 
             // "当前楼层" resolves to the active view's level. A view with no associated level, such as
@@ -629,6 +632,7 @@ namespace BRABETRA
                 // A FamilySymbol must be active before instances of it can be placed.
                 if (!sym.IsActive)
                     sym.Activate();
+                m_likedDwgHelper?.CreateInstnceByBlocks(new List<string> { textBox_ProGress.Text }, lv, tlv, new List<string> { textBox_BlockName.Text }, sym, instParaList, 0, textBox_ProGress);
             }
             // The selection is cleared after every run of this handler.
             m_uidoc.Selection.SetElementIds(new List<ElementId>());

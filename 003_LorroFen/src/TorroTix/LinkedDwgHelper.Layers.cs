@@ -39,6 +39,15 @@ namespace TorroTix
             SetVisibleLayers(new List<string> { layerName }, bvisible);
         }
 
+        /// <summary>
+        /// 图纸上各块参照的块名、插入点、范围、转角和图层
+        /// </summary>
+        public List<CADBlockInfo> GetCADBlockInfoFromImportInst(ImportInstance dwgInst)
+        {
+            return GetBlockInstances(null, null).Select(blk => new CADBlockInfo(blk.Symbol.Name, blk.Transform.Origin, blk.GetInstanceGeometry().GetBoundingBox()
+                , System.Math.Atan2(blk.Transform.BasisX.Y, blk.Transform.BasisX.X), (m_doc.GetElement(blk.GraphicsStyleId) as GraphicsStyle).GraphicsStyleCategory.Name, m_doc)).ToList();
+        }
+
         public void SetAllLayersToVisible()
         {
             SetVisibleLayers(GetCanControlvisibleyLayers(), true);

@@ -73,6 +73,8 @@ namespace Autodesk.Revit.DB
         public CategoryType CategoryType => BuiltInCategory == BuiltInCategory.OST_Dimensions || BuiltInCategory == BuiltInCategory.OST_TextNotes
             || BuiltInCategory == BuiltInCategory.OST_RoomTags || BuiltInCategory == BuiltInCategory.OST_GenericAnnotation ? CategoryType.Annotation : CategoryType.Model;
         public bool AllowsBoundParameters => true;
+        /// <summary>Subcategories can be added to a main category, not to a subcategory.</summary>
+        public bool CanAddSubcategory => Parent == null;
         public Category Parent { get; private set; }
         public Color LineColor { get; set; } = new Color(0, 0, 0);
         public void SetLineWeight(int weight, GraphicsStyleType type) { }

@@ -15,6 +15,7 @@ namespace Autodesk.Revit.DB
         INVALID = -1, PG_CONSTRAINTS = -5000000, PG_GEOMETRY, PG_IDENTITY_DATA, PG_TEXT, PG_DATA, PG_GENERAL, PG_MATERIALS,
         PG_CONSTRUCTION, PG_STRUCTURAL, PG_MECHANICAL, PG_PLUMBING, PG_ELECTRICAL, PG_GRAPHICS, PG_PHASING, PG_IFC, PG_OTHER,
         PG_ANALYSIS_RESULTS, PG_VISIBILITY, PG_FIRE_PROTECTION,
+        PG_ADDITIONAL, PG_ANALYTICAL_ALIGNMENT, PG_ANALYTICAL_MODEL, PG_ANALYTICAL_PROPERTIES,
     }
 
     public static class LabelUtils
@@ -175,6 +176,12 @@ namespace Autodesk.Revit.DB
         internal ParameterMap(IEnumerable<Parameter> parameters) : base(parameters) { }
         public bool Contains(string name) => items.Any(p => p.Definition.Name == name);
         public Parameter get_Item(string name) => items.FirstOrDefault(p => p.Definition.Name == name);
+        public ParameterMapIterator ForwardIterator() => new ParameterMapIterator(items);
+    }
+
+    public class ParameterMapIterator : ParameterSetIterator
+    {
+        internal ParameterMapIterator(List<Parameter> items) : base(items) { }
     }
 
     /// <summary>Names and kinds of the built-in parameters the stand-in gives its elements.</summary>
