@@ -12,6 +12,11 @@ namespace Autodesk.Revit.DB
         internal Document source;
         Category familyCategory;
 
+        public Family()
+        {
+            AddParameter(BuiltInParameter.ALL_MODEL_FAMILY_NAME, () => Name, null);
+        }
+
         public Category FamilyCategory { get { return familyCategory; } set { var old = familyCategory; Changed(() => familyCategory = old); familyCategory = value; } }
         public override Category Category { get { return null; } internal set { } }
         public FamilyPlacementType FamilyPlacementType { get; internal set; } = FamilyPlacementType.OneLevelBased;
