@@ -205,3 +205,23 @@ namespace DevAge.Windows.Forms
     {
     }
 }
+
+namespace SourceGrid
+{
+    /// <summary>The cell an event is about: its position and its grid.</summary>
+    public struct CellContext
+    {
+        public CellContext(Grid grid, Position position) { Grid = grid; Position = position; }
+        public Grid Grid { get; }
+        public Position Position { get; }
+    }
+}
+
+namespace SourceGrid.Cells.Controllers
+{
+    /// <summary>A cell's behaviour: told of the mouse going up over the cell.</summary>
+    public class ControllerBase
+    {
+        public virtual void OnMouseUp(CellContext sender, System.Windows.Forms.MouseEventArgs e) { }
+    }
+}

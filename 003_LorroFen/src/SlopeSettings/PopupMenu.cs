@@ -1,25 +1,12 @@
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using DevAge.Drawing;
 using SourceGrid;
 using SourceGrid.Cells.Controllers;
 using SourceGrid.Cells.Editors;
-using SourceGrid.Cells.Models;
 using SourceGrid.Cells.Views;
-using SourceGrid.Cells.Virtual;
-using DevAge.ComponentModel.Validator;
-using SourceGrid.Selection;
 using System.Drawing.Printing;
-using SourceGrid.MultiSelectionMode;
-using HorizontalAlignment = DevAge.Drawing.HorizontalAlignment;
-using VerticalAlignment = DevAge.Drawing.VerticalAlignment;
-using CornerType = DevAge.Drawing.CornerType;
-using Line = DevAge.Drawing.BorderLine;
-using Border = DevAge.Drawing.RectangleBorder;
 using Point = System.Drawing.Point;
-using Brushes = DevAge.Drawing.Brushes;
-using Pens = DevAge.Drawing.Pens;
 
 namespace SlopeSettings
 {
@@ -67,6 +54,18 @@ namespace SlopeSettings
                         }
                     }
                 }
+            }
+
+            /// <summary>
+            /// 添加管材：表格末尾添一行
+            /// </summary>
+            private void Add_Click(object sender, System.EventArgs e)
+            {
+                grid1.RowsCount++;
+            }
+
+            private void Cancle_Click(object sender, System.EventArgs e)
+            {
             }
         }
     }

@@ -71,5 +71,14 @@ namespace SlopeSettings
         public MyPreProcessor3()
         {
         }
+
+        /// <summary>
+        /// 调整坡度时的警告不弹出，删去后继续提交
+        /// </summary>
+        public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
+        {
+            failuresAccessor.DeleteAllWarnings();
+            return FailureProcessingResult.Continue;
+        }
     }
 }

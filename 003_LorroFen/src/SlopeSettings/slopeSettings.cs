@@ -4,24 +4,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using DevAge.Drawing;
 using SourceGrid;
 using SourceGrid.Cells.Controllers;
 using SourceGrid.Cells.Editors;
-using SourceGrid.Cells.Models;
 using SourceGrid.Cells.Views;
-using SourceGrid.Cells.Virtual;
-using DevAge.ComponentModel.Validator;
-using SourceGrid.Selection;
 using System.Drawing.Printing;
-using SourceGrid.MultiSelectionMode;
-using HorizontalAlignment = DevAge.Drawing.HorizontalAlignment;
-using VerticalAlignment = DevAge.Drawing.VerticalAlignment;
-using CornerType = DevAge.Drawing.CornerType;
-using Line = DevAge.Drawing.BorderLine;
-using Border = DevAge.Drawing.RectangleBorder;
-using Brushes = DevAge.Drawing.Brushes;
-using Pens = DevAge.Drawing.Pens;
 using Rectangle = System.Drawing.Rectangle;
 
 namespace SlopeSettings
