@@ -23,68 +23,6 @@ using Autodesk.Revit.Exceptions;
 namespace BRABETRA
 {
     /// <summary>
-    /// Shows the version dialog. The command result depends only on whether that dialog closes with
-    /// OK.
-    /// </summary>
-    [TransactionAttribute(TransactionMode.Manual)]
-    public class GetVersionInfo : IExternalCommand
-    {
-        public string PathName { get; set; }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, ElementSet elements)
-        {
-            UIApplication up = commandData.Application;
-            Autodesk.Revit.ApplicationServices.Application app = up.Application;
-            UIDocument uiDoc = up.ActiveUIDocument;
-            Document doc = uiDoc.Document;
-
-            Transaction trans = new Transaction(doc);
-
-            GetVersionInfoForm getVersionForm = new GetVersionInfoForm();
-
-            if (getVersionForm.ShowDialog() == DialogResult.OK)
-            {
-                return Autodesk.Revit.UI.Result.Succeeded;
-            }
-            else
-            {
-                return Autodesk.Revit.UI.Result.Failed;
-            }
-        }
-        /// <summary>
-        /// 版本附属程序集版本,
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public string FileVersion()
-        {
-            string returnStr;
-            BasicFileInfo info;
-            info = BasicFileInfo.Extract(this.PathName);
-            if (info.IsValidObject)
-            {
-                returnStr = info.Format;
-                // A central file is also workshared, so checking central first means it gets only
-                // the central marker.
-                if (info.IsCentral == true)
-                {
-                    returnStr = returnStr + " [中心]";
-                }
-                else if (info.IsWorkshared)
-                {
-                    returnStr = returnStr + " [工作共享]";
-                }
-            }
-            else
-            {
-                // An unreadable file gives the invalid marker instead of a format.
-                returnStr = "无效";
-            }
-            return returnStr;
-        }
-    }
-
-    /// <summary>
     /// Creates foundation-bed elements from dialog settings for one element picked inside a
     /// preselected link.
     /// </summary>

@@ -266,6 +266,7 @@ namespace Autodesk.Revit.DB
         public GeometryElement GetInstanceGeometry() => new GeometryElement();
         public GeometryElement GetInstanceGeometry(Transform transform) => new GeometryElement();
         public GeometryElement GetSymbolGeometry() => new GeometryElement();
+        public GeometryElement GetSymbolGeometry(Transform transform) => new GeometryElement();
         public GeometryElement SymbolGeometry => new GeometryElement();
         public Element Symbol => null;
     }
