@@ -73,4 +73,40 @@ public class BrabetraTests
         Assert.NotNull(deleted.Doc.GetElement(new Autodesk.Revit.DB.ElementId(9)));
         Assert.Contains("类型：FamilyInstance，id：10", File.ReadAllText(list));
     }
+
+    const string Wall = "1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\n3\tWallType\tName=常规 - 200mm\n4\tWall\tType=3\tLevel=1\tCurve=L(0,0,0;6000,0,0)\n";
+
+    [Fact]
+    public void LintelsAskTheirDialogThenStopAtTheSecondLicenceCheck()
+    {
+        var m = TestModel.Of(Wall);
+        var shown = new System.Collections.Generic.List<string>();
+        using (new Dialogs(f =>
+        {
+            shown.Add(f.Text);
+            if (f is BRABETRA.AddBeamForm)
+            {
+                TestModel.Controls<CheckedListBox>(f).First().SetItemChecked(0, true);
+                TestModel.Press(f, "确定");
+            }
+            else f.Close();
+        }))
+            Assert.Equal(Result.Cancelled, new BRABETRA.AddBeamInWall().AddBeams(m.CommandData));
+        Assert.Equal("创建过梁与压顶", shown.First());
+        Assert.Equal(new[] { "常规 - 200mm" }, BRABETRA.AddBeamInWall.m_wallTypeNeeded);
+        Assert.Equal("标高 1", BRABETRA.AddBeamInWall.m_levelNums.Single().Name);
+        Assert.Equal(3, BRABETRA.AddBeamInWall.m_sizes.Count);
+        Assert.Empty(new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Family)));   // rolled back
+    }
+
+    [Fact]
+    public void RingBeamsAskTheirDialogThenStopAtTheSecondLicenceCheck()
+    {
+        var m = TestModel.Of(Wall);
+        using (new Dialogs(f => { if (f is BRABETRA.RingBeamForm) TestModel.Press(f, "确定"); else f.Close(); }))
+            Assert.Equal(Result.Failed, new BRABETRA.CreateRingBeam().AddRingBeams(m.CommandData));
+        Assert.Equal(200, BRABETRA.CreateRingBeam.m_sizes.Single().Width_Wall);
+        Assert.Equal(2000 / 304.8, BRABETRA.CreateRingBeam.m_length_space, 6);   // metres in the dialog, feet after it
+        Assert.True(BRABETRA.CreateRingBeam.m_isAuto);
+    }
 }

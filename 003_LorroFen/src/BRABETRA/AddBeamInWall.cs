@@ -9,7 +9,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI.Selection;
 
-using BRABETRA.CreationUtils;
 namespace BRABETRA
 {
     [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
@@ -26,6 +25,14 @@ namespace BRABETRA
                 MessageBox.Show("本机没有模型深化功能授权");
                 return Result.Failed;
             }
+            return AddBeams(commandData);
+        }
+
+        /// <summary>
+        /// 许可检查之后：窗体、再次检查许可、生成过梁与压顶
+        /// </summary>
+        internal Result AddBeams(ExternalCommandData commandData)
+        {
             UIApplication app = commandData.Application;
             Autodesk.Revit.ApplicationServices.Application appOnwer = app.Application;
             UIDocument uiDoc = app.ActiveUIDocument;
@@ -710,7 +717,7 @@ namespace BRABETRA
             // centreline offset, in the direction from GetMoveAngle.
             if (m_isDoBeam && m_width_core != m_width_wall)
             {
-                double offsetWidth = m_cs.GetOffsetForLocationLine(WallLocationLine.CoreCenterline);
+                double offsetWidth = m_cs.GetOffsetForLocationLine(Autodesk.Revit.DB.WallLocationLine.CoreCenterline);
                 double angle = AddBeamGeometry.GetMoveAngle(wall, arcDirect, offsetWidth);
                 tartget_point0 = new XYZ(tartget_point0.X + System.Math.Abs(offsetWidth) * System.Math.Cos(angle), tartget_point0.Y + System.Math.Abs(offsetWidth) * System.Math.Sin(angle), tartget_point0.Z);
                 tartget_point1 = new XYZ(tartget_point1.X + System.Math.Abs(offsetWidth) * System.Math.Cos(angle), tartget_point1.Y + System.Math.Abs(offsetWidth) * System.Math.Sin(angle), tartget_point1.Z);

@@ -60,7 +60,14 @@ namespace BRABETRA
                 MessageBox.Show("本机没有模型深化功能授权");
                 return Result.Cancelled;
             }
+            return AddRingBeams(commandData);
+        }
 
+        /// <summary>
+        /// 许可检查之后：窗体、再次检查许可、生成圈梁
+        /// </summary>
+        internal Result AddRingBeams(ExternalCommandData commandData)
+        {
             UIApplication uiapp = commandData.Application;
             Autodesk.Revit.ApplicationServices.Application app = uiapp.Application;
             UIDocument uidoc = uiapp.ActiveUIDocument;

@@ -117,7 +117,31 @@ namespace Autodesk.Revit.DB
         {
             var set = joins.GetOrCreateValue(document);
             var pair = Pair(firstElement, secondElement);
-            if (!set.Contains(pair)) { document.Changed(() => set.Remove(pair)); set.Add(pair); }
+            if (!set.Contains(pair)) { document.Changed(() => set.Remove(pair)); set.Add(pair); SetCutter(document, pair, firstElement.Id.Value); }
+        }
+
+        /// <summary>Which element of each joined pair cuts the other: the first one joined, until the order is switched.</summary>
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, Dictionary<Tuple<long, long>, long>> cutters = new System.Runtime.CompilerServices.ConditionalWeakTable<Document, Dictionary<Tuple<long, long>, long>>();
+        static void SetCutter(Document document, Tuple<long, long> pair, long id)
+        {
+            var map = cutters.GetOrCreateValue(document);
+            long old;
+            bool had = map.TryGetValue(pair, out old);
+            document.Changed(() => { if (had) map[pair] = old; else map.Remove(pair); });
+            map[pair] = id;
+        }
+
+        public static bool IsCuttingElementInJoin(Document document, Element firstElement, Element secondElement)
+        {
+            long id;
+            return AreElementsJoined(document, firstElement, secondElement) && cutters.GetOrCreateValue(document).TryGetValue(Pair(firstElement, secondElement), out id) && id == firstElement.Id.Value;
+        }
+
+        public static void SwitchJoinOrder(Document document, Element firstElement, Element secondElement)
+        {
+            var pair = Pair(firstElement, secondElement);
+            if (!AreElementsJoined(document, firstElement, secondElement)) throw new Autodesk.Revit.Exceptions.ArgumentException("The elements are not joined.");
+            SetCutter(document, pair, IsCuttingElementInJoin(document, firstElement, secondElement) ? secondElement.Id.Value : firstElement.Id.Value);
         }
 
         public static void UnjoinGeometry(Document document, Element firstElement, Element secondElement)

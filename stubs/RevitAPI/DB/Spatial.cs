@@ -99,6 +99,9 @@ namespace Autodesk.Revit.DB
         public Element Host => doc?.GetElement(hostId);
         /// <summary>The two corners of a rectangular opening.</summary>
         public IList<XYZ> BoundaryRect { get; internal set; } = new List<XYZ>();
+        /// <summary>The stand-in's openings are rectangles.</summary>
+        public bool IsRectBoundary => true;
+        public CurveArray BoundaryCurves => new CurveArray();
         internal override bool DependsOn(ElementId id) => hostId == id || base.DependsOn(id);
 
         internal static Opening Make(Document document, Wall wall, XYZ start, XYZ end)

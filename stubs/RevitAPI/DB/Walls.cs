@@ -35,6 +35,23 @@ namespace Autodesk.Revit.DB
         public IList<CompoundStructureLayer> GetLayers() => layers.Select(l => new CompoundStructureLayer(l.Width, l.Function, l.MaterialId)).ToList();
         public void SetLayerWidth(int index, double width) { layers[index].Width = width; }
         public double GetWidth() => layers.Sum(l => l.Width);
+        public int GetFirstCoreLayerIndex() => Math.Max(0, layers.FindIndex(l => l.Function == MaterialFunctionAssignment.Structure));
+        public double GetLayerWidth(int index) => layers[index].Width;
+        /// <summary>How far the location line lies from the middle of the layers, towards the exterior (the first layer); the core is the structure layers.</summary>
+        public double GetOffsetForLocationLine(WallLocationLine line)
+        {
+            int first = GetFirstCoreLayerIndex(), last = Math.Max(first, layers.FindLastIndex(l => l.Function == MaterialFunctionAssignment.Structure));
+            double coreOut = layers.Take(first).Sum(l => l.Width), coreIn = layers.Take(last + 1).Sum(l => l.Width), half = GetWidth() / 2;
+            switch (line)
+            {
+                case WallLocationLine.CoreCenterline: return half - (coreOut + coreIn) / 2;
+                case WallLocationLine.CoreExterior: return half - coreOut;
+                case WallLocationLine.CoreInterior: return half - coreIn;
+                case WallLocationLine.FinishFaceExterior: return half;
+                case WallLocationLine.FinishFaceInterior: return -half;
+                default: return 0;
+            }
+        }
     }
 
     public enum ShellLayerType { Exterior, Interior }

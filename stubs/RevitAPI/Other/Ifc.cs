@@ -15,5 +15,7 @@ namespace Autodesk.Revit.DB.IFC
     {
         public static IList<IFCConnectedWallData> GetConnectedWalls(Wall wall, IFCConnectedWallDataLocation location) => new List<IFCConnectedWallData>();
         public static bool IsWallJoinedToTop(Wall wall) => false;
+        /// <summary>The cut an insert makes in its wall is Revit's engine: an empty loop, cut across the wall.</summary>
+        public static CurveLoop GetInstanceCutoutFromWall(Document document, Wall wall, FamilyInstance instance, out XYZ cutDir) { cutDir = wall.Orientation; return new CurveLoop(); }
     }
 }
