@@ -87,6 +87,11 @@ namespace SourceGrid
             return new RangeRegion(grid.SelectedCells.Cast<DataGridViewCell>().Select(c => new Position(c.RowIndex, c.ColumnIndex))
                 .OrderBy(p => p.Row).ThenBy(p => p.Column).ToArray());
         }
+
+        public void SelectRow(int row, bool select)
+        {
+            foreach (DataGridViewCell cell in grid.GridRows[row].Cells) cell.Selected = select;
+        }
     }
 
     /// <summary>The selected cells, ordered by row and column.</summary>
@@ -124,5 +129,11 @@ namespace SourceGrid.Cells
             this.cell = cell;
             cell.Value = value;
         }
+    }
+
+    /// <summary>A header cell: in the stand-in a cell with its caption as value.</summary>
+    public class ColumnHeader : Cell
+    {
+        public ColumnHeader(object value) : base(value) { }
     }
 }

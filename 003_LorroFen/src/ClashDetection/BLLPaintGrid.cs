@@ -3,7 +3,6 @@ using System.IO;
 using OfficeOpenXml;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
-using SourceGrid.Cells.Controllers;
 
 namespace ClashDetection
 {

@@ -16,6 +16,7 @@ namespace ClashDetection
         public void paintCatAndType()
         {
             IList<Element> collection = getElemInModel(doc);
+            catetypeShowInForm(getCategoryType(collection));
         }
 
         /// <summary>

@@ -25,6 +25,7 @@ namespace ClashDetection
             MyCommand.curDoc = new CurDoc(doc);
             new BLLPaintDocComBoBox { UIform = this, doc = doc }.PaintcomboBox();
             new BLLPaintLevelCombobox { UIform = this }.Paintcombobox();
+            new BLLPaintTreeViews { doc = doc, treeview = treeView1 }.paintCatAndType();
         }
     }
 

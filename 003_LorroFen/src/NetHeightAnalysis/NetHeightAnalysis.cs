@@ -8,12 +8,11 @@ using System.Windows.Forms;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using RevitTimeReport;
-using ExcelWindow;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI.Selection;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
+using View = Autodesk.Revit.DB.View;
 
 namespace NetHeightAnalysis
 {
@@ -244,7 +243,7 @@ namespace NetHeightAnalysis
     }
 
     /// <summary>
-    /// Direct elements are always rejected, so picks are allowed only through linked references
+    /// Only link instances pass as elements, so picks are allowed only through linked references
     /// checked in AllowReference.
     /// </summary>
     class FloorFilterDocLink : ISelectionFilter
@@ -253,7 +252,9 @@ namespace NetHeightAnalysis
 
         public bool AllowElement(Element e)
         {
-            return false;
+            // 记下链接实例，AllowReference在它的文档中找楼板
+            this.m_currentInstance = e as RevitLinkInstance;
+            return e is RevitLinkInstance;
         }
         public bool AllowReference(Reference refer, XYZ point)
         {

@@ -15,7 +15,6 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Architecture;
 
-using TreeViewControlLibrary.PanelOfCBS;
 namespace NetHeightAnalysis
 {
     public partial class NetHeightAnalysisFloorForm : Form

@@ -96,6 +96,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Whether deleting the element with this id deletes this one too (its type, level or host).</summary>
         internal virtual bool DependsOn(ElementId id) => typeId == id || levelId == id;
+        /// <summary>The elements that depend on this one (deleted with it) and pass the filter.</summary>
+        public IList<ElementId> GetDependentElements(ElementFilter filter) =>
+            doc.All.Where(x => x.DependsOn(Id) && (filter == null || filter.PassesFilter(x))).Select(x => x.Id).ToList();
 
         /// <summary>The face or edge a reference points at (walls and sized family instances have box solids).</summary>
         public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference.geometry;

@@ -292,7 +292,9 @@ namespace Autodesk.Revit.DB
         public ElementId ElementId { get; }
         /// <summary>The face or edge the reference is of, where it is of one.</summary>
         internal GeometryObject geometry;
-        public ElementId LinkedElementId => ElementId.InvalidElementId;
+        /// <summary>The element inside a link that a linked-element pick took.</summary>
+        internal ElementId linkedId;
+        public ElementId LinkedElementId => linkedId ?? ElementId.InvalidElementId;
         public XYZ GlobalPoint { get; internal set; }
         public ElementReferenceType ElementReferenceType => ElementReferenceType.REFERENCE_TYPE_NONE;
         public string ConvertToStableRepresentation(Document document) => document.GetElement(ElementId)?.UniqueId ?? ElementId.ToString();

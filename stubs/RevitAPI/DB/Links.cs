@@ -28,7 +28,7 @@ namespace Autodesk.Revit.DB
     public class RevitLinkType : ElementType
     {
         internal Document linked;
-        string path;
+        internal string path;
 
         RevitLinkType() { Category = Category.Of(BuiltInCategory.OST_RvtLinks); }
 

@@ -2,6 +2,7 @@
 // First line: "RevitStandIn <version> project" or "RevitStandIn <version> family <BuiltInCategory>".
 // Then one element per line, tab-separated: <id> <Kind> <field>=<value>... @<parameter>:<D|I|S|E|L>=<value>... (L: a length in mm)
 // A family file's parameters are lines "0 FamilyParameter Name= Type=<ParameterType> [Instance=1] [Group=] [BuiltIn=<BuiltInParameter>]", its types "0 FamilyType Name= @<parameter>=<value>...".
+// A Revit link is a line "<id> RevitLinkType Path=<model file>" and its instances "<id> RevitLinkInstance Type=<id>".
 // A parameter binding is a line "0 Binding Name= Guid= Type=<ParameterType> Kind=Instance|Type Categories=<BuiltInCategory>,...".
 // Lengths (coordinates, elevations, length parameters) are in millimetres; the document keeps Revit's feet.
 using System;
@@ -50,7 +51,7 @@ namespace Autodesk.Revit.DB
             || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
             || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText || e is Floor || e is FloorType || e is FilledRegionType || e is Autodesk.Revit.DB.Architecture.StairsType || e is Autodesk.Revit.DB.Architecture.RailingType
-            || e is CADLinkType || e is ImportInstance ? e.GetType().Name : null;
+            || e is CADLinkType || e is ImportInstance || e is RevitLinkType || e is RevitLinkInstance ? e.GetType().Name : null;
 
         /// <summary>The fields of an element: what its creation call takes.</summary>
         static List<string> Fields(Element e)
@@ -68,6 +69,8 @@ namespace Autodesk.Revit.DB
             if (e is SpatialElement) f.Add("Level=" + e.LevelId);
             if (e is Floor fl) { f.Add("Type=" + fl.GetTypeId()); f.Add("Level=" + fl.LevelId); f.Add("Profile=" + string.Join("|", fl.sketch.Select(CurveText))); }
             if (e is CADLinkType cad && cad.path != null) f.Add("Path=" + cad.path);
+            if (e is RevitLinkType rlt) f.Add("Path=" + rlt.path);
+            if (e is RevitLinkInstance) f.Add("Type=" + e.GetTypeId());
             if (e is ImportInstance imp) { f.Add("Type=" + imp.GetTypeId()); f.Add("View=" + imp.OwnerViewId); if (imp.IsLinked) f.Add("Linked=True"); }
             if (e is Autodesk.Revit.DB.Architecture.RoomTag tag) { f.Add("Room=" + tag.roomId); f.Add("View=" + tag.OwnerViewId); }
             if (e is IndependentTag it) { f.Add("Tagged=" + it.taggedId); f.Add("View=" + it.OwnerViewId); }
@@ -359,6 +362,13 @@ namespace Autodesk.Revit.DB
                 case "ImportInstance":
                     e = doc.AddElement(new ImportInstance { IsLinked = fields.ContainsKey("Linked"), OwnerViewId = idOf("View") });
                     e.ChangeTypeId(idOf("Type"));
+                    break;
+                case "RevitLinkType":   // a path relative to the model file's folder, or a full one
+                    var linkPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(doc.PathName)), fields["Path"]);
+                    e = doc.GetElement(RevitLinkType.Create(doc, new FilePath(linkPath), new RevitLinkOptions(false)).ElementId);
+                    break;
+                case "RevitLinkInstance":
+                    e = RevitLinkInstance.Create(doc, idOf("Type"));
                     break;
                 case "Pipe":
                     var axis = ParseCurve(fields["Curve"]);

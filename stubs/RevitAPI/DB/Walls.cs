@@ -45,8 +45,11 @@ namespace Autodesk.Revit.DB
         public static IList<Reference> GetSideFaces(HostObject hostObject, ShellLayerType shellLayerType) =>
             hostObject.get_Geometry(new Options()).OfType<Solid>().Select(s => s.Faces.get_Item(shellLayerType == ShellLayerType.Exterior ? 0 : 1).Reference).ToList();
         /// <summary>The bottom face of a box host.</summary>
-        public static IList<Reference> GetBottomFaces(HostObject hostObject) =>
-            hostObject.get_Geometry(new Options()).OfType<Solid>().SelectMany(s => s.Faces.OfType<PlanarFace>()).Where(f => f.FaceNormal.IsAlmostEqualTo(-XYZ.BasisZ)).Select(f => f.Reference).ToList();
+        public static IList<Reference> GetBottomFaces(HostObject hostObject) => FacesFacing(hostObject, -XYZ.BasisZ);
+        /// <summary>The top face of a box host.</summary>
+        public static IList<Reference> GetTopFaces(HostObject hostObject) => FacesFacing(hostObject, XYZ.BasisZ);
+        static IList<Reference> FacesFacing(HostObject hostObject, XYZ normal) =>
+            hostObject.get_Geometry(new Options()).OfType<Solid>().SelectMany(s => s.Faces.OfType<PlanarFace>()).Where(f => f.FaceNormal.IsAlmostEqualTo(normal)).Select(f => f.Reference).ToList();
     }
 
     /// <summary>Whether a wall may join others at each end (the stand-in keeps the setting; it joins nothing).</summary>

@@ -58,6 +58,9 @@ namespace Autodesk.Revit.UI.Selection
                     if (faces.Count > 0) candidates = faces;
                 }
                 // A point on the element is the next point the host was given, where one is left.
+                // A linked-element pick of a link instance takes the first element of the linked model that the filter lets through.
+                if (objectType == ObjectType.LinkedElement && e is RevitLinkInstance link && link.GetLinkDocument() != null)
+                    candidates = link.GetLinkDocument().All.Select(x => new Reference(e.Id, PointOf(x)) { linkedId = x.Id }).ToList();
                 if (objectType == ObjectType.PointOnElement && HostPicks.Points.Count > 0) candidates[0].GlobalPoint = HostPicks.Points.Dequeue();
                 var pick = objectType == ObjectType.Element || filter == null ? candidates[0] : candidates.FirstOrDefault(r => filter.AllowReference(r, r.GlobalPoint));
                 if (pick != null) found.Add(pick);
