@@ -94,6 +94,11 @@ namespace SourceGrid
             return new RangeRegion(grid.SelectedCells.Cast<DataGridViewCell>().Select(c => new Position(c.RowIndex, c.ColumnIndex))
                 .OrderBy(p => p.Row).ThenBy(p => p.Column).ToArray());
         }
+
+        public void SelectRow(int row, bool select)
+        {
+            foreach (DataGridViewCell cell in grid.GridRows[row].Cells) cell.Selected = select;
+        }
     }
 
     /// <summary>The selected cells, ordered by row and column.</summary>
@@ -141,6 +146,12 @@ namespace SourceGrid.Cells
             cell.Value = value;
             View = view;
         }
+    }
+
+    /// <summary>A header cell: in the stand-in a cell with its caption as value.</summary>
+    public class ColumnHeader : Cell
+    {
+        public ColumnHeader(object value) : base(value) { }
     }
 }
 
