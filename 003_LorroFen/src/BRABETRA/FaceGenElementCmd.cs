@@ -8,6 +8,8 @@ using System.Windows.Forms;
 
 namespace BRABETRA
 {
+    using FaceGenElement = GarvoRix.FaceGenElement;
+
     /// <summary>
     /// Revit opens no transaction for a manual-mode command, so any model change has to run inside
     /// a transaction the called code starts.

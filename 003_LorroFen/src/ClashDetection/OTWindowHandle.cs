@@ -1,4 +1,5 @@
 global using OTWindowHandle = ClashDetection.OTWindowHandle;
+global using WindowHandle = ClashDetection.OTWindowHandle;
 using System;
 using System.Windows.Forms;
 

@@ -23,6 +23,8 @@ namespace Autodesk.Revit.DB
             Category = Category.Of(BuiltInCategory.OST_Floors);
             AddParameter(BuiltInParameter.LEVEL_PARAM, () => LevelId, v => LevelId = (ElementId)v);
             AddParameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, 0.0);
+            AddParameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
+            AddParameter(BuiltInParameter.ALL_MODEL_MARK);
         }
         public FloorType FloorType { get { return doc.GetElement(GetTypeId()) as FloorType; } set { ChangeTypeId(value.Id); } }
 
