@@ -110,3 +110,34 @@ public class BrabetraTests
         Assert.True(BRABETRA.CreateRingBeam.m_isAuto);
     }
 }
+
+public class MultiFloorTests
+{
+    static string Storey(int level, int id, int z) => string.Join("", new[] { "0,0;6000,0", "6000,0;6000,4000", "6000,4000;0,4000", "0,4000;0,0" }
+        .Select((c, i) => (id + i) + "\tWall\tType=3\tLevel=" + level + "\tCurve=L(" + c.Replace(";", "," + z + ";") + "," + z + ")\n"))
+        + (id + 4) + "\tRoom\tName=房间\tLevel=" + level + "\tPoint=1000,1000," + z + "\n";
+
+    [Fact]
+    public void FloorsFollowTheRoomsOfTheChosenLevelsAndCancelLeavesNone()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3000\n3\tWallType\tName=常规 - 200mm\n"
+            + "4\tFloorType\tName=常规 - 150mm\n5\tFloorType\tName=常规 - 300mm\n" + Storey(1, 10, 0) + Storey(2, 20, 3000));
+        using (new Dialogs(f => f.Close()))
+            Assert.Equal(Result.Failed, new BRABETRA.CreateMultiFloor().CreateFloors(m.CommandData));
+        var floors = new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Floor));
+        Assert.Empty(floors);
+
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<ComboBox>(f).Single().SelectedIndex = 1;
+            TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(1, true);
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new BRABETRA.CreateMultiFloor().CreateFloors(m.CommandData));
+        var floor = (Autodesk.Revit.DB.Floor)new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Floor)).Single();
+        Assert.Equal(2, floor.LevelId.IntegerValue);
+        Assert.Equal("常规 - 300mm", floor.FloorType.Name);
+        var box = floor.get_BoundingBox(null);
+        Assert.Equal(6000, box.Max.X * 304.8 - box.Min.X * 304.8, 3);   // the room's walls bound it
+    }
+}

@@ -28,6 +28,11 @@ namespace BRABETRA
                 System.Windows.Forms.MessageBox.Show("自动建板功能只有在建筑或结构或模型深化模块中可用。本机没有这些功能模块的授权");
                 return Result.Cancelled;
             }
+            return CreateFloors(commandData);
+        }
+
+        internal Result CreateFloors(ExternalCommandData commandData)
+        {
             // Opened before the manager and dialog so all their changes can be undone as one step.
             TransactionGroup trans = new TransactionGroup(commandData.Application.ActiveUIDocument.Document, "批量建板");
             trans.Start("批量建板");
