@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Autodesk.Revit.DB;
 
@@ -20,6 +21,34 @@ public class SharedParameterTool
         ProjectInfo info = doc.ProjectInformation;
         Parameter mark = info == null ? null : info.LookupParameter(MarkParameterName);
         return mark == null ? null : mark.AsString();
+    }
+
+    /// <summary>
+    /// 记下的保存状态，按文档，等 SaveSharedParameterValue 在事务里写入
+    /// </summary>
+    static readonly Dictionary<Document, string> marks = new Dictionary<Document, string>();
+
+    /// <summary>
+    /// 记下文档的保存状态（翻模前检测中间文件时调用，可以在事务之外）
+    /// </summary>
+    public static void AddMarkToProjectInfo(Document doc, string mark)
+    {
+        marks[doc] = mark;
+    }
+
+    /// <summary>
+    /// 在已开始的事务里把记下的保存状态写入项目信息（参数没有时先绑定到项目信息）
+    /// </summary>
+    public static void SaveSharedParameterValue(Document doc)
+    {
+        string mark, message;
+        if (!marks.TryGetValue(doc, out mark))
+            return;
+        marks.Remove(doc);
+        CategorySet categories = doc.Application.Create.NewCategorySet();
+        categories.Insert(doc.Settings.Categories.get_Item(BuiltInCategory.OST_ProjectInformation));
+        if (AddSharedParameter(categories, doc, MarkParameterName, BuiltInParameterGroup.PG_DATA, ParameterType.Text, "BRABETRA", true, false, out message))
+            doc.ProjectInformation.LookupParameter(MarkParameterName).Set(mark);
     }
 
     /// <summary>

@@ -49,6 +49,7 @@ static class RevitHost
             Type = (string)a.Attribute("Type"),
             Assembly = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(manifest)), ((string)a.Element("Assembly")).Replace('\\', '/')),
             ClassName = ((string)a.Element("FullClassName") ?? (string)a.Element("ClientId")).Trim(),
+            AddInId = (string)a.Element("AddInId"),
         }).ToList();
 
         AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
@@ -78,6 +79,7 @@ static class RevitHost
         {
             var entry = entries.FirstOrDefault(x => x.Type == "Command" && x.ClassName == run) ?? throw new ArgumentException("no command " + run + " in " + manifest);
             var command = (IExternalCommand)create(entry.Assembly, entry.ClassName);
+            if (entry.AddInId != null) uiApp.ActiveAddInId = new AddInId(new Guid(entry.AddInId.Trim()));
             var mode = command.GetType().GetCustomAttribute<TransactionAttribute>()?.Mode ?? TransactionMode.Manual;
             string message = "";
             Result result;

@@ -15,7 +15,6 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using MiraDor.UI;
 
 
 #endregion
@@ -94,7 +93,14 @@ namespace NorviRen
             {
                 return Result.Cancelled;
             }
+            return Import(commandData, ref messages);
+        }
 
+        /// <summary>
+        /// 授权检测之后：选择喷淋中间文件，按其中的管道树生成管道、喷头和管件，写翻模报告
+        /// </summary>
+        public Result Import(ExternalCommandData commandData, ref string messages)
+        {
             // Read XML file
             UIApplication uiapp = commandData.Application;
             Autodesk.Revit.DB.Document doc = uiapp.ActiveUIDocument.Document;

@@ -192,7 +192,7 @@ namespace NorviRen
                 // Both runs are joined at this one elevation, taken from the first element's
                 // level.
                 double heightOffset = Util.GetElevation(doc, level);
-                CreateUPipes(doc, systemType, level, newPt1, newPt2, connNearest, connNearest2, ((PipeType)e), heightOffset, minsize);
+                CreateUPipes(doc, systemType, level, newPt1, newPt2, connNearest, connNearest2, (PipeType)doc.GetElement(selectedElem.GetTypeId()), heightOffset, minsize);
                 return Result.Succeeded;
             }
 

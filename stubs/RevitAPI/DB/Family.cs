@@ -108,6 +108,7 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.ELEM_FAMILY_PARAM, () => Symbol?.familyId, null);
             AddParameter(BuiltInParameter.FAMILY_LEVEL_PARAM, () => LevelId, v => LevelId = (ElementId)v);
             AddParameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, 0.0);
+            AddParameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM, 0.0);
             AddParameter(BuiltInParameter.ELEM_ROOM_NAME, () => Room?.Name ?? "", null);
             AddParameter(BuiltInParameter.ELEM_ROOM_NUMBER, () => Room?.Number ?? "", null);
         }

@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
         static string Kind(Element e) =>
             e is Level || e is Grid || e is GridType || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
-            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe
+            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe || e is PipeType || e is PipingSystemType || e is PipeSegment
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
             || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText ? e.GetType().Name : null;
 
@@ -61,6 +61,7 @@ namespace Autodesk.Revit.DB
             if (e is ViewFamilyType vft) { f.Add("Family=" + vft.ViewFamily); }
             if (e is Wall wl) { f.Add("Type=" + wl.GetTypeId()); f.Add("Level=" + wl.LevelId); if (wl.Flipped) f.Add("Flipped=True"); }
             if (e is CurveElement ce) { if (ce.lineStyleId != ElementId.InvalidElementId) f.Add("Style=" + ce.lineStyleId); if (ce.Category.BuiltInCategory != BuiltInCategory.OST_Lines) f.Add("Category=" + ce.Category.BuiltInCategory); }
+            if (e is MEPCurveType ct && ct.segmentId != ElementId.InvalidElementId) f.Add("Segment=" + ct.segmentId);
             if (e is MEPCurve m) { f.Add("Type=" + m.GetTypeId()); f.Add("Level=" + m.LevelId); }
             if (e is ViewSchedule vs) { f.Add("Category=" + Category.GetCategory(e.Document, vs.Definition.CategoryId).BuiltInCategory); f.Add("Fields=" + string.Join(",", vs.Definition.fields.Select(x => x.name))); }
             if (e is SpatialElement) f.Add("Level=" + e.LevelId);
@@ -259,6 +260,12 @@ namespace Autodesk.Revit.DB
                 case "TextNoteType":
                 case "DimensionType":
                     e = doc.AddElement((Element)Activator.CreateInstance(kind == "TextNoteType" ? typeof(TextNoteType) : typeof(DimensionType), true));
+                    break;
+                case "PipeType":
+                case "PipingSystemType":
+                case "PipeSegment":
+                    e = doc.AddElement((Element)Activator.CreateInstance(typeof(Pipe).Assembly.GetType("Autodesk.Revit.DB.Plumbing." + kind), true));
+                    if (fields.ContainsKey("Segment")) ((MEPCurveType)e).segmentId = idOf("Segment");
                     break;
                 case "TextNote":
                     e = TextNote.Create(doc, idOf("View"), ParsePoint(fields["Point"]), fields["Name"], new TextNoteOptions(idOf("Type")) { Rotation = fields.ContainsKey("Rotation") ? double.Parse(fields["Rotation"], Inv) : 0 });

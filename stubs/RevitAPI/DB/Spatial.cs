@@ -115,7 +115,41 @@ namespace Autodesk.Revit.DB
         public ElementId LinkElementId => ElementId.InvalidElementId;
     }
 
-    public class MEPCurveType : ElementType { }
+    public class MEPCurveType : ElementType
+    {
+        /// <summary>The segment that its routing preferences name (one rule, for all sizes).</summary>
+        internal ElementId segmentId = ElementId.InvalidElementId;
+        public RoutingPreferenceManager RoutingPreferenceManager => new RoutingPreferenceManager(this);
+    }
+
+    public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments, Elbows, Junctions, Crosses, Transitions, Unions, MechanicalJoints, TransitionsRectangularToRound, TransitionsRectangularToOval, TransitionsOvalToRound, Caps }
+
+    /// <summary>A curve type's routing preferences: the stand-in keeps a segment rule, no fitting rules.</summary>
+    public class RoutingPreferenceManager
+    {
+        readonly MEPCurveType owner;
+        internal RoutingPreferenceManager(MEPCurveType owner) { this.owner = owner; }
+        public int GetNumberOfRules(RoutingPreferenceRuleGroupType groupType) => groupType == RoutingPreferenceRuleGroupType.Segments && owner.segmentId != ElementId.InvalidElementId ? 1 : 0;
+        public RoutingPreferenceRule GetRule(RoutingPreferenceRuleGroupType groupType, int index) => new RoutingPreferenceRule { MEPPartId = owner.segmentId };
+    }
+
+    public class RoutingPreferenceRule
+    {
+        internal RoutingPreferenceRule() { }
+        public ElementId MEPPartId { get; internal set; }
+        public RoutingCriterionBase GetCriterion(int index) => new PrimarySizeCriterion();
+    }
+
+    public abstract class RoutingCriterionBase { }
+
+    /// <summary>The sizes a rule holds for: all sizes.</summary>
+    public class PrimarySizeCriterion : RoutingCriterionBase
+    {
+        public double MinimumSize => 0;
+        public double MaximumSize => double.MaxValue;
+    }
+
+    public class Segment : ElementType { }
 
     public abstract class MEPCurve : Element
     {
@@ -227,6 +261,7 @@ namespace Autodesk.Revit.DB.Plumbing
 {
     public class PipeType : MEPCurveType { PipeType() { Category = Category.Of(BuiltInCategory.OST_PipeCurves); } }
     public class PipingSystemType : ElementType { PipingSystemType() { } }
+    public class PipeSegment : Segment { PipeSegment() { } }
 }
 
 namespace Autodesk.Revit.DB.Electrical
@@ -257,6 +292,8 @@ namespace Autodesk.Revit.DB
         internal Connector(Element owner, Func<XYZ> origin) { Owner = owner; this.origin = origin; }
         public Element Owner { get; }
         public XYZ Origin => origin();
+        /// <summary>Half the diameter of the pipe it is on.</summary>
+        public double Radius => Owner is Autodesk.Revit.DB.Plumbing.Pipe pipe ? pipe.Diameter / 2 : 0;
         public void ConnectTo(Connector other) { if (!refs.Contains(other)) { refs.Add(other); other.refs.Add(this); } }
     }
 

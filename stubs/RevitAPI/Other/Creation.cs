@@ -82,6 +82,7 @@ namespace Autodesk.Revit.Creation
 
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => Fitting(connector1, connector2);
         public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => Fitting(connector1, connector2, connector3);
+        public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2) => Fitting(connector1, connector2);
         public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) => Fitting(connector1, connector2, connector3, connector4);
 
         /// <summary>A fitting joining the runs: at the middle of the connectors (a tee or cross at the first two's), one connector of its own connected to each.</summary>

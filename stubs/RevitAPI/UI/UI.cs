@@ -47,6 +47,8 @@ namespace Autodesk.Revit.UI
         public UIDocument ActiveUIDocument => active;
         public IntPtr MainWindowHandle => Autodesk.Windows.ComponentManager.ApplicationWindow;
         public bool IsValidObject => true;
+        /// <summary>The add-in of the running command (the host sets it from the manifest).</summary>
+        public AddInId ActiveAddInId { get; set; }
 
         /// <summary>Opens a model file (see ModelFile) and makes it the active document.</summary>
         public UIDocument OpenAndActivateDocument(string fileName)
@@ -208,4 +210,14 @@ namespace Autodesk.Revit.UI
 namespace Autodesk.Revit.UI.Events
 {
     public class IdlingEventArgs : EventArgs { }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public class AddInId
+    {
+        readonly Guid guid;
+        public AddInId(Guid val) { guid = val; }
+        public Guid GetGUID() => guid;
+    }
 }
