@@ -75,6 +75,7 @@ public class MepTests
         {
             Assert.Equal(Result.Cancelled, m.Run(new AddHoleCommand()));
             Assert.Equal(Result.Cancelled, m.Run(new ExportScheduleToCsv()));
+            Assert.Equal(Result.Cancelled, m.Run(new NorviRen.SprinklerPipeImportCommand()));   // after its help dialog
             Assert.Equal(Result.Failed, m.Run(new CreatePipesAlongBaseLines()));   // Revit MEP only
         }
     }

@@ -1,0 +1,82 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using Xunit;
+
+public class MepTests2
+{
+    /// <summary>Two levels, a pipe segment, a pipe type whose routing names it, a piping system, a sprinkler type.</summary>
+    const string Types = "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3600\n4\tViewPlan\tName=标高 2\tLevel=2\tActive=True\n"
+        + "30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n32\tPipingSystemType\tName=湿式消防系统\n"
+        + "40\tFamily\tName=喷头\tCategory=OST_Sprinklers\n41\tFamilySymbol\tName=下喷\tFamily=40\n";
+
+    [Fact]
+    public void UBypassJoinsTheTwoPickedPipesOverTheLevelHeight()
+    {
+        var m = TestModel.Of(Types + "33\tPipe\tType=31\tLevel=2\tCurve=L(5000,0,3600;0,0,3600)\t@RBS_PIPING_SYSTEM_TYPE_PARAM:E=32\n"
+            + "34\tPipe\tType=31\tLevel=2\tCurve=L(6000,0,3600;11000,0,3600)\t@RBS_PIPING_SYSTEM_TYPE_PARAM:E=32\n");
+        TestModel.Pick(new[] { 33 }, new[] { 34 });
+        Assert.Equal(Result.Succeeded, m.Run(new NorviRen.cmd713()));
+        var added = new FilteredElementCollector(m.Doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue > 34).ToList();
+        Assert.Equal(new[] { "2500,0,3600 2500,0,7200", "2500,0,7200 8500,0,7200", "8500,0,7200 8500,0,3600" },
+            added.Select(p => { var c = ((LocationCurve)p.Location).Curve; return ModelFile.Point(c.GetEndPoint(0)) + " " + ModelFile.Point(c.GetEndPoint(1)); }));
+        Assert.All(added, p => Assert.Equal(32, p.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId().IntegerValue));
+        Assert.Equal(4, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
+    }
+
+    [Fact]
+    public void UBypassNeedsASegmentInTheRoutingOfTheFirstPipe()
+    {
+        var m = TestModel.Of(Types + "35\tPipeType\tName=无分段\n33\tPipe\tType=35\tLevel=2\tCurve=L(5000,0,3600;0,0,3600)\n"
+            + "34\tPipe\tType=31\tLevel=2\tCurve=L(6000,0,3600;11000,0,3600)\n");
+        TestModel.Pick(new[] { 33 }, new[] { 34 });
+        Assert.Equal(Result.Failed, m.Run(new NorviRen.cmd713()));
+        TestModel.Pick(new[] { 33 });
+        Assert.Equal(Result.Failed, m.Run(new NorviRen.cmd713()));   // the second pick cancelled
+        Assert.Equal(2, new FilteredElementCollector(m.Doc).OfClass(typeof(Pipe)).Count());
+    }
+
+    [Fact]
+    public void SprinklerImportBuildsThePipeTreesOfTheFileAndLogsWhatItCouldNotJoin()
+    {
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        string dir = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString());
+        Directory.CreateDirectory(dir);
+        string file = Path.Combine(dir, "喷淋.Glsw");
+        File.WriteAllText(file, "<Model Version=\"F1\" status=\"0\"><InsertPoint InsertPosition=\"1000,1000,0\"/><PLPipes>"
+            + "<Tree><P Index=\"0\" SPt=\"1000,1000,0\" EPt=\"4000,1000,0\" Size=\"100\" PI=\"-1\" SI=\"1\" HT=\"0\" HP=\"4000,1000,0\"/>"
+            + "<P Index=\"1\" SPt=\"4000,1000,0\" EPt=\"4000,3000,0\" Size=\"50\" PI=\"0\" SI=\"\" HT=\"-1\" HP=\"4000,3000,0\"/></Tree>"
+            + "<Tree><P Index=\"0\" SPt=\"0,5000,0\" EPt=\"3000,5000,0\" Size=\"80\" PI=\"-1\" SI=\"7\" HT=\"0\" HP=\"3000,5000,0\"/></Tree>"
+            + "</PLPipes></Model>");
+        var m = TestModel.Of(Types);
+        m.UIApp.ActiveAddInId = new AddInId(System.Guid.NewGuid());
+        string message = "";
+        using (new Dialogs(f =>
+        {
+            if (f is FormDWT2RevitPenlin)
+            {
+                TestModel.Controls<CheckBox>(f).First().Checked = false;   // the insert point by coordinates
+                TestModel.Press(f, "确定");
+            }
+            else if (f.GetType().Name == "DialogForm")
+            {
+                TestModel.Controls<ComboBox>(f).First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = file;   // the file dialog's file name
+                TestModel.Controls<Button>(f).First(b => b.Text == "Open").PerformClick();
+            }
+            else
+                f.Close();
+        }))
+            Assert.Equal(Result.Succeeded, new NorviRen.SprinklerPipeImportCommand().Import(m.CommandData, ref message));
+        var pipes = new FilteredElementCollector(m.Doc).OfClass(typeof(Pipe)).Cast<Pipe>()
+            .Select(p => { var c = ((LocationCurve)p.Location).Curve; return ModelFile.Point(c.GetEndPoint(0)) + " " + ModelFile.Point(c.GetEndPoint(1)) + " " + ModelFile.Mm(p.Diameter); });
+        Assert.Equal(new[] { "0,0,6600 3000,0,6600 100", "3000,0,6600 3000,2000,6600 50", "3000,2000,6600 3000,2000,6400 25", "-1000,4000,6600 2000,4000,6600 80" }, pipes);
+        var sprinkler = new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_Sprinklers).WhereElementIsNotElementType().Cast<FamilyInstance>().Single();
+        Assert.Equal("3000,2000,6400", ModelFile.Point(((LocationPoint)sprinkler.Location).Point));
+        Assert.Equal(2, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
+        Assert.Equal("0", SharedParameterTool.GetMarkFromProjectInfo(m.Doc));   // made without the sprinkler licence: not to be saved
+        Assert.Contains("错误的管道树号:1", File.ReadAllText(Path.Combine(dir, "喷淋翻模报告.log")));
+    }
+}
