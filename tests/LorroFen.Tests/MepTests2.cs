@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -78,5 +79,34 @@ public class MepTests2
         Assert.Equal(2, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
         Assert.Equal("0", SharedParameterTool.GetMarkFromProjectInfo(m.Doc));   // made without the sprinkler licence: not to be saved
         Assert.Contains("错误的管道树号:1", File.ReadAllText(Path.Combine(dir, "喷淋翻模报告.log")));
+    }
+
+    [Fact]
+    public void SystemColoursGoToNewMaterialsOfTheChosenSystemsAndToViewFilters()
+    {
+        var m = TestModel.Of(Types.Replace("Name=湿式消防系统", "Name=湿式消防系统\tMaterial=51\tClassification=FireProtectWet")
+            + "50\tFillPatternElement\tName=实体填充\tSolid=True\n51\tMaterial\tName=管道\tColor=128,128,128\n52\tMaterial\tName=风管\tColor=128,128,128\n"
+            + "53\tMechanicalSystemType\tName=送风\tMaterial=52\tClassification=SupplyAir\n54\tMechanicalSystemType\tName=回风\tMaterial=52\tClassification=ReturnAir\n");
+        var command = new SystemManagerRevise.Command
+        {
+            Document = m.Doc,
+            NewMaterialNameColor = new Dictionary<string, Color>(),
+            pipedatas = new List<SystemManagerRevise.PipeDate> { new SystemManagerRevise.PipeDate { Name = "湿式消防系统", CutScheme = "实体", Red = 255, CutGreen = 200, BackgroudcutBlue = 100 } },
+            mechdatas = new List<SystemManagerRevise.MechData> { new SystemManagerRevise.MechData { Name = "送风", CutScheme = "无", Blue = 255 }, new SystemManagerRevise.MechData { Name = "回风", CutScheme = "无", Green = 255 } },
+            getPipeSeleClassification = new List<int> { (int)MEPSystemClassification.FireProtectWet },
+            getDuctSeleClassification = new List<int> { (int)MEPSystemClassification.SupplyAir },   // not the return air
+        };
+        command.creat();
+        command.CreatMechParameterFilter(m.Doc);
+        command.CreatPipeParameterFilter(m.Doc);
+        System.Func<int, Material> materialOf = id => (Material)m.Doc.GetElement(((MEPSystemType)m.Doc.GetElement(new ElementId(id))).GetMaterialId());
+        Material pipe = materialOf(32), supply = materialOf(53);
+        Assert.Equal(("管道_已更改", 255, 50), (pipe.Name, (int)pipe.Color.Red, pipe.CutForegroundPatternId.IntegerValue));
+        Assert.Equal((200, 100), ((int)pipe.SurfaceForegroundPatternColor.Green, (int)pipe.SurfaceBackgroundPatternColor.Blue));
+        Assert.Equal(("风管_已更改", 255), (supply.Name, (int)supply.Color.Blue));
+        Assert.Equal("风管", materialOf(54).Name);
+        Assert.Equal(128, materialOf(54).Color.Blue);
+        Assert.Equal(new[] { "送风模型_0_0_255", "回风模型_0_255_0", "湿式消防系统模型_255_0_0" },
+            new FilteredElementCollector(m.Doc).OfClass(typeof(ParameterFilterElement)).Select(f => f.Name));
     }
 }

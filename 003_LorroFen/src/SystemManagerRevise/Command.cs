@@ -102,9 +102,9 @@ namespace SystemManagerRevise
                             newmat.CutBackgroundPatternVisible = true;
                         }
                         // Dictionary.Add throws on a repeated key, so the name is checked first.
-                        if (!NewMaterialNameColor.Keys.Any(a => a.Equals(newMatrialName)))
+                        if (!NewMaterialNameColor.Keys.Any(a => a.Equals(mech.Name)))
                         {
-                            NewMaterialNameColor.Add(newMatrialName, new Autodesk.Revit.DB.Color((byte)mech.Red, (byte)mech.Green, (byte)mech.Blue));
+                            NewMaterialNameColor.Add(mech.Name, new Autodesk.Revit.DB.Color((byte)mech.Red, (byte)mech.Green, (byte)mech.Blue));
                             CAppAction.outLog(string.Format("正在应用材质到系统classification", newMatrialName));
                         }
 
@@ -188,9 +188,9 @@ namespace SystemManagerRevise
                                 newmat.CutForegroundPatternVisible = true;
                                 newmat.CutBackgroundPatternVisible = true;
                             }
-                            if (!NewMaterialNameColor.Keys.Any(a => a.Equals(newMatrialName)))
+                            if (!NewMaterialNameColor.Keys.Any(a => a.Equals(pipe.Name)))
                             {
-                                NewMaterialNameColor.Add(newMatrialName, new Autodesk.Revit.DB.Color((byte)pipe.Red, (byte)pipe.Green, (byte)pipe.Blue));
+                                NewMaterialNameColor.Add(pipe.Name, new Autodesk.Revit.DB.Color((byte)pipe.Red, (byte)pipe.Green, (byte)pipe.Blue));
                                 CAppAction.outLog(string.Format("正在应用材质到系统classification", newMatrialName));
                             }
                             pipematrialID = newmadID;

@@ -277,6 +277,7 @@ namespace Autodesk.Revit.DB
         public static FilterRule CreateNotEqualsRule(ElementId parameter, string value, bool caseSensitive) => new FilterStringRule(parameter, v => !string.Equals(v, value, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
         public static FilterRule CreateContainsRule(ElementId parameter, string value, bool caseSensitive) => new FilterStringRule(parameter, v => new FilterStringContains().Eval(v, value, caseSensitive));
         public static FilterRule CreateContainsRule(ElementId parameter, string value) => CreateContainsRule(parameter, value, true);
+        public static FilterRule CreateNotContainsRule(ElementId parameter, string value, bool caseSensitive) => new FilterStringRule(parameter, v => !new FilterStringContains().Eval(v, value, caseSensitive));
         public static FilterRule CreateBeginsWithRule(ElementId parameter, string value, bool caseSensitive) => new FilterStringRule(parameter, v => new FilterStringBeginsWith().Eval(v, value, caseSensitive));
         public static FilterRule CreateEqualsRule(ElementId parameter, double value, double epsilon) => new FilterDoubleRule(parameter, v => Math.Abs(v - value) <= epsilon);
         public static FilterRule CreateGreaterRule(ElementId parameter, double value, double epsilon) => new FilterDoubleRule(parameter, v => v > value + epsilon);

@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
         static string Kind(Element e) =>
             e is Level || e is Grid || e is GridType || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
-            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe || e is PipeType || e is PipingSystemType || e is PipeSegment
+            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe || e is PipeType || e is MEPSystemType || e is PipeSegment || e is Material || e is FillPatternElement
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
             || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText ? e.GetType().Name : null;
 
@@ -61,6 +61,9 @@ namespace Autodesk.Revit.DB
             if (e is ViewFamilyType vft) { f.Add("Family=" + vft.ViewFamily); }
             if (e is Wall wl) { f.Add("Type=" + wl.GetTypeId()); f.Add("Level=" + wl.LevelId); if (wl.Flipped) f.Add("Flipped=True"); }
             if (e is CurveElement ce) { if (ce.lineStyleId != ElementId.InvalidElementId) f.Add("Style=" + ce.lineStyleId); if (ce.Category.BuiltInCategory != BuiltInCategory.OST_Lines) f.Add("Category=" + ce.Category.BuiltInCategory); }
+            if (e is MEPSystemType mst) { f.Add("Material=" + mst.materialId); f.Add("Classification=" + mst.SystemClassification); }
+            if (e is FillPatternElement fp && fp.solid) f.Add("Solid=True");
+            if (e is Material mat) f.Add("Color=" + mat.Color.Red + "," + mat.Color.Green + "," + mat.Color.Blue);
             if (e is MEPCurveType ct && ct.segmentId != ElementId.InvalidElementId) f.Add("Segment=" + ct.segmentId);
             if (e is MEPCurve m) { f.Add("Type=" + m.GetTypeId()); f.Add("Level=" + m.LevelId); }
             if (e is ViewSchedule vs) { f.Add("Category=" + Category.GetCategory(e.Document, vs.Definition.CategoryId).BuiltInCategory); f.Add("Fields=" + string.Join(",", vs.Definition.fields.Select(x => x.name))); }
@@ -266,6 +269,19 @@ namespace Autodesk.Revit.DB
                 case "PipeSegment":
                     e = doc.AddElement((Element)Activator.CreateInstance(typeof(Pipe).Assembly.GetType("Autodesk.Revit.DB.Plumbing." + kind), true));
                     if (fields.ContainsKey("Segment")) ((MEPCurveType)e).segmentId = idOf("Segment");
+                    if (e is MEPSystemType sys && fields.ContainsKey("Material")) { sys.materialId = idOf("Material"); sys.SystemClassification = (MEPSystemClassification)Enum.Parse(typeof(MEPSystemClassification), fields["Classification"]); }
+                    break;
+                case "MechanicalSystemType":
+                    e = doc.AddElement((Element)Activator.CreateInstance(typeof(Autodesk.Revit.DB.Mechanical.MechanicalSystemType), true));
+                    ((MEPSystemType)e).materialId = idOf("Material");
+                    ((MEPSystemType)e).SystemClassification = (MEPSystemClassification)Enum.Parse(typeof(MEPSystemClassification), fields["Classification"]);
+                    break;
+                case "Material":
+                    var rgb = fields["Color"].Split(',').Select(byte.Parse).ToArray();
+                    e = doc.AddElement(new Material { Color = new Color(rgb[0], rgb[1], rgb[2]) });
+                    break;
+                case "FillPatternElement":
+                    e = doc.AddElement(new FillPatternElement { solid = fields.ContainsKey("Solid") });
                     break;
                 case "TextNote":
                     e = TextNote.Create(doc, idOf("View"), ParsePoint(fields["Point"]), fields["Name"], new TextNoteOptions(idOf("Type")) { Rotation = fields.ContainsKey("Rotation") ? double.Parse(fields["Rotation"], Inv) : 0 });

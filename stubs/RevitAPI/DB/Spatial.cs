@@ -260,7 +260,7 @@ namespace Autodesk.Revit.DB.Plumbing
 namespace Autodesk.Revit.DB.Plumbing
 {
     public class PipeType : MEPCurveType { PipeType() { Category = Category.Of(BuiltInCategory.OST_PipeCurves); } }
-    public class PipingSystemType : ElementType { PipingSystemType() { } }
+    public class PipingSystemType : MEPSystemType { PipingSystemType() { } }
     public class PipeSegment : Segment { PipeSegment() { } }
 }
 

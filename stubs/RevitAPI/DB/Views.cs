@@ -17,6 +17,9 @@ namespace Autodesk.Revit.DB
     public class View : Element
     {
         internal ViewType viewType;
+        internal readonly Dictionary<ElementId, OverrideGraphicSettings> filterOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        /// <summary>Adds the filter to the view, with these overrides.</summary>
+        public void SetFilterOverrides(ElementId filterElementId, OverrideGraphicSettings settings) { filterOverrides[filterElementId] = settings; }
         int scale = 100;
 
         internal View()
