@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The kind of element a line holds, or null for an element the file does not keep.</summary>
         static string Kind(Element e) =>
             e is Level || e is Grid || e is GridType || e is Family || e is FamilySymbol || e is FamilyInstance || e is ViewPlan || e is View3D || e is Wall || e is WallType
-            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe || e is PipeType || e is MEPSystemType || e is PipeSegment || e is Material || e is FillPatternElement
+            || e is ViewFamilyType || e is ModelLine || e is ModelArc || e is GraphicsStyle || e is Pipe || e is Autodesk.Revit.DB.Mechanical.Duct || e is PipeType || e is MEPSystemType || e is PipeSegment || e is Material || e is FillPatternElement
             || e is TextNoteType || e is DimensionType || e is Dimension || e is TextNote || e is ViewSchedule
             || e is SpatialElement || e is Autodesk.Revit.DB.Architecture.RoomTag || e is ModelText ? e.GetType().Name : null;
 
@@ -356,8 +356,10 @@ namespace Autodesk.Revit.DB
                     e = doc.Create.Place(sym, loc, doc.GetElement(idOf("Level")) as Level, st, doc.GetElement(idOf("Host")));
                     break;
                 case "Pipe":
+                case "Duct":
                     var axis = ParseCurve(fields["Curve"]);
-                    e = Pipe.Create(doc, ElementId.InvalidElementId, idOf("Type"), idOf("Level"), axis.GetEndPoint(0), axis.GetEndPoint(1));
+                    e = kind == "Pipe" ? (Element)Pipe.Create(doc, ElementId.InvalidElementId, idOf("Type"), idOf("Level"), axis.GetEndPoint(0), axis.GetEndPoint(1))
+                        : Autodesk.Revit.DB.Mechanical.Duct.Create(doc, ElementId.InvalidElementId, idOf("Type"), idOf("Level"), axis.GetEndPoint(0), axis.GetEndPoint(1));
                     break;
                 default:
                     throw new FormatException("unknown element kind " + kind);
