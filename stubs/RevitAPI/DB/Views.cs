@@ -19,6 +19,9 @@ namespace Autodesk.Revit.DB
     public class View : Element
     {
         internal ViewType viewType;
+        internal readonly Dictionary<ElementId, OverrideGraphicSettings> filterOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        /// <summary>Adds the filter to the view, with these overrides.</summary>
+        public void SetFilterOverrides(ElementId filterElementId, OverrideGraphicSettings settings) { filterOverrides[filterElementId] = settings; }
         int scale = 100;
 
         internal View()
@@ -71,6 +74,10 @@ namespace Autodesk.Revit.DB
     {
         public Color ProjectionFillColor { get; private set; }
         public OverrideGraphicSettings SetProjectionFillColor(Color color) { ProjectionFillColor = color; return this; }
+        internal Color projectionLineColor, surfaceForegroundPatternColor, surfaceBackgroundPatternColor;
+        public OverrideGraphicSettings SetProjectionLineColor(Color color) { projectionLineColor = color; return this; }
+        public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color) { surfaceForegroundPatternColor = color; return this; }
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternColor(Color color) { surfaceBackgroundPatternColor = color; return this; }
     }
 
     public enum TemporaryViewMode { TemporaryHideIsolate, RevealHiddenElements, WorksharingDisplay }

@@ -46,9 +46,10 @@ namespace Autodesk.Revit.UI
         public Application Application { get; }
         public UIDocument ActiveUIDocument => active;
         /// <summary>The add-in whose command runs (the host names none: an empty id).</summary>
-        public AddInId ActiveAddInId { get; internal set; } = new AddInId(Guid.Empty);
         public IntPtr MainWindowHandle => Autodesk.Windows.ComponentManager.ApplicationWindow;
         public bool IsValidObject => true;
+        /// <summary>The add-in of the running command (the host sets it from the manifest).</summary>
+        public AddInId ActiveAddInId { get; set; } = new AddInId(Guid.Empty);
 
         /// <summary>Opens a model file (see ModelFile) and makes it the active document.</summary>
         public UIDocument OpenAndActivateDocument(string fileName)
@@ -111,13 +112,6 @@ namespace Autodesk.Revit.UI
         internal readonly List<UIView> open = new List<UIView>();
         public bool SaveAndClose() { Document.Save(); return Document.Close(false); }
         public void PromptForFamilyInstancePlacement(FamilySymbol symbol) { }
-    }
-
-    public class AddInId
-    {
-        readonly Guid guid;
-        public AddInId(Guid val) { guid = val; }
-        public Guid GetGUID() => guid;
     }
 
     public class UIView
@@ -217,4 +211,14 @@ namespace Autodesk.Revit.UI
 namespace Autodesk.Revit.UI.Events
 {
     public class IdlingEventArgs : EventArgs { }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public class AddInId
+    {
+        readonly Guid guid;
+        public AddInId(Guid val) { guid = val; }
+        public Guid GetGUID() => guid;
+    }
 }
