@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace SourceGrid
 {
     public enum GridSelectionMode { Cell, Row, Column }
-    public enum CellOptimizeMode { None, ForRows, ForColumns }
+    public enum CellOptimizeMode { ForRows }
     [Flags] public enum GridSpecialKeys { None = 0, Default = 1 }
     /// <summary>Whether a cell's editor opens: never, or on any key.</summary>
     public enum EditableMode { None, AnyKey }

@@ -248,9 +248,9 @@ namespace Autodesk.Revit.DB
     public class SaveOptions { }
     public class SaveAsOptions { public bool OverwriteExistingFile { get; set; } public bool Compact { get; set; } public int MaximumBackups { get; set; } }
     public class DWGExportOptions { }
-    public enum ImportColorMode { BlackAndWhite, Preserved, InvertColors }
-    public enum ImportPlacement { Centered, Origin, Shared, Site }
-    public enum ImportUnit { Default, Foot, Inch, Meter, Decimeter, Centimeter, Millimeter }
+    public enum ImportColorMode { Preserved }
+    public enum ImportPlacement { Origin }
+    public enum ImportUnit { Centimeter }
     public class DWGImportOptions
     {
         public ImportColorMode ColorMode { get; set; }

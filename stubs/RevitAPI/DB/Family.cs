@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FamilyPlacementType { Invalid = -1, OneLevelBased, OneLevelBasedHosted, TwoLevelsBased, ViewBased, WorkPlaneBased, CurveBased, CurveBasedDetail, CurveDrivenStructural, Adaptive }
+    public enum FamilyPlacementType { OneLevelBased, OneLevelBasedHosted, WorkPlaneBased, CurveBased }
 
     public class Family : Element
     {

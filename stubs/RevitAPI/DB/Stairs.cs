@@ -28,7 +28,7 @@ namespace Autodesk.Revit.DB.Architecture
         internal override bool DependsOn(ElementId id) => topLevelId == id || base.DependsOn(id);
     }
 
-    public enum StairsRunJustification { Left, Center, Right, LeftExterior, RightExterior }
+    public enum StairsRunJustification { Center }
 
     /// <summary>A straight run along its path; elevations are relative to its stairs' base.</summary>
     public class StairsRun : Element
@@ -68,7 +68,7 @@ namespace Autodesk.Revit.DB.Architecture
         }
     }
 
-    public enum RailingPlacementPosition { Treads, Stringer }
+    public enum RailingPlacementPosition { Treads }
 
     public class Railing : Element
     {

@@ -14,7 +14,7 @@ namespace Autodesk.Revit.DB
 
     public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, Elevation, Section, Detail, ThreeDimensional, Schedule, Drafting, Sheet, Legend, StructuralPlan, AreaPlan, Walkthrough }
 
-    public enum DisplayStyle { Undefined = -1, Wireframe, HLR, Shading, ShadingWithEdges, Rendering, Realistic, FlatColors, RealisticWithEdges }
+    public enum DisplayStyle { Wireframe, HLR }
 
     public class View : Element
     {
