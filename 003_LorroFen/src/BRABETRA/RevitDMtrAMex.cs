@@ -15,7 +15,6 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using PCE.CustomerService;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Exceptions;

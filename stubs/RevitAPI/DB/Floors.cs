@@ -13,6 +13,9 @@ namespace Autodesk.Revit.DB
             Category = Category.Of(BuiltInCategory.OST_Floors);
             AddParameter(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM, 100 / 304.8);
         }
+        /// <summary>One layer as thick as the type.</summary>
+        public override CompoundStructure GetCompoundStructure() => new CompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(get_Parameter(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM).AsDouble(), MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
+        public override void SetCompoundStructure(CompoundStructure structure) { get_Parameter(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM).Set(structure.GetWidth()); }
     }
 
     public class Floor : HostObject

@@ -16,7 +16,11 @@ namespace Autodesk.Revit.DB
             doc.All.Where(e => (e as FamilyInstance)?.hostId == Id || addRectOpenings && (e as Opening)?.hostId == Id).Select(e => e.Id).ToList();
     }
 
-    public class HostObjAttributes : ElementType { }
+    public class HostObjAttributes : ElementType
+    {
+        public virtual CompoundStructure GetCompoundStructure() => null;
+        public virtual void SetCompoundStructure(CompoundStructure structure) { }
+    }
 
     public enum MaterialFunctionAssignment { None, Structure, Substrate, Insulation, Finish1, Finish2, Membrane, StructuralDeck }
 
@@ -94,8 +98,8 @@ namespace Autodesk.Revit.DB
         internal override void CopyTo(Element copy) { ((WallType)copy).Kind = Kind; }
 
         /// <summary>The stand-in's wall types are one structure layer as wide as the type.</summary>
-        public CompoundStructure GetCompoundStructure() => new CompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(Width, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
-        public void SetCompoundStructure(CompoundStructure structure) { get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).Set(structure.GetWidth()); }
+        public override CompoundStructure GetCompoundStructure() => new CompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(Width, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) });
+        public override void SetCompoundStructure(CompoundStructure structure) { get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).Set(structure.GetWidth()); }
 
         /// <summary>A wall type of a model file (or made by a test): the basic kind with the given width.</summary>
         internal static WallType Make(Document doc, string name, double width, WallKind kind)
