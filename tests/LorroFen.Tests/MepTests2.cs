@@ -79,6 +79,8 @@ public class MepTests2
         Assert.Equal(2, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
         Assert.Equal("0", SharedParameterTool.GetMarkFromProjectInfo(m.Doc));   // made without the sprinkler licence: not to be saved
         Assert.Contains("错误的管道树号:1", File.ReadAllText(Path.Combine(dir, "喷淋翻模报告.log")));
+        Directory.Delete(dir, true);
+        File.Delete(OTSetting.mConfigFilePath);
     }
 
     [Fact]

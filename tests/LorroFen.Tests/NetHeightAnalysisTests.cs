@@ -89,7 +89,7 @@ public class NetHeightAnalysisTests
         paint.WriteHardGrid();
         Assert.Equal(3, grid.RowsCount);
         Assert.Equal("编号", grid[0, 1].Value);
-        string file = Path.GetTempFileName() + ".xlsx";
+        string file = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".xlsx");
         using (var package = new ExcelPackage(new FileInfo(file)))
         {
             var sheet = package.Workbook.Worksheets.Add("硬碰撞");

@@ -3,6 +3,7 @@ using System.IO;
 using OfficeOpenXml;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
+using SourceGrid.Cells.Controllers;
 
 namespace ClashDetection
 {

@@ -99,7 +99,7 @@ namespace NorviRen
         /// <summary>
         /// 授权检测之后：选择喷淋中间文件，按其中的管道树生成管道、喷头和管件，写翻模报告
         /// </summary>
-        public Result Import(ExternalCommandData commandData, ref string messages)
+        internal Result Import(ExternalCommandData commandData, ref string messages)
         {
             // Read XML file
             UIApplication uiapp = commandData.Application;

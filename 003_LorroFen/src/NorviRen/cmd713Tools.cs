@@ -12,7 +12,7 @@ namespace NorviRen
     public static class Util
     {
         /// <summary>
-        /// 之后提交事务时删去警告，不弹出（只挂一次）
+        /// 下一次提交事务时删去警告，不弹出（只挂一次，用过即摘下）
         /// </summary>
         public static void SuppressErrors(UIApplication uiapp)
         {
@@ -23,6 +23,7 @@ namespace NorviRen
         static void DeleteWarnings(object sender, FailuresProcessingEventArgs e)
         {
             e.GetFailuresAccessor().DeleteAllWarnings();
+            ((Autodesk.Revit.ApplicationServices.Application)sender).FailuresProcessing -= DeleteWarnings;
         }
 
         public static Level GetLevel(Document doc, ElementId id)

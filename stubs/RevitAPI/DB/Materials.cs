@@ -45,11 +45,7 @@ namespace Autodesk.Revit.DB
         public bool IsSolidFill { get; internal set; }
     }
 
-    public enum MEPSystemClassification
-    {
-        UndefinedSystemClassification, SupplyAir, ReturnAir, ExhaustAir, SupplyHydronic, ReturnHydronic, DomesticHotWater, DomesticColdWater,
-        Sanitary, Vent, Storm, FireProtectWet, FireProtectDry, FireProtectPreaction, FireProtectOther, OtherPipe
-    }
+    public enum MEPSystemClassification { UndefinedSystemClassification, SupplyAir, ReturnAir, FireProtectWet }
 
     public abstract class MEPSystemType : ElementType
     {

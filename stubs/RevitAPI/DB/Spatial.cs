@@ -140,7 +140,7 @@ namespace Autodesk.Revit.DB
         public RoutingPreferenceManager RoutingPreferenceManager => new RoutingPreferenceManager(this);
     }
 
-    public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments, Elbows, Junctions, Crosses, Transitions, Unions, MechanicalJoints, TransitionsRectangularToRound, TransitionsRectangularToOval, TransitionsOvalToRound, Caps }
+    public enum RoutingPreferenceRuleGroupType { Segments }
 
     /// <summary>A curve type's routing preferences: the stand-in keeps a segment rule, no fitting rules.</summary>
     public class RoutingPreferenceManager
