@@ -51,15 +51,15 @@ namespace Autodesk.Revit.UI
                 if ((CommonButtons & b) != 0) buttons.Add(new KeyValuePair<TaskDialogResult, string>((TaskDialogResult)Enum.Parse(typeof(TaskDialogResult), b.ToString()), b.ToString()));
             if (buttons.Count == 0) buttons.Add(new KeyValuePair<TaskDialogResult, string>(TaskDialogResult.Close, "Close"));
 
-            using (var form = new Form { Text = Title, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterScreen, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, MinimizeBox = false, MaximizeBox = false })
+            using (var form = new Form { Text = Title, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterScreen, MinimizeBox = false, MaximizeBox = false })
             {
-                var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(10) };
+                var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(10) };
                 panel.Controls.Add(new Label { Text = MainInstruction ?? "", AutoSize = true, MaximumSize = new Size(480, 0), Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold) });
                 if (!string.IsNullOrEmpty(MainContent)) panel.Controls.Add(new Label { Text = MainContent, AutoSize = true, MaximumSize = new Size(480, 0) });
                 CheckBox check = null;
                 if (!string.IsNullOrEmpty(VerificationText)) panel.Controls.Add(check = new CheckBox { Text = VerificationText, AutoSize = true });
                 TaskDialogResult result = TaskDialogResult.Cancel;
-                var row = new FlowLayoutPanel { AutoSize = true };
+                var row = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
                 foreach (var b in buttons)
                 {
                     var kv = b;
@@ -69,6 +69,7 @@ namespace Autodesk.Revit.UI
                 }
                 panel.Controls.Add(row);
                 form.Controls.Add(panel);
+                form.ClientSize = panel.GetPreferredSize(Size.Empty);   // sized to its content
                 form.ShowDialog();
                 verified = check?.Checked ?? false;
                 return result;
