@@ -43,7 +43,7 @@ namespace BRABETRA
     }
 
     /// <summary>
-    /// 之后提交的事务不再弹出警告
+    /// 下一次提交的事务不弹出警告（用过即摘下）
     /// </summary>
     public class HideWarning
     {
@@ -56,6 +56,7 @@ namespace BRABETRA
         static void DeleteWarnings(object sender, Autodesk.Revit.DB.Events.FailuresProcessingEventArgs e)
         {
             e.GetFailuresAccessor().DeleteAllWarnings();
+            ((Autodesk.Revit.ApplicationServices.Application)sender).FailuresProcessing -= DeleteWarnings;   // for the next commit only
         }
     }
 
