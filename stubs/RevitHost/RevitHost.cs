@@ -1,7 +1,7 @@
 // The host example: does Revit's part for an add-in. It reads a manifest, loads the assembly, starts the applications,
 // opens a model as the active document, runs one command on it, prints the result and the model, shuts the applications down
 // and saves when asked.
-// mono RevitHost.exe <manifest.addin> [--model FILE] [--run FULLCLASSNAME] [--pick ID[,ID...]]... [--point X,Y,Z]... [--save FILE]
+// mono RevitHost.exe <manifest.addin> [--model FILE] [--run FULLCLASSNAME] [--select ID[,ID...]] [--pick ID[,ID...]]... [--point X,Y,Z]... [--save FILE]
 // Points are in millimetres, like the model file.
 using System;
 using System.Collections.Generic;
@@ -23,10 +23,11 @@ static class RevitHost
     {
         if (args.Length == 0)
         {
-            Console.Error.WriteLine("usage: RevitHost.exe <manifest.addin> [--model FILE] [--run FULLCLASSNAME] [--pick ID[,ID...]]... [--point X,Y,Z]... [--save FILE]");
+            Console.Error.WriteLine("usage: RevitHost.exe <manifest.addin> [--model FILE] [--run FULLCLASSNAME] [--select ID[,ID...]] [--pick ID[,ID...]]... [--point X,Y,Z]... [--save FILE]");
             return 2;
         }
         string manifest = args[0], model = null, run = null, save = null;
+        List<ElementId> select = null;   // what the user has selected when the command starts
         for (int i = 1; i < args.Length; i++)
         {
             string value = i + 1 < args.Length ? args[i + 1] : throw new ArgumentException(args[i] + " needs a value");
@@ -35,6 +36,7 @@ static class RevitHost
                 case "--model": model = value; break;
                 case "--run": run = value; break;
                 case "--save": save = value; break;
+                case "--select": select = value.Split(',').Select(s => new ElementId(long.Parse(s))).ToList(); break;
                 case "--pick": HostPicks.Elements.Enqueue(value.Split(',').Select(s => new ElementId(long.Parse(s))).ToList()); break;
                 case "--point":
                     var mm = value.Split(',').Select(s => double.Parse(s, CultureInfo.InvariantCulture) / 304.8).ToArray();
@@ -74,6 +76,7 @@ static class RevitHost
 
         Document doc = model != null ? app.OpenDocumentFile(model) : app.NewProjectDocument(UnitSystem.Metric);
         uiApp.Activate(doc);
+        if (select != null) uiApp.ActiveUIDocument.Selection.SetElementIds(select);
 
         if (run != null)
         {
