@@ -9,13 +9,13 @@ using Xunit;
 
 public class NetHeightAnalysisTests
 {
-    /// <summary>The height model with link 31 of a model holding level 1 and floor 3 (top at 3600).</summary>
-    static TestModel LinkedModel()
+    /// <summary>The height model with link 31 of a model holding level 1 and floor 3 (top at 3700).</summary>
+    static TestModel LinkedModel(string host = "")
     {
         string link = Path.GetTempFileName();
-        File.WriteAllText(link, "RevitStandIn 2018 project\n1\tLevel\tName=结构 1\tElevation=3600\n2\tFloorType\tName=楼板 120\t@FLOOR_ATTR_DEFAULT_THICKNESS_PARAM:L=120\n"
-            + "3\tFloor\tType=2\tLevel=1\tProfile=L(0,0,0;6000,0,0)|L(6000,0,0;6000,6000,0)|L(6000,6000,0;0,6000,0)|L(0,6000,0;0,0,0)\n");
-        return TestModel.Of(HeightTests.Model + "30\tRevitLinkType\tPath=" + link + "\n31\tRevitLinkInstance\tType=30\n");
+        File.WriteAllText(link, "RevitStandIn 2018 project\n1\tLevel\tName=结构 1\tElevation=3700\n2\tFloorType\tName=楼板 120\t@FLOOR_ATTR_DEFAULT_THICKNESS_PARAM:L=120\n"
+            + "3\tFloor\tType=2\tLevel=1\tProfile=L(0,0,3700;6000,0,3700)|L(6000,0,3700;6000,6000,3700)|L(6000,6000,3700;0,6000,3700)|L(0,6000,3700;0,0,3700)\n");
+        return TestModel.Of(HeightTests.Model + "30\tRevitLinkType\tPath=" + link + "\n31\tRevitLinkInstance\tType=30\n" + host);
     }
 
     [Fact]
@@ -31,6 +31,29 @@ public class NetHeightAnalysisTests
         // Cancel on the dongle prompt ends the command before the pick
         TaskDialog.Answer = d => TaskDialogResult.Cancel;
         Assert.Equal(Result.Cancelled, m.Run(new NetHeightAnalysis.NetHeightAnalysis()));
+    }
+
+    [Fact]
+    public void NetHeightAnalysisReportsTheHostElementsWithinTheTypedHeightAboveTheLinkedFloor()
+    {
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        OTSetting.Write("NetHeightAnalysis", "HasCurrentSelection", "True");
+        // fans 40 (4000 to 4800) and 41 (5000 to 5800) over the linked floor's top at 3700: 1000 above it takes 40 only
+        var m = LinkedModel("40\tFamilyInstance\tSymbol=16\tLevel=1\tPoint=2000,2000,4000\tStructural=NonStructural\n"
+            + "41\tFamilyInstance\tSymbol=16\tLevel=1\tPoint=2000,2000,5000\tStructural=NonStructural\n");
+        TestModel.Pick(new[] { 31 });
+        using (new Dialogs(f =>
+        {
+            if (f is NetHeightAnalysis.NetHeightAnalysisFloorForm)
+            {
+                TestModel.Controls<TextBox>(f).Single().Text = "1000";
+                TestModel.Press(f, "确定");
+            }
+            else f.Close();   // the jump list
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new NetHeightAnalysis.NetHeightAnalysis()));
+        Assert.Contains("Result: 3：40", m.TaskDialogs);
+        File.Delete(OTSetting.mConfigFilePath);
     }
 
     [Fact]

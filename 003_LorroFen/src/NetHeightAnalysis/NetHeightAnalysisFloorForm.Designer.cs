@@ -33,6 +33,7 @@ namespace NetHeightAnalysis
             this.label4 = new Label { Text = "构件", Location = new System.Drawing.Point(224, 212), AutoSize = true };
             this.grid2 = new SourceGrid.Grid { Location = new System.Drawing.Point(224, 232), Size = new System.Drawing.Size(286, 100) };
             this.button2 = new Button { Text = "选择行", Location = new System.Drawing.Point(430, 340), Size = new System.Drawing.Size(80, 23) };
+            this.button3 = new Button { Text = "确定", Location = new System.Drawing.Point(344, 340), Size = new System.Drawing.Size(80, 23) };
             this.label6 = new Label { Location = new System.Drawing.Point(12, 345), AutoSize = true };
             this.label7 = new Label { Location = new System.Drawing.Point(224, 345), AutoSize = true };
             this.toolTip1 = new ToolTip();
@@ -41,8 +42,9 @@ namespace NetHeightAnalysis
             this.textBox1.TextChanged += new System.EventHandler(this.textBox1_TextChanged);
             this.button1.Click += new System.EventHandler(this.button1_Click_1);
             this.button2.Click += new System.EventHandler(this.button2_Click);
+            this.button3.Click += new System.EventHandler(this.button3_Click);
             this.label6.Click += new System.EventHandler(this.label6_Click);
-            this.Controls.AddRange(new Control[] { treeView1, label5, label1, textBox1, button1, label2, comboBox1, label3, grid1, label4, grid2, button2, label6, label7 });
+            this.Controls.AddRange(new Control[] { treeView1, label5, label1, textBox1, button1, label2, comboBox1, label3, grid1, label4, grid2, button2, button3, label6, label7 });
             this.ClientSize = new System.Drawing.Size(522, 375);
             this.Text = "链接楼板净高分析";
             this.Load += new System.EventHandler(this.NetHeightAnalysisForm_Load);

@@ -60,6 +60,7 @@ namespace NetHeightAnalysis
         public System.Windows.Forms.Label label7;
         private System.Windows.Forms.ToolTip toolTip1;
         private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button button3;
 
         #region -------------------------导地库平面图静高--------------------------
 
@@ -221,6 +222,21 @@ namespace NetHeightAnalysis
             getselectrows.selectRows(grid2);
         }
 
+
+        /// <summary>
+        /// 确定：每块选中的链接楼板顶面以上净高(mm)范围内的本模型构件，记入DataClass.mapIdToElementIds
+        /// </summary>
+        private void button3_Click(object sender, EventArgs e)
+        {
+            UseHeight = double.Parse(textBox1.Text) / 304.8;
+            foreach (Reference reference in this.refs)
+            {
+                Floor floor = (doc.GetElement(reference.ElementId) as RevitLinkInstance).GetLinkDocument().GetElement(reference.LinkedElementId) as Floor;
+                EleIds = new FilteredElementCollector(doc).WhereElementIsNotElementType().WherePasses(new ElementIntersectsSolidFilter(CreatSolidByFloor(floor, UseHeight))).ToElementIds().ToList();
+                DataClass.mapIdToElementIds[floor.Id] = EleIds;
+            }
+            this.DialogResult = DialogResult.OK;
+        }
 
         private void label6_Click(object sender, EventArgs e)
         {

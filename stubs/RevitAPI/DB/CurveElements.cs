@@ -47,6 +47,14 @@ namespace Autodesk.Revit.DB
     }
 
     public class ModelCurve : CurveElement { }
+
+    /// <summary>A line of a floor's sketch, deleted with the floor; a model file keeps the floor's profile, not these.</summary>
+    internal class SketchLine : ModelCurve
+    {
+        readonly ElementId floorId;
+        internal SketchLine(ElementId floorId, Curve curve) { this.floorId = floorId; Category = Category.Of(BuiltInCategory.OST_SketchLines); Location = new LocationCurve(curve); }
+        internal override bool DependsOn(ElementId id) => floorId == id || base.DependsOn(id);
+    }
     public class ModelLine : ModelCurve { }
     public class ModelArc : ModelCurve { }
     public class DetailCurve : CurveElement { }

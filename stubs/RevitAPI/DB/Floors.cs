@@ -1,5 +1,5 @@
 // Stand-in for Revit's API (not Revit): floors (and the floor types that ceilings here are made of too) and wall sweeps.
-// A floor keeps its boundary as its sketch; its level, offset and type are parameters.
+// A floor keeps its boundary as its sketch (and as sketch lines that depend on it); its level, offset and type are parameters.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,11 +37,15 @@ namespace Autodesk.Revit.DB
             if (loop.Count < 3) throw new Autodesk.Revit.Exceptions.ArgumentException("The floor boundary is not closed.");
             var floor = document.AddElement(new Floor());
             floor.sketch.AddRange(loop);
+            if (!document.loading) floor.AddSketchLines();
             floor.ChangeTypeId((type ?? document.All.OfType<FloorType>().FirstOrDefault())?.Id ?? ElementId.InvalidElementId);
             floor.LevelId = (level ?? document.All.OfType<Level>().OrderBy(l => Math.Abs(l.Elevation - loop[0].GetEndPoint(0).Z)).FirstOrDefault())?.Id ?? ElementId.InvalidElementId;
             if (structural) floor.AddParameter(BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL, 1);
             return floor;
         }
+
+        /// <summary>Its sketch lines (a model file's floors get theirs once the file has given its elements their ids).</summary>
+        internal void AddSketchLines() { foreach (var c in sketch) doc.AddElement(new SketchLine(Id, c)); }
 
         /// <summary>A box under the extent of its sketch (its top), as thick as its type.</summary>
         public override GeometryElement get_Geometry(Options options)

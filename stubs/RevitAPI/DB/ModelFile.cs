@@ -203,6 +203,7 @@ namespace Autodesk.Revit.DB
                 }
             }
             doc.nextId = doc.elements.Keys.DefaultIfEmpty(0).Max() + 1;
+            foreach (var floor in doc.All.OfType<Floor>().ToList()) floor.AddSketchLines();
             if (!family && doc.ProjectInformation == null) doc.AddElement(new ProjectInfo());
             foreach (var g in doc.All.OfType<Grid>().Where(x => x.GridType == null).ToList()) g.GridType = GridType.Default(doc);
             doc.loading = false;

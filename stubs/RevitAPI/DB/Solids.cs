@@ -30,13 +30,13 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>Passes the elements whose extent meets the box of a solid made from a profile.</summary>
+    /// <summary>Passes the elements whose extent meets the box of a solid made from a profile (not levels and grids: they have no solid).</summary>
     public class ElementIntersectsSolidFilter : ElementSlowFilter
     {
         readonly Solid solid;
         public ElementIntersectsSolidFilter(Solid solid) : this(solid, false) { }
         public ElementIntersectsSolidFilter(Solid solid, bool inverted) : base(inverted) { this.solid = solid; }
-        internal override bool Test(Element e) { XYZ a, b; return solid.extent != null && e.Extent(out a, out b) && solid.extent.Intersects(new Outline(a, b), 0); }
+        internal override bool Test(Element e) { XYZ a, b; return solid.extent != null && !(e is DatumPlane) && e.Extent(out a, out b) && solid.extent.Intersects(new Outline(a, b), 0); }
     }
 
     /// <summary>Passes the elements whose extent meets the given element's extent.</summary>
