@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
@@ -12,18 +11,11 @@ namespace NorviRen
     public static class Util
     {
         /// <summary>
-        /// 下一次提交事务时删去警告，不弹出（只挂一次，用过即摘下）
+        /// 下一次提交事务时删去警告，不弹出（同 HideWarning）
         /// </summary>
         public static void SuppressErrors(UIApplication uiapp)
         {
-            uiapp.Application.FailuresProcessing -= DeleteWarnings;
-            uiapp.Application.FailuresProcessing += DeleteWarnings;
-        }
-
-        static void DeleteWarnings(object sender, FailuresProcessingEventArgs e)
-        {
-            e.GetFailuresAccessor().DeleteAllWarnings();
-            ((Autodesk.Revit.ApplicationServices.Application)sender).FailuresProcessing -= DeleteWarnings;
+            new BRABETRA.HideWarning().Execute(uiapp.ActiveUIDocument.Document);
         }
 
         public static Level GetLevel(Document doc, ElementId id)
