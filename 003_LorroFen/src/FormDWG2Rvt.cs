@@ -42,7 +42,7 @@ public class FormDWG2Rvt : Form
     public FormDWG2Rvt(Document doc)
     {
         InitializeComponent();
-        List<Level> levels = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
+        List<Level> levels = LevelTools.getLevelsInOrder(doc);
         comboBottom.DisplayMember = comboTop.DisplayMember = "Name";
         comboBottom.Items.AddRange(levels.ToArray());
         comboTop.Items.AddRange(levels.ToArray());

@@ -792,7 +792,7 @@ using Autodesk.Revit.DB.Structure;
         return Autodesk.Revit.UI.Result.Succeeded;
       }
 
-      private void CopyParameterValue(Autodesk.Revit.DB.Parameter source, Autodesk.Revit.DB.Parameter target)
+      internal static void CopyParameterValue(Autodesk.Revit.DB.Parameter source, Autodesk.Revit.DB.Parameter target)
       {
         // Copies by the source storage type. A source with StorageType.None is left unchanged.
         if (source.StorageType == StorageType.ElementId)

@@ -22,7 +22,7 @@ namespace BRABETRA
         {
             m_doc = commandData.Application.ActiveUIDocument.Document;
             m_floorTypes = new FilteredElementCollector(m_doc).OfClass(typeof(FloorType)).Cast<FloorType>().ToList();
-            m_levels = new FilteredElementCollector(m_doc).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
+            m_levels = LevelTools.getLevelsInOrder(m_doc);
         }
 
         public Result create_floor()

@@ -18,13 +18,7 @@ namespace BriroDorRevitModel
             Parameter source = inst.Symbol.LookupParameter(parameter.Definition.Name);
             if (source == null || parameter.IsReadOnly)
                 return;
-            switch (parameter.StorageType)
-            {
-                case StorageType.Double: parameter.Set(source.AsDouble()); break;
-                case StorageType.Integer: parameter.Set(source.AsInteger()); break;
-                case StorageType.String: parameter.Set(source.AsString()); break;
-                case StorageType.ElementId: parameter.Set(source.AsElementId()); break;
-            }
+            SuperBrushCommand.CopyParameterValue(source, parameter);
         }
 
         /// <summary>

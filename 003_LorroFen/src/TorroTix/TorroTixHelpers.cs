@@ -283,7 +283,7 @@ namespace ToolCommon
     {
         public static List<Level> LoadLevels(Document doc)
         {
-            return new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
+            return LevelTools.getLevelsInOrder(doc);
         }
     }
 

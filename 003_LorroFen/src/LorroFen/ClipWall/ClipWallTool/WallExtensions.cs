@@ -46,13 +46,7 @@ namespace LorroFen.ClipWall.ClipWallTool
             {
                 var para = wall.LookupParameter(oldPara.Definition.Name);
                 if (para == null || para.IsReadOnly || !oldPara.HasValue) continue;
-                switch (oldPara.StorageType)
-                {
-                    case StorageType.Double: para.Set(oldPara.AsDouble()); break;
-                    case StorageType.Integer: para.Set(oldPara.AsInteger()); break;
-                    case StorageType.String: para.Set(oldPara.AsString()); break;
-                    case StorageType.ElementId: para.Set(oldPara.AsElementId()); break;
-                }
+                SuperBrushCommand.CopyParameterValue(oldPara, para);
             }
         }
 
