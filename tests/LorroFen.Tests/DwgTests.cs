@@ -93,5 +93,6 @@ public class DwgTests
         var import = new FilteredElementCollector(m.Doc).OfClass(typeof(ImportInstance)).Single();
         Assert.Equal(Path.GetFileName(file), import.Name);
         Assert.Equal(m.Doc.ActiveView.Id, import.OwnerViewId);
+        File.Delete(file);
     }
 }

@@ -66,6 +66,7 @@ public class LicenceTests
         new SaveLicenseGuard().Execute(unmarked.CommandData, ref message, new ElementSet());
         unmarked.Doc.SaveAs(target);
         Assert.Equal(21, new FilteredElementCollector(unmarked.App.OpenDocumentFile(target)).OfClass(typeof(Wall)).GetElementCount());
+        File.Delete(target);
         Assert.Empty(unmarked.TaskDialogs);
     }
 
