@@ -31,13 +31,14 @@ static class RevitHost
         for (int i = 1; i < args.Length; i++)
         {
             string value = i + 1 < args.Length ? args[i + 1] : throw new ArgumentException(args[i] + " needs a value");
+            List<ElementId> Ids() => value.Split(',').Select(s => new ElementId(long.Parse(s))).ToList();
             switch (args[i++])
             {
                 case "--model": model = value; break;
                 case "--run": run = value; break;
                 case "--save": save = value; break;
-                case "--select": select = value.Split(',').Select(s => new ElementId(long.Parse(s))).ToList(); break;
-                case "--pick": HostPicks.Elements.Enqueue(value.Split(',').Select(s => new ElementId(long.Parse(s))).ToList()); break;
+                case "--select": select = Ids(); break;
+                case "--pick": HostPicks.Elements.Enqueue(Ids()); break;
                 case "--point":
                     var mm = value.Split(',').Select(s => double.Parse(s, CultureInfo.InvariantCulture) / 304.8).ToArray();
                     HostPicks.Points.Enqueue(new XYZ(mm[0], mm[1], mm[2]));

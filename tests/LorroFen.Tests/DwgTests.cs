@@ -29,12 +29,7 @@ public class DwgTests
     static void Answer(Form f, string file)
     {
         if (f is FormDWG2Rvt) TestModel.Press(f, "确定");
-        else if (f.GetType().Name == "DialogForm")
-        {
-            TestModel.Controls<ComboBox>(f).First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = file;   // the file dialog's file name
-            TestModel.Press(f, "Open");
-        }
-        else f.Close();
+        else if (!TestModel.OpenFile(f, file)) f.Close();
     }
 
     static Result Convert(TestModel m, string drawing)

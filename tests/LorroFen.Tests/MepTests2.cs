@@ -62,12 +62,7 @@ public class MepTests2
                 TestModel.Controls<CheckBox>(f).First().Checked = false;   // the insert point by coordinates
                 TestModel.Press(f, "确定");
             }
-            else if (f.GetType().Name == "DialogForm")
-            {
-                TestModel.Controls<ComboBox>(f).First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = file;   // the file dialog's file name
-                TestModel.Controls<Button>(f).First(b => b.Text == "Open").PerformClick();
-            }
-            else
+            else if (!TestModel.OpenFile(f, file))
                 f.Close();
         }))
             Assert.Equal(Result.Succeeded, new NorviRen.SprinklerPipeImportCommand().Import(m.CommandData, ref message));

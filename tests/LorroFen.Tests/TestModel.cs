@@ -74,6 +74,15 @@ class TestModel
     public static string MessageText(Form box) => (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box);
 
     public static void Press(Control form, string text) => Controls<Button>(form).First(b => b.Text == text).PerformClick();
+
+    /// <summary>Answers Mono's file dialog (a DialogForm) with the file, in its file-name box; false for another form.</summary>
+    public static bool OpenFile(Form form, string file)
+    {
+        if (form.GetType().Name != "DialogForm") return false;
+        Controls<ComboBox>(form).First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = file;
+        Press(form, "Open");
+        return true;
+    }
 }
 
 /// <summary>Closes the Windows Forms dialogs (message boxes) that the code under test opens, counting them; or answers each once as told.</summary>
