@@ -30,6 +30,11 @@ using Autodesk.Revit.DB.Structure;
       {
         return Autodesk.Revit.UI.Result.Failed;
       }
+      return CreateBeams(commandData, ref messages);
+    }
+
+    internal Autodesk.Revit.UI.Result CreateBeams(Autodesk.Revit.UI.ExternalCommandData commandData, ref string messages)
+    {
       Autodesk.Revit.UI.UIApplication app = commandData.Application;
       Autodesk.Revit.UI.UIDocument uidoc = app.ActiveUIDocument;
       Autodesk.Revit.DB.Document doc = uidoc.Document;
@@ -46,7 +51,8 @@ using Autodesk.Revit.DB.Structure;
       System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
       IntPtr ifcparent = currentProcess.MainWindowHandle;
       InsertBeamForm insertForm = new InsertBeamForm(doc);
-      insertForm.Show(new OTWindowHandle(ifcparent)); 
+      // No main window (0, as under Mono, whose Show(owner) takes only its own windows): shown without an owner.
+      insertForm.Show(ifcparent == IntPtr.Zero ? null : new OTWindowHandle(ifcparent)); 
       
       XYZ gridPickPoint = null;
       Autodesk.Revit.DB.Grid addAxisGrid = null;
@@ -295,6 +301,11 @@ using Autodesk.Revit.DB.Structure;
         {
           return Autodesk.Revit.UI.Result.Cancelled;
         }
+        return ChangeBeamSizes(commandData, ref messages);
+      }
+
+      internal Autodesk.Revit.UI.Result ChangeBeamSizes(Autodesk.Revit.UI.ExternalCommandData commandData, ref string messages)
+      {
         Autodesk.Revit.UI.UIApplication app = commandData.Application;
         Autodesk.Revit.UI.UIDocument uidoc = app.ActiveUIDocument;
         Autodesk.Revit.DB.Document doc = uidoc.Document;
@@ -516,6 +527,11 @@ using Autodesk.Revit.DB.Structure;
       {
         return Autodesk.Revit.UI.Result.Cancelled;
       }
+      return PlaceGroups(commandData, ref message);
+    }
+
+    internal Autodesk.Revit.UI.Result PlaceGroups(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message)
+    {
       Autodesk.Revit.UI.UIApplication app = commandData.Application;
       Autodesk.Revit.DB.Document doc = app.ActiveUIDocument.Document;
 
@@ -702,6 +718,11 @@ using Autodesk.Revit.DB.Structure;
         {
           return Autodesk.Revit.UI.Result.Cancelled;
         }
+        return CopyParameters(commandData);
+      }
+
+      internal Autodesk.Revit.UI.Result CopyParameters(Autodesk.Revit.UI.ExternalCommandData commandData)
+      {
         Autodesk.Revit.UI.UIApplication app = commandData.Application;
         Autodesk.Revit.UI.UIDocument uidoc = app.ActiveUIDocument;
         Autodesk.Revit.DB.Document doc = uidoc.Document;
@@ -844,6 +865,11 @@ public class UnderlayCommand : Autodesk.Revit.UI.IExternalCommand
         {
           return Autodesk.Revit.UI.Result.Cancelled;
         }
+        return SetUnderlay(commandData);
+    }
+
+  internal Autodesk.Revit.UI.Result SetUnderlay(Autodesk.Revit.UI.ExternalCommandData commandData)
+    {
         FormUnderlay fu = new FormUnderlay(commandData);
         fu.ShowDialog();
         return Autodesk.Revit.UI.Result.Succeeded;

@@ -8,7 +8,7 @@ using Xunit;
 
 public class BeamsTests
 {
-    const string Frame = "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3600\n3\tViewPlan\tName=标高 1\tLevel=1\n"
+    internal const string Frame = "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3600\n3\tViewPlan\tName=标高 1\tLevel=1\n"
         + "5\tGrid\tName=1\tCurve=L(0,-1000,0;0,7000,0)\n"
         + "10\tFamily\tName=混凝土-矩形梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\n"
         + "12\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,0,3600;6000,0,3600)\tStructural=Beam\t@ALL_MODEL_MARK:S=KL1\n"
@@ -135,5 +135,91 @@ public class BeamsTests
         }))
             Assert.Equal(DialogResult.OK, form.ShowDialog());
         Assert.Equal(2, form.selectedLevels.Single().Id.IntegerValue);
+    }
+}
+
+public class BeamsBehindCheckTests
+{
+    static string Message = "";
+
+    [Fact]
+    public void BeamsAreLaidAlongTheWindowedGridsWithTheSettingsOfTheBeamDialog()
+    {
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        var m = TestModel.Of(BeamsTests.Frame.Replace("Family=10\n", "Family=10\t@b:L=300\t@h:L=600\n")
+            + "6\tGrid\tName=2\tCurve=L(6000,-1000,0;6000,7000,0)\n7\tGrid\tName=A\tCurve=L(-1000,0,0;7000,0,0)\n8\tGrid\tName=B\tCurve=L(-1000,6000,0;7000,6000,0)\n");
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<ComboBox>(f).ToList()[2].SelectedIndex = 2;   // 窗选轴网，整根轴线
+            TestModel.Controls<TextBox>(f).Single().Text = "-50";
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new cmd406()));
+        TestModel.Pick(new[] { 5, 6, 7, 8 });
+        Assert.Equal(Result.Succeeded, new CreateBeamByGridCommand().CreateBeams(m.CommandData, ref Message));
+        var beams = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(f => f.LevelId.IntegerValue == 1);
+        Assert.Equal(new[] { "L(0,0,-50;0,6000,-50)", "L(6000,0,-50;6000,6000,-50)", "L(6000,0,-50;0,0,-50)", "L(6000,6000,-50;0,6000,-50)" },
+            beams.Select(b => ModelFile.CurveText(((LocationCurve)b.Location).Curve)));   // each grid between its outer crossings, 50 mm below the plan's level
+    }
+
+    [Fact]
+    public void BeamSizesAreReadFromThePickedText()
+    {
+        var m = TestModel.Of(BeamsTests.Frame.Replace("Family=10\n", "Family=10\t@b:L=300\t@h:L=600\n")
+            + "17\tTextNote\tView=3\tType=14\tPoint=0,0,0\tName=KL2 250x500\n");
+        TestModel.Pick(new[] { 12 }, new[] { 17 }, new[] { 16 }, new[] { 17 });
+        Assert.Equal(Result.Succeeded, m.Make(d => new ChangeBeamSizeByTextCommand().ChangeBeamSizes(m.CommandData, ref Message)));   // the host's automatic transaction
+        var symbol = m.Doc.GetElement(new ElementId(11));
+        Assert.Equal((250.0, 500.0), (symbol.LookupParameter("b").AsDouble(), symbol.LookupParameter("h").AsDouble()));   // the numbers go to Set as they are, as its code has it
+    }
+
+    [Fact]
+    public void TheGroupIsCopiedToTheChosenLevels()
+    {
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        var m = TestModel.Of(BeamsTests.Frame);
+        var group = m.Make(d => d.Create.NewGroup(new[] { new ElementId(13) }));
+        TestModel.Pick(new[] { group.Id.IntegerValue });
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(0, true);
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new PlaceGroupOnLevelsCommand().PlaceGroups(m.CommandData, ref Message));
+        var copy = new FilteredElementCollector(m.Doc).OfClass(typeof(Group)).Cast<Group>().Single(g => g.Id != group.Id);
+        Assert.Equal("3000,6000,0", ModelFile.Point(((LocationPoint)copy.Location).Point));   // from level 2 (3600) down to level 1 (0)
+        Assert.Equal("L(0,6000,0;6000,6000,0)", ModelFile.CurveText(((LocationCurve)m.Doc.GetElement(copy.GetMemberIds().Single()).Location).Curve));
+    }
+
+    [Fact]
+    public void TheTickedParametersAreBrushedOntoTheTargets()
+    {
+        var m = TestModel.Of(BeamsTests.Frame.Replace("Family=10\n", "Family=10\n18\tFamilySymbol\tName=400 x 800mm\tFamily=10\n")
+            .Replace("Symbol=11\tLevel=2\tCurve=L(0,6000", "Symbol=18\tLevel=2\tCurve=L(0,6000"));
+        TestModel.Pick(new[] { 12 }, new[] { 13, 5 });   // the grid is of another category
+        using (new Dialogs(f =>
+        {
+            var list = TestModel.Controls<CheckedListBox>(f).Single();
+            list.SetItemChecked(list.Items.IndexOf("标记"), true);
+            TestModel.Controls<CheckBox>(f).Single().Checked = true;   // 同时复制类型
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new SuperBrushCommand().CopyParameters(m.CommandData));
+        var target = (FamilyInstance)m.Doc.GetElement(new ElementId(13));
+        Assert.Equal(("300 x 600mm", "KL1"), (target.Symbol.Name, target.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString()));
+    }
+
+    [Fact]
+    public void TheTickedPlansGetTheChosenUnderlay()
+    {
+        var m = TestModel.Of(BeamsTests.Frame + "4\tViewPlan\tName=标高 2\tLevel=2\n");
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(1, true);
+            TestModel.Controls<ComboBox>(f).Single().SelectedIndex = 1;
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new UnderlayCommand().SetUnderlay(m.CommandData));
+        Assert.Equal(1, m.Doc.GetElement(new ElementId(4)).get_Parameter(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID).AsElementId().IntegerValue);
     }
 }

@@ -187,7 +187,7 @@ namespace Autodesk.Revit.DB
     public class Group : Element
     {
         internal readonly List<ElementId> members = new List<ElementId>();
-        Group() { Category = Category.Of(BuiltInCategory.OST_IOSModelGroups); }
+        Group() { Category = Category.Of(BuiltInCategory.OST_IOSModelGroups); AddParameter(BuiltInParameter.GROUP_LEVEL, () => LevelId, null); }
         public IList<ElementId> GetMemberIds() => members.ToList();
         public GroupType GroupType => doc.GetElement(GetTypeId()) as GroupType;
 
@@ -196,6 +196,7 @@ namespace Autodesk.Revit.DB
         {
             var group = document.AddElement(new Group { Name = type?.Name ?? "组 " + document.All.OfType<Group>().Count() });
             group.members.AddRange(ids);
+            group.LevelId = ids.Select(id => document.GetElement(id).LevelId).FirstOrDefault(l => l != ElementId.InvalidElementId) ?? ElementId.InvalidElementId;
             foreach (var id in ids) document.GetElement(id).groupId = group.Id;
             group.ChangeTypeId((type ?? document.AddElement(new GroupType { Name = group.Name, Category = group.Category })).Id);
             var extent = ids.Select(id => { XYZ a, b; return document.GetElement(id).Extent(out a, out b) ? new[] { a, b } : new XYZ[0]; }).SelectMany(p => p).ToList();

@@ -100,6 +100,17 @@ namespace Autodesk.Revit.DB
         public void Activate() { Changed(() => active = false); active = true; }
         internal override bool DependsOn(ElementId id) => familyId == id || base.DependsOn(id);
         internal override void CopyTo(Element copy) { ((FamilySymbol)copy).familyId = familyId; }
+
+        /// <summary>A type that gives its section (b, h) has the box of that section at its origin: b wide in Y, h down in Z, no length in X.</summary>
+        internal override bool Extent(out XYZ min, out XYZ max)
+        {
+            min = max = null;
+            Parameter b = LookupParameter("b"), h = LookupParameter("h");
+            if (b == null || h == null) return false;
+            min = new XYZ(0, -b.AsDouble() / 2, -h.AsDouble());
+            max = new XYZ(0, b.AsDouble() / 2, 0);
+            return true;
+        }
     }
 
     public class FamilyInstance : Element

@@ -217,6 +217,7 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.FAMILY_LEVEL_PARAM, "标高", StorageType.ElementId);
             Add(BuiltInParameter.SCHEDULE_LEVEL_PARAM, "标高", StorageType.ElementId);
             Add(BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM, "参照标高", StorageType.ElementId);
+            Add(BuiltInParameter.GROUP_LEVEL, "参照标高", StorageType.ElementId);
             Add(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, "底部标高", StorageType.ElementId);
             Add(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, "顶部标高", StorageType.ElementId);
             Add(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, "底部偏移", StorageType.Double, ParameterType.Length);
