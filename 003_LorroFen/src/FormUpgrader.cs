@@ -18,7 +18,7 @@ public class FormUpgrader : Form
     Button buttonOK;
     Button buttonCancel;
 
-    public FormUpgrader(ExternalCommandData commandData) : this(null, commandData)
+    public FormUpgrader(ExternalCommandData commandData) : this(commandData.Application.ActiveUIDocument.Document, commandData)
     {
     }
 

@@ -40,6 +40,23 @@ public class MiraDorDocTests
     }
 
     [Fact]
+    public void UpgradeLeavesTheOpenModelInTheFolderAlone()
+    {
+        string folder = Folder(), model = Path.Combine(folder, "模型.rvt");
+        File.WriteAllText(model, "RevitStandIn 2016 project\n" + Plans);
+        var m = new TestModel(model);
+        using (new Dialogs(f =>
+        {
+            if (!(f is FormUpgrader)) { f.Close(); return; }
+            TestModel.Controls<TextBox>(f).Single().Text = folder;
+            TestModel.Press(f, "升级");
+        }))
+            m.Run(new UpgradeCommand());
+        Assert.StartsWith("RevitStandIn 2016 project", File.ReadAllLines(model)[0]);
+        Directory.Delete(folder, true);
+    }
+
+    [Fact]
     public void UnderlayIsSetOnTheTickedPlans()
     {
         var m = TestModel.Of(Plans);
