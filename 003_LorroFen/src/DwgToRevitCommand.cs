@@ -88,7 +88,7 @@ public partial class DwgToRevitCommand : IExternalCommand
         String filePath = OTSetting.Read("RACToRevit", "cmd000Path", "c:\\", 2048);
         OpenFileDialog dlg1 = new OpenFileDialog();
         dlg1.InitialDirectory = filePath;
-        dlg1.Filter = "橄榄山建筑中间文件(*.BrirodorA)|*.Brirodor*|橄榄山结构中间文件(*.BrirodorS)|*.BrirodorS";
+        dlg1.Filter = "橄榄山建筑中间文件(*.BrirodorA)|*.Gls*|橄榄山结构中间文件(*.BrirodorS)|*.Glss";
         dlg1.RestoreDirectory = true;
         string file = null;
         bool mArchStr = true;

@@ -34,7 +34,7 @@ public class DwgTests
 
     static Result Convert(TestModel m, string drawing)
     {
-        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".BrirodorA");
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".Glsa");
         File.WriteAllText(file, drawing);
         try
         {
@@ -67,6 +67,27 @@ public class DwgTests
         Assert.Equal("L(0,0,3000;6000,0,3000)", ModelFile.CurveText(((LocationCurve)beam.Location).Curve));   // at the top level
         Assert.Equal("KL1", beam.Symbol.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_MARK).AsString());
         Assert.Equal("0", SharedParameterTool.GetMarkFromProjectInfo(m.Doc));   // made without a licence: the model is not saved
+    }
+
+    [Fact]
+    public void AStructuralFileThatTheDialogListsIsBuiltWithStructuralColumns()
+    {
+        var m = TestModel.Of(Plans);
+        string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "结构.Glss"), Drawing);
+        using (new Dialogs(f =>
+        {
+            if (f is FormDWG2Rvt || !TestModel.OpenFile(f, folder)) { Answer(f, null); return; }
+            var files = TestModel.Controls<ListView>(f).Single();   // the folder's files that the dialog's pattern lists
+            for (int i = 0; i < 50 && files.Items.Count == 0; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
+            files.Items[0].Selected = true;
+            TestModel.Press(f, "Open");
+        }))
+            Assert.Equal(Result.Succeeded, new DwgToRevitCommand().BuildModel(m.CommandData));
+        Directory.Delete(folder, true);
+        var columns = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(c => c.Symbol.FamilyName.EndsWith("矩形柱"));
+        Assert.Equal(new[] { "结构矩形柱", "结构矩形柱" }, columns.Select(c => c.Symbol.FamilyName));
     }
 
     [Fact]
