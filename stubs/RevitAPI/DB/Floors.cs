@@ -60,7 +60,8 @@ namespace Autodesk.Revit.DB
         internal override bool Extent(out XYZ min, out XYZ max)
         {
             var pts = sketch.SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
-            min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z));
+            double t = FloorType?.get_Parameter(BuiltInParameter.FLOOR_ATTR_DEFAULT_THICKNESS_PARAM).AsDouble() ?? 0;
+            min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z) - t);
             max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z));
             return true;
         }
