@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
 
 [TransactionAttribute(TransactionMode.Manual)]
 [RegenerationAttribute(RegenerationOption.Manual)]
@@ -16,6 +17,12 @@ public class SwitchViewCommand : IExternalCommand
     public Result Execute(ExternalCommandData commandData,ref string messages,ElementSet elements)
     {
         mDoc = commandData.Application.ActiveUIDocument.Document;
+        // The view left on each change of the active view is recorded; the handler is added once a session.
+        if (!bEventRegistered)
+        {
+            commandData.Application.ViewActivated += new EventHandler<ViewActivatedEventArgs>(OnViewActivated);
+            bEventRegistered = true;
+        }
         // The stored view name is keyed by document title, so documents with the same title share
         // one entry.
         String viewName = OTSetting.Read("SwitchView_" + mDoc.Title, "PreviousView", "", 255);
@@ -58,6 +65,14 @@ public class SwitchViewCommand : IExternalCommand
         }
         
         return Result.Succeeded;
+    }
+
+    static void OnViewActivated(object sender, ViewActivatedEventArgs e)
+    {
+        if (e.PreviousActiveView != null)
+        {
+            OTSetting.Write("SwitchView_" + e.Document.Title, "PreviousView", e.PreviousActiveView.Name);
+        }
     }
 
 }

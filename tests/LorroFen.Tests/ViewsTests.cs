@@ -23,6 +23,19 @@ public class ViewsTests
     static long[] Selected(TestModel m) => m.UIApp.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value).OrderBy(v => v).ToArray();
 
     [Fact]
+    public void PreviousViewBringsBackTheViewThatWasLeft()
+    {
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        var m = ThreeLevels();
+        m.UIApp.ActiveUIDocument.ActiveView = m.Doc.GetElement(new ElementId(4)) as View;
+        m.Run(new SwitchViewCommand());
+        m.UIApp.ActiveUIDocument.ActiveView = m.Doc.GetElement(new ElementId(6)) as View;
+        m.Run(new SwitchViewCommand());
+        Assert.Equal(4, m.Doc.ActiveView.Id.Value);
+        File.Delete(OTSetting.mConfigFilePath);
+    }
+
+    [Fact]
     public void FineFilterSelectsTheCheckedTypesOnTheCheckedLevelsThatMeetTheParameter()
     {
         var m = ThreeLevels();

@@ -67,6 +67,10 @@ namespace Autodesk.Revit.UI
         /// <summary>Raises Idling, as Revit does while it waits for the user (the host's part).</summary>
         public void Idle() { Idling?.Invoke(this, new Autodesk.Revit.UI.Events.IdlingEventArgs()); }
 
+        /// <summary>Raised when the active view changes; its handlers are the session's, whichever UIApplication added them.</summary>
+        public event EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated { add { viewActivated += value; } remove { viewActivated -= value; } }
+        internal static EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> viewActivated;
+
         public void PostCommand(RevitCommandId commandId) { }
         public static RevitCommandId LookupPostableCommandId(PostableCommand command) => new RevitCommandId();
     }
@@ -97,7 +101,7 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
         public UIApplication Application => UIApplication.current;
         public Selection.Selection Selection { get; }
-        public View ActiveView { get { return Document.ActiveView; } set { GetOpenUIViews(); Document.ActiveView = value; GetOpenUIViews(); } }
+        public View ActiveView { get { return Document.ActiveView; } set { View left = Document.ActiveView; GetOpenUIViews(); Document.ActiveView = value; GetOpenUIViews(); if (left != value) UIApplication.viewActivated?.Invoke(Application, new Autodesk.Revit.UI.Events.ViewActivatedEventArgs(left, value, Document)); } }
         public View ActiveGraphicalView => Document.ActiveView;
         public void RefreshActiveView() { }
         public void ShowElements(ElementId id) { }
@@ -211,6 +215,13 @@ namespace Autodesk.Revit.UI
 namespace Autodesk.Revit.UI.Events
 {
     public class IdlingEventArgs : EventArgs { }
+    public class ViewActivatedEventArgs : EventArgs
+    {
+        internal ViewActivatedEventArgs(View previous, View current, Document document) { PreviousActiveView = previous; CurrentActiveView = current; Document = document; }
+        public View PreviousActiveView { get; }
+        public View CurrentActiveView { get; }
+        public Document Document { get; }
+    }
 }
 
 namespace Autodesk.Revit.DB
