@@ -24,6 +24,11 @@ public class AlignColumnsToWall : IExternalCommand
             return Autodesk.Revit.UI.Result.Cancelled;
         }
 
+        return AlignColumns(commandData);
+    }
+
+    internal Autodesk.Revit.UI.Result AlignColumns(ExternalCommandData commandData)
+    {
         UIApplication uiApp = commandData.Application;
         Document doc = uiApp.ActiveUIDocument.Document;
 

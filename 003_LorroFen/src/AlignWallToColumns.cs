@@ -18,6 +18,11 @@ public class AlignWallToColumns : Autodesk.Revit.UI.IExternalCommand
             return Autodesk.Revit.UI.Result.Cancelled;
         }
 
+        return AlignWalls(commandData);
+    }
+
+    internal Autodesk.Revit.UI.Result AlignWalls(ExternalCommandData commandData)
+    {
         UIApplication uiApp = commandData.Application;
         Document doc = uiApp.ActiveUIDocument.Document;
         TaskDialogResult td = TaskDialog.Show("墙齐柱", @"选择墙的对齐面

@@ -38,6 +38,11 @@ ElementSet elements)
         }
 
 
+        return CutBeams(commandData);
+    }
+
+    internal Result CutBeams(ExternalCommandData commandData)
+    {
         UIApplication uiapp = commandData.Application;
         Document doc = uiapp.ActiveUIDocument.Document;
         Selection sel = uiapp.ActiveUIDocument.Selection;

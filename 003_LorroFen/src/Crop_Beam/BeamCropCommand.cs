@@ -22,6 +22,11 @@ namespace Crop_Beam
             if (!License.HasADVGracePeriod())
                 return Autodesk.Revit.UI.Result.Failed;
 
+            return CropBeams(commandData);
+        }
+
+        internal Autodesk.Revit.UI.Result CropBeams(ExternalCommandData commandData)
+        {
             RevitApp = commandData.Application;
             doc = RevitApp.ActiveUIDocument.Document;
             IList<Reference> References = new List<Reference>();

@@ -100,6 +100,16 @@ namespace Autodesk.Revit.DB
         public void Activate() { Changed(() => active = false); active = true; }
         internal override bool DependsOn(ElementId id) => familyId == id || base.DependsOn(id);
         internal override void CopyTo(Element copy) { ((FamilySymbol)copy).familyId = familyId; }
+
+        /// <summary>A type that gives b and h has the box of its section about the family's origin: a beam's b across y and h below it, another's b along x and h along y.</summary>
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            Parameter b = LookupParameter("b"), h = LookupParameter("h");
+            if (b == null || h == null) return base.get_BoundingBox(view);
+            double x = b.AsDouble() / 2, y = h.AsDouble() / 2;
+            if (Category?.BuiltInCategory == BuiltInCategory.OST_StructuralFraming) return new BoundingBoxXYZ { Min = new XYZ(0, -x, -2 * y), Max = new XYZ(0, x, 0) };
+            return new BoundingBoxXYZ { Min = new XYZ(-x, -y, 0), Max = new XYZ(x, y, 0) };
+        }
     }
 
     public class FamilyInstance : Element
@@ -125,6 +135,7 @@ namespace Autodesk.Revit.DB
             {
                 var t = GetTransform();
                 g.items.Add(Boxes.Make(this, lp.Point - t.BasisX * (b.AsDouble() / 2) - t.BasisY * (h.AsDouble() / 2), t.BasisX, t.BasisY, b.AsDouble(), h.AsDouble(), Height()));
+                g.items.Add(new GeometryInstance { Transform = t });   // its symbol's geometry is Revit's (empty); the box stands beside it
             }
             return g;
         }

@@ -200,7 +200,16 @@ namespace Autodesk.Revit.DB
         public Reference Reference => owner == null ? null : new Reference(owner.Id, (this as PlanarFace)?.Middle) { geometry = this };
         public EdgeArrayArray EdgeLoops { get; } = new EdgeArrayArray();
         public IList<CurveLoop> GetEdgesAsCurveLoops() => EdgeLoops.Select(l => CurveLoop.Create(l.Select(e => e.AsCurve()).ToList())).ToList();
-        public IntersectionResult Project(XYZ point) => null;
+        /// <summary>A planar face (a rectangle here) gives the foot of the point on its plane where that falls on the face; else null.</summary>
+        public IntersectionResult Project(XYZ point)
+        {
+            var pf = this as PlanarFace;
+            if (pf == null || EdgeLoops.Size == 0) return null;
+            double u = (point - pf.Origin).DotProduct(pf.XVector), v = (point - pf.Origin).DotProduct(pf.YVector);
+            if (u < -1e-9 || v < -1e-9 || u > EdgeLoops.get_Item(0).get_Item(0).ApproximateLength + 1e-9 || v > EdgeLoops.get_Item(0).get_Item(1).ApproximateLength + 1e-9) return null;
+            var q = pf.Origin + pf.XVector * u + pf.YVector * v;
+            return new IntersectionResult { XYZPoint = q, UVPoint = new UV(u, v), Distance = q.DistanceTo(point) };
+        }
         public XYZ Evaluate(UV uv) => XYZ.Zero;
         public XYZ ComputeNormal(UV uv) => XYZ.BasisZ;
         public bool IsInside(UV uv) => false;
