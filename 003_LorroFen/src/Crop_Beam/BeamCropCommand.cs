@@ -13,7 +13,7 @@ namespace Crop_Beam
     {
         private UIApplication RevitApp = null;
         /// <summary>
-        /// Static so Modify_beam can reach the document set in Execute; it is overwritten on every
+        /// Static so Modify_beam can reach the document set in CropBeams; it is overwritten on every
         /// run.
         /// </summary>
         private static Document doc;
