@@ -13,7 +13,7 @@ namespace Crop_Beam
     {
         private UIApplication RevitApp = null;
         /// <summary>
-        /// Static so Modify_beam can reach the document set in Execute; it is overwritten on every
+        /// Static so Modify_beam can reach the document set in CropBeams; it is overwritten on every
         /// run.
         /// </summary>
         private static Document doc;
@@ -22,6 +22,11 @@ namespace Crop_Beam
             if (!License.HasADVGracePeriod())
                 return Autodesk.Revit.UI.Result.Failed;
 
+            return CropBeams(commandData);
+        }
+
+        internal Autodesk.Revit.UI.Result CropBeams(ExternalCommandData commandData)
+        {
             RevitApp = commandData.Application;
             doc = RevitApp.ActiveUIDocument.Document;
             IList<Reference> References = new List<Reference>();
