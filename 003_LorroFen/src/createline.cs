@@ -22,6 +22,11 @@ public class createline : IExternalCommand
       ElementSet elements)
     {
         if (!License.HaveLicense()) { return Autodesk.Revit.UI.Result.Cancelled; }
+        return PlaceLines(commandData);
+    }
+
+    internal Autodesk.Revit.UI.Result PlaceLines(ExternalCommandData commandData)
+    {
         Autodesk.Revit.DB.Document doc = commandData.Application.ActiveUIDocument.Document;
          //First get all the family instances which are already in the document
         FilteredElementCollector instanceCollector = new FilteredElementCollector(doc);

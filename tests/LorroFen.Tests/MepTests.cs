@@ -1,7 +1,9 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 using Xunit;
 
 public class MepTests
@@ -65,6 +67,20 @@ public class MepTests
         form.WriteSettings();
         Assert.Equal("给水", new InsertPipeForm(m.Doc).lastLayerName);
         Assert.False(form.escapeBySelectMode);
+    }
+
+    [Fact]
+    public void DrawLinesArePlacedAtThePointsUntilTheyRunOut()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\tActive=True\n"
+            + "3\tFamily\tName=线\tCategory=OST_GenericModel\n4\tFamilySymbol\tName=DrawLine\tFamily=3\n");
+        HostPicks.Points.Enqueue(new XYZ(0, 0, 0));
+        HostPicks.Points.Enqueue(new XYZ(10, 0, 0));
+        Assert.Equal(Result.Succeeded, new createline().PlaceLines(m.CommandData));
+        var placed = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+        Assert.Equal(new[] { "0,0,0", "3048,0,0" }, placed.Select(f => ModelFile.Point(((LocationPoint)f.Location).Point)));
+        Assert.All(placed, f => Assert.Equal(4, f.Symbol.Id.IntegerValue));
+        Assert.Equal("title: 0 lines just appended", m.TaskDialogs.Single());   // the ids before are read again after the placement
     }
 
     [Fact]

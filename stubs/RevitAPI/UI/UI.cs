@@ -111,7 +111,18 @@ namespace Autodesk.Revit.UI
         }
         internal readonly List<UIView> open = new List<UIView>();
         public bool SaveAndClose() { Document.Save(); return Document.Close(false); }
-        public void PromptForFamilyInstancePlacement(FamilySymbol symbol) { }
+        /// <summary>Places one instance of the type at each point the host has left (on the active view's level), in its own transaction;
+        /// when they run out the placement ends, as Esc ends it in Revit (the method returns).</summary>
+        public void PromptForFamilyInstancePlacement(FamilySymbol symbol)
+        {
+            using (var t = new Transaction(Document, "Place"))
+            {
+                t.Start();
+                while (HostPicks.Points.Count > 0)
+                    Document.Create.NewFamilyInstance(HostPicks.Points.Dequeue(), symbol, Document.ActiveView?.GenLevel, DB.Structure.StructuralType.NonStructural);
+                t.Commit();
+            }
+        }
     }
 
     public class UIView
