@@ -19,6 +19,11 @@ public class AddHoleCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return CutHoles(commandData);
+    }
+
+    internal Result CutHoles(ExternalCommandData commandData)
+    {
         UIApplication app = commandData.Application;
         Document doc = app.ActiveUIDocument.Document;
         // Any dialog result other than Cancel starts the cutting workflow.

@@ -56,6 +56,26 @@ public class MepTests
     }
 
     [Fact]
+    public void HolesAreCutWhereThePickedPipeAndDuctCrossTheWall()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n5\tWallType\tName=常规 - 200mm\tKind=Basic\t@WALL_ATTR_WIDTH_PARAM:D=200\n"
+            + "9\tWall\tType=5\tLevel=1\tCurve=L(0,1000,0;6000,1000,0)\t@WALL_USER_HEIGHT_PARAM:D=3600\n30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"
+            + "33\tPipe\tType=31\tLevel=1\tCurve=L(1000,0,1500;1000,2000,1500)\t@RBS_PIPE_DIAMETER_PARAM:L=100\n"
+            + "34\tDuct\tLevel=1\tCurve=L(4000,0,2500;4000,2000,2500)\t@RBS_CURVE_WIDTH_PARAM:L=600\t@RBS_CURVE_HEIGHT_PARAM:L=400\n");
+        TestModel.Pick(new[] { 33, 34 });
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<CheckBox>(f).Last().Checked = false;   // no sleeve: its family does not ship
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new AddHoleCommand().CutHoles(m.CommandData));
+        var holes = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+        Assert.Equal(new[] { "圆洞口 139直径 1000,1000,1430.15 1500", "方洞口 洞650x450 4000,1000,2500 2500" }, holes.Select(h => h.Symbol.Family.Name + " " + h.Symbol.Name
+            + " " + ModelFile.Point(((LocationPoint)h.Location).Point) + " " + ModelFile.Mm(h.LookupParameter("洞中心高").AsDouble())));
+        Assert.All(holes, h => Assert.Equal(9, h.Host.Id.IntegerValue));
+    }
+
+    [Fact]
     public void PipeDialogReadsTheDiameterTableAndKeepsItsSettings()
     {
         OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");

@@ -255,7 +255,7 @@ namespace HoleTools
             }
 
             CreateHoleUsingDuctCurve(doc, curve, shape, holeFamily, SizeMode,
-                widthDuct, heightDuct, height, width,
+                heightDuct, widthDuct, height, width,
                 diameterDuct, diameter, offset);
 
             return succeeds;
@@ -419,7 +419,7 @@ namespace HoleTools
             }
 
             CreateHoleUsingDuctCurve(doc, curve, shape, holeFamily, SizeMode,
-                widthDuct, heightDuct, height, width,
+                heightDuct, widthDuct, height, width,
                 diameterDuct, diameter, offset);
 
             return succeeds;
@@ -635,9 +635,6 @@ namespace HoleTools
 
                     FamilySymbol holesymbol_0 = null;
 
-                    // Callers pass widthDuct into heightDuct and heightDuct into widthDuct, so
-                    // inside this method the two duct dimensions are swapped relative to their
-                    // names.
                     if (shape == DuctShape.Round)
                     {
                         double tolerance = 0.02;
@@ -724,6 +721,7 @@ namespace HoleTools
                     Level wallLevel = VerTools.GetElement(doc, wallLevelId) as Level;
                     // Unlike the tray and pipe versions, the insertion point here is not lowered
                     // by halfHeight, but the elevation below still measures from the bottom edge.
+                    holesymbol_0.Activate();   // 2016起族类型要先激活才能放置
                     FamilyInstance fi_0 = doc.Create.NewFamilyInstance(holePoint, holesymbol_0,
                                                                       wall, wallLevel,
                                                                       Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
@@ -874,6 +872,7 @@ namespace HoleTools
 
                     ElementId wallLevelId = wall.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId();
                     Level wallLevel = VerTools.GetElement(doc, wallLevelId) as Level;
+                    holesymbol_0.Activate();   // 2016起族类型要先激活才能放置
                     FamilyInstance fi_0 = doc.Create.NewFamilyInstance(holePoint - new XYZ(0, 0, 1 * halfHeight), holesymbol_0,
                                                                       wall, wallLevel,
                                                                       Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
@@ -1096,6 +1095,7 @@ namespace HoleTools
                             // so the hole's reference sits at its bottom edge; the elevation set
                             // just after is measured the same way, from that bottom edge to the
                             // wall's base level.
+                            holesymbol_0.Activate();   // 2016起族类型要先激活才能放置
                             FamilyInstance fi_0 = doc.Create.NewFamilyInstance(holePoint - new XYZ(0, 0, 1 * halfHeight), holesymbol_0,
                                                                           wall, wallLevel,
                                                                           Autodesk.Revit.DB.Structure.StructuralType.NonStructural);

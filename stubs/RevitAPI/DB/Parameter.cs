@@ -265,6 +265,7 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, "直径", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.RBS_CURVE_WIDTH_PARAM, "宽度", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, "高度", StorageType.Double, ParameterType.Length);
+            Add(BuiltInParameter.RBS_PIPE_CALCULATED_SIZE, "尺寸", StorageType.String);
             Add(BuiltInParameter.RBS_SYSTEM_NAME_PARAM, "系统名称", StorageType.String);
             Add(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, "系统类型", StorageType.ElementId);
             Add(BuiltInParameter.VIEW_NAME, "视图名称", StorageType.String);

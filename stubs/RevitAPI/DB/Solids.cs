@@ -205,8 +205,24 @@ namespace Autodesk.Revit.DB
         public XYZ ComputeNormal(UV uv) => XYZ.BasisZ;
         public bool IsInside(UV uv) => false;
         public Mesh Triangulate() => new Mesh();
-        public SetComparisonResult Intersect(Curve curve) => SetComparisonResult.Disjoint;
-        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results) { results = null; return SetComparisonResult.Disjoint; }
+        public SetComparisonResult Intersect(Curve curve) { IntersectionResultArray r; return Intersect(curve, out r); }
+        /// <summary>A line meets a box's face where it crosses the face's plane inside its rectangle (other faces and curves meet nothing here).</summary>
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = null;
+            var face = this as PlanarFace;
+            if (face == null || !(curve is Line) || EdgeLoops.Size == 0) return SetComparisonResult.Disjoint;
+            XYZ a = curve.GetEndPoint(0) - face.Origin, b = curve.GetEndPoint(1) - face.Origin;
+            double da = a.DotProduct(face.FaceNormal), db = b.DotProduct(face.FaceNormal);
+            if (da * db > 0 || da == db) return SetComparisonResult.Disjoint;
+            var p = a + (b - a) * (da / (da - db));
+            double u = p.DotProduct(face.XVector), v = p.DotProduct(face.YVector);
+            var loop = EdgeLoops.get_Item(0);
+            if (u < -1e-9 || v < -1e-9 || u > loop.get_Item(0).ApproximateLength + 1e-9 || v > loop.get_Item(1).ApproximateLength + 1e-9) return SetComparisonResult.Disjoint;
+            results = new IntersectionResultArray();
+            results.items.Add(new IntersectionResult { XYZPoint = face.Origin + p, UVPoint = new UV(u, v), Parameter = curve.RawOf(face.Origin + p) });
+            return SetComparisonResult.Overlap;
+        }
         public BoundingBoxUV GetBoundingBox() => new BoundingBoxUV(0, 0, 0, 0);
     }
 

@@ -269,6 +269,7 @@ namespace Autodesk.Revit.DB.Mechanical
             Category = Category.Of(BuiltInCategory.OST_DuctCurves);
             AddParameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM, 1.0);
             AddParameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, 1.0);
+            AddParameter(BuiltInParameter.RBS_PIPE_CALCULATED_SIZE, () => ModelFile.Mm(Width) + "x" + ModelFile.Mm(Height), null);
         }
 
         public static Duct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, XYZ startPoint, XYZ endPoint) => Make(document, new Duct(), ductTypeId, levelId, startPoint, endPoint);
