@@ -151,6 +151,16 @@ namespace PipeBend
                 WindForm.Dispose();
                 return Autodesk.Revit.UI.Result.Failed;
             }
+            return BendPipes(commandData, WindForm);
+        }
+
+        /// <summary>
+        /// 授权检测之后：按所选起终点翻弯管线，直到取消选择或关闭设定窗体
+        /// </summary>
+        internal Autodesk.Revit.UI.Result BendPipes(ExternalCommandData commandData, mainForm WindForm)
+        {
+            Autodesk.Revit.UI.UIApplication uiapp = commandData.Application;
+            Document doc = uiapp.ActiveUIDocument.Document;
 
             // The outer loop restarts picking after recoverable errors. Cancelling a pick (Esc)
             // ends the command.

@@ -262,6 +262,7 @@ namespace Autodesk.Revit.DB
             Add(BuiltInParameter.RBS_OFFSET_PARAM, "偏移", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.RBS_START_LEVEL_PARAM, "参照标高", StorageType.ElementId);
             Add(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, "直径", StorageType.Double, ParameterType.Length);
+            Add(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER, "外径", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, "直径", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.RBS_CURVE_WIDTH_PARAM, "宽度", StorageType.Double, ParameterType.Length);
             Add(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, "高度", StorageType.Double, ParameterType.Length);

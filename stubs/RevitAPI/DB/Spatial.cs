@@ -284,6 +284,7 @@ namespace Autodesk.Revit.DB.Plumbing
         {
             Category = Category.Of(BuiltInCategory.OST_PipeCurves);
             AddParameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.328);
+            AddParameter(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER, () => Diameter, null);   // no wall thickness: the stand-in has no segment sizes
             AddParameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, ElementId.InvalidElementId);
         }
 

@@ -119,7 +119,10 @@ namespace Autodesk.Revit.UI
             {
                 t.Start();
                 while (HostPicks.Points.Count > 0)
+                {
+                    symbol.Activate();   // the placement activates the type, as Revit's does
                     Document.Create.NewFamilyInstance(HostPicks.Points.Dequeue(), symbol, Document.ActiveView?.GenLevel, DB.Structure.StructuralType.NonStructural);
+                }
                 t.Commit();
             }
         }
