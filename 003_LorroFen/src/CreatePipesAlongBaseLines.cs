@@ -417,7 +417,11 @@ public class ExportScheduleToCsv : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return ExportCsv(commandData);
+    }
 
+    internal Result ExportCsv(ExternalCommandData commandData)
+    {
         UIApplication app = commandData.Application;
         Document doc = app.ActiveUIDocument.Document;
         mDoc = doc;

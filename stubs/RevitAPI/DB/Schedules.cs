@@ -40,14 +40,14 @@ namespace Autodesk.Revit.DB
 
         internal void AddField(string name) => Definition.fields.Add(new ScheduleField { owner = Definition, name = name });
 
-        /// <summary>Writes the schedule as text: a heading row of its fields, then a row for each element of its category.</summary>
+        /// <summary>Writes the schedule as text: a heading row of its fields, then a row for each element of its category, its values as the schedule shows them.</summary>
         public void Export(string folder, string name, ViewScheduleExportOptions options)
         {
             string q = options.TextQualifier == ExportTextQualifier.DoubleQuote ? "\"" : options.TextQualifier == ExportTextQualifier.Quote ? "'" : "";
             System.Func<IEnumerable<string>, string> row = cells => string.Join(options.FieldDelimiter, cells.Select(c => q + c + q));
             var lines = new List<string> { row(Definition.fields.Select(f => f.name)) };
             foreach (var e in Document.All.Where(x => !(x is ElementType) && x.Category?.Id == Definition.CategoryId))
-                lines.Add(row(Definition.fields.Select(f => e.LookupParameter(f.name)?.Text() ?? "")));
+                lines.Add(row(Definition.fields.Select(f => e.LookupParameter(f.name)?.AsValueString() ?? "")));
             System.IO.File.WriteAllLines(System.IO.Path.Combine(folder.Replace('\\', '/'), name), lines);
         }
     }
