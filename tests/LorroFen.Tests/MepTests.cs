@@ -1,7 +1,9 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 using Xunit;
 
 public class MepTests
@@ -15,6 +17,22 @@ public class MepTests
             Assert.Equal(Result.Failed, m.Run(new PipeBend.PipeBend()));
         Assert.Equal(1, shown);
     }
+    [Fact]
+    public void PipeIsBentUpBetweenThePickedPoints()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"
+            + "33\tPipe\tType=31\tLevel=1\tCurve=L(0,0,3000;6000,0,3000)\n");
+        TestModel.Pick(new[] { 33 }, new[] { 33 });
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(1000), 0, TestModel.Mm(3000)));
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(5000), 0, TestModel.Mm(3000)));
+        Assert.Equal(Result.Succeeded, new PipeBend.PipeBend().BendPipes(m.CommandData, new MiraDor.Data.mainForm(m.Doc)));   // 45, 300 mm, up
+        var pipes = new FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).Cast<Autodesk.Revit.DB.Plumbing.Pipe>()
+            .Select(p => { var c = ((LocationCurve)p.Location).Curve; return ModelFile.Point(c.GetEndPoint(0)) + " " + ModelFile.Point(c.GetEndPoint(1)); });
+        Assert.Equal(new[] { "5000,0,3000 6000,0,3000", "0,0,3000 1000,0,3000", "1000,0,3000 1185.210887,0,3300", "1185.210887,0,3300 4814.789113,0,3300", "4814.789113,0,3300 5000,0,3000" },
+            pipes);   // the angle's degrees are taken as radians: 300 mm / tan(45)
+        Assert.Equal(4, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
+    }
+
     [Fact]
     public void TagsAddedWhileTheDialogIsOpenAreDeletedOnOk()
     {
@@ -54,6 +72,26 @@ public class MepTests
     }
 
     [Fact]
+    public void HolesAreCutWhereThePickedPipeAndDuctCrossTheWall()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n5\tWallType\tName=常规 - 200mm\tKind=Basic\t@WALL_ATTR_WIDTH_PARAM:D=200\n"
+            + "9\tWall\tType=5\tLevel=1\tCurve=L(0,1000,0;6000,1000,0)\t@WALL_USER_HEIGHT_PARAM:D=3600\n30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"
+            + "33\tPipe\tType=31\tLevel=1\tCurve=L(1000,0,1500;1000,2000,1500)\t@RBS_PIPE_DIAMETER_PARAM:L=100\n"
+            + "34\tDuct\tLevel=1\tCurve=L(4000,0,2500;4000,2000,2500)\t@RBS_CURVE_WIDTH_PARAM:L=600\t@RBS_CURVE_HEIGHT_PARAM:L=400\n");
+        TestModel.Pick(new[] { 33, 34 });
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<CheckBox>(f).Last().Checked = false;   // no sleeve: its family does not ship
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new AddHoleCommand().CutHoles(m.CommandData));
+        var holes = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+        Assert.Equal(new[] { "圆洞口 139直径 1000,1000,1430.15 1500", "方洞口 洞650x450 4000,1000,2500 2500" }, holes.Select(h => h.Symbol.Family.Name + " " + h.Symbol.Name
+            + " " + ModelFile.Point(((LocationPoint)h.Location).Point) + " " + ModelFile.Mm(h.LookupParameter("洞中心高").AsDouble())));
+        Assert.All(holes, h => Assert.Equal(9, h.Host.Id.IntegerValue));
+    }
+
+    [Fact]
     public void PipeDialogReadsTheDiameterTableAndKeepsItsSettings()
     {
         OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
@@ -65,6 +103,33 @@ public class MepTests
         form.WriteSettings();
         Assert.Equal("给水", new InsertPipeForm(m.Doc).lastLayerName);
         Assert.False(form.escapeBySelectMode);
+    }
+
+    [Fact]
+    public void DrawLinesArePlacedAtThePointsUntilTheyRunOut()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\tActive=True\n"
+            + "3\tFamily\tName=线\tCategory=OST_GenericModel\n4\tFamilySymbol\tName=DrawLine\tFamily=3\n");
+        HostPicks.Points.Enqueue(new XYZ(0, 0, 0));
+        HostPicks.Points.Enqueue(new XYZ(10, 0, 0));
+        Assert.Equal(Result.Succeeded, new createline().PlaceLines(m.CommandData));
+        var placed = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+        Assert.Equal(new[] { "0,0,0", "3048,0,0" }, placed.Select(f => ModelFile.Point(((LocationPoint)f.Location).Point)));
+        Assert.All(placed, f => Assert.Equal(4, f.Symbol.Id.IntegerValue));
+        Assert.Equal("title: 0 lines just appended", m.TaskDialogs.Single());   // the ids before are read again after the placement
+    }
+
+    [Fact]
+    public void TheActiveScheduleIsWrittenAsCsvInGb2312()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n5\tWallType\tName=常规 - 200mm\tKind=Basic\t@WALL_ATTR_WIDTH_PARAM:D=200\n"
+            + "9\tWall\tType=5\tLevel=1\tCurve=L(0,0,0;6000,0,0)\t@WALL_USER_HEIGHT_PARAM:D=3600\t@ALL_MODEL_INSTANCE_COMMENTS:S=外墙\n"
+            + "13\tViewSchedule\tName=墙明细表\tCategory=OST_Walls\tFields=无连接高度,注释\tActive=True\n");
+        Assert.Throws<System.ComponentModel.Win32Exception>(() => new ExportScheduleToCsv().ExportCsv(m.CommandData));   // Mono opens no document (Process.Start)
+        string file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), m.Doc.Title + "__墙明细表.csv");
+        Assert.Equal(new[] { "无连接高度,注释", "3600,外墙" }, File.ReadAllLines(file, System.Text.Encoding.GetEncoding("GB2312")));
+        File.Delete(file);
+        File.Delete(Path.Combine(Path.GetDirectoryName(file), "Transient.csv"));
     }
 
     [Fact]

@@ -269,6 +269,7 @@ namespace Autodesk.Revit.DB.Mechanical
             Category = Category.Of(BuiltInCategory.OST_DuctCurves);
             AddParameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM, 1.0);
             AddParameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, 1.0);
+            AddParameter(BuiltInParameter.RBS_PIPE_CALCULATED_SIZE, () => ModelFile.Mm(Width) + "x" + ModelFile.Mm(Height), null);
         }
 
         public static Duct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, XYZ startPoint, XYZ endPoint) => Make(document, new Duct(), ductTypeId, levelId, startPoint, endPoint);
@@ -283,6 +284,7 @@ namespace Autodesk.Revit.DB.Plumbing
         {
             Category = Category.Of(BuiltInCategory.OST_PipeCurves);
             AddParameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.328);
+            AddParameter(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER, () => Diameter, null);   // no wall thickness: the stand-in has no segment sizes
             AddParameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, ElementId.InvalidElementId);
         }
 
