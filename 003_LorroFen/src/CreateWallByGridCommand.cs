@@ -21,6 +21,14 @@ public class CreateWallByGridCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return CreateWalls(commandData, ref messages);
+    }
+
+    /// <summary>
+    /// 许可检查之后：开设定窗体，每选一次轴线按设定布一批墙，直到按 Esc
+    /// </summary>
+    internal Result CreateWalls(ExternalCommandData commandData, ref string messages)
+    {
         UIApplication uiApp = commandData.Application;
         Autodesk.Revit.DB.Document doc = uiApp.ActiveUIDocument.Document;
         // Grids are not drawn in 3D views, so picking grid lines there is impossible and the

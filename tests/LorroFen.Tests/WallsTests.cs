@@ -109,6 +109,24 @@ public class WallsTests
     }
 
     [Fact]
+    public void AWallIsBuiltBetweenTheGridsAroundThePickOnAGridUpToTheLevelAbove()
+    {
+        OTSetting.mConfigFilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        var m = TestModel.Of(Frame.Replace("\tActive=True", "") + "20\tGrid\tName=A\tCurve=L(-1000,0,0;10000,0,0)\n"
+            + "21\tGrid\tName=1\tCurve=L(0,-1000,0;0,7000,0)\n22\tGrid\tName=2\tCurve=L(4000,-1000,0;4000,7000,0)\n23\tGrid\tName=3\tCurve=L(8000,-1000,0;8000,7000,0)\n");
+        TestModel.Pick(new[] { 20 });   // grid A, at its middle (x = 4500)
+        string message = "";
+        using (new Dialogs())
+            Assert.Equal(Result.Succeeded, new CreateWallByGridCommand().CreateWalls(m.CommandData, ref message));
+        var wall = new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).Cast<Wall>().Single(w => w.Id.IntegerValue > 23);
+        var c = ((LocationCurve)wall.Location).Curve;
+        Assert.Equal("8000-4000", $"{c.GetEndPoint(0).X * 304.8:0}-{c.GetEndPoint(1).X * 304.8:0}");
+        Assert.Equal(1, wall.LevelId.IntegerValue);
+        Assert.Equal(2, wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId().IntegerValue);
+        System.IO.File.Delete(OTSetting.mConfigFilePath);
+    }
+
+    [Fact]
     public void AWallTopIsLoweredToTheParallelBeamAbove()
     {
         var m = TestModel.Of(Frame + "10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\t@b:L=300\t@h:L=600\n"
