@@ -127,6 +127,21 @@ public class WallsTests
     }
 
     [Fact]
+    public void CollinearWallsAreDimensionedThroughTheirEndsAndTheWallsAcrossThem()
+    {
+        var m = TestModel.Of(Frame.Replace("\tActive=True", ""));
+        TestModel.Pick(new[] { 6, 7 });
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(3000), TestModel.Mm(1000), 0));
+        string message = "";
+        Assert.Equal(Result.Succeeded, new NorviRen.WallDimensionCommand().DimensionWalls(m.CommandData, ref message, new ElementSet()));
+        var dim = new FilteredElementCollector(m.Doc).OfClass(typeof(Dimension)).Cast<Dimension>().Single();
+        // wall 9 across wall 6 (the element), then the end faces of walls 6 and 7, on a line through the picked point
+        var at = dim.References.Cast<Reference>().Select(r => (m.Doc.GetElement(r).GetGeometryObjectFromReference(r) as PlanarFace)?.Origin.X ?? ((LocationCurve)m.Doc.GetElement(r).Location).Curve.GetEndPoint(0).X);
+        Assert.Equal(new[] { "4000", "0", "9000", "9000", "15000" }, at.Select(x => $"{x * 304.8:0}"));
+        Assert.Equal("L(15000,1000,0;0,1000,0)", ModelFile.CurveText(dim.Curve));
+    }
+
+    [Fact]
     public void AWallTopIsLoweredToTheParallelBeamAbove()
     {
         var m = TestModel.Of(Frame + "10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\t@b:L=300\t@h:L=600\n"

@@ -25,6 +25,14 @@ namespace NorviRen
         public Result Execute(ExternalCommandData commandData, ref string messages, ElementSet elements)
         {
             if (!License.HaveLicense()) return Result.Cancelled;
+            return DimensionWalls(commandData, ref messages, elements);
+        }
+
+        /// <summary>
+        /// 许可检查之后：选墙、点位置，沿墙线标注墙端面和与之相交的墙
+        /// </summary>
+        internal Result DimensionWalls(ExternalCommandData commandData, ref string messages, ElementSet elements)
+        {
             UIApplication uiApp = commandData.Application;
             Document doc = uiApp.ActiveUIDocument.Document;
             // Plan views only, since the dimension line and the wall solids are built against the

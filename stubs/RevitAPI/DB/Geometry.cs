@@ -296,7 +296,8 @@ namespace Autodesk.Revit.DB
         internal ElementId linkedId;
         public ElementId LinkedElementId => linkedId ?? ElementId.InvalidElementId;
         public XYZ GlobalPoint { get; internal set; }
-        public ElementReferenceType ElementReferenceType => ElementReferenceType.REFERENCE_TYPE_NONE;
+        /// <summary>A face's reference is of a surface, an edge's linear, an element's none.</summary>
+        public ElementReferenceType ElementReferenceType => geometry is Face ? ElementReferenceType.REFERENCE_TYPE_SURFACE : geometry is Edge ? ElementReferenceType.REFERENCE_TYPE_LINEAR : ElementReferenceType.REFERENCE_TYPE_NONE;
         public string ConvertToStableRepresentation(Document document) => document.GetElement(ElementId)?.UniqueId ?? ElementId.ToString();
         public static Reference ParseFromStableRepresentation(Document document, string representation) => new Reference(document.GetElement(representation));
     }

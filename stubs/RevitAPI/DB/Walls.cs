@@ -127,6 +127,7 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.WALL_KEY_REF_PARAM, (int)WallLocationLine.WallCenterline);
             AddParameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT, 0);
             AddParameter(BuiltInParameter.CURVE_ELEM_LENGTH, () => (Location as LocationCurve)?.Curve.Length, null);
+            AddParameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM, () => Width, null);
             AddParameter(BuiltInParameter.ELEM_TYPE_PARAM, () => GetTypeId(), v => ChangeTypeId((ElementId)v));
             AddParameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
             AddParameter(BuiltInParameter.ALL_MODEL_MARK);
