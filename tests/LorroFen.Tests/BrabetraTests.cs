@@ -76,38 +76,62 @@ public class BrabetraTests
 
     const string Wall = "1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\n3\tWallType\tName=常规 - 200mm\n4\tWall\tType=3\tLevel=1\tCurve=L(0,0,0;6000,0,0)\n";
 
-    [Fact]
-    public void LintelsAskTheirDialogThenStopAtTheSecondLicenceCheck()
+    /// <summary>A transaction started on the model, as the command starts its own before the dialog; the placing commits it.</summary>
+    static Autodesk.Revit.DB.Transaction Started(TestModel m)
     {
-        var m = TestModel.Of(Wall);
+        var trans = new Autodesk.Revit.DB.Transaction(m.Doc, "test");
+        trans.Start();
+        return trans;
+    }
+
+    static Autodesk.Revit.DB.FamilyInstance TheBeam(TestModel m) => (Autodesk.Revit.DB.FamilyInstance)new Autodesk.Revit.DB.FilteredElementCollector(m.Doc)
+        .OfCategory(Autodesk.Revit.DB.BuiltInCategory.OST_StructuralFraming).OfClass(typeof(Autodesk.Revit.DB.FamilyInstance)).Single();
+
+    [Fact]
+    public void LintelsAreLaidOverTheWindowsOfTheTickedLevelAfterTheSecondLicenceCheck()
+    {
+        var m = TestModel.Of(Wall.Replace("6000,0,0", "3000,0,0") + "5\tFamily\tName=推拉窗\tCategory=OST_Windows\n6\tFamilySymbol\tName=1200 x 1500mm\tFamily=5\t@宽度:L=1200\t@高度:L=1500\n"
+            + "7\tFamilyInstance\tSymbol=6\tLevel=1\tHost=4\tPoint=1500,0,900\n");
         var shown = new System.Collections.Generic.List<string>();
         using (new Dialogs(f =>
         {
             shown.Add(f.Text);
-            if (f is BRABETRA.AddBeamForm)
-            {
-                TestModel.Controls<CheckedListBox>(f).First().SetItemChecked(0, true);
-                TestModel.Press(f, "确定");
-            }
-            else f.Close();
+            if (!(f is BRABETRA.AddBeamForm)) { f.Close(); return; }
+            TestModel.Controls<CheckedListBox>(f).First().SetItemChecked(0, true);   // 标高 1
+            TestModel.Press(f, "确定");
         }))
-            Assert.Equal(Result.Cancelled, new BRABETRA.AddBeamInWall().AddBeams(m.CommandData));
+            Assert.Equal(Result.Cancelled, new BRABETRA.AddBeamInWall().AddBeams(m.CommandData));   // the second check
         Assert.Equal("创建过梁与压顶", shown.First());
-        Assert.Equal(new[] { "常规 - 200mm" }, BRABETRA.AddBeamInWall.m_wallTypeNeeded);
-        Assert.Equal("标高 1", BRABETRA.AddBeamInWall.m_levelNums.Single().Name);
-        Assert.Equal(3, BRABETRA.AddBeamInWall.m_sizes.Count);
-        Assert.Empty(new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Family)));   // rolled back
+
+        var walls = new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Wall)).ToElements();
+        using (new Dialogs())
+            Assert.Equal(Result.Succeeded, new BRABETRA.AddBeamInWall().PlaceLintels(m.UIApp.ActiveUIDocument, Started(m), walls));
+        var lintel = TheBeam(m);
+        Assert.Equal("过梁 200x120", lintel.Name);   // the first size row: the wall's width, 120 high, for an opening under 1500
+        Assert.Equal("L(650,0,2520;2350,0,2520)", Autodesk.Revit.DB.ModelFile.CurveText(((Autodesk.Revit.DB.LocationCurve)lintel.Location).Curve));   // on the window's head (900 + 1500), 250 past each side
+        Assert.True(Autodesk.Revit.DB.JoinGeometryUtils.IsCuttingElementInJoin(m.Doc, lintel, walls.Single()));
     }
 
     [Fact]
-    public void RingBeamsAskTheirDialogThenStopAtTheSecondLicenceCheck()
+    public void RingBeamsAreLaidOnTheTopsOfTheWallsOfTheTickedLevelAfterTheSecondLicenceCheck()
     {
         var m = TestModel.Of(Wall);
-        using (new Dialogs(f => { if (f is BRABETRA.RingBeamForm) TestModel.Press(f, "确定"); else f.Close(); }))
-            Assert.Equal(Result.Failed, new BRABETRA.CreateRingBeam().AddRingBeams(m.CommandData));
-        Assert.Equal(200, BRABETRA.CreateRingBeam.m_sizes.Single().Width_Wall);
+        using (new Dialogs(f =>
+        {
+            if (!(f is BRABETRA.RingBeamForm)) { f.Close(); return; }
+            TestModel.Controls<CheckedListBox>(f).First().SetItemChecked(0, true);   // 标高 1
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Failed, new BRABETRA.CreateRingBeam().AddRingBeams(m.CommandData));   // the second check
         Assert.Equal(2000 / 304.8, BRABETRA.CreateRingBeam.m_length_space, 6);   // metres in the dialog, feet after it
-        Assert.True(BRABETRA.CreateRingBeam.m_isAuto);
+
+        var walls = new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Wall)).Cast<Autodesk.Revit.DB.Wall>().ToList();
+        using (new Dialogs())
+            Assert.Equal(Result.Succeeded, new BRABETRA.CreateRingBeam().PlaceRingBeams(m.UIApp.ActiveUIDocument, Started(m), walls));
+        var beam = TheBeam(m);
+        Assert.Equal("圈梁 200x200", beam.Name);   // the dialog's size for the 200 mm wall
+        Assert.Equal("L(0,0,3048;6000,0,3048)", Autodesk.Revit.DB.ModelFile.CurveText(((Autodesk.Revit.DB.LocationCurve)beam.Location).Curve));   // along the wall's top
+        Assert.True(Autodesk.Revit.DB.JoinGeometryUtils.IsCuttingElementInJoin(m.Doc, beam, walls.Single()));
     }
 }
 

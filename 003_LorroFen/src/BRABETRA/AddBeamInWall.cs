@@ -84,6 +84,16 @@ namespace BRABETRA
                 trans.RollBack();
                 return Result.Cancelled;
             }
+            return PlaceLintels(uiDoc, trans, walls);
+        }
+
+        /// <summary>
+        /// 第二次许可检查之后：在所给墙的门窗洞口上生成过梁、窗下生成压顶，并提交所给事务
+        /// </summary>
+        internal Result PlaceLintels(UIDocument uiDoc, Transaction trans, IList<Element> walls)
+        {
+            Document doc = uiDoc.Document;
+            Autodesk.Revit.ApplicationServices.Application appOnwer = uiDoc.Application.Application;
             IList<ElementFilter> filters = FilterCategory();
             Autodesk.Revit.DB.Family beamFamily = BRABETRAUtils.FindElement(doc, typeof(Family), "过梁") as Autodesk.Revit.DB.Family;
             Autodesk.Revit.DB.Family ydFamily = BRABETRAUtils.FindElement(doc, typeof(Family), "窗户压顶") as Autodesk.Revit.DB.Family;

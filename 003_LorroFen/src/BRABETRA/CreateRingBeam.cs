@@ -140,6 +140,15 @@ namespace BRABETRA
                 trans.RollBack();
                 return Result.Failed;
             }
+            return PlaceRingBeams(uidoc, trans, walls);
+        }
+
+        /// <summary>
+        /// 第二次许可检查之后：选墙（不是自动时），在所给墙的顶部与中部生成圈梁，并提交所给事务
+        /// </summary>
+        internal Result PlaceRingBeams(UIDocument uidoc, Transaction trans, List<Wall> walls)
+        {
+            Autodesk.Revit.ApplicationServices.Application app = uidoc.Application.Application;
             //第二步:选择墙
             if (!m_isAuto)
             {

@@ -181,7 +181,7 @@ namespace Autodesk.Revit.DB
             return solid;
         }
 
-        static void Face(Solid solid, Element owner, XYZ o, XYZ u, XYZ v, XYZ normal)
+        internal static void Face(Solid solid, Element owner, XYZ o, XYZ u, XYZ v, XYZ normal)
         {
             var face = new PlanarFace { Origin = o, XVector = u.Normalize(), YVector = v.Normalize(), FaceNormal = normal, Area = u.GetLength() * v.GetLength(), owner = owner };
             var loop = new EdgeArray();

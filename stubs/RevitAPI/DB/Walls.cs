@@ -163,7 +163,8 @@ namespace Autodesk.Revit.DB
         }
         public CurtainGrid CurtainGrid => null;
 
-        /// <summary>A straight wall's box: its sides, ends, bottom and top.</summary>
+        /// <summary>A straight wall's box: its sides, ends, bottom and top; then the head of each hosted door's or window's opening
+        /// (across the wall, facing down, as wide as the insert's 宽度, at its top; the box is not cut).</summary>
         public override GeometryElement get_Geometry(Options options)
         {
             var g = base.get_Geometry(options);
@@ -171,7 +172,13 @@ namespace Autodesk.Revit.DB
             {
                 XYZ min, max, n = Orientation;
                 Extent(out min, out max);
-                g.items.Add(Boxes.Make(this, new XYZ(line.GetEndPoint(0).X, line.GetEndPoint(0).Y, min.Z) - n * (Width / 2), line.Direction, n, line.Length, Width, Height()));
+                var box = Boxes.Make(this, new XYZ(line.GetEndPoint(0).X, line.GetEndPoint(0).Y, min.Z) - n * (Width / 2), line.Direction, n, line.Length, Width, Height());
+                g.items.Add(box);
+                foreach (var insert in doc.All.OfType<FamilyInstance>().Where(i => i.hostId == Id && i.Location is LocationPoint && (i.Category?.BuiltInCategory == BuiltInCategory.OST_Doors || i.Category?.BuiltInCategory == BuiltInCategory.OST_Windows)))
+                {
+                    double width = insert.Symbol?.LookupParameter("宽度")?.AsDouble() ?? 0;
+                    if (width > 0 && insert.Extent(out min, out max)) Boxes.Face(box, this, new XYZ(min.X, min.Y, max.Z) - line.Direction * (width / 2) - n * (Width / 2), line.Direction * width, n * Width, XYZ.BasisZ.Negate());
+                }
             }
             return g;
         }

@@ -33,13 +33,15 @@ namespace Autodesk.Revit.Creation
             var fi = doc.AddElement(new FamilyInstance());
             fi.ChangeTypeId(symbol.Id);
             symbol.Family?.AddInstanceParameters(fi);
-            fi.Location = location;
+            // a beam always lies along a line: one placed at a point starts there, a foot along X, until its curve is set
+            fi.Location = type == StructuralType.Beam && location is LocationPoint start ? new LocationCurve(Line.CreateBound(start.Point, start.Point + XYZ.BasisX)) : location;
             fi.StructuralType = type;
             if (level != null) fi.LevelId = level.Id;
             if (host != null) fi.hostId = host.Id;
             var category = symbol.Category?.BuiltInCategory;
             if (category == BuiltInCategory.OST_Columns || category == BuiltInCategory.OST_StructuralColumns) fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, ElementId.InvalidElementId);
             if (category == BuiltInCategory.OST_Doors || category == BuiltInCategory.OST_Windows) fi.AddParameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, 0.0);
+            if (type == StructuralType.Beam) foreach (var bip in new[] { BuiltInParameter.BEAM_H_JUSTIFICATION, BuiltInParameter.BEAM_V_JUSTIFICATION, BuiltInParameter.STRUCTURAL_MIRRORED }) fi.AddParameter(bip);
             if (level != null && location is LocationPoint lp) fi.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(lp.Point.Z - level.Elevation);
             return fi;
         }
