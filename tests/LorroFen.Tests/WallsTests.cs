@@ -109,6 +109,39 @@ public class WallsTests
     }
 
     [Fact]
+    public void AWallIsBuiltBetweenTheGridsAroundThePickOnAGridUpToTheLevelAbove()
+    {
+        OTSetting.mConfigFilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        var m = TestModel.Of(Frame.Replace("\tActive=True", "") + "20\tGrid\tName=A\tCurve=L(-1000,0,0;10000,0,0)\n"
+            + "21\tGrid\tName=1\tCurve=L(0,-1000,0;0,7000,0)\n22\tGrid\tName=2\tCurve=L(4000,-1000,0;4000,7000,0)\n23\tGrid\tName=3\tCurve=L(8000,-1000,0;8000,7000,0)\n");
+        TestModel.Pick(new[] { 20 });   // grid A, at its middle (x = 4500)
+        string message = "";
+        using (new Dialogs())
+            Assert.Equal(Result.Succeeded, new CreateWallByGridCommand().CreateWalls(m.CommandData, ref message));
+        var wall = new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).Cast<Wall>().Single(w => w.Id.IntegerValue > 23);
+        var c = ((LocationCurve)wall.Location).Curve;
+        Assert.Equal("8000-4000", $"{c.GetEndPoint(0).X * 304.8:0}-{c.GetEndPoint(1).X * 304.8:0}");
+        Assert.Equal(1, wall.LevelId.IntegerValue);
+        Assert.Equal(2, wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE).AsElementId().IntegerValue);
+        System.IO.File.Delete(OTSetting.mConfigFilePath);
+    }
+
+    [Fact]
+    public void CollinearWallsAreDimensionedThroughTheirEndsAndTheWallsAcrossThem()
+    {
+        var m = TestModel.Of(Frame.Replace("\tActive=True", ""));
+        TestModel.Pick(new[] { 6, 7 });
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(3000), TestModel.Mm(1000), 0));
+        string message = "";
+        Assert.Equal(Result.Succeeded, new NorviRen.WallDimensionCommand().DimensionWalls(m.CommandData, ref message, new ElementSet()));
+        var dim = new FilteredElementCollector(m.Doc).OfClass(typeof(Dimension)).Cast<Dimension>().Single();
+        // wall 9 across wall 6 (the element), then the end faces of walls 6 and 7, on a line through the picked point
+        var at = dim.References.Cast<Reference>().Select(r => (m.Doc.GetElement(r).GetGeometryObjectFromReference(r) as PlanarFace)?.Origin.X ?? ((LocationCurve)m.Doc.GetElement(r).Location).Curve.GetEndPoint(0).X);
+        Assert.Equal(new[] { "4000", "0", "9000", "9000", "15000" }, at.Select(x => $"{x * 304.8:0}"));
+        Assert.Equal("L(15000,1000,0;0,1000,0)", ModelFile.CurveText(dim.Curve));
+    }
+
+    [Fact]
     public void AWallTopIsLoweredToTheParallelBeamAbove()
     {
         var m = TestModel.Of(Frame + "10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\t@b:L=300\t@h:L=600\n"
