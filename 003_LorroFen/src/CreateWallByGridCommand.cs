@@ -51,7 +51,8 @@ public class CreateWallByGridCommand : IExternalCommand
         setting.escapeBySelectMode = false;
         // The form is modeless and owned by the Revit main window. Each loop pass re-reads its
         // current fields, so edits made between picks apply to the next wall batch.
-        setting.Show(new OTWindowHandle(mainWindowHandle));
+        // No main window (0, as under Mono, whose Show(owner) takes only its own windows): shown without an owner.
+        setting.Show(mainWindowHandle == IntPtr.Zero ? null : new OTWindowHandle(mainWindowHandle));
 
         #region 初始化选择结果 ///////////////
         var isCreateStructuralWall = 0;

@@ -68,15 +68,6 @@ public class InsertWallForm : Form
     public int archiStruc => comboKind.SelectedIndex;
     public int mCutWallByLevel => checkCut.Checked ? 1 : 0;
 
-    /// <summary>
-    /// 以所给窗口为主窗口开在一旁；句柄为 0 即没有主窗口，如同 Windows 上那样不设主窗口（Mono 的 Show(owner) 只认它自己的窗口）
-    /// </summary>
-    public new void Show(IWin32Window owner)
-    {
-        if (owner.Handle == IntPtr.Zero) base.Show();
-        else base.Show(owner);
-    }
-
     void InitializeComponent()
     {
         this.comboWallType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };

@@ -54,7 +54,8 @@ public class RenumberElementsCommand : IExternalCommand
         System.IntPtr pointer = thisProcess.MainWindowHandle;
         FormRename numberingDialog = new FormRename();
         // The dialog is modeless, so the user can change type, number or options between picks.
-        numberingDialog.Show(new OTWindowHandle(pointer));
+        // No main window (0, as under Mono, whose Show(owner) takes only its own windows): shown without an owner.
+        numberingDialog.Show(pointer == IntPtr.Zero ? null : new OTWindowHandle(pointer));
 
         Transaction t = new Transaction(uidoc.Document, "Renumbering");
         t.Start();

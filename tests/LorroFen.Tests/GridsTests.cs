@@ -160,14 +160,12 @@ public class GridsTests
     }
 
     [Fact]
-    public void RenumberingPicksOnlyTheKindChosenInItsForm()
+    public void RenumberingNumbersThePickedGridsAndSwapsANumberInUse()
     {
         var m = TestModel.Of(Net + "20\tRoom\tName=客厅\tLevel=1\tPoint=1000,1000,0\n");
-        var form = new CustomGUIs.FormRename();
-        var filter = new RenumberElementsCommand.MySelectionFilter(form.cbxType);
-        Assert.True(filter.AllowElement(m.Doc.GetElement(new ElementId(9))));
-        Assert.False(filter.AllowElement(m.Doc.GetElement(new ElementId(20))));
-        form.cbxType.SelectedIndex = 1;
-        Assert.True(filter.AllowElement(m.Doc.GetElement(new ElementId(20))));
+        TestModel.Pick(new[] { 20, 9 }, new[] { 10 });   // the room is not of the form's kind (轴线)
+        Assert.Equal(Result.Succeeded, m.Run(new RenumberElementsCommand()));
+        Assert.Equal(new[] { "A", "B", "3", "4", "1", "2" }, Names(m, 5, 6, 7, 8, 9, 10));   // 1 and 2 were in use: asked, then swapped
+        Assert.Equal(2, m.TaskDialogs.Count);
     }
 }
