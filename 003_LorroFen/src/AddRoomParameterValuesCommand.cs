@@ -16,6 +16,11 @@ public class AddRoomParameterValuesCommand : Autodesk.Revit.UI.IExternalCommand
     {
         if (!License.HaveLicense())
             return Autodesk.Revit.UI.Result.Cancelled;
+        return AddRoomValues(commandData);
+    }
+
+    internal Result AddRoomValues(ExternalCommandData commandData)
+    {
 
         UIApplication uiApp = commandData.Application;
         Document doc = uiApp.ActiveUIDocument.Document;

@@ -38,6 +38,11 @@ public class AssignSpaceNamesCommand : IExternalCommand
     {
         if (!License.HaveLicense())
             return Autodesk.Revit.UI.Result.Cancelled;
+        return AssignNames(commandData);
+    }
+
+    internal Result AssignNames(ExternalCommandData commandData)
+    {
 
         UIApplication uiapp = commandData.Application;
         Autodesk.Revit.DB.Document doc = uiapp.ActiveUIDocument.Document;

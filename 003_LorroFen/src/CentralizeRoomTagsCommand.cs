@@ -30,6 +30,11 @@ public class CentralizeRoomTagsCommand : IExternalCommand
        Autodesk.Revit.DB.ElementSet elements)
     {
         if (!License.HaveLicense()) { return Autodesk.Revit.UI.Result.Cancelled; }
+        return CentralizeTags(commandData);
+    }
+
+    internal Autodesk.Revit.UI.Result CentralizeTags(Autodesk.Revit.UI.ExternalCommandData commandData)
+    {
         UIApplication app = commandData.Application;
         Document doc = app.ActiveUIDocument.Document;
         FormRoomTagCentral form = new FormRoomTagCentral(doc);

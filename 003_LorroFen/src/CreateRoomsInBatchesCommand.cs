@@ -17,6 +17,11 @@ public class CreateRoomsInBatchesCommand : Autodesk.Revit.UI.IExternalCommand
     {
         if (!License.HaveLicense())
             return Autodesk.Revit.UI.Result.Cancelled;
+        return CreateRooms(commandData);
+    }
+
+    internal Result CreateRooms(ExternalCommandData commandData)
+    {
         UIApplication uiapp = commandData.Application;
         Document doc = uiapp.ActiveUIDocument.Document;
         FormRoomTagCentral frm = new FormRoomTagCentral(doc);

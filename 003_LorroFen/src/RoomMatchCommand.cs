@@ -30,6 +30,11 @@ public class RoomMatchCommand : IExternalCommand
        Autodesk.Revit.DB.ElementSet elements)
     {
         if (!License.HaveLicense()) { return Autodesk.Revit.UI.Result.Cancelled; }
+        return MatchRooms(commandData, ref messages);
+    }
+
+    internal Autodesk.Revit.UI.Result MatchRooms(Autodesk.Revit.UI.ExternalCommandData commandData, ref string messages)
+    {
         UIApplication app = commandData.Application;
         Document doc = app.ActiveUIDocument.Document;
 

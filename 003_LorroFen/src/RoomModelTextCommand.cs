@@ -33,6 +33,11 @@ public class RoomModelTextCommand : IExternalCommand
        Autodesk.Revit.DB.ElementSet elements)
     {
         if (!License.HaveLicense()) { return Autodesk.Revit.UI.Result.Cancelled; }
+        return CreateModelText(commandData);
+    }
+
+    internal Autodesk.Revit.UI.Result CreateModelText(Autodesk.Revit.UI.ExternalCommandData commandData)
+    {
         UIApplication app = commandData.Application;
         Document doc = app.ActiveUIDocument.Document;
         Selection sel = app.ActiveUIDocument.Selection;

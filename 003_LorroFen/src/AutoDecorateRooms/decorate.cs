@@ -56,6 +56,11 @@ namespace AutoDecorateRooms
             {
                 return Result.Cancelled;
             }
+            return DecorateRooms(commandData);
+        }
+
+        internal Result DecorateRooms(ExternalCommandData commandData)
+        {
             UIApplication uiapp = commandData.Application;
             Document doc = uiapp.ActiveUIDocument.Document;
             UIDocument uidoc = commandData.Application.ActiveUIDocument;
