@@ -5,71 +5,106 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 using Xunit;
 using Func = System.Func<Autodesk.Revit.DB.BuiltInCategory, bool>;
 
 public class RoomsTests
 {
     /// <summary>Two rooms' worth of walls on level 1 (8000 x 6000, split at x = 4000), room 10 (客厅, 101) with tag 11, space 12, model text 13.</summary>
-    static TestModel Model() => TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3600\n3\tViewPlan\tName=标高 1\tLevel=1\n4\tWallType\tName=常规 - 200mm\n"
+    static TestModel Model() => TestModel.Of(Lines());
+
+    static string Lines() => "1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3600\n3\tViewPlan\tName=标高 1\tLevel=1\n4\tWallType\tName=常规 - 200mm\n"
         + "5\tWall\tType=4\tLevel=1\tCurve=L(0,0,0;8000,0,0)\n6\tWall\tType=4\tLevel=1\tCurve=L(8000,0,0;8000,6000,0)\n7\tWall\tType=4\tLevel=1\tCurve=L(8000,6000,0;0,6000,0)\n"
         + "8\tWall\tType=4\tLevel=1\tCurve=L(0,6000,0;0,0,0)\n9\tWall\tType=4\tLevel=1\tCurve=L(4000,0,0;4000,6000,0)\n10\tRoom\tName=客厅\tLevel=1\tPoint=1000,1000,0\t@ROOM_NUMBER:S=101\n"
-        + "11\tRoomTag\tRoom=10\tView=3\tPoint=1000,1000,0\n12\tSpace\tName=空间\tLevel=1\tPoint=6000,3000,0\n13\tModelText\tName=客厅\tPoint=1000,1000,0\n");
+        + "11\tRoomTag\tRoom=10\tView=3\tPoint=1000,1000,0\n12\tSpace\tName=空间\tLevel=1\tPoint=6000,3000,0\n13\tModelText\tName=文字\tPoint=1000,1000,0\n";
 
     [Fact]
-    public void LevelFormGivesTheTickedLevelsFromLowToHighOrTheCurrentOne()
+    public void BatchRoomsFillTheEmptyCellsOfTheTickedLevelsThatHaveAPlan()
     {
         var m = Model();
-        var form = new FormRoomTagCentral(m.Doc) { startCommand = "CreateRoomsInBatches" };
         using (new Dialogs(f => { var list = TestModel.Controls<CheckedListBox>(f).Single(); list.SetItemChecked(1, true); list.SetItemChecked(0, true); TestModel.Press(f, "确定"); }))
-            Assert.Equal(DialogResult.OK, form.ShowDialog());
-        Assert.Equal("1", form.selectMode);
-        Assert.Equal(new[] { "标高 1", "标高 2" }, form.selectedLevels.Select(l => l.Name));
-
-        form = new FormRoomTagCentral(m.Doc) { startCommand = "CentralTag" };
-        using (new Dialogs(f => TestModel.Press(f, "确定")))
-            Assert.Equal(DialogResult.OK, form.ShowDialog());
-        Assert.Equal("0", form.selectMode);   // the command takes the current plan's level
-        Assert.Empty(form.selectedLevels);
+            Assert.Equal(Result.Succeeded, new CreateRoomsInBatchesCommand().CreateRooms(m.CommandData));
+        var rooms = new FilteredElementCollector(m.Doc).OfClass(typeof(SpatialElement)).OfType<Room>().ToList();
+        Assert.Equal(2, rooms.Count);   // 标高 2 has no plan, so no rooms there
+        var made = rooms.Single(r => r.Id.IntegerValue != 10);
+        Assert.Equal((1, 6000.0, 3000.0), (made.LevelId.IntegerValue, ((LocationPoint)made.Location).Point.X * 304.8, ((LocationPoint)made.Location).Point.Y * 304.8));
     }
 
     [Fact]
-    public void RoomMatchFormGivesTheTickedTextParameters()
+    public void CentredTagsMoveTheRoomAndItsTagOfTheCurrentLevelToTheRoomsCentre()
     {
         var m = Model();
-        var room = (Room)m.Doc.GetElement(new ElementId(10));
-        var form = new FormRoomMatch(room);
+        using (new Dialogs(f => TestModel.Press(f, "确定")))
+            Assert.Equal(Result.Succeeded, new CentralizeRoomTagsCommand().CentralizeTags(m.CommandData));
+        foreach (int id in new[] { 10, 11 })
+        {
+            var p = ((LocationPoint)m.Doc.GetElement(new ElementId(id)).Location).Point;
+            Assert.Equal((2000.0, 3000.0), (System.Math.Round(p.X * 304.8, 6), System.Math.Round(p.Y * 304.8, 6)));
+        }
+    }
+
+    [Fact]
+    public void ModelTextIsCopiedOntoEachTaggedRoomWithTheRoomsName()
+    {
+        var m = Model();
+        TestModel.Pick(new[] { 13 });
+        using (new Dialogs(f => TestModel.Press(f, "确定")))
+            Assert.Equal(Result.Succeeded, new RoomModelTextCommand().CreateModelText(m.CommandData));
+        var made = new FilteredElementCollector(m.Doc).OfClass(typeof(ModelText)).Cast<ModelText>().Single(t => t.Id.IntegerValue != 13);
+        Assert.Equal("客厅", made.Text);
+        var p = ((LocationPoint)made.Location).Point;
+        Assert.Equal((1000.0, 1000.0), (System.Math.Round(p.X * 304.8, 6), System.Math.Round(p.Y * 304.8, 6)));   // on the room's tag
+    }
+
+    [Fact]
+    public void RoomMatchMakesARoomAtAnEmptyPointWithThePickedRoomsTickedValuesAndATag()
+    {
+        var m = Model();
+        TestModel.Pick(new[] { 10 });
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(7000), TestModel.Mm(5000), 0));
         using (new Dialogs(f =>
         {
             var list = TestModel.Controls<CheckedListBox>(f).Single();
-            Assert.Contains("编号", list.Items.Cast<string>());
             list.SetItemChecked(list.Items.IndexOf("编号"), true);
-            TestModel.Controls<CheckBox>(f).Single().Checked = true;
+            TestModel.Controls<CheckBox>(f).Single().Checked = true;   // make a room where there is none
             TestModel.Press(f, "确定");
         }))
-            Assert.Equal(DialogResult.OK, form.ShowDialog());
-        Assert.Equal(new[] { "编号" }, form.selectParameterName);
-        Assert.True(form.createNewRoom);
+        {
+            string message = "";
+            Assert.Equal(Result.Succeeded, new RoomMatchCommand().MatchRooms(m.CommandData, ref message));
+        }
+        var made = new FilteredElementCollector(m.Doc).OfClass(typeof(SpatialElement)).OfType<Room>().Single(r => r.Id.IntegerValue != 10);
+        Assert.Equal("101", made.Number);
+        var tag = new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_RoomTags).Cast<RoomTag>().Single(t => t.Room.Id == made.Id);
+        foreach (var p in new[] { ((LocationPoint)made.Location).Point, ((LocationPoint)tag.Location).Point })
+            Assert.Equal((6000.0, 3000.0), (System.Math.Round(p.X * 304.8, 6), System.Math.Round(p.Y * 304.8, 6)));   // the room's centre
     }
 
     [Fact]
-    public void SharedParameterIsMadeOnceAndBoundToEveryCategoryAskedFor()
+    public void RoomValuesAreWrittenIntoSharedParametersMadeOnceAndBoundToEachInstancesCategory()
+    {
+        var m = TestModel.Of(Lines() + "20\tFamily\tName=桌\tCategory=OST_Furniture\n21\tFamilySymbol\tName=桌\tFamily=20\n22\tFamilyInstance\tSymbol=21\tLevel=1\tPoint=2000,2000,0\n"
+            + "23\tFamily\tName=门\tCategory=OST_Doors\n24\tFamilySymbol\tName=门\tFamily=23\n25\tFamilyInstance\tSymbol=24\tLevel=1\tPoint=6000,3000,0\n");
+        m.App.SharedParametersFilename = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".txt");
+        Assert.Equal(Result.Succeeded, new AddRoomParameterValuesCommand().AddRoomValues(m.CommandData));
+        System.Func<int, string, string> value = (id, name) => m.Doc.GetElement(new ElementId(id)).LookupParameter(name).AsString();
+        Assert.Equal(("101", "客厅"), (value(22, "房间编号"), value(22, "房间名称")));
+        Assert.Equal((null, null), (value(25, "房间编号"), value(25, "房间名称")));   // no room there: nothing set
+        var binding = (InstanceBinding)m.Doc.ParameterBindings.Cast<System.Collections.Generic.KeyValuePair<Definition, Autodesk.Revit.DB.Binding>>().First().Value;
+        Assert.Equal(new[] { "家具", "门" }, binding.Categories.Cast<Category>().Select(c => c.Name).OrderBy(n => n));
+        Assert.Equal(2, m.App.OpenSharedParameterFile().Groups.get_Item("房间属性").Definitions.Cast<Definition>().Count());
+        File.Delete(m.App.SharedParametersFilename);
+    }
+
+    [Fact]
+    public void PickedSpacesTakeTheNameOfTheRoomAtTheirPoint()
     {
         var m = Model();
-        m.App.SharedParametersFilename = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".txt");
-        string message;
-        Func add = c =>
-        {
-            var set = new CategorySet();
-            set.Insert(Category.GetCategory(m.Doc, c));
-            return m.Make(d => SharedParameterTool.AddSharedParameter(set, d, "房间名称", BuiltInParameterGroup.PG_IDENTITY_DATA, ParameterType.Text, "房间属性", true, true, out message));
-        };
-        Assert.True(add(BuiltInCategory.OST_Furniture));
-        Assert.True(add(BuiltInCategory.OST_Doors));
-        var binding = (InstanceBinding)m.Doc.ParameterBindings.Cast<System.Collections.Generic.KeyValuePair<Definition, Autodesk.Revit.DB.Binding>>().Single().Value;
-        Assert.Equal(new[] { "家具", "门" }, binding.Categories.Cast<Category>().Select(c => c.Name).OrderBy(n => n));
-        Assert.Single(m.App.OpenSharedParameterFile().Groups.get_Item("房间属性").Definitions.Cast<Definition>());
-        File.Delete(m.App.SharedParametersFilename);
+        var inRoom = m.Make(d => d.Create.NewSpace((Level)d.GetElement(new ElementId(1)), new UV(TestModel.Mm(2000), TestModel.Mm(2000))));
+        TestModel.Pick(new[] { inRoom.Id.IntegerValue, 12 });
+        Assert.Equal(Result.Succeeded, new AssignSpaceNamesCommand().AssignNames(m.CommandData));
+        Assert.Equal(("客厅", "空间"), (inRoom.Name, m.Doc.GetElement(new ElementId(12)).Name));   // space 12 stands in no room
     }
 
     [Fact]

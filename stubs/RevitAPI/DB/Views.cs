@@ -29,6 +29,7 @@ namespace Autodesk.Revit.DB
             Category = Category.Of(BuiltInCategory.OST_Views);
             AddParameter(BuiltInParameter.VIEW_NAME, () => Name, v => Name = (string)v);
             AddParameter(BuiltInParameter.VIEW_SCALE, () => Scale, v => Scale = (int)v);
+            AddParameter(BuiltInParameter.VIEW_PHASE, () => ElementId.InvalidElementId, null);   // the stand-in keeps no phases
         }
 
         public ViewType ViewType => viewType;
