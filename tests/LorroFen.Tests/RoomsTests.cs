@@ -120,29 +120,33 @@ public class RoomsTests
         Assert.True(new RoomFilter().AllowElement(room));
     }
     [Fact]
-    public void FinishSettingsComeInTheUnitsTheFinishesUseAndCancelLeavesNothing()
+    public void FinishesAreMadeInThePickedRoomFromThePlanChosenAndCancelLeavesNothing()
     {
-        var m = Model();
-        var form = new AutoDecorateRooms.FormProperty(new[] { "常规 - 200mm" }.ToList(), new[] { "楼板" }.ToList(), new[] { "楼板" }.ToList(), new[] { "吊顶" }.ToList(), new[] { "吊顶" }.ToList(),
-            new[] { "标高 1", "标高 2" }.ToList(), new[] { "0", "3.6" }.ToList(), 0, 0, "/tmp/rooms.rvt", m.Doc);
+        var m = TestModel.Of(Lines() + "20\tFloorType\tName=面层 100mm\n21\tView3D\tName={三维}\tActive=True\n");
+        int count = new FilteredElementCollector(m.Doc).GetElementCount();
+        TestModel.Pick(new[] { 10 });
+        using (new Dialogs(f => TestModel.Press(f, "取消")))   // the plan to go to
+            Assert.Equal(Result.Failed, new AutoDecorateRooms.decorate().DecorateRooms(m.CommandData));
+        Assert.Equal(count, new FilteredElementCollector(m.Doc).GetElementCount());
+
         using (new Dialogs(f =>
         {
-            TestModel.Controls<ComboBox>(f).Single(c => c.Items.Contains("墙中心")).SelectedIndex = 1;
-            var boxes = TestModel.Controls<TextBox>(f).ToList();   // wall base, floor offset, ceiling, skirting from wall and floor
-            for (int i = 0; i < boxes.Count; i++) boxes[i].Text = (100 * (i + 1)).ToString();
+            if (f is AutoDecorateRooms.FormProperty)
+            {
+                var boxes = TestModel.Controls<TextBox>(f).ToList();   // wall base, floor offset, ceiling, skirting from wall and floor (mm)
+                for (int i = 0; i < boxes.Count; i++) boxes[i].Text = new[] { "100", "50", "2500", "0", "0" }[i];
+            }
             TestModel.Press(f, "确定");
         }))
-            form.ShowDialog();
-        Assert.True(form.isPressOK);
-        Assert.Equal(3600 / 304.8, form.outDecoWallElevation, 6);   // finish walls up to the next level
-        Assert.Equal((100.0, 200.0), (form.outDecoWallBottomOffset, form.outOffset_Floor));   // these stay millimetres
-        Assert.Equal(300 / 304.8, form.outCeilingElevation, 6);
-        Assert.Equal((400 / 304.8, 500 / 304.8), (form.outDis_Wallsweep_and_Wall, form.outDis_Wallsweep_and_Floor));
-        Assert.Equal(2, form.outFloorBoundaryLocation);   // core boundary
-
-        var jump = new AutoDecorateRooms.FormJumpView(new[] { "标高 1" }.ToList());
-        using (new Dialogs(f => TestModel.Press(f, "取消")))
-            jump.ShowDialog();
-        Assert.True(jump.IsDisposed && !jump.isPressOK);   // the command stops there
+            Assert.Equal(Result.Succeeded, new AutoDecorateRooms.decorate().DecorateRooms(m.CommandData));
+        Assert.Equal(3, m.Doc.ActiveView.Id.IntegerValue);
+        var walls = new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).Cast<Wall>().Where(w => w.Id.IntegerValue > 21).ToList();
+        Assert.Equal(new[] { "L(75,100,0;3925,100,0)", "L(3900,75,0;3900,5925,0)", "L(3925,5900,0;75,5900,0)", "L(100,5925,0;100,75,0)" },
+            walls.Select(w => ModelFile.CurveText(((LocationCurve)w.Location).Curve)));   // half their width inside the room's boundary (the stand-in's is the walls' centre lines)
+        Assert.All(walls, w => Assert.Equal(100, w.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble() * 304.8, 6));
+        var slabs = new FilteredElementCollector(m.Doc).OfClass(typeof(Floor)).Cast<Floor>().Select(f => System.Math.Round(f.get_Parameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM).AsDouble() * 304.8, 6));
+        Assert.Equal(new[] { 50.0, 2600, 2700 }, slabs);   // the floor, then the ceiling and its surface layer stacked each a thickness above the height, as the code has it
+        Assert.Equal(4, new FilteredElementCollector(m.Doc).OfClass(typeof(WallSweep)).Count());   // a skirting on each finish wall
     }
+
 }
