@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Xunit;
-using Func = System.Func<Autodesk.Revit.DB.BuiltInCategory, bool>;
 
 public class RoomsTests
 {
@@ -19,6 +18,9 @@ public class RoomsTests
         + "8\tWall\tType=4\tLevel=1\tCurve=L(0,6000,0;0,0,0)\n9\tWall\tType=4\tLevel=1\tCurve=L(4000,0,0;4000,6000,0)\n10\tRoom\tName=客厅\tLevel=1\tPoint=1000,1000,0\t@ROOM_NUMBER:S=101\n"
         + "11\tRoomTag\tRoom=10\tView=3\tPoint=1000,1000,0\n12\tSpace\tName=空间\tLevel=1\tPoint=6000,3000,0\n13\tModelText\tName=文字\tPoint=1000,1000,0\n";
 
+    /// <summary>A point in plan, in millimetres.</summary>
+    static (double, double) Plan(XYZ p) => (System.Math.Round(p.X * 304.8, 6), System.Math.Round(p.Y * 304.8, 6));
+
     [Fact]
     public void BatchRoomsFillTheEmptyCellsOfTheTickedLevelsThatHaveAPlan()
     {
@@ -28,7 +30,7 @@ public class RoomsTests
         var rooms = new FilteredElementCollector(m.Doc).OfClass(typeof(SpatialElement)).OfType<Room>().ToList();
         Assert.Equal(2, rooms.Count);   // 标高 2 has no plan, so no rooms there
         var made = rooms.Single(r => r.Id.IntegerValue != 10);
-        Assert.Equal((1, 6000.0, 3000.0), (made.LevelId.IntegerValue, ((LocationPoint)made.Location).Point.X * 304.8, ((LocationPoint)made.Location).Point.Y * 304.8));
+        Assert.Equal((1, (6000.0, 3000.0)), (made.LevelId.IntegerValue, Plan(((LocationPoint)made.Location).Point)));
     }
 
     [Fact]
@@ -40,7 +42,7 @@ public class RoomsTests
         foreach (int id in new[] { 10, 11 })
         {
             var p = ((LocationPoint)m.Doc.GetElement(new ElementId(id)).Location).Point;
-            Assert.Equal((2000.0, 3000.0), (System.Math.Round(p.X * 304.8, 6), System.Math.Round(p.Y * 304.8, 6)));
+            Assert.Equal((2000.0, 3000.0), Plan(p));
         }
     }
 
@@ -54,7 +56,7 @@ public class RoomsTests
         var made = new FilteredElementCollector(m.Doc).OfClass(typeof(ModelText)).Cast<ModelText>().Single(t => t.Id.IntegerValue != 13);
         Assert.Equal("客厅", made.Text);
         var p = ((LocationPoint)made.Location).Point;
-        Assert.Equal((1000.0, 1000.0), (System.Math.Round(p.X * 304.8, 6), System.Math.Round(p.Y * 304.8, 6)));   // on the room's tag
+        Assert.Equal((1000.0, 1000.0), Plan(p));   // on the room's tag
     }
 
     [Fact]
@@ -78,7 +80,7 @@ public class RoomsTests
         Assert.Equal("101", made.Number);
         var tag = new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_RoomTags).Cast<RoomTag>().Single(t => t.Room.Id == made.Id);
         foreach (var p in new[] { ((LocationPoint)made.Location).Point, ((LocationPoint)tag.Location).Point })
-            Assert.Equal((6000.0, 3000.0), (System.Math.Round(p.X * 304.8, 6), System.Math.Round(p.Y * 304.8, 6)));   // the room's centre
+            Assert.Equal((6000.0, 3000.0), Plan(p));   // the room's centre
     }
 
     [Fact]
