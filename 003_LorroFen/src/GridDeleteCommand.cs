@@ -20,7 +20,11 @@ public class GridDeleteCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return DeleteGrids(commandData);
+    }
 
+    internal Result DeleteGrids(ExternalCommandData commandData)
+    {
         UIApplication uiapp = commandData.Application;
         Document document = uiapp.ActiveUIDocument.Document;
 

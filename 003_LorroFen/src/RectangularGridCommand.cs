@@ -22,6 +22,11 @@ public class RectangularGridCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return CreateGrids(commandData, ref messages);
+    }
+
+    internal Result CreateGrids(ExternalCommandData commandData, ref string messages)
+    {
         UIApplication uiapp = commandData.Application;
         Document doc= uiapp.ActiveUIDocument.Document;
         FilteredElementCollector collectorGrids = new FilteredElementCollector(doc);

@@ -8,10 +8,12 @@ using Xunit;
 
 public class GridsTests
 {
-    const string Net = "1\tLevel\tName=标高 1\tElevation=0\n3\tViewPlan\tName=标高 1\tLevel=1\n4\tGridType\tName=6.5mm 编号\n"
+    /// <summary>A level with its plan, a grid type and a linear dimension type; no grids.</summary>
+    const string Types = "1\tLevel\tName=标高 1\tElevation=0\n3\tViewPlan\tName=标高 1\tLevel=1\n4\tGridType\tName=6.5mm 编号\n12\tDimensionType\tName=线性尺寸标注样式\n";
+    const string Net = Types
         + "5\tGrid\tName=1\tCurve=L(0,-1000,0;0,13000,0)\n6\tGrid\tName=2\tCurve=L(6000,-1000,0;6000,13000,0)\n"
         + "7\tGrid\tName=3\tCurve=L(12000,-1000,0;12000,13000,0)\n8\tGrid\tName=4\tCurve=L(18000,-1000,0;18000,13000,0)\n"
-        + "9\tGrid\tName=A\tCurve=L(-1000,0,0;19000,0,0)\n10\tGrid\tName=B\tCurve=L(-1000,6000,0;19000,6000,0)\n12\tDimensionType\tName=线性尺寸标注样式\n";
+        + "9\tGrid\tName=A\tCurve=L(-1000,0,0;19000,0,0)\n10\tGrid\tName=B\tCurve=L(-1000,6000,0;19000,6000,0)\n";
 
     static string[] Names(TestModel m, params int[] ids) => ids.Select(id => m.Doc.GetElement(new ElementId(id)).Name).ToArray();
 
@@ -116,10 +118,30 @@ public class GridsTests
     }
 
     [Fact]
-    public void RectangularGridFormReadsSpansAndAsksForTheAngleOrStaysOnABadSpan()
+    public void DeletingAGridMovesTheFollowingNamesDown()
     {
-        var form = new ForGridNet(new List<string> { "6.5mm 编号" }, new List<string> { "线性尺寸标注样式" });
+        var m = TestModel.Of(Net);
+        TestModel.Pick(new[] { 6 });   // then Esc
+        Assert.Equal(Result.Succeeded, new GridDeleteCommand().DeleteGrids(m.CommandData));
+        Assert.Null(m.Doc.GetElement(new ElementId(6)));
+        Assert.Equal(new[] { "1", "2", "3", "A", "B" }, Names(m, 5, 7, 8, 9, 10));
+    }
+
+    /// <summary>Each grid as "name:x,y", the middle of its line in whole millimetres; then the dimensions, a whole one as its length, a chain as its segments.</summary>
+    static string[] Grids(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Grid)).Cast<Grid>()
+        .Select(g => { var c = g.Curve.Evaluate(0.5, true); return g.Name + ":" + System.Math.Round(c.X * 304.8) + "," + System.Math.Round(c.Y * 304.8); }).ToArray();
+
+    static string[] Dims(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Dimension)).Cast<Dimension>()
+        .Select(d => d.ValueString ?? string.Join(" ", d.Segments.Cast<DimensionSegment>().Select(s => s.ValueString))).ToArray();
+
+    [Fact]
+    public void RectangularGridIsMadeNamedDimensionedAndTurnedAsItsFormSays()
+    {
+        var m = TestModel.Of(Types);
+        foreach (var p in new[] { XYZ.Zero, XYZ.BasisY, new XYZ(TestModel.Mm(1000), TestModel.Mm(2000), 0) })   // the angle (90°), then the corner
+            HostPicks.Points.Enqueue(p);
         bool stayed = false;
+        string message = "";
         using (new Dialogs(f =>
         {
             if (f is ForGridNet)
@@ -131,16 +153,16 @@ public class GridsTests
                 stayed = f.Visible;
                 boxes[1].Text = "";
                 TestModel.Controls<ComboBox>(f).ElementAt(1).SelectedIndex = 1;   // rows lettered A, B … AA
+                f.VisibleChanged += delegate { if (f.Visible) f.BeginInvoke((System.Action)(() => TestModel.Press(f, "确定"))); };   // shown again after the angle's picks
                 TestModel.Press(f, "拾取角度");
             }
             else f.Close();   // the message about the bad span
         }))
-            Assert.Equal(DialogResult.Retry, form.ShowDialog());
+            Assert.Equal(Result.Succeeded, new RectangularGridCommand().CreateGrids(m.CommandData, ref message));
         Assert.True(stayed);
-        Assert.Equal(new[] { "6000x2", "4500x1" }, form.xSpanUps.Select(s => s.span + "x" + s.repeat));
-        Assert.Empty(form.xSpanDowns);
-        Assert.Equal("6.5mm 编号", form.selectedGridHead);
-        Assert.Equal(1, form.axisVerticalIncreaseOption);   // the lettering carries its own increase
+        // spans 6000 6000 4500 across, 6000 6000 up, from the corner (1000, 2000), then turned 90° about it
+        Assert.Equal(new[] { "1:-5000,2000", "2:-5000,8000", "3:-5000,14000", "4:-5000,18500", "A:1000,10250", "B:-5000,10250", "C:-11000,10250" }, Grids(m));
+        Assert.Equal(new[] { "16500", "6000 6000 4500", "16500", "6000 6000 4500", "12000", "6000 6000", "12000", "6000 6000" }, Dims(m));   // the whole and the chain on all four sides
     }
 
     [Fact]
