@@ -23,7 +23,11 @@ public class ArcGridCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return CreateArcGrids(commandData);
+    }
 
+    internal Result CreateArcGrids(ExternalCommandData commandData)
+    {
         UIApplication uiapp = commandData.Application;
 
         Document doc = uiapp.ActiveUIDocument.Document;

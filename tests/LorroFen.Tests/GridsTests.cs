@@ -127,9 +127,14 @@ public class GridsTests
         Assert.Equal(new[] { "1", "2", "3", "A", "B" }, Names(m, 5, 7, 8, 9, 10));
     }
 
-    /// <summary>Each grid as "name:x,y", the middle of its line in whole millimetres; then the dimensions, a whole one as its length, a chain as its segments.</summary>
+    /// <summary>Each grid as "name:x,y" in whole millimetres, the middle of a line, the centre and radius of an arc; then the dimensions, a whole one as its length, a chain as its segments.</summary>
     static string[] Grids(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Grid)).Cast<Grid>()
-        .Select(g => { var c = g.Curve.Evaluate(0.5, true); return g.Name + ":" + System.Math.Round(c.X * 304.8) + "," + System.Math.Round(c.Y * 304.8); }).ToArray();
+        .Select(g => g.Name + ":" + (g.Curve is Arc a ? Mm(a.Center) + " r" + System.Math.Round(a.Radius * 304.8) : Mm(g.Curve.Evaluate(0.5, true)))).ToArray();
+
+    /// <summary>A form that the command shows again after its picks is answered 确定 then (the dialog sweep answers a form once).</summary>
+    static void OkWhenShownAgain(Form f) => f.VisibleChanged += delegate { if (f.Visible) f.BeginInvoke((System.Action)(() => TestModel.Press(f, "确定"))); };
+
+    static string Mm(XYZ p) => System.Math.Round(p.X * 304.8) + "," + System.Math.Round(p.Y * 304.8);
 
     static string[] Dims(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Dimension)).Cast<Dimension>()
         .Select(d => d.ValueString ?? string.Join(" ", d.Segments.Cast<DimensionSegment>().Select(s => s.ValueString))).ToArray();
@@ -153,7 +158,7 @@ public class GridsTests
                 stayed = f.Visible;
                 boxes[1].Text = "";
                 TestModel.Controls<ComboBox>(f).ElementAt(1).SelectedIndex = 1;   // rows lettered A, B … AA
-                f.VisibleChanged += delegate { if (f.Visible) f.BeginInvoke((System.Action)(() => TestModel.Press(f, "确定"))); };   // shown again after the angle's picks
+                OkWhenShownAgain(f);   // after the angle's picks
                 TestModel.Press(f, "拾取角度");
             }
             else f.Close();   // the message about the bad span
@@ -166,19 +171,24 @@ public class GridsTests
     }
 
     [Fact]
-    public void ArcGridFormAsksForTheBoundaryGridAndAnglesFollowTheChosenDirection()
+    public void ArcGridGoesOnFromTheBoundaryGridItsFormPicksNamedAndDimensioned()
     {
-        var form = new ForGridArc(new List<string> { "6.5mm 编号" }, new List<string> { "线性尺寸标注样式" });
-        using (new Dialogs(f => TestModel.Press(f, "拾取边界轴线")))
-            Assert.Equal(DialogResult.Retry, form.ShowDialog());
-        Assert.Equal(ForGridArc.InteractionMode.PickPoint, form.interactionMode);
-
-        var down = new XYZ(0, -1, 0);
-        Assert.Equal(270, VectorTool.GetVectorStartAngleForForm(down, PositiveAngle.CounterClock, System.Math.Atan(-1 / 1e-12)), 6);
-        Assert.Equal(90, VectorTool.GetVectorStartAngleForForm(down, PositiveAngle.ClockWise, System.Math.Atan(-1 / 1e-12)), 6);
-        Assert.Equal(180, VectorTool.GetVectorStartAngleForForm(new XYZ(-1, 0, 0), PositiveAngle.CounterClock, 0), 6);
-        var arc = Arc.Create(XYZ.Zero, 10, 0, System.Math.PI / 2, XYZ.BasisX, XYZ.BasisY);
-        Assert.True(VectorTool.CalculateArcTangetOutsideVector(new XYZ(-1, 0, 0), arc, new XYZ(10, 0, 0)).IsAlmostEqualTo(new XYZ(0, -1, 0)));   // away from the arc's middle
+        var m = TestModel.Of(Net);
+        TestModel.Pick(new[] { 5 });   // grid 1, which A and B cross 6000 apart
+        foreach (var p in new[] { new XYZ(TestModel.Mm(1000), TestModel.Mm(-500), 0), new XYZ(0, TestModel.Mm(-6000), 0) })   // its lower end, to its right; then the centre
+            HostPicks.Points.Enqueue(p);
+        using (new Dialogs(f =>
+        {
+            var boxes = TestModel.Controls<TextBox>(f).ToList();
+            boxes[4].Text = "5";   // rays 5, 6 …
+            boxes[7].Text = "C";   // arcs C, D …
+            OkWhenShownAgain(f);   // after the picks
+            TestModel.Press(f, "拾取边界轴线");
+        }))
+            Assert.Equal(Result.Succeeded, new ArcGridCommand().CreateArcGrids(m.CommandData));
+        // rays every 30° clockwise from grid 1 (at 90°), from 300 short of the inner arc to 1000 beyond the outer; arcs 6000 and 12000 round the centre
+        Assert.Equal(new[] { "5:4675,2097", "6:8097,-1325", "7:9350,-6000", "C:0,-6000 r6000", "D:0,-6000 r12000" }, Grids(m).Skip(6));
+        Assert.Equal(new[] { "6000", "6000" }, Dims(m));   // the start side's chain and whole, along ray 5
     }
 
     [Fact]
