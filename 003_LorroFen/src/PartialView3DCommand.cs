@@ -17,6 +17,11 @@ public class PartialView3DCommand : IExternalCommand
         {
             return Result.Cancelled;
         }
+        return CreatePartialView(commandData, ref messages);
+    }
+
+    internal Result CreatePartialView(ExternalCommandData commandData, ref string messages)
+    {
         UIApplication uiApp = commandData.Application;
         Document doc = uiApp.ActiveUIDocument.Document;
         // Picking the box needs a plan view, because the pick gives plan X and Y while the Z range

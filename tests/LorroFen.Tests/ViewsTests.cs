@@ -10,14 +10,14 @@ using Xunit;
 public class ViewsTests
 {
     /// <summary>Three levels with their plans, a wall on each of the lower two, a column on each level (the top one commented "北").</summary>
-    static TestModel ThreeLevels()
+    static TestModel ThreeLevels(string more = "")
     {
         return TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3600\n3\tLevel\tName=标高 3\tElevation=7200\n"
             + "4\tViewPlan\tName=标高 1\tLevel=1\n5\tViewPlan\tName=标高 2\tLevel=2\n6\tViewPlan\tName=标高 3\tLevel=3\n7\tWallType\tName=常规 - 200mm\n"
             + "8\tWall\tType=7\tLevel=1\tCurve=L(0,0,0;6000,0,0)\n9\tWall\tType=7\tLevel=2\tCurve=L(0,0,3600;6000,0,3600)\n"
             + "10\tFamily\tName=矩形柱\tCategory=OST_StructuralColumns\n11\tFamilySymbol\tName=500 x 500mm\tFamily=10\n"
             + "12\tFamilyInstance\tSymbol=11\tLevel=1\tPoint=6000,3000,0\n13\tFamilyInstance\tSymbol=11\tLevel=2\tPoint=6000,3000,3600\n"
-            + "14\tFamilyInstance\tSymbol=11\tLevel=3\tPoint=6000,3000,7200\t@ALL_MODEL_INSTANCE_COMMENTS:S=北\n");
+            + "14\tFamilyInstance\tSymbol=11\tLevel=3\tPoint=6000,3000,7200\t@ALL_MODEL_INSTANCE_COMMENTS:S=北\n" + more);
     }
 
     static long[] Selected(TestModel m) => m.UIApp.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value).OrderBy(v => v).ToArray();
@@ -103,27 +103,33 @@ public class ViewsTests
     }
 
     [Fact]
-    public void PartialViewFormGivesTheLevelsFromLowToHighAndTheViewToFollow()
+    public void PartialViewIsA3DViewBoxedOverThePickedAreaAndTheChosenLevels()
     {
-        var m = ThreeLevels();
-        var form = new FormSelectLevelsPartial(m.Doc);
+        var m = ThreeLevels("15\tViewFamilyType\tName=三维视图\tFamily=ThreeDimensional\n");
+        m.Make(d => { ((View)d.GetElement(new ElementId(5))).HideElements(new[] { new ElementId(13) }); return 0; });   // the column hidden in plan 标高 2
+        foreach (var p in new[] { XYZ.Zero, new XYZ(TestModel.Mm(6000), TestModel.Mm(3000), 0) })   // the box's corners
+            HostPicks.Points.Enqueue(p);
+        string message = "";
         using (new Dialogs(f =>
         {
             var levels = TestModel.Controls<CheckedListBox>(f).Single();
             levels.SetItemChecked(2, true);
             levels.SetItemChecked(0, true);
             TestModel.Controls<CheckBox>(f).Single(c => c.Text == "视图名后缀").Checked = true;
-            TestModel.Controls<TextBox>(f).First().Text = "A区";
-            var view = TestModel.Controls<ComboBox>(f).Single();
-            view.SelectedItem = "平面图--标高 2";
+            var boxes = TestModel.Controls<TextBox>(f).ToList();
+            boxes[0].Text = "A区";
+            boxes[1].Text = "600";   // top offset
+            boxes[2].Text = "-300";   // bottom offset
+            TestModel.Controls<ComboBox>(f).Single().SelectedItem = "平面图--标高 2";
             TestModel.Press(f, "确定");
         }))
-            Assert.Equal(DialogResult.OK, form.ShowDialog());
-        Assert.Equal(new[] { "标高 1", "标高 3" }, form.selectedLevels.Select(l => l.Name));
-        Assert.Equal("1", form.selectMode);
-        Assert.Equal(1, form.tempView);
-        Assert.Equal("A区", form.viewSuffix);
-        Assert.Equal("平面图--标高 2", form.viewName);
-        Assert.Equal(1, form.showBox);
+            Assert.Equal(Result.Succeeded, new PartialView3DCommand().CreatePartialView(m.CommandData, ref message));
+        var view = (View3D)m.Doc.ActiveView;
+        Assert.Equal("局部3D视图_A区", view.Name);
+        var box = view.GetSectionBox();
+        Assert.True(box.Min.IsAlmostEqualTo(new XYZ(0, 0, TestModel.Mm(-300))));
+        Assert.True(box.Max.IsAlmostEqualTo(new XYZ(TestModel.Mm(6000), TestModel.Mm(3000), TestModel.Mm(7200 + 600) + 15)));   // 标高 3 is the highest: its own elevation plus 15 feet
+        Assert.Equal(1, view.get_Parameter(BuiltInParameter.VIEWER_CROP_REGION_VISIBLE).AsInteger());
+        Assert.Equal(new[] { false, true }, new[] { 12, 13 }.Select(id => m.Doc.GetElement(new ElementId(id)).IsHidden(view)));   // as in plan 标高 2
     }
 }
