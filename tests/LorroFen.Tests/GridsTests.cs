@@ -127,7 +127,7 @@ public class GridsTests
         Assert.Equal(new[] { "1", "2", "3", "A", "B" }, Names(m, 5, 7, 8, 9, 10));
     }
 
-    /// <summary>Each grid as "name:x,y" in whole millimetres, the middle of a line, the centre and radius of an arc; then the dimensions, a whole one as its length, a chain as its segments.</summary>
+    /// <summary>Each grid as "name:x,y" in whole millimetres, the middle of a line, the centre and radius of an arc.</summary>
     static string[] Grids(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Grid)).Cast<Grid>()
         .Select(g => g.Name + ":" + (g.Curve is Arc a ? Mm(a.Center) + " r" + System.Math.Round(a.Radius * 304.8) : Mm(g.Curve.Evaluate(0.5, true)))).ToArray();
 
@@ -136,6 +136,7 @@ public class GridsTests
 
     static string Mm(XYZ p) => System.Math.Round(p.X * 304.8) + "," + System.Math.Round(p.Y * 304.8);
 
+    /// <summary>Each dimension, a whole one as its length, a chain as its segments.</summary>
     static string[] Dims(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Dimension)).Cast<Dimension>()
         .Select(d => d.ValueString ?? string.Join(" ", d.Segments.Cast<DimensionSegment>().Select(s => s.ValueString))).ToArray();
 
