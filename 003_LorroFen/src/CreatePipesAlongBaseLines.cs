@@ -49,8 +49,7 @@ public class CreatePipesAlongBaseLines : IExternalCommand
         // be laid, so the command cancels.
         if (frmIp.bLoadDiameter)
         {
-            // No main window (0, as under Mono, whose Show(owner) takes only its own windows): shown without an owner.
-            frmIp.Show(aHandle == IntPtr.Zero ? null : new OTWindowHandle(aHandle));
+            frmIp.Show(new OTWindowHandle(aHandle));
         }
         else
         {

@@ -31,8 +31,7 @@ public class OpenSettingsCommand : IExternalCommand
         DialogClass.form.uiApp = commandData.Application;
         // Shown modeless with Revit's main window as owner so it stays above Revit without
         // blocking it.
-        // No main window (0, as under Mono, whose Show(owner) takes only its own windows): shown without an owner.
-        DialogClass.form.Show(pHandle == IntPtr.Zero ? null : new OTWindowHandle(pHandle));
+        DialogClass.form.Show(new OTWindowHandle(pHandle));
 
         return Result.Succeeded;
     }

@@ -81,22 +81,4 @@ public class BaseTests
         var beyondEnd = new XYZ(Math.Cos(2 * Math.PI / 3), Math.Sin(2 * Math.PI / 3), 0) * 2;
         Assert.Equal((2 * Math.PI - Math.PI / 2 - Math.PI / 6) * 2, GeoTools.GetDistanceToMoreThanHalfArcStart(arc, beyondEnd), 6);
     }
-
-    [Fact]
-    public void PreviousViewComesBackFromTheSettingsFile()
-    {
-        string ini = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ini");
-        OTSetting.mConfigFilePath = ini;
-        var m = new TestModel(TestModel.ExampleModel);
-        string message = "";
-
-        Assert.Equal(Result.Succeeded, new SwitchViewCommand().Execute(m.CommandData, ref message, new ElementSet()));
-        Assert.Equal("标高 1", m.Doc.ActiveView.Name);
-
-        OTSetting.Write("SwitchView_" + m.Doc.Title, "PreviousView", "标高 2");
-        Assert.Equal("标高 2", OTSetting.Read("SwitchView_" + m.Doc.Title, "previousview", "", 255));
-        Assert.Equal(Result.Succeeded, new SwitchViewCommand().Execute(m.CommandData, ref message, new ElementSet()));
-        Assert.Equal("标高 2", m.Doc.ActiveView.Name);
-        File.Delete(ini);
-    }
 }

@@ -220,6 +220,8 @@ public class BeamsBehindCheckTests
             TestModel.Press(f, "确定");
         }))
             Assert.Equal(Result.Succeeded, new UnderlayCommand().SetUnderlay(m.CommandData));
-        Assert.Equal(1, m.Doc.GetElement(new ElementId(4)).get_Parameter(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID).AsElementId().IntegerValue);
+        System.Func<int, int> underlay = id => m.Doc.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID).AsElementId().IntegerValue;
+        Assert.Equal(1, underlay(4));
+        Assert.Equal(-1, underlay(3));   // not ticked
     }
 }

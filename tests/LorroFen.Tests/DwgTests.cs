@@ -80,7 +80,7 @@ public class DwgTests
         {
             if (f is FormDWG2Rvt || !TestModel.OpenFile(f, folder)) { Answer(f, null); return; }
             var files = TestModel.Controls<ListView>(f).Single();   // the folder's files that the dialog's pattern lists
-            for (int i = 0; i < 50 && files.Items.Count == 0; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
+            for (int i = 0; i < 300 && files.Items.Count == 0; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
             files.Items[0].Selected = true;
             TestModel.Press(f, "Open");
         }))

@@ -125,7 +125,8 @@ public class MepTests
         var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n5\tWallType\tName=常规 - 200mm\tKind=Basic\t@WALL_ATTR_WIDTH_PARAM:D=200\n"
             + "9\tWall\tType=5\tLevel=1\tCurve=L(0,0,0;6000,0,0)\t@WALL_USER_HEIGHT_PARAM:D=3600\t@ALL_MODEL_INSTANCE_COMMENTS:S=外墙\n"
             + "13\tViewSchedule\tName=墙明细表\tCategory=OST_Walls\tFields=无连接高度,注释\tActive=True\n");
-        Assert.Throws<System.ComponentModel.Win32Exception>(() => new ExportScheduleToCsv().ExportCsv(m.CommandData));   // Mono opens no document (Process.Start)
+        var opened = Record.Exception(() => new ExportScheduleToCsv().ExportCsv(m.CommandData));   // the file is opened last (Process.Start)
+        Assert.True(opened == null || opened is System.ComponentModel.Win32Exception);   // Mono refuses where no opener is installed
         string file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), m.Doc.Title + "__墙明细表.csv");
         Assert.Equal(new[] { "无连接高度,注释", "3600,外墙" }, File.ReadAllLines(file, System.Text.Encoding.GetEncoding("GB2312")));
         File.Delete(file);

@@ -57,23 +57,6 @@ public class MiraDorDocTests
     }
 
     [Fact]
-    public void UnderlayIsSetOnTheTickedPlans()
-    {
-        var m = TestModel.Of(Plans);
-        var form = new FormUnderlay(m.CommandData, m.Doc);
-        using (new Dialogs(f =>
-        {
-            TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(1, true);
-            TestModel.Controls<ComboBox>(f).Single().SelectedItem = "标高 1";
-            TestModel.Press(f, "确定");
-        }))
-            Assert.Equal(DialogResult.OK, form.ShowDialog());
-        Func<long, long> underlay = id => m.Doc.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.VIEW_UNDERLAY_BOTTOM_ID).AsElementId().Value;
-        Assert.Equal(1, underlay(4));
-        Assert.Equal(-1, underlay(3));
-    }
-
-    [Fact]
     public void EachLevelPlanGetsOneSheet()
     {
         var m = TestModel.Of(Plans);

@@ -29,6 +29,7 @@ public class ViewsTests
         var m = ThreeLevels();
         m.UIApp.ActiveUIDocument.ActiveView = m.Doc.GetElement(new ElementId(4)) as View;
         m.Run(new SwitchViewCommand());
+        Assert.Equal(4, m.Doc.ActiveView.Id.Value);   // nothing kept yet
         m.UIApp.ActiveUIDocument.ActiveView = m.Doc.GetElement(new ElementId(6)) as View;
         m.Run(new SwitchViewCommand());
         Assert.Equal(4, m.Doc.ActiveView.Id.Value);
