@@ -206,7 +206,7 @@ namespace Autodesk.Revit.DB
             var pf = this as PlanarFace;
             if (pf == null || EdgeLoops.Size == 0) return null;
             double u = (point - pf.Origin).DotProduct(pf.XVector), v = (point - pf.Origin).DotProduct(pf.YVector);
-            if (u < -1e-9 || v < -1e-9 || u > EdgeLoops.get_Item(0).get_Item(0).ApproximateLength + 1e-9 || v > EdgeLoops.get_Item(0).get_Item(1).ApproximateLength + 1e-9) return null;
+            if (!OnRectangle(u, v)) return null;
             var q = pf.Origin + pf.XVector * u + pf.YVector * v;
             return new IntersectionResult { XYZPoint = q, UVPoint = new UV(u, v), Distance = q.DistanceTo(point) };
         }
@@ -226,13 +226,19 @@ namespace Autodesk.Revit.DB
             if (da * db > 0 || da == db) return SetComparisonResult.Disjoint;
             var p = a + (b - a) * (da / (da - db));
             double u = p.DotProduct(face.XVector), v = p.DotProduct(face.YVector);
-            var loop = EdgeLoops.get_Item(0);
-            if (u < -1e-9 || v < -1e-9 || u > loop.get_Item(0).ApproximateLength + 1e-9 || v > loop.get_Item(1).ApproximateLength + 1e-9) return SetComparisonResult.Disjoint;
+            if (!OnRectangle(u, v)) return SetComparisonResult.Disjoint;
             results = new IntersectionResultArray();
             results.items.Add(new IntersectionResult { XYZPoint = face.Origin + p, UVPoint = new UV(u, v), Parameter = curve.RawOf(face.Origin + p) });
             return SetComparisonResult.Overlap;
         }
         public BoundingBoxUV GetBoundingBox() => new BoundingBoxUV(0, 0, 0, 0);
+
+        /// <summary>Whether (u, v) from the origin along the face's X and Y lies on its rectangle (its first two edges' lengths).</summary>
+        bool OnRectangle(double u, double v)
+        {
+            var loop = EdgeLoops.get_Item(0);
+            return u >= -1e-9 && v >= -1e-9 && u <= loop.get_Item(0).ApproximateLength + 1e-9 && v <= loop.get_Item(1).ApproximateLength + 1e-9;
+        }
     }
 
     public class PlanarFace : Face

@@ -39,8 +39,7 @@ namespace Autodesk.Revit.Creation
             if (level != null) fi.LevelId = level.Id;
             if (host != null) fi.hostId = host.Id;
             var category = symbol.Category?.BuiltInCategory;
-            if (category == BuiltInCategory.OST_Columns || category == BuiltInCategory.OST_StructuralColumns) fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, ElementId.InvalidElementId);
-            if (category == BuiltInCategory.OST_Columns || category == BuiltInCategory.OST_StructuralColumns) { fi.AddParameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, () => fi.LevelId, v => fi.LevelId = (ElementId)v); fi.AddParameter(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM); fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM); }
+            if (category == BuiltInCategory.OST_Columns || category == BuiltInCategory.OST_StructuralColumns) { fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, ElementId.InvalidElementId); fi.AddParameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, () => fi.LevelId, v => fi.LevelId = (ElementId)v); fi.AddParameter(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM); fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM); }
             if (category == BuiltInCategory.OST_Doors || category == BuiltInCategory.OST_Windows) fi.AddParameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, 0.0);
             if (type == StructuralType.Beam) foreach (var bip in new[] { BuiltInParameter.BEAM_H_JUSTIFICATION, BuiltInParameter.BEAM_V_JUSTIFICATION, BuiltInParameter.STRUCTURAL_MIRRORED }) fi.AddParameter(bip);
             if (level != null && location is LocationPoint lp) fi.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(lp.Point.Z - level.Elevation);
