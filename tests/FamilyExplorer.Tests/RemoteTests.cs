@@ -226,6 +226,18 @@ public class RemoteTests : IDisposable
         var family = new FilteredElementCollector(project).OfClass(typeof(Family)).Cast<Family>().Single();
         Assert.Equal("平开门", family.Name);
     }
+
+    [Fact]
+    public void OpeningAServerFamilyNamedLikeOneSeenBeforeOpensItsOwnFile()
+    {
+        string other = Family.Replace("900", "1000");
+        File.WriteAllText(OnServer("门/木门/平开门.rfa"), other);
+        Select(Node("门"), "平开门");
+        Call("btnLoadFamily_Click", form, EventArgs.Empty);   // its preview keeps a copy
+        Select(Node("门", "木门"), "平开门");
+        Call("btnOpenFamily_Click", form, EventArgs.Empty);
+        Assert.Equal(other, File.ReadAllText(RevitUtils.RevitTools.RevitUIApp.ActiveUIDocument.Document.PathName));
+    }
 }
 
 /// <summary>

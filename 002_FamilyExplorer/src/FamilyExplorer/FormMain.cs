@@ -99,6 +99,10 @@ namespace FamilyExplorer
 		/// never older than the current session.
 		/// </summary>
 		string TEMP_PATH;
+		/// <summary>
+		/// Remote path each downloaded file came from, keyed by local path.
+		/// </summary>
+		Dictionary<string, string> _tempFileSources = new Dictionary<string, string>();
 		string _rootFolder;
 		string _categoryValue;
 		FamilySymbol _selectedSymbol;
@@ -890,7 +894,7 @@ namespace FamilyExplorer
 			string databaseName = SettingsStore.ReadSetting("DatabaseName");
 			// The database helper is created only when the configured path exists. Any failure
 			// leaves DBM.DB unchanged.
-			if (Directory.Exists(databaseName))
+			if (File.Exists(databaseName))
 			{
 				try
 				{
@@ -1334,18 +1338,19 @@ namespace FamilyExplorer
 		}
 
 		/// <summary>
-		/// Searches every child folder of the node, plus the node's own folder when it is not the
-		/// local root.
+		/// Searches every child folder of the local root, or the node's own folder and its
+		/// subfolders for any other node.
 		/// </summary>
 		void RefreshTree(string keyword, TreeNode parentNode)
 		{
 			_tmpFamilyFiles.Clear();
 			this.lvSearchResult.Items.Clear();
 			this.ilSmallIcon.Images.Clear();
-			foreach (TreeNode item in parentNode.Nodes)
-			{
-				FindFile(keyword, item.Tag.ToString(), _tmpFamilyFiles);
-			}
+			if (parentNode.Level == 0)
+				foreach (TreeNode item in parentNode.Nodes)
+				{
+					FindFile(keyword, item.Tag.ToString(), _tmpFamilyFiles);
+				}
 			if (parentNode.Level > 0)
 			{
 				FindFile(keyword, parentNode.Tag.ToString(), _tmpFamilyFiles);
@@ -1596,8 +1601,8 @@ namespace FamilyExplorer
 						}
 
 					}
-					// A cached copy in TEMP_PATH is reused, not downloaded again.
-					if (!File.Exists(localTempFileName)) DownLoadVersionDirectory(remoteFilePath, fileName);
+					// A cached copy in TEMP_PATH of the same remote file is reused, not downloaded again.
+					if (!IsCachedCopyOf(localTempFileName, remoteFilePath)) DownLoadVersionDirectory(remoteFilePath, fileName);
 					FamilyTools.OpenFamilyFile(localTempFileName);
 
 				}
@@ -1883,7 +1888,7 @@ namespace FamilyExplorer
 
 			try
 			{
-				if (!File.Exists(localTempFileName))
+				if (!IsCachedCopyOf(localTempFileName, remoteFilePath))
 				{
 					DownLoadVersionDirectory(remoteFilePath, fileName);
 				}
@@ -1920,6 +1925,12 @@ namespace FamilyExplorer
 			string localFileName = TEMP_PATH + @"\" + fileName + ".rfa";
 			DownLoadVersionDirectory(remoteFile, fileName, localFileName);
 		}
+		bool IsCachedCopyOf(string localFileName, string remoteFile)
+		{
+			string source;
+			if (!File.Exists(localFileName)) return false;
+			return !_tempFileSources.TryGetValue(localFileName, out source) || source == remoteFile;
+		}
 		void DownLoadVersionDirectory(string remoteFile, string fileName, string localFileName)
 		{
 			byte[] buffer = _webService.DownloadFile(remoteFile);
@@ -1929,6 +1940,7 @@ namespace FamilyExplorer
 				using (FileStream fs = new FileStream(localFileName, FileMode.Create))
 				{
 					fs.Write(buffer, 0, buffer.Length);
+					_tempFileSources[localFileName] = remoteFile;
 
 				}
 
@@ -2101,7 +2113,7 @@ namespace FamilyExplorer
 				}
 
 
-				if (!File.Exists(localTempFileName))
+				if (!IsCachedCopyOf(localTempFileName, tag))
 				{
 					this.DownLoadVersionDirectory(tag, text);
 				}
@@ -2559,7 +2571,7 @@ namespace FamilyExplorer
 				if (dresult == System.Windows.Forms.DialogResult.OK)
 				{
 					this._myUser = flg2.GetUser;
-					this.tvExploer.AllowDrop = tvExploer.LabelEdit = this.CheckPower(_myUser);
+					this.tvExploer.AllowDrop = tvExploer.LabelEdit = lvSearchResult.LabelEdit = this.CheckPower(_myUser);
 					this.Text = @"族文件管理器:" + _myUser.UserName;
 					this.btnChange.Text = @"注销";
 				}
@@ -2568,7 +2580,7 @@ namespace FamilyExplorer
 					// Cancelling login switches to a new MyUser(), not the initial
 					// download-and-browse user.
 					this._myUser = new MyUser();
-					this.tvExploer.AllowDrop = tvExploer.LabelEdit = this.CheckPower(_myUser);
+					this.tvExploer.AllowDrop = tvExploer.LabelEdit = lvSearchResult.LabelEdit = this.CheckPower(_myUser);
 					this.Text = @"族文件管理器";
 				}
 			}
@@ -2576,7 +2588,7 @@ namespace FamilyExplorer
 			{
 				this.btnChange.Text = @"更换用户";
 				this._myUser = new MyUser();
-				this.tvExploer.AllowDrop = tvExploer.LabelEdit = this.CheckPower(_myUser);
+				this.tvExploer.AllowDrop = tvExploer.LabelEdit = lvSearchResult.LabelEdit = this.CheckPower(_myUser);
 				this.Text = @"族文件管理器";
 			}
 		}
