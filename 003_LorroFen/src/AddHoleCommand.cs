@@ -275,9 +275,12 @@ public class DuctOrPipeFilter : ISelectionFilter
         }
         else
         {
-            // Reached only for combined or All types outside a linked pick: accepts any duct,
-            // pipe, cable tray or link instance.
-            if(elem is Duct || elem is Pipe || elem is Autodesk.Revit.DB.Electrical.CableTray || elem is RevitLinkInstance)
+            // Reached only for combined or All types outside a linked pick: accepts a duct, pipe
+            // or cable tray only when the chosen type covers it, and any link instance.
+            if ((elem is Duct && (elementType == TargetMEPCurveType.PipeDuct || elementType == TargetMEPCurveType.CableDuct || elementType == TargetMEPCurveType.All))
+                || (elem is Pipe && (elementType == TargetMEPCurveType.PipeDuct || elementType == TargetMEPCurveType.PipeCable || elementType == TargetMEPCurveType.All))
+                || (elem is Autodesk.Revit.DB.Electrical.CableTray && (elementType == TargetMEPCurveType.CableDuct || elementType == TargetMEPCurveType.PipeCable || elementType == TargetMEPCurveType.All))
+                || elem is RevitLinkInstance)
             {
                 flag = true;
             }

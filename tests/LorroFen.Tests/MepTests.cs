@@ -71,13 +71,16 @@ public class MepTests
         Assert.Equal((TargetMEPCurveType.Pipe, 2, 200.0), (form.pipeOrDuct, form.upperPipeLevel, form.casingDiameter));
     }
 
+    // a wall along x, a 100 mm pipe (33) and a 600x400 duct (34) crossing it
+    const string WallPipeAndDuct = "1\tLevel\tName=标高 1\tElevation=0\n5\tWallType\tName=常规 - 200mm\tKind=Basic\t@WALL_ATTR_WIDTH_PARAM:D=200\n"
+        + "9\tWall\tType=5\tLevel=1\tCurve=L(0,1000,0;6000,1000,0)\t@WALL_USER_HEIGHT_PARAM:D=3600\n30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"
+        + "33\tPipe\tType=31\tLevel=1\tCurve=L(1000,0,1500;1000,2000,1500)\t@RBS_PIPE_DIAMETER_PARAM:L=100\n"
+        + "34\tDuct\tLevel=1\tCurve=L(4000,0,2500;4000,2000,2500)\t@RBS_CURVE_WIDTH_PARAM:L=600\t@RBS_CURVE_HEIGHT_PARAM:L=400\n";
+
     [Fact]
     public void HolesAreCutWhereThePickedPipeAndDuctCrossTheWall()
     {
-        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n5\tWallType\tName=常规 - 200mm\tKind=Basic\t@WALL_ATTR_WIDTH_PARAM:D=200\n"
-            + "9\tWall\tType=5\tLevel=1\tCurve=L(0,1000,0;6000,1000,0)\t@WALL_USER_HEIGHT_PARAM:D=3600\n30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"
-            + "33\tPipe\tType=31\tLevel=1\tCurve=L(1000,0,1500;1000,2000,1500)\t@RBS_PIPE_DIAMETER_PARAM:L=100\n"
-            + "34\tDuct\tLevel=1\tCurve=L(4000,0,2500;4000,2000,2500)\t@RBS_CURVE_WIDTH_PARAM:L=600\t@RBS_CURVE_HEIGHT_PARAM:L=400\n");
+        var m = TestModel.Of(WallPipeAndDuct);
         TestModel.Pick(new[] { 33, 34 });
         using (new Dialogs(f =>
         {
@@ -89,6 +92,21 @@ public class MepTests
         Assert.Equal(new[] { "圆洞口 139直径 1000,1000,1430.15 1500", "方洞口 洞650x450 4000,1000,2500 2500" }, holes.Select(h => h.Symbol.Family.Name + " " + h.Symbol.Name
             + " " + ModelFile.Point(((LocationPoint)h.Location).Point) + " " + ModelFile.Mm(h.LookupParameter("洞中心高").AsDouble())));
         Assert.All(holes, h => Assert.Equal(9, h.Host.Id.IntegerValue));
+    }
+
+    [Fact]
+    public void APairOfKindsCutsHolesForThoseKindsOnly()
+    {
+        var m = TestModel.Of(WallPipeAndDuct);
+        TestModel.Pick(new[] { 33, 34 });
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<ComboBox>(f).First().SelectedIndex = 5;   // 水管和桥架: no ducts
+            TestModel.Controls<CheckBox>(f).Last().Checked = false;
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new AddHoleCommand().CutHoles(m.CommandData));
+        Assert.Equal(new[] { "圆洞口" }, new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Select(h => h.Symbol.Family.Name));
     }
 
     [Fact]
