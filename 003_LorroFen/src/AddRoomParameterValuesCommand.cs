@@ -92,12 +92,12 @@ public class AddRoomParameterValuesCommand : Autodesk.Revit.UI.IExternalCommand
                     roomNoParam = VerTools.GetParameterByName(f, roomNoName);
                     roomNameParam = VerTools.GetParameterByName(f, roomNameName);
                 }
-                String roomName = f.get_Parameter(BuiltInParameter.ELEM_ROOM_NAME).AsString();
+                String roomName = f.get_Parameter(BuiltInParameter.ELEM_ROOM_NAME)?.AsString();
                 // The element's own room values are copied first; the room lookup by location runs
                 // only when the built-in room number is empty.
                 if (roomName != null && roomName != "" && roomNameParam != null)
                     roomNameParam.Set(roomName);
-                String roomNumber = f.get_Parameter(BuiltInParameter.ELEM_ROOM_NUMBER).AsString();
+                String roomNumber = f.get_Parameter(BuiltInParameter.ELEM_ROOM_NUMBER)?.AsString();
                 if (roomNumber != null)
                 {
                     if (roomNumber != "" && roomNoParam != null)
