@@ -235,6 +235,7 @@ namespace AddSharedParameters
             // After loading a file the tree shows every group, unlike the combo filter, which
             // shows one.
             this.parasTreeView.Nodes.Clear();
+            HashSet<string> loadedNames = new HashSet<string>();
             foreach (DefinitionGroup group in groups)
             {
                 TreeNode groupNode = new TreeNode(group.Name);
@@ -243,11 +244,11 @@ namespace AddSharedParameters
                 foreach (Definition definition in definitions)
                 {
                     groupNode.Nodes.Add(definition.Name, definition.Name);
-                    // _definitionDic is only added to, never cleared. A name already known from an
-                    // earlier file keeps its earlier definition.
-                    if (!this._definitionDic.ContainsKey(definition.Name))
+                    // _definitionDic is only added to, never cleared. A name in this file replaces
+                    // the definition of an earlier file; within the file, its first group wins.
+                    if (loadedNames.Add(definition.Name))
                     {
-                        this._definitionDic.Add(definition.Name, definition);
+                        this._definitionDic[definition.Name] = definition;
                     }
                 }
 
@@ -623,7 +624,7 @@ namespace AddSharedParameters
             // 
             // parasGroupComboBox
             // 
-            this.parasGroupComboBox.Enabled = false;
+            this.parasGroupComboBox.Enabled = true;
             this.parasGroupComboBox.FormattingEnabled = true;
             this.parasGroupComboBox.Location = new System.Drawing.Point(88, 11);
             this.parasGroupComboBox.Margin = new System.Windows.Forms.Padding(2, 2, 2, 2);
@@ -747,6 +748,7 @@ namespace AddSharedParameters
             // 
             // selectComboBox
             // 
+            this.selectComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.selectComboBox.FormattingEnabled = true;
             this.selectComboBox.ImeMode = System.Windows.Forms.ImeMode.NoControl;
             this.selectComboBox.Location = new System.Drawing.Point(288, 415);
