@@ -177,9 +177,9 @@ public class ArcGridCommand : IExternalCommand
                                     span = new StandardSpan();
                                     span.repeat = 1;
                                     // Intersection distances are in feet; multiplying by 304.8
-                                    // gives whole millimetres, truncated here. Example: 0.5 ft
+                                    // gives whole millimetres, rounded here. Example: 0.5 ft
                                     // apart gives 152 mm.
-                                    span.span = (int)((intersectingList[i].distanceToStart - intersectingList[i - 1].distanceToStart) * 304.8);
+                                    span.span = (int)((intersectingList[i].distanceToStart - intersectingList[i - 1].distanceToStart) * 304.8 + 0.49);
                                     stands.Add(span);
                                 }
                             }
@@ -455,7 +455,7 @@ public class ArcGridCommand : IExternalCommand
                 }
                 else
                 {
-                    angleArc = startAngle1 + totalUpX * Math.PI / 180;
+                    angleArc = startAngle1 - totalUpX * Math.PI / 180;
                 }
             }
             // The centre is found by stepping back from the picked point along the ray by the

@@ -193,6 +193,23 @@ public class GridsTests
     }
 
     [Fact]
+    public void AClockwiseArcGridInsertedAtItsEndSideHasItsCentreBackAlongTheLastRay()
+    {
+        var m = TestModel.Of(Types);
+        HostPicks.Points.Enqueue(XYZ.Zero);   // the inner end of the last ray
+        using (new Dialogs(f =>
+        {
+            var combos = TestModel.Controls<ComboBox>(f).ToList();
+            combos[0].SelectedIndex = 0;   // clockwise
+            combos[5].SelectedIndex = 3;   // 终止边内侧
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new ArcGridCommand().CreateArcGrids(m.CommandData));
+        // rays at 0°, -30°, -60° and -90°: the last runs down from the centre to the picked point
+        Assert.Equal(new[] { "A:0,6000 r6000", "B:0,6000 r12000", "C:0,6000 r18000" }, Grids(m).Where(g => g.Contains(" r")));
+    }
+
+    [Fact]
     public void RenumberingNumbersThePickedGridsAndSwapsANumberInUse()
     {
         var m = TestModel.Of(Net + "20\tRoom\tName=客厅\tLevel=1\tPoint=1000,1000,0\n");
