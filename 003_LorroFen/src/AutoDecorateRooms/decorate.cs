@@ -310,9 +310,9 @@ namespace AutoDecorateRooms
                             }
                         }
                         Reference intersectRef = null;
-                        ReferenceIntersector find3dref = new ReferenceIntersector(view3d);
                         try
                         {
+                            ReferenceIntersector find3dref = new ReferenceIntersector(view3d);
                             // FindNearest returns null when nothing is hit. Calling GetReference
                             // on that throws, and the catch skips the edge.
                             ReferenceWithContext referCon = find3dref.FindNearest(midPointPt, SimulativePerpendicularLinePtToIntersectWall - midPointPt);
@@ -349,8 +349,8 @@ namespace AutoDecorateRooms
                                     // Only top and bottom faces are read. Their edges trace the
                                     // element's plan outline, so their distance to the midpoint is
                                     // the plan gap between the room edge and the element face.
-                                    // Non-planar faces make pface null here.
-                                    if (pface.Normal.AngleTo(down) < 0.01 || pface.Normal.AngleTo(up) < 0.01)
+                                    // Non-planar faces make pface null here and are skipped.
+                                    if (pface != null && (pface.Normal.AngleTo(down) < 0.01 || pface.Normal.AngleTo(up) < 0.01))
                                     {                                        
                                         EdgeArrayArray loops = face.EdgeLoops;
                                         foreach (EdgeArray loop in loops)
@@ -1060,9 +1060,9 @@ namespace AutoDecorateRooms
                             }
                         }
                         Reference intersectRef = null;
-                        ReferenceIntersector find3dref = new ReferenceIntersector(view3d);
                         try
                         {
+                            ReferenceIntersector find3dref = new ReferenceIntersector(view3d);
                             ReferenceWithContext referCon = find3dref.FindNearest(midPointPt, SimulativePerpendicularLinePtToIntersectWall - midPointPt);
                             intersectRef = referCon.GetReference();
                         }
@@ -1095,7 +1095,7 @@ namespace AutoDecorateRooms
                                 foreach (Face face in solid.Faces)
                                 {
                                     PlanarFace pface = face as PlanarFace;
-                                    if (pface.Normal.AngleTo(down) < 0.01 || pface.Normal.AngleTo(up) < 0.01)
+                                    if (pface != null && (pface.Normal.AngleTo(down) < 0.01 || pface.Normal.AngleTo(up) < 0.01))
                                     {
                                         EdgeArrayArray loops = face.EdgeLoops;
                                         foreach (EdgeArray loop in loops)
