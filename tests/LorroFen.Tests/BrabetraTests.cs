@@ -113,6 +113,35 @@ public class BrabetraTests
     }
 
     [Fact]
+    public void NoLintelGoesOverAnOpeningWhoseLintelWouldRiseAboveTheWallTop()
+    {
+        var m = TestModel.Of(Wall.Replace("6000,0,0", "3000,0,0") + "5\tFamily\tName=推拉窗\tCategory=OST_Windows\n6\tFamilySymbol\tName=1200 x 1500mm\tFamily=5\t@宽度:L=1200\t@高度:L=1500\n"
+            + "7\tFamilyInstance\tSymbol=6\tLevel=1\tHost=4\tPoint=1500,0,1500\n");
+        using (new Dialogs(f =>
+        {
+            if (!(f is BRABETRA.AddBeamForm)) { f.Close(); return; }
+            TestModel.Controls<CheckedListBox>(f).First().SetItemChecked(0, true);
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Cancelled, new BRABETRA.AddBeamInWall().AddBeams(m.CommandData));
+        var walls = new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Wall)).ToElements();
+        using (new Dialogs())
+            new BRABETRA.AddBeamInWall().PlaceLintels(m.UIApp.ActiveUIDocument, Started(m), walls);
+        Assert.Empty(new Autodesk.Revit.DB.FilteredElementCollector(m.Doc).OfCategory(Autodesk.Revit.DB.BuiltInCategory.OST_StructuralFraming).OfClass(typeof(Autodesk.Revit.DB.FamilyInstance)));   // head 3000 + 120 is above the wall's 3048
+        Assert.Equal(new[] { 4 }, m.UIApp.ActiveUIDocument.Selection.GetElementIds().Select(id => id.IntegerValue));   // the wall is selected instead
+    }
+
+    [Fact]
+    public void LintelsOnAModelWithoutWallsStopAndRollBack()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\n");
+        var trans = Started(m);
+        using (new Dialogs())
+            Assert.Equal(Result.Cancelled, new BRABETRA.AddBeamInWall().PlaceLintels(m.UIApp.ActiveUIDocument, trans, new System.Collections.Generic.List<Autodesk.Revit.DB.Element>()));
+        Assert.Equal(Autodesk.Revit.DB.TransactionStatus.RolledBack, trans.GetStatus());
+    }
+
+    [Fact]
     public void RingBeamsAreLaidOnTheTopsOfTheWallsOfTheTickedLevelAfterTheSecondLicenceCheck()
     {
         var m = TestModel.Of(Wall);

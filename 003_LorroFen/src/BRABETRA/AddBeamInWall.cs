@@ -106,12 +106,14 @@ namespace BRABETRA
             if (familyDir1 == null || !File.Exists(familyDir1))
             {
                 TaskDialog.Show("添加过梁", string.Format("未找到过梁族文件“过梁”,该族路径为：\n{0}", familyDir1));
+                trans.RollBack();
                 return Result.Cancelled;
             }
 
             if (familyDir2 == null || !File.Exists(familyDir2))
             {
                 TaskDialog.Show("添加窗户压顶", string.Format("未找到过梁族文件“窗户压顶,该族路径为：\n{0}”", familyDir2)); ;
+                trans.RollBack();
                 return Result.Cancelled;
             }
             // A family is loaded only when the document does not already hold one by that name, so
@@ -127,6 +129,11 @@ namespace BRABETRA
             // This needs at least one basic wall in the active design option. wallE hosts the
             // probe beam below.
             Wall wallE = walls.FirstOrDefault() as Wall;
+            if (wallE == null)
+            {
+                trans.RollBack();
+                return Result.Cancelled;
+            }
             double wallDepth = wallE.WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble();
             // A probe beam is placed and deleted at once, only to read the default
             // STRUCTURAL_MIRRORED value of the lintel family. If that value is not 2, every beam
@@ -532,13 +539,13 @@ namespace BRABETRA
                                                                 {
                                                                     if (m_isDoYD)
                                                                     {
-                                                                        FamilyInstance beamInstance = CreateBeam(uiDoc, doc, wall, curves, pt_pf, sym_yd, BRABETRAUtils.MmToFeet(m_height_yd), m_length_out_yd);
+                                                                        FamilyInstance beamInstance = CreateBeam(uiDoc, doc, wall, curves, pt_pf, sym_yd, m_height_yd, m_length_out_yd);
                                                                         createBeams.Add(beamInstance);
                                                                     }
                                                                 }
                                                                 else if (m_isYD && m_isOpening && openingYdFilter.Count == 0)
                                                                 {
-                                                                    FamilyInstance beamInstance = CreateBeam(uiDoc, doc, wall, curves, pt_pf, sym_yd, BRABETRAUtils.MmToFeet(m_height_yd), m_length_out_yd);
+                                                                    FamilyInstance beamInstance = CreateBeam(uiDoc, doc, wall, curves, pt_pf, sym_yd, m_height_yd, m_length_out_yd);
                                                                     createBeams.Add(beamInstance);
                                                                 }
                                                             }
@@ -634,7 +641,7 @@ namespace BRABETRA
             XYZ wallMin = wall.get_BoundingBox(doc.ActiveView).Min;
             double wallHeight = wallMax.Z;
             height_extrusion = BRABETRAUtils.MmToFeet(height_extrusion); //将mm转换为feet
-            double pickHeight = pt_pf.Z + BRABETRAUtils.MmToFeet(height_extrusion);
+            double pickHeight = pt_pf.Z + height_extrusion;
             FamilyInstance resBeam = null;
             if (wallHeight <= pickHeight || pickHeight < wallMin.Z)
             {
