@@ -58,6 +58,7 @@ namespace BRABETRA
             private List<Element> lst_beam = new List<Element>();
             private List<Element> lst_column = new List<Element>();
             private List<Element> lst_floor = new List<Element>();
+            private List<ElementId> lst_found = new List<ElementId>();
             #endregion
 
             public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
@@ -222,6 +223,11 @@ namespace BRABETRA
                         }
                     }
 
+                    if (lst_found.Count > 0)
+                    {
+                        uiDoc.Selection.SetElementIds(lst_found);
+                    }
+
                     //判断是否找到了图元
                     if (VerTools.GetSelectionSet(uiDoc.Selection,doc).Size > 0)
                         TaskDialog.Show("查找结果", "查找到" +
@@ -358,6 +364,11 @@ namespace BRABETRA
                                     ModelCurve curveElement = doc.Create.NewModelCurve(arc, sketchPlane);
 
                                     curveElement.LineStyle = longLine;
+
+                                    if (!lst_found.Contains(ele_j.Id))
+                                    {
+                                        lst_found.Add(ele_j.Id);
+                                    }
                                 }
 
                             }
