@@ -209,6 +209,11 @@ namespace BRABETRA
             if (girdFamily == null)
                 m_doc.LoadFamily(familyDir1);
             Wall firstWall = walls.FirstOrDefault();
+            if (firstWall == null)
+            {
+                trans.RollBack();
+                return Result.Failed;
+            }
             // FirstOrDefault gives null when no walls were collected or selected. The width read
             // that follows depends on at least one wall being present.
             double wallWidth = firstWall.WallType.get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM).AsDouble();
@@ -857,10 +862,10 @@ namespace BRABETRA
                                         curvesOpening.Add(lineF);
                                         curveLoopOpening = CurveLoop.Create(curvesOpening);
                                         // The normal comes from the cross product of the rectangle
-                                        // diagonal with the first corner treated as a vector. It
+                                        // diagonal with the vertical axis. It
                                         // is later used as the direction across the wall
                                         // thickness.
-                                        p_intersect = (two - one).CrossProduct(one).Normalize();
+                                        p_intersect = (two - one).CrossProduct(XYZ.BasisZ).Normalize();
                                     }
                                     else
                                     {
