@@ -320,7 +320,9 @@ namespace BRABETRA
             // Places a reference plane at each side of the opening, half the rough width from its
             // insertion point along the wall. Callers pass only instances hosted by a wall, so the
             // Host cast below yields that wall.
-            double width = fi.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.FAMILY_ROUGH_WIDTH_PARAM).AsDouble();//获取洞口宽度
+            Parameter widthPara = fi.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.FAMILY_ROUGH_WIDTH_PARAM);
+            if (widthPara == null) return;
+            double width = widthPara.AsDouble();//获取洞口宽度
             Wall wall = fi.Host as Wall;
             LocationPoint location = fi.Location as LocationPoint;
 
