@@ -49,7 +49,7 @@ namespace BRABETRA
                 if (link.GetLinkDocument() == null) continue;
                 Document linkDocument = link.GetLinkDocument();
 
-                ElementIntersectsSolidFilter linkFilter = new ElementIntersectsSolidFilter(s);
+                ElementIntersectsSolidFilter linkFilter = new ElementIntersectsSolidFilter(SolidUtils.CreateTransformed(s, link.GetTransform().Inverse));
                 // Link elements carry the link transform so their geometry is moved into host
                 // coordinates before faces are compared.
                 List<MyElement> linkEles = new FilteredElementCollector(linkDocument).WhereElementIsNotElementType().WherePasses(linkFilter).Select(e => new MyElement(e, link)).ToList();

@@ -30,6 +30,19 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    public static class SolidUtils
+    {
+        /// <summary>The box of the solid, its corners moved by the transform.</summary>
+        public static Solid CreateTransformed(Solid solid, Transform transform)
+        {
+            if (solid.extent == null) return new Solid();
+            XYZ a = solid.extent.MinimumPoint, b = solid.extent.MaximumPoint;
+            var box = new Outline(transform.OfPoint(a), transform.OfPoint(a));
+            foreach (double x in new[] { a.X, b.X }) foreach (double y in new[] { a.Y, b.Y }) foreach (double z in new[] { a.Z, b.Z }) box.AddPoint(transform.OfPoint(new XYZ(x, y, z)));
+            return new Solid { extent = box };
+        }
+    }
+
     /// <summary>Passes the elements whose extent meets the box of a solid made from a profile (not levels and grids: they have no solid).</summary>
     public class ElementIntersectsSolidFilter : ElementSlowFilter
     {
