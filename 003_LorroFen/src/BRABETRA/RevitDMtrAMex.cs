@@ -249,6 +249,7 @@ namespace BRABETRA
                                 doc.Regenerate();
 
                                 Utility.WriteRecord(path, e, false);
+                                return Autodesk.Revit.UI.Result.Failed;
                             }
                         }
                         else
