@@ -80,13 +80,17 @@ namespace BRABETRA
                             tg.Start("导入多层楼板");
                             value = true;
                         }
-                        if(F.DNCheck==true)
+                        else if(F.DNCheck==true)
                         {
                             tg = new Autodesk.Revit.DB.TransactionGroup(GLSDACModel.RevitDocument.Doc);
                             tg.Start("导入多层吊顶");
                             value2 = true;
                         }
                     }
+                }
+                while(!fm.IsDisposed && fm.Visible)
+                {
+                    System.Windows.Forms.Application.DoEvents();
                 }
                 // ParameterForm opens for every result except Abort, and its own result is
                 // ignored.
