@@ -51,7 +51,7 @@ namespace BRABETRA
     {
         public bool AllowElement(Element elem)
         {
-            if (elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_CLines || elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_BuildingPad || elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Walls)
+            if (elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Lines || elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_BuildingPad || elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Walls)
                 return true;
             return false;
         }
