@@ -116,7 +116,7 @@ namespace CaculateNetheight
                         // Loops of 0.01 ft (about 3 mm) or shorter are skipped.
                         if (upLoop.GetExactLength() <= 0.01) continue;
                         var ss = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { upLoop }, normal, height);
-                        if (upLoops.Count == 0) { basesolid = ss; }
+                        if (basesolid == null) { basesolid = ss; }
                         else
                         {
                             try
@@ -171,13 +171,13 @@ namespace CaculateNetheight
                             foreach (var c in loop)
                             {
                                 // Curves of 0.0026246719160104987 ft (0.8 mm) or shorter are
-                                // dropped. Every kept curve, arcs included, becomes a straight
-                                // line between its endpoints at Z = 0.
+                                // dropped. Every kept curve is moved to Z = 0; lines are rebuilt
+                                // between their endpoints and other curves keep their shape.
                                 if (c.ApproximateLength > 0.0026246719160104987)
                                 {
                                     XYZ p3 = new XYZ(c.GetEndPoint(0).X, c.GetEndPoint(0).Y, 0);
                                     XYZ p4 = new XYZ(c.GetEndPoint(1).X, c.GetEndPoint(1).Y, 0);
-                                    Line LLl = Line.CreateBound(p3, p4);
+                                    Curve LLl = c is Line ? (Curve)Line.CreateBound(p3, p4) : c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z)));
                                     curves.Add(LLl);
                                 }
                             }
@@ -244,8 +244,8 @@ namespace CaculateNetheight
                         List<Curve> curves = new List<Curve>();
                         foreach (var c in loop)
                         {
-                            // Same 0.8 mm cut and straight-line, Z = 0 rebuild as for linked
-                            // floors.
+                            // Same 0.8 mm cut as for linked floors; each kept curve is rebuilt
+                            // as a straight line at Z = 0.
                             if (c.ApproximateLength > 0.0026246719160104987)
                             {
                                 XYZ p3 = new XYZ(c.GetEndPoint(0).X, c.GetEndPoint(0).Y, 0);
@@ -259,7 +259,7 @@ namespace CaculateNetheight
                         // The extrusion again follows the reversed top-face normal.
                         XYZ normal = -VerTools.Normal(f);
                         var ss = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { newloop }, normal, height);
-                        if (upLoops.Count == 0) { basesolid = ss; }
+                        if (basesolid == null) { basesolid = ss; }
                         else
                         {
                             try
@@ -348,8 +348,8 @@ namespace CaculateNetheight
             XYZ lpoint1 = lines.Origin + 50 * lines.Direction;
             XYZ lpoint2 = lines.Origin - 50 * lines.Direction; ;
             if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-            if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-            if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
+            if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = new XYZ(v.X, lpoint2.Y, v.Z); lpoint2 = new XYZ(lpoint2.X, v.Y, lpoint2.Z); }
+            if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = new XYZ(v.X, v.Y, lpoint2.Z); lpoint2 = new XYZ(lpoint2.X, lpoint2.Y, v.Z); }
             // The bottom is the lower point's Z and the top is that plus height.
             Outline outline = new Outline(new XYZ(lpoint1.X, lpoint1.Y, lpoint1.Z), new XYZ(lpoint2.X, lpoint2.Y, lpoint1.Z + height));
             var boxfilter = new BoundingBoxIntersectsFilter(outline);
@@ -379,8 +379,8 @@ namespace CaculateNetheight
             XYZ lpoint1 = lines.Origin + 50 * lines.Direction;
             XYZ lpoint2 = lines.Origin - 50 * lines.Direction; ;
             if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-            if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-            if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
+            if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = new XYZ(v.X, lpoint2.Y, v.Z); lpoint2 = new XYZ(lpoint2.X, v.Y, lpoint2.Z); }
+            if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = new XYZ(v.X, v.Y, lpoint2.Z); lpoint2 = new XYZ(lpoint2.X, lpoint2.Y, v.Z); }
             Outline outline = new Outline(new XYZ(lpoint1.X, lpoint1.Y, lpoint1.Z), new XYZ(lpoint2.X, lpoint2.Y, lpoint1.Z + height));
             var boxfilter = new BoundingBoxIntersectsFilter(outline);
             return boxfilter;
