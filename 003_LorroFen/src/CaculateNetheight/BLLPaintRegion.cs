@@ -126,6 +126,7 @@ namespace CaculateNetheight
                 {
                     PlanarFace pface = face as PlanarFace;
                     if (pface == null) continue;
+                    normal = VerTools.Normal(pface);
                     if (normal != null && normal.IsAlmostEqualTo(new XYZ(0, 0, -1))) //如果z方向朝下，取normal为z朝上的值
                     {
                         normal = new XYZ(0, 0, 1);
@@ -142,7 +143,7 @@ namespace CaculateNetheight
                         {
                             // The threshold starts at the top of the floor's bounding box in the
                             // active view, rounded to 6 places. A loop is chosen only from a face
-                            // whose origin lies higher, and each choice raises the threshold.
+                            // whose origin lies at or above it, and each choice raises the threshold.
                             double minHeight = Math.Round(roomorfloordoc.GetElement(roomorfloor.Id).get_BoundingBox(roomorfloordoc.ActiveView).Max.Z, 6);
                             foreach (CurveLoop cl in loops)
                             {
@@ -155,7 +156,7 @@ namespace CaculateNetheight
                                 // and falls to the else branch.
                                 if (Math.Round(loop2.GetExactLength(), 6) / 10 > Math.Round(((pface.Area) / 33.85), 6) || Math.Round(loop2.GetExactLength(), 6) / 10 > Math.Round((Math.Sqrt(pface.Area) * 3 / 33.85), 6))
                                 {
-                                    if (Math.Round(pface.Origin.Z, 6) > minHeight)
+                                    if (Math.Round(pface.Origin.Z, 6) >= minHeight)
                                     {
                                         minHeight = Math.Round(pface.Origin.Z, 6);
                                         curveloop = loop2;
@@ -287,7 +288,7 @@ namespace CaculateNetheight
                         if (roomorfloor is Floor && curveloops.Count() == 0)
                         {
                             var loops = pface.GetEdgesAsCurveLoops();
-                            double minHeight = new BoundingBoxXYZ().Max.Z;
+                            double minHeight = double.MinValue;
                             foreach (CurveLoop clll in loops)
                             {
                                 CurveLoop cl = CurveLoop.CreateViaTransform(clll, Linktrans);
@@ -301,20 +302,11 @@ namespace CaculateNetheight
                                         List<Curve> curves = new List<Curve>();
                                         foreach (var curve in loop2)
                                         {
-                                            // Each edge is rebuilt as a 100 ft line through its
-                                            // start point, after flattening to Z = 0 and applying
-                                            // Linktrans. Its endpoints are ordered by the swaps
-                                            // below.
+                                            // Each edge is rebuilt as a line between its end
+                                            // points, after flattening to Z = 0.
                                             XYZ p3 = new XYZ(curve.GetEndPoint(0).X, curve.GetEndPoint(0).Y, 0);
                                             XYZ p4 = new XYZ(curve.GetEndPoint(1).X, curve.GetEndPoint(1).Y, 0);
                                             Line LLl = Line.CreateBound(p3, p4);
-                                            LLl = (Line)LLl.CreateTransformed(Linktrans);
-                                            XYZ lpoint1 = LLl.Origin + 50 * LLl.Direction;
-                                            XYZ lpoint2 = LLl.Origin - 50 * LLl.Direction; ;
-                                            if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            LLl = Line.CreateBound(new XYZ(lpoint1.X, lpoint1.Y, lpoint1.Z), new XYZ(lpoint2.X, lpoint2.Y, lpoint2.Z));
 
                                             if (LLl.ApproximateLength > 2.6246719160104987E-3) curves.Add(LLl);
                                         }
@@ -324,20 +316,13 @@ namespace CaculateNetheight
                                 else
                                 {
                                     List<Curve> curves = new List<Curve>();
-                                    // Same 100 ft line rebuild for loops that fail the test; the
-                                    // last such loop of the face is kept in curveloop.
+                                    // Same rebuild for loops that fail the test; the last such
+                                    // loop of the face is kept in curveloop.
                                     foreach (var curve in cl)
                                     {
                                         XYZ p3 = new XYZ(curve.GetEndPoint(0).X, curve.GetEndPoint(0).Y, 0);
                                         XYZ p4 = new XYZ(curve.GetEndPoint(1).X, curve.GetEndPoint(1).Y, 0);
                                         Line LLl = Line.CreateBound(p3, p4);
-                                        LLl = (Line)LLl.CreateTransformed(Linktrans);
-                                        XYZ lpoint1 = LLl.Origin + 50 * LLl.Direction;
-                                        XYZ lpoint2 = LLl.Origin - 50 * LLl.Direction; ;
-                                        if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                        if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                        if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                        LLl = Line.CreateBound(new XYZ(lpoint1.X, lpoint1.Y, lpoint1.Z), new XYZ(lpoint2.X, lpoint2.Y, lpoint2.Z));
                                         if (LLl.ApproximateLength >= 2.6246719160104987E-3) curves.Add(LLl);
                                     }
                                     curveloop = CurveLoop.Create(curves);
@@ -361,17 +346,10 @@ namespace CaculateNetheight
                                         List<Curve> curves = new List<Curve>();
                                         foreach (var curve in loop2)
                                         {
-                                            // Same 100 ft line rebuild as above.
+                                            // Same line rebuild as above.
                                             XYZ p3 = new XYZ(curve.GetEndPoint(0).X, curve.GetEndPoint(0).Y, 0);
                                             XYZ p4 = new XYZ(curve.GetEndPoint(1).X, curve.GetEndPoint(1).Y, 0);
                                             Line LLl = Line.CreateBound(p3, p4);
-                                            LLl = (Line)LLl.CreateTransformed(Linktrans);
-                                            XYZ lpoint1 = LLl.Origin + 50 * LLl.Direction;
-                                            XYZ lpoint2 = LLl.Origin - 50 * LLl.Direction; ;
-                                            if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            LLl = Line.CreateBound(new XYZ(lpoint1.X, lpoint1.Y, lpoint1.Z), new XYZ(lpoint2.X, lpoint2.Y, lpoint2.Z));
                                             if (LLl.ApproximateLength >= 2.6246719160104987E-3) curves.Add(LLl);
                                         }
                                         if (curves.Count() > 0) curveloop = CurveLoop.Create(curves);
@@ -406,13 +384,6 @@ namespace CaculateNetheight
                                             XYZ p3 = new XYZ(curve.GetEndPoint(0).X, curve.GetEndPoint(0).Y, 0);
                                             XYZ p4 = new XYZ(curve.GetEndPoint(1).X, curve.GetEndPoint(1).Y, 0);
                                             Line LLl = Line.CreateBound(p3, p4);
-                                            LLl = (Line)LLl.CreateTransformed(Linktrans);
-                                            XYZ lpoint1 = LLl.Origin + 50 * LLl.Direction;
-                                            XYZ lpoint2 = LLl.Origin - 50 * LLl.Direction; ;
-                                            if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
-                                            LLl = Line.CreateBound(new XYZ(lpoint1.X, lpoint1.Y, lpoint1.Z), new XYZ(lpoint2.X, lpoint2.Y, lpoint2.Z));
                                             if (LLl.ApproximateLength >= 2.6246719160104987E-3) curves.Add(LLl);
                                         }
                                         // The first loop passing either test ends the search over
