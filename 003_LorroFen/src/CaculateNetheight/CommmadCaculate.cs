@@ -285,20 +285,16 @@ namespace CaculateNetheight
                 PlanarFace p_F = face as PlanarFace;
                 if (null != p_F)
                 {
-                    // Only the first planar face met decides the result, and its normal Z must
-                    // equal exactly 1. A solid whose faces are all non-planar counts as
+                    // Any planar face whose normal points straight up, within Revit's default
+                    // tolerance, makes the result true. A solid with no such face counts as not
                     // horizontal.
-                    if (p_F.Normal.Z.Equals(1))
+                    if (p_F.Normal.IsAlmostEqualTo(XYZ.BasisZ))
                     {
                         return true;
                     }
-                    else
-                    {
-                        return false;
-                    }
                 }
             }
-            return true;
+            return false;
         }
     }
     class DTLData
