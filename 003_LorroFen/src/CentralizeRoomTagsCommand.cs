@@ -44,7 +44,7 @@ public class CentralizeRoomTagsCommand : IExternalCommand
             return Autodesk.Revit.UI.Result.Cancelled;
         }
         // Mode "0" means the level of the active view only.
-        if (form.selectMode == "0")
+        if (form.selectMode == "0" && doc.ActiveView.GenLevel != null)
         {
             form.selectedLevels.Add(doc.ActiveView.GenLevel);
         }
@@ -99,6 +99,9 @@ public class CentralizeRoomTagsCommand : IExternalCommand
                                             break;
                                     }
 
+                                    if (firstSolid == null)
+                                        continue;
+
                                     // 获取房间实体中心点的坐标
 
                                     XYZ solidCentr0 = firstSolid.ComputeCentroid();
@@ -117,7 +120,7 @@ public class CentralizeRoomTagsCommand : IExternalCommand
                                     {
                                         // A zero Z offset keeps the tag's elevation while aligning
                                         // it in plan with the centroid.
-                                        ElementTransformUtils.MoveElement(doc, tag.Id, new XYZ(solidCentr0.X, solidCentr0.Y, 0) - locPoint2.Point);
+                                        ElementTransformUtils.MoveElement(doc, tag.Id, new XYZ(solidCentr0.X, solidCentr0.Y, locPoint2.Point.Z) - locPoint2.Point);
                                     }
                                 }
                             }

@@ -212,7 +212,7 @@ public class RoomMatchCommand : IExternalCommand
                 if( tagInst != null)
                 {
                     LocationPoint loceTag = tagInst.Location as LocationPoint;
-                    ElementTransformUtils.MoveElement(doc, tagInst.Id, new XYZ(solidCentroid.X, solidCentroid.Y, 0) - loceTag.Point);
+                    ElementTransformUtils.MoveElement(doc, tagInst.Id, new XYZ(solidCentroid.X, solidCentroid.Y, loceTag.Point.Z) - loceTag.Point);
                 }
             }
 

@@ -47,6 +47,16 @@ public class RoomsTests
     }
 
     [Fact]
+    public void CentredTagsPassOverATaggedRoomThatIsNotEnclosed()
+    {
+        var m = TestModel.Of(Lines() + "14\tRoom\tName=走廊\tLevel=1\tPoint=20000,1000,0\n15\tRoomTag\tRoom=14\tView=3\tPoint=20000,1000,0\n");
+        using (new Dialogs(f => TestModel.Press(f, "确定")))
+            Assert.Equal(Result.Succeeded, new CentralizeRoomTagsCommand().CentralizeTags(m.CommandData));
+        Assert.Equal((2000.0, 3000.0), Plan(((LocationPoint)m.Doc.GetElement(new ElementId(11)).Location).Point));
+        Assert.Equal((20000.0, 1000.0), Plan(((LocationPoint)m.Doc.GetElement(new ElementId(15)).Location).Point));
+    }
+
+    [Fact]
     public void ModelTextIsCopiedOntoEachTaggedRoomWithTheRoomsName()
     {
         var m = Model();
