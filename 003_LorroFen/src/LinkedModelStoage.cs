@@ -47,7 +47,7 @@ public class LinkedModelStoage
             return -1;
         }
 
-        IntPtr vHandle = _lopen(m_filePath, OF_READWRITE | OF_SHARE_DENY_NONE);
+        IntPtr vHandle = new IntPtr(unchecked((int)_lopen(m_filePath, OF_READWRITE | OF_SHARE_DENY_NONE).ToInt64()));
         if (vHandle == HFILE_ERROR)
         {
             return 1;

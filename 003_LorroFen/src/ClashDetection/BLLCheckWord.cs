@@ -24,7 +24,7 @@ namespace ClashDetection
         public bool checkfileopen(string vFileName)
         {
             // 66 = OF_READWRITE (2) + OF_SHARE_DENY_NONE (64).
-            IntPtr vHandle = BLLCheckWord._lopen(vFileName, 66);
+            IntPtr vHandle = new IntPtr(unchecked((int)BLLCheckWord._lopen(vFileName, 66).ToInt64()));
             bool result;
             if (vHandle == this.HFILE_ERROR)
             {
