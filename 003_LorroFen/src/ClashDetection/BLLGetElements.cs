@@ -182,8 +182,8 @@ namespace ClashDetection
                                 {
                                     // The tree node is removed at the same position as the list
                                     // entry, keeping the two aligned.
-                                    this.treeView.Nodes[index].Nodes.RemoveAt(Count);
-                                    current2.typeColletionNames.RemoveAt(Count);
+                                    this.treeView.Nodes[index].Nodes.RemoveAt(0);
+                                    current2.typeColletionNames.RemoveAt(0);
                                     cateTypeLists[index].typeColletionNames.Add(CTN.type);
                                     boortypenameHaveSet = true;
                                 }
@@ -201,7 +201,7 @@ namespace ClashDetection
                             cateType2.typeColletionNames = new List<string>();
                             //加入构件id
                             cateType2.currentElem = current.currentElem;
-                            cateType2.typeColletionNames.Add(current.typeColletionNames[Count]);
+                            cateType2.typeColletionNames.Add(current.typeColletionNames[0]);
                             cateTypeLists.Add(cateType2);
                             boorcategoryHaveSet = true;
                         }
