@@ -310,8 +310,8 @@ namespace Component_ReName
                  
                 dis2 = Math.Abs(p.DistanceTo(inter_grid.point) - dis1);
                 // The angle between the numeric grid's direction and the vector from crossing to
-                // point must lie between 45° and 135°. The cast requires straight numeric grids.
-                dis3 = Math.Abs((inter_grid.NumGrid.Curve as Line).Direction.Normalize().AngleTo((p - inter_grid.point).Normalize())-Math.PI/2);
+                // point must lie between 45° and 135°, unless the point is on the crossing. The cast requires straight numeric grids.
+                dis3 = p.IsAlmostEqualTo(inter_grid.point) ? 0 : Math.Abs((inter_grid.NumGrid.Curve as Line).Direction.Normalize().AngleTo((p - inter_grid.point).Normalize())-Math.PI/2);
                 if (dis2<1&&dis3 < Math.PI / 4)
                 {
                     returninter_Grid = inter_grid;
@@ -395,13 +395,13 @@ namespace Component_ReName
         private static string Get_NewName(string name, string Level, string OldName, ReName_parameter parameter)
         {
             // When Col_Q is all digits it is added as a number, so Col_Q "100" and name "3" give
-            // "103". In that case name must also be all digits, or int.Parse throws. Otherwise
+            // "103", provided name is all digits too. Otherwise
             // Col_Q is a prefix, so "KZ" and "3B" give "KZ3B".
             string returnname; 
             int Num = 0;
-            if (IsNumeric(parameter.Col_Q, out Num))
+            if (IsNumeric(parameter.Col_Q, out Num) && IsNumeric(name, out int NameNum))
             {
-                returnname = (Num + int.Parse(name)).ToString();
+                returnname = (Num + NameNum).ToString();
             }
             else
             {
@@ -563,7 +563,7 @@ namespace Component_ReName
                
                 // For walls the old name is read from the instance's "族类型名" parameter. The wall is
                 // then renamed by setting that same parameter.
-                string OriginalName = ((e as Wall).LookupParameter("族类型名").AsString());
+                string OriginalName = ((e as Wall).LookupParameter("族类型名")?.AsString() ?? "");
                 if (OriginalName.Contains(parameter.Wall_Q))
                 {
                     continue;
@@ -575,17 +575,18 @@ namespace Component_ReName
 
                 if (IsNumeric(line.GetEndPoint(1).ToString(),out i))
                 {
-                    ;
+                    continue;
                 }
                 else
                 {
-                    return;
+                    ;
                 }
 
                 Grid ngrid = Get_NearGrid(GridNumList, line.GetEndPoint(0));
                 Grid egrid = Get_NearGrid(GridEngList, line.GetEndPoint(1));
                 int n = Get_direction(ngrid.Curve as Line, egrid.Curve as Line, line);//为1返回东南方向，为2返回西南方向，为3返回西北方向
                 XYZ centerpoint = (line.GetEndPoint(0)-line.Direction.Normalize().Multiply(200/304.8))+(line.GetEndPoint(1)- line.Direction.Normalize().Multiply(200/304.8));
+                centerpoint = centerpoint.Divide(2);
                 inter_Grid inter_grid = Get_NearinterGrid(inter_GridList, centerpoint);
                 // A Wall_H in the old name swaps directions 1 and 2. Directions 3 and 4 are
                 // unchanged.
@@ -607,21 +608,21 @@ namespace Component_ReName
                     case 1:
                         string level = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
                         string newname = Get_NewName(inter_grid.pointName + "-东", level, OriginalName, parameter);
-                        (e as Wall).LookupParameter("族类型名").Set(newname);
+                        (e as Wall).LookupParameter("族类型名")?.Set(newname);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname, BuiltInCategory.OST_Walls);
                         break;
 
                     case 2:
                         string level2 = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
                         string newname2 = Get_NewName(inter_grid.pointName + "-南", level2, OriginalName, parameter);
-                        (e as Wall).LookupParameter("族类型名").Set(newname2);
+                        (e as Wall).LookupParameter("族类型名")?.Set(newname2);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname2, BuiltInCategory.OST_Walls);
                         break;
                     case 3:
 
                         string level3 = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
                         string newname3 = Get_NewName(inter_grid.pointName + "-西", level3, OriginalName, parameter);
-                        (e as Wall).LookupParameter("族类型名").Set(newname3);
+                        (e as Wall).LookupParameter("族类型名")?.Set(newname3);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname3, BuiltInCategory.OST_Walls);
                         break;
 
@@ -629,7 +630,7 @@ namespace Component_ReName
 
                         string level4 = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
                         string newname4 = Get_NewName(inter_grid.pointName + "-北", level4, OriginalName, parameter);
-                        (e as Wall).LookupParameter("族类型名").Set(newname4);
+                        (e as Wall).LookupParameter("族类型名")?.Set(newname4);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname4, BuiltInCategory.OST_Walls);
                         break;
 
@@ -664,6 +665,7 @@ namespace Component_ReName
                 int n = Get_direction(ngrid.Curve as Line, egrid.Curve as Line, line);//为1返回东南方向，为2返回西南方向，为3返回西北方向
                 XYZ centerpoint =(line.GetEndPoint(0) - line.Direction.Normalize().Multiply(200 / 304.8)) + (line.GetEndPoint(1) - 
                     line.Direction.Normalize().Multiply(200 / 304.8));
+                centerpoint = centerpoint.Divide(2);
                 inter_Grid inter_grid = Get_NearinterGrid(inter_GridList, centerpoint);
                 // A Beam_H in the old name swaps directions 1 and 2, as it does for walls.
                 if (OriginalName.Contains(parameter.Beam_H))
@@ -730,6 +732,10 @@ namespace Component_ReName
                     continue;
                 }
                 XYZ point = Get_LUPoint(e);
+                if (point == null)
+                {
+                    continue;
+                }
                 // The probe point is 3000 mm right of the upper-left corner and 3000 mm below it.
                 // Revit works in feet, so the offset is 3000 / 304.8 ≈ 9.843 ft on each axis.
                 XYZ centerpoint = point + (new XYZ(3000.0 / 304.8, -3000.0 / 304.8, 0));
