@@ -62,9 +62,9 @@ public class cmd403 : IExternalCommand
                                     continue;
                                 }
                                 XYZ startP = line.GetEndPoint(0);
-                                // Tagged by category, without a leader flag, with vertical
+                                // Tagged by category, with a leader, with vertical
                                 // orientation, at the line's start point.
-                                IndependentTag tag = doc.Create.NewTag(doc.ActiveView, ele, false, TagMode.TM_ADDBY_CATEGORY, TagOrientation.Vertical, startP);
+                                IndependentTag tag = doc.Create.NewTag(doc.ActiveView, ele, true, TagMode.TM_ADDBY_CATEGORY, TagOrientation.Vertical, startP);
                                 // The leader end must be Free before LeaderEnd can be set.
                                 tag.LeaderEndCondition = LeaderEndCondition.Free;
                                 XYZ endP = GetElementCenter(ele);
