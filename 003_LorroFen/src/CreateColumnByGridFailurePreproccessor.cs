@@ -21,6 +21,7 @@ public class CreateColumnByGridFailurePreproccessor : IFailuresPreprocessor
             {
                 IList<ElementId> ids = f.GetFailingElementIds();
                 failuresAccessor.DeleteElements(ids);
+                deleteCount += ids.Count;
             }
         }
 
