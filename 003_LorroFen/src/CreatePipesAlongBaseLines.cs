@@ -355,7 +355,7 @@ public class CreatePipesAlongBaseLines : IExternalCommand
                                 // Each neighbouring pair of directions is tested through sin·cos
                                 // of its angle. The product is near zero at 0° and 90°, and only
                                 // then is a cross made.
-                                if (Math.Sin(d1)*Math.Cos(d1) < 0.0001 && Math.Sin(d2) * Math.Cos(d2) < 0.0001 && Math.Sin(d3) * Math.Cos(d3) < 0.0001 && Math.Sin(d4) * Math.Cos(d4) < 0.0001)
+                                if (Math.Abs(Math.Sin(d1)*Math.Cos(d1)) < 0.0001 && Math.Abs(Math.Sin(d2) * Math.Cos(d2)) < 0.0001 && Math.Abs(Math.Sin(d3) * Math.Cos(d3)) < 0.0001 && Math.Abs(Math.Sin(d4) * Math.Cos(d4)) < 0.0001)
                                 {
                                     doc.Create.NewCrossFitting(con1, con2, con3, con4);
                                 }
