@@ -30,12 +30,13 @@ public class CreateRoomsInBatchesCommand : Autodesk.Revit.UI.IExternalCommand
         {
             return Autodesk.Revit.UI.Result.Cancelled;
         }
-        // Mode "0" means the active view's level only; its GenLevel is appended to whatever the
+        // Mode "0" means the active view's level only; its GenLevel, if any, is appended to whatever the
         // dialog already put in selectedLevels.
         if (frm.selectMode == "0")
         {
             Level lvl = doc.ActiveView.GenLevel;
-            frm.selectedLevels.Add(lvl);
+            if (lvl != null)
+                frm.selectedLevels.Add(lvl);
         }
 
         Transaction transCrtRoomInBatch = new Transaction(doc);

@@ -34,6 +34,15 @@ public class RoomsTests
     }
 
     [Fact]
+    public void BatchRoomsForTheCurrentLevelFromA3DViewMakeNone()
+    {
+        var m = TestModel.Of(Lines() + "20\tView3D\tName={三维}\tActive=True\n");
+        using (new Dialogs(f => TestModel.Press(f, "确定")))
+            Assert.Equal(Result.Succeeded, new CreateRoomsInBatchesCommand().CreateRooms(m.CommandData));
+        Assert.Single(new FilteredElementCollector(m.Doc).OfClass(typeof(SpatialElement)).OfType<Room>());
+    }
+
+    [Fact]
     public void CentredTagsMoveTheRoomAndItsTagOfTheCurrentLevelToTheRoomsCentre()
     {
         var m = Model();
