@@ -304,7 +304,7 @@ public class CreateWallByGridCommand : IExternalCommand
                         {
                             // Without a top level, the wall is created with the unconnected height
                             // in feet measured from the bottom level.
-                            tmpWall = VerTools.CreateWall(doc, curve, wallType, bottomLevel, unconnectedHeight, 0d, false, false);
+                            tmpWall = VerTools.CreateWall(doc, curve, wallType, bottomLevel, unconnectedHeight, 0d, false, isCreateStructuralWall != 0);
                             VerTools.AddToSelection(sel, tmpWall);
                         }
                         else
@@ -364,6 +364,14 @@ public class CreateWallByGridCommand : IExternalCommand
                 inRepeatMode = false;
                 setting.WriteSettings();
                 setting.Dispose();
+                if (t1 != null)
+                {
+                    if (t1.GetStatus() == TransactionStatus.Started)
+                    {
+                        t1.RollBack();
+                    }
+                    t1.Dispose();
+                }
                 ErrorHandle.Show("创建墙发生错误", excp);
             }
             insertWallCounter++;

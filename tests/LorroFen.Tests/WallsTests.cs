@@ -127,6 +127,24 @@ public class WallsTests
     }
 
     [Fact]
+    public void StructuralWallsOfATypedHeightAreStructural()
+    {
+        OTSetting.mConfigFilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        OTSetting.Write("CreateWallByGrid", "archiStruc", "1");
+        OTSetting.Write("CreateWallByGrid", "top", "3");   // 3 m, no level
+        var m = TestModel.Of(Frame.Replace("\tActive=True", "") + "20\tGrid\tName=A\tCurve=L(-1000,0,0;10000,0,0)\n"
+            + "21\tGrid\tName=1\tCurve=L(0,-1000,0;0,7000,0)\n22\tGrid\tName=2\tCurve=L(4000,-1000,0;4000,7000,0)\n23\tGrid\tName=3\tCurve=L(8000,-1000,0;8000,7000,0)\n");
+        TestModel.Pick(new[] { 20 });
+        string message = "";
+        using (new Dialogs())
+            Assert.Equal(Result.Succeeded, new CreateWallByGridCommand().CreateWalls(m.CommandData, ref message));
+        var wall = new FilteredElementCollector(m.Doc).OfClass(typeof(Wall)).Cast<Wall>().Single(w => w.Id.IntegerValue > 23);
+        Assert.Equal(3000, wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble() * 304.8, 6);
+        Assert.Equal(1, wall.get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT).AsInteger());
+        System.IO.File.Delete(OTSetting.mConfigFilePath);
+    }
+
+    [Fact]
     public void CollinearWallsAreDimensionedThroughTheirEndsAndTheWallsAcrossThem()
     {
         var m = TestModel.Of(Frame.Replace("\tActive=True", ""));
