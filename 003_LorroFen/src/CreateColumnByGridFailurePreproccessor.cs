@@ -19,7 +19,7 @@ public class CreateColumnByGridFailurePreproccessor : IFailuresPreprocessor
 
             if (id == BuiltInFailures.GeneralFailures.DuplicateValue)
             {
-                IList<ElementId> ids = f.GetFailingElementIds();
+                IList<ElementId> ids = new List<ElementId>(f.GetFailingElementIds());
                 failuresAccessor.DeleteElements(ids);
                 deleteCount += ids.Count;
             }

@@ -17,7 +17,7 @@ public class CreatebeamByGridFailurePreproccessor : IFailuresPreprocessor
 
             if (id == BuiltInFailures.GeneralFailures.DuplicateValue)
             {
-                IList<ElementId> ids = f.GetFailingElementIds();
+                IList<ElementId> ids = new List<ElementId>(f.GetFailingElementIds());
                 failuresAccessor.DeleteElements(ids);
             }
         }
