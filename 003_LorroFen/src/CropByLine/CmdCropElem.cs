@@ -205,7 +205,7 @@ namespace CropByLine
             {
                 ReferencePlane reference = elem as ReferencePlane;
                 XYZ tanXYZ = reference.Direction;
-                XYZ crossXYZ = tanXYZ.CrossProduct(reference.Normal).Normalize();
+                XYZ crossXYZ = (reference.FreeEnd - reference.BubbleEnd).Normalize();
                 XYZ pt0 = reference.BubbleEnd;
                 // The line starts at the bubble end and is 10000 / 304.8 long, about 32.81 feet in
                 // Revit's internal units, which is 10 metres.
@@ -476,10 +476,10 @@ namespace CropByLine
             ts.BasisZ = upXYZ;
 
             Line linetop = Line.CreateBound(ts.OfPoint(new XYZ(-width, -thickness / 2, -height / 2)), ts.OfPoint(new XYZ(width, -thickness / 2, -height / 2)));
-            Line linebottom = Line.CreateBound(ts.OfPoint(new XYZ(-width, thickness / 2, -height / 2)), ts.OfPoint(new XYZ(width, thickness / 2, -height / 2)));
+            Line linebottom = Line.CreateBound(ts.OfPoint(new XYZ(width, thickness / 2, -height / 2)), ts.OfPoint(new XYZ(-width, thickness / 2, -height / 2)));
 
             Line lleft = Line.CreateBound(ts.OfPoint(new XYZ(-width, thickness / 2, -height / 2)), ts.OfPoint(new XYZ(-width, -thickness / 2, -height / 2)));
-            Line lright = Line.CreateBound(ts.OfPoint(new XYZ(width, thickness / 2, -height / 2)), ts.OfPoint(new XYZ(width, -thickness / 2, -height / 2)));
+            Line lright = Line.CreateBound(ts.OfPoint(new XYZ(width, -thickness / 2, -height / 2)), ts.OfPoint(new XYZ(width, thickness / 2, -height / 2)));
 
             CurveLoop citem = new CurveLoop();
             citem.Append(linebottom);
