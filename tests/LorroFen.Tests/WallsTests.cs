@@ -183,4 +183,18 @@ public class WallsTests
             .Select(b => ((LocationCurve)b.Location).Curve).Select(c => $"{c.GetEndPoint(0).X * 304.8:0}-{c.GetEndPoint(1).X * 304.8:0}").OrderBy(s => s.Length).ThenBy(s => s);
         Assert.Equal(new[] { "0-3000", "3000-6000", "6000-9000" }, beams);   // the line at the beam's end cuts nothing
     }
+
+    [Fact]
+    public void CroppingACurvedBeamKeepsEachPieceOnItsArc()
+    {
+        var m = TestModel.Of(Frame + "10\tFamily\tName=梁\tCategory=OST_StructuralFraming\n11\tFamilySymbol\tName=300 x 600mm\tFamily=10\n");
+        var arc = Arc.Create(new XYZ(TestModel.Mm(4000), 0, TestModel.Mm(3000)), TestModel.Mm(4000), 0, System.Math.PI, XYZ.BasisX, XYZ.BasisY);   // from x = 8000 over y = 4000 to x = 0
+        var beam = m.Make(d => d.Create.NewFamilyInstance(arc, (FamilySymbol)d.GetElement(new ElementId(11)), (Level)d.GetElement(new ElementId(2)), Autodesk.Revit.DB.Structure.StructuralType.Beam));
+        var lines = new[] { Line.CreateBound(new XYZ(TestModel.Mm(4000), 0, 0), new XYZ(TestModel.Mm(4000), TestModel.Mm(5000), 0)) }.ToList();
+        m.Make(d => { new CropByLine.CropBeamByLine(d, beam, lines).executeCrop(); return 0; });
+        var pieces = new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance))
+            .Select(b => ((LocationCurve)b.Location).Curve).ToList();
+        Assert.Equal(2, pieces.Count);
+        Assert.All(pieces, c => Assert.True(c is Arc));   // halves of the arc, not its chords
+    }
 }

@@ -94,10 +94,10 @@ namespace CropByLine
                 }
             }
 
-            // Sorting by distance from the start makes the pieces chain end to end. For a beam
+            // Sorting by position along the curve makes the pieces chain end to end. For a beam
             // from 0 to 10 cut at 6 and 3, the copies get 0–3 and 3–6, and the original keeps
             // 6–10.
-            IList<XYZ> allIntersectPtList = allIntersectPt.OrderBy(ao => ao.DistanceTo(beamPt0)).ToList();
+            IList<XYZ> allIntersectPtList = allIntersectPt.OrderBy(ao => beamCurve.Project(ao).Parameter).ToList();
 
             XYZ startPt = beamPt0;
             foreach (XYZ nowptin in allIntersectPtList)
@@ -107,15 +107,22 @@ namespace CropByLine
                 ElementId newBeamId = ElementTransformUtils.CopyElement(doc, cropBeam.Id, XYZ.Zero).First();
                 Element newBeam = doc.GetElement(newBeamId);
                 LocationCurve newBeamLocation = newBeam.Location as LocationCurve;
-                newBeamLocation.Curve = Line.CreateBound(startPt, nowptin);
+                newBeamLocation.Curve = boundPiece(beamCurve, startPt, nowptin);
                 startPt = nowptin;
             }
 
             // With no kept points, the beam is left untouched.
             if (allIntersectPtList.Count > 0)
             {
-                (cropBeam.Location as LocationCurve).Curve = Line.CreateBound(startPt, beamPt1);
+                (cropBeam.Location as LocationCurve).Curve = boundPiece(beamCurve, startPt, beamPt1);
             }
+        }
+
+        private Curve boundPiece(Curve curve, XYZ from, XYZ to)
+        {
+            Curve piece = curve.Clone();
+            piece.MakeBound(curve.Project(from).Parameter, curve.Project(to).Parameter);
+            return piece;
         }
     }
 }
