@@ -144,7 +144,7 @@ namespace CropByLine
                 // 设置线程钩子
                 CurrentProcess = System.Diagnostics.Process.GetCurrentProcess();
                 int revitThreadId = WindowsAPI.GetWindowThreadProcessId(CurrentProcess.MainWindowHandle, IntPtr.Zero);
-                hMouseHook = SetWindowsHookEx(4, MouseHookProcedure, (IntPtr)IntPtr.Zero, revitThreadId);
+                hMouseHook = SetWindowsHookEx(7, MouseHookProcedure, (IntPtr)IntPtr.Zero, revitThreadId);
             }
         }
 
