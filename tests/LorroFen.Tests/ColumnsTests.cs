@@ -38,9 +38,24 @@ public class BeamCutTests
         var m = TestModel.Of(Levels + "30\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,3000,3000;6000,3000,3000)\tStructural=Beam\n"
             + "31\tFamilyInstance\tSymbol=12\tLevel=2\tCurve=L(2000,0,3000;2000,6000,3000)\tStructural=Beam\n");
         TestModel.Pick(new[] { 30, 31 });
-        Assert.Equal(Result.Succeeded, new Crop_Beam.BeamCropCommand().CropBeams(m.CommandData));
+        string message = "";
+        Assert.Equal(Result.Succeeded, new Crop_Beam.BeamCropCommand().CropBeams(m.CommandData, ref message));
         Assert.Null(m.Doc.GetElement(new ElementId(31)));
         Assert.Equal(new[] { "0,3000,3000;6000,3000,3000", "2000,0,3000;2000,2850,3000", "2000,3150,3000;2000,6000,3000" }, Beams(m));
+    }
+
+    [Fact]
+    public void ABeamCutEarlierStillCutsTheBeamsPickedAfterIt()
+    {
+        var m = TestModel.Of(Levels + "13\tFamilySymbol\tName=150 x 300mm\tFamily=10\t@b:L=150\t@h:L=300\n"
+            + "30\tFamilyInstance\tSymbol=11\tLevel=2\tCurve=L(0,3000,3000;6000,3000,3000)\tStructural=Beam\n"
+            + "31\tFamilyInstance\tSymbol=12\tLevel=2\tCurve=L(2000,0,3000;2000,6000,3000)\tStructural=Beam\n"
+            + "32\tFamilyInstance\tSymbol=13\tLevel=2\tCurve=L(0,1000,3000;4000,1000,3000)\tStructural=Beam\n");
+        TestModel.Pick(new[] { 30, 31, 32 });   // 31 is cut at 30 before 32 meets a piece of it
+        string message = "";
+        Assert.Equal(Result.Succeeded, new Crop_Beam.BeamCropCommand().CropBeams(m.CommandData, ref message));
+        Assert.Null(m.Doc.GetElement(new ElementId(32)));
+        Assert.Equal(new[] { "0,1000,3000;1900,1000,3000", "0,3000,3000;6000,3000,3000", "2000,0,3000;2000,2850,3000", "2000,3150,3000;2000,6000,3000", "2100,1000,3000;4000,1000,3000" }, Beams(m));
     }
 }
 

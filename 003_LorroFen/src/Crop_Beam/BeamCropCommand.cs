@@ -22,10 +22,10 @@ namespace Crop_Beam
             if (!License.HasADVGracePeriod())
                 return Autodesk.Revit.UI.Result.Failed;
 
-            return CropBeams(commandData);
+            return CropBeams(commandData, ref messages);
         }
 
-        internal Autodesk.Revit.UI.Result CropBeams(ExternalCommandData commandData)
+        internal Autodesk.Revit.UI.Result CropBeams(ExternalCommandData commandData, ref string messages)
         {
             RevitApp = commandData.Application;
             doc = RevitApp.ActiveUIDocument.Document;
@@ -42,11 +42,16 @@ namespace Crop_Beam
                     Modify_beam(References);
                 }
             }
-            catch (Exception)
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
-                // Cancelling the pick throws, and that case and any other failure both return
-                // Succeeded, so no error reaches the user.
+                // Cancelling the pick throws, and that case returns Succeeded.
                 return Autodesk.Revit.UI.Result.Succeeded;
+            }
+            catch (Exception ex)
+            {
+                // Any other failure is reported to the user.
+                messages = ex.Message;
+                return Autodesk.Revit.UI.Result.Failed;
             }
             return Autodesk.Revit.UI.Result.Succeeded;
         }
@@ -231,6 +236,7 @@ namespace Crop_Beam
                     for (int n = 0; n < _mainBeam_infos.Count - 1; n++)
                     {
                         ElementId copyBeam_id = ElementTransformUtils.CopyElement(doc, elem_beam.Id, XYZ.Zero).First();
+                        Id_List.Add(copyBeam_id);
                         Element copyBeam = VerTools.GetElement(doc, copyBeam_id);
                         LocationCurve location_new_beam = (copyBeam.Location as LocationCurve);
                         location_new_beam.Curve = VerTools.CreateLineBound(RevitApp.Application.Create, _mainBeam_infos[n].jiaoPoint_from_ptEnd, _mainBeam_infos[n + 1].jiaoPoint_from_ptStart);
@@ -241,11 +247,13 @@ namespace Crop_Beam
                     // the first crossing, and far face of the last crossing to the end point. With
                     // one crossing the loop makes nothing and only these two pieces exist.
                     ElementId copyBeam_id_start = ElementTransformUtils.CopyElement(doc, elem_beam.Id, XYZ.Zero).First();
+                    Id_List.Add(copyBeam_id_start);
                     Element copyBeam_start = VerTools.GetElement(doc, copyBeam_id_start);
                     LocationCurve location_new_beam_start = (copyBeam_start.Location as LocationCurve);
                     location_new_beam_start.Curve = VerTools.CreateLineBound(doc.Application.Create, startPoint, _mainBeam_infos[0].jiaoPoint_from_ptStart);
 
                     ElementId copyBeam_id_end = ElementTransformUtils.CopyElement(doc, elem_beam.Id, XYZ.Zero).First();
+                    Id_List.Add(copyBeam_id_end);
                     Element copyBeam_end = VerTools.GetElement(doc, copyBeam_id_end);
                     LocationCurve location_new_beam_end = (copyBeam_end.Location as LocationCurve);
                     location_new_beam_end.Curve = VerTools.CreateLineBound(doc.Application.Create, _mainBeam_infos.Last().jiaoPoint_from_ptEnd, endPoint);
@@ -253,6 +261,7 @@ namespace Crop_Beam
                     // The original is deleted only after every piece is copied from it, because
                     // each copy takes the original's type and parameters; deleting earlier would
                     // leave nothing to copy.
+                    Id_List.Remove(elem_beam.Id);
                     doc.Delete(elem_beam.Id);
                     trans.Commit();
                 }
