@@ -38,13 +38,11 @@ public class MepTests
     {
         var m = new TestModel(TestModel.ExampleModel);
         var wall = m.Doc.GetElement(new Autodesk.Revit.DB.ElementId(9));
-        Autodesk.Revit.DB.IndependentTag before = m.Make(d => d.Create.NewTag(d.ActiveView, wall, false, Autodesk.Revit.DB.TagMode.TM_ADDBY_CATEGORY, Autodesk.Revit.DB.TagOrientation.Horizontal, Autodesk.Revit.DB.XYZ.Zero)), during = null;
-        using (new Dialogs(f =>
-        {
-            during = m.Make(d => d.Create.NewTag(d.ActiveView, wall, false, Autodesk.Revit.DB.TagMode.TM_ADDBY_CATEGORY, Autodesk.Revit.DB.TagOrientation.Horizontal, Autodesk.Revit.DB.XYZ.Zero));
-            TestModel.Press(f, "确定");
-        }))
-            Assert.Equal(Result.Succeeded, m.Run(new DeleteMepTag.DeleteMepTagCmd()));
+        Autodesk.Revit.DB.IndependentTag before = m.Make(d => d.Create.NewTag(d.ActiveView, wall, false, Autodesk.Revit.DB.TagMode.TM_ADDBY_CATEGORY, Autodesk.Revit.DB.TagOrientation.Horizontal, Autodesk.Revit.DB.XYZ.Zero));
+        Assert.Equal(Result.Succeeded, m.Run(new DeleteMepTag.DeleteMepTagCmd()));   // the dialog stays open without blocking the model
+        var form = System.Windows.Forms.Application.OpenForms.OfType<DeleteMepTag.DeleteMepTagForm>().Single();
+        var during = m.Make(d => d.Create.NewTag(d.ActiveView, wall, false, Autodesk.Revit.DB.TagMode.TM_ADDBY_CATEGORY, Autodesk.Revit.DB.TagOrientation.Horizontal, Autodesk.Revit.DB.XYZ.Zero));
+        TestModel.Press(form, "确定");
         Assert.NotNull(m.Doc.GetElement(before.Id));
         Assert.Null(m.Doc.GetElement(during.Id));
     }

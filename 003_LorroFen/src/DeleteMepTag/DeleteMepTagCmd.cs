@@ -20,8 +20,9 @@ namespace DeleteMepTag
 			externalEventHandler.min = 1323.0;
 			ExternalEvent externalEvent = ExternalEvent.Create(externalEventHandler);
 			DeleteMepTagForm deleteMepTagForm = new DeleteMepTagForm(app, application, externalEventHandler, externalEvent);
-			// Only the form's button sets OK; any other close returns Cancelled.
-			bool flag3 = deleteMepTagForm.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+			// The form stays open without blocking the host window so tags can be placed.
+			deleteMepTagForm.Show();
+			bool flag3 = true;
 			bool flag4 = flag3;
 			Result result;
 			if (flag4)
