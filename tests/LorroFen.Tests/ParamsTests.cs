@@ -76,6 +76,30 @@ public class ParamsTests
     }
 
     [Fact]
+    public void RemovingAPickedParameterTwiceKeepsTheRestPicked()
+    {
+        var all = string.Join(",", Enum.GetValues(typeof(BuiltInCategory)).Cast<BuiltInCategory>().Where(c => c != BuiltInCategory.INVALID));
+        var m = TestModel.Of("0\tBinding\tName=图纸编号\tType=Text\tKind=Instance\tCategories=" + all + "\n0\tBinding\tName=图纸名称\tType=Text\tKind=Instance\tCategories=" + all + "\n1\tLevel\tName=标高 1\tElevation=0\n");
+        TaskDialog.Answer = d => TaskDialogResult.No;
+        string kept = null;
+        using (new Dialogs(f =>
+        {
+            var tree = TestModel.Controls<MultiSelectTreeView>(f).Single();
+            tree.Pick(tree.Nodes[0], Keys.None);
+            tree.Pick(tree.Nodes[1], Keys.Control);
+            TestModel.Press(f, ">>");
+            var picked = TestModel.Controls<ListBox>(f).Single();
+            picked.SelectedIndex = 0;
+            kept = (string)picked.SelectedItem;
+            TestModel.Press(f, "<<");
+            TestModel.Press(f, "<<");   // nothing is selected now
+            TestModel.Press(f, "删除");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new DeleteSharedParameters.DeleteSharedParametersCmd()));
+        Assert.Equal(new[] { kept }, m.Doc.ParameterBindings.Cast<System.Collections.Generic.KeyValuePair<Definition, Autodesk.Revit.DB.Binding>>().Select(kv => kv.Key.Name));
+    }
+
+    [Fact]
     public void SharedParameterFormGivesTheChosenParametersCategoriesAndKind()
     {
         var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n");

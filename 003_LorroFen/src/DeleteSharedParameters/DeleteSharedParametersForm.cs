@@ -96,12 +96,12 @@ namespace DeleteSharedParameters
 
 		private void RemoveButton_Click(object sender, EventArgs e)
 		{
-			bool flag = this._selectDefinitions.Count > 0;
+			int index = this.selectedBox.SelectedIndex;
+			bool flag = index >= 0 && index < this._selectDefinitions.Count;
 			if (flag)
 			{
-				this.selectedBox.Items.Remove(this.selectedBox.SelectedItem);
-				Definition param = this._selectDefinitions[this._selectedIndex];
-				this._selectDefinitions.Remove(param);
+				this._selectDefinitions.RemoveAt(index);
+				this.selectedBox.Items.RemoveAt(index);
 			}
 		}
 
