@@ -731,6 +731,7 @@ public partial class DwgToRevitCommand : IExternalCommand
         Transaction reTransaction = null;
         try
         {
+            uidoc.Application.FailuresProcessing -= new EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs>(MyFailuresProcessing);
             uidoc.Application.FailuresProcessing += new EventHandler<Autodesk.Revit.DB.Events.FailuresProcessingEventArgs>(MyFailuresProcessing);
 
             reTransaction = new Transaction(curDoc);
@@ -1554,8 +1555,8 @@ public partial class DwgToRevitCommand : IExternalCommand
                             double p3 = VerTools.GetParameterByName(fs1, "L_门边窗宽度").AsDouble() * 304.8;
                             double p4 = VerTools.GetParameterByName(fs1, "L_门边窗高度").AsDouble() * 304.8;
                             String p5 = fs1.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_MARK).AsString();
-                            if (Math.Abs(p1 - dwt.dwidth) < 1.0 || Math.Abs(p2 - dwt.dheight) < 1.0
-                                || Math.Abs(p3 - dwt.WindowWidth) < 1.0 || Math.Abs(p4 - dwt.wheight) < 1.0 && p5 == dwt.label)
+                            if (Math.Abs(p1 - dwt.dwidth) < 1.0 && Math.Abs(p2 - dwt.dheight) < 1.0
+                                && Math.Abs(p3 - dwt.WindowWidth) < 1.0 && Math.Abs(p4 - dwt.wheight) < 1.0 && p5 == dwt.label)
                             {
                                 dwt.symbol = fs1.Id;
                                 existSymbol1 = true;
