@@ -31,7 +31,7 @@ namespace FaceGenElement
 
             double xmAbs = Math.Abs(pts.Select(p => p.X).Max() - pts.Select(p => p.X).Min());
             double ymAbs = Math.Abs(pts.Select(p => p.Y).Max() - pts.Select(p => p.Y).Min());
-            double xzAbs = Math.Abs(pts.Select(p => p.X).Max() - pts.Select(p => p.X).Min());
+            double xzAbs = Math.Abs(pts.Select(p => p.Z).Max() - pts.Select(p => p.Z).Min());
             double zMin = pts.Select(p => p.Z).Min();
 
             // 10e-7 is 1e-6, so a point set that is flat in X or Y is returned right after the
