@@ -56,7 +56,7 @@ namespace FineFiltering
 					int j = 0;
 					while (j < initialLevelArray.Count - i)
 					{
-						if (initialLevelArray[j].Elevation >= initialLevelArray[maxIndex].Elevation)
+						if (initialLevelArray[j].Elevation <= initialLevelArray[maxIndex].Elevation)
 						{
 							flag = false;
 						}
@@ -66,9 +66,6 @@ namespace FineFiltering
 						}
 						if (flag)
 						{
-							tempLevelRef1 = initialLevelArray[j];
-							initialLevelArray[j] = initialLevelArray[maxIndex];
-							initialLevelArray[maxIndex] = tempLevelRef1;
 							maxIndex = j;
 						}
 						j = j + 1;
@@ -200,7 +197,7 @@ namespace FineFiltering
 					if (caculateWay.Equals("="))
 					{
 						// A match on either the raw string or its display form counts.
-						if (temp.AsString().Equals(parmValue) || temp.AsValueString().Equals(parmValue))
+						if (string.Equals(temp.AsString(), parmValue) || string.Equals(temp.AsValueString(), parmValue))
 						{
 							result = true;
 							return result;
@@ -245,18 +242,18 @@ namespace FineFiltering
 					switch (disType)
 					{
 						case DisplayUnitType.DUT_DECIMAL_DEGREES:
-							tempParamValueStrDouble = tempParamDouble * 3.1415926 / (double)180.0f;
+							tempParamValueStrDouble = tempParamDouble * (double)180.0f / 3.1415926;
 							break;
 						case DisplayUnitType.DUT_DECIMAL_DEGREES_DEGREE_SIGN:
-							tempParamValueStrDouble = tempParamDouble * 3.1415926 / (double)180.0f;
+							tempParamValueStrDouble = tempParamDouble * (double)180.0f / 3.1415926;
 							break;
 						case DisplayUnitType.DUT_DEGREES_AND_MINUTES:
-							// Angle cases multiply the stored value by 3.1415926/180, so a stored
-							// 90 becomes about 1.5708.
-							tempParamValueStrDouble = tempParamDouble * 3.1415926 / (double)180.0f; ;
+							// Angle cases multiply the stored radians by 180/3.1415926, so a stored
+							// 1.5708 becomes about 90.
+							tempParamValueStrDouble = tempParamDouble * (double)180.0f / 3.1415926; ;
 							break;
 						case DisplayUnitType.DUT_GRADS:
-							tempParamValueStrDouble = tempParamDouble * 3.1415926 / ((double)200.0f);
+							tempParamValueStrDouble = tempParamDouble * ((double)200.0f) / 3.1415926;
 							break;
 						case DisplayUnitType.DUT_PERCENTAGE:
 							// A stored fraction of 0.25 becomes 25, so the user types 25.
@@ -339,7 +336,7 @@ namespace FineFiltering
 			IList<ElementFilter> list0 = new List<ElementFilter>();
 			ElementClassFilter filter1 = new ElementClassFilter(typeof(Wall));
 			ElementClassFilter filter2 = new ElementClassFilter(typeof(FamilyInstance));
-			ElementClassFilter filter3 = new ElementClassFilter(typeof(FloorType));
+			ElementClassFilter filter3 = new ElementClassFilter(typeof(Floor));
 			RoomFilter filter4 = new RoomFilter();
 			AreaFilter filter5 = new AreaFilter();
 			ElementClassFilter filter6 = new ElementClassFilter(typeof(Ceiling));
