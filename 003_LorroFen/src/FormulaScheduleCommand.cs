@@ -155,6 +155,13 @@ public class FormulaScheduleCommand : IExternalCommand
             }
         }
 
+        if (left.Count != right.Count)
+        {
+            TaskDialog.Show("添加明细表公式", "公式中的方括号不成对.");
+            action.RollBack();
+            return Result.Failed;
+        }
+
         // Opening and closing brackets are paired by order, so every [ must be closed by ] before
         // the next [ and brackets cannot nest. For "[Width]*2", left=0 and right=6 give the token
         // "[Width]" and the name "Width".
@@ -172,6 +179,7 @@ public class FormulaScheduleCommand : IExternalCommand
             // Each element starts from the raw formula, so values substituted for one element
             // never carry over to the next.
             string final = strFinalFormula;
+            bool missing = false;
             for (int j = 0; j < fFormula.Count; j++)
             {
                 // 根据参数名找参数
@@ -187,12 +195,13 @@ public class FormulaScheduleCommand : IExternalCommand
                     }
                 }
 
-                // A missing parameter shows a dialog for each element, and its [Name] token stays
-                // in the expression.
+                // A missing parameter shows a dialog for each element, and that element is
+                // skipped.
                 if (para == null)
                 {
                     TaskDialog.Show("添加明细表公式", fName[j] + "参数在实例和类型里面均未找到.");
-                    continue;
+                    missing = true;
+                    break;
                 }
                 else
                 {
@@ -200,7 +209,12 @@ public class FormulaScheduleCommand : IExternalCommand
                     
                     string strValue = null; // 参数的字符串值
 
-                    strValue = para.AsValueString();
+                    strValue = para.AsValueString() ?? para.AsString();
+                    if (strValue == null)
+                    {
+                        missing = true;
+                        break;
+                    }
                    
                     // Displayed values carry units, such as "300 mm", so only the number is
                     // substituted: "[Width]*2" becomes "300*2".
@@ -209,6 +223,11 @@ public class FormulaScheduleCommand : IExternalCommand
                 }
             }
 
+
+            if (missing)
+            {
+                continue;
+            }
 
             // 修改其它的参数
             Parameter param = VerTools.GetParameterByName(ec, fCalc.calcField);
@@ -221,6 +240,11 @@ public class FormulaScheduleCommand : IExternalCommand
                 }
             }
 
+            if (param == null)
+            {
+                continue;
+            }
+
             //计算公式的值
             DataTable ctable = new DataTable();
             // DataTable.Compute evaluates the expression as text; for an Integer or Double target
@@ -229,7 +253,7 @@ public class FormulaScheduleCommand : IExternalCommand
             if (param.StorageType == StorageType.Double)
             {
                 double d = double.Parse(v);
-                param.Set(d);
+                param.SetValueString(v);
             }
             else if (param.StorageType == Autodesk.Revit.DB.StorageType.Integer)
             {

@@ -77,6 +77,21 @@ public class DimsTests
     }
 
     [Fact]
+    public void ScheduleFormulaWritesALengthInTheDisplayedUnit()
+    {
+        var m = Model();
+        m.UIApp.ActiveUIDocument.ActiveView = (View)m.Doc.GetElement(new ElementId(13));
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<TextBox>(f).Single().Text = "[无连接高度]/2";
+            TestModel.Controls<ComboBox>(f).Single().SelectedItem = "无连接高度";
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new FormulaScheduleCommand()));
+        Assert.Equal(new[] { "1500", "2250" }, new[] { 11L, 12L }.Select(id => m.Doc.GetElement(new ElementId(id)).LookupParameter("无连接高度").AsValueString()));
+    }
+
+    [Fact]
     public void ScheduleIsMadeForCircuits()
     {
         var m = Model();
