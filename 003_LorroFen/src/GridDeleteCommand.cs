@@ -67,6 +67,7 @@ public class GridDeleteCommand : IExternalCommand
                 return Result.Cancelled;
             }
 
+            Transaction trans = null;
             try
             {
                 // The name and its suffix are read before the delete, while the grid is still a
@@ -91,7 +92,7 @@ public class GridDeleteCommand : IExternalCommand
                 }
 
                 //删除轴线
-                Transaction trans = new Transaction(document);
+                trans = new Transaction(document);
                 trans.Start("DeleteGrid");
                 // The deletion is committed in its own transaction first, so the deleted grid's
                 // name is free for the renames below. If renaming then fails, the grid stays
@@ -134,6 +135,14 @@ public class GridDeleteCommand : IExternalCommand
             {
                 // Other errors are reported, and the loop goes on to the next pick.
                 ErrorHandle.Show("删除轴线", ex);
+            }
+            finally
+            {
+                // A transaction still running here is rolled back by Dispose.
+                if (trans != null)
+                {
+                    trans.Dispose();
+                }
             }
             // Cleared so that the next pass prompts for a grid.
             mGrid = null;
