@@ -96,7 +96,8 @@ public class GridRenameCommand : IExternalCommand
                 }
                 string tempPrevGridName = oldName;
 
-                Transaction trans = new Transaction(document);
+                using (Transaction trans = new Transaction(document))
+                {
                 trans.Start("RenameGrid");
 
                 string tempOriginalGridName = null;
@@ -122,6 +123,7 @@ public class GridRenameCommand : IExternalCommand
                 mGrid.Name = strGridNewName;
                 document.Regenerate();
                 trans.Commit();
+                }
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
