@@ -105,7 +105,9 @@ public class GridTwoPointDimension : IExternalCommand
                 }
                 return Result.Cancelled;
             }
-            var intersectFirst = line.Project(VerTools.GetCurveEndPoint(line2, 0));
+            Line lineUnb = VerTools.CreateUnbound(revit.Application.Create, VerTools.GetCurveEndPoint(line, 0), line.Direction);
+            Line line2Unb = VerTools.CreateUnbound(revit.Application.Create, VerTools.GetCurveEndPoint(line2, 0), line2.Direction);
+            var intersectFirst = lineUnb.Project(VerTools.GetCurveEndPoint(line2, 0));
             FilteredElementCollector collectorNotCurved = new FilteredElementCollector(doc, doc.ActiveView.Id);
             collectorNotCurved.OfClass(typeof(Grid));
             var excludeNotCurved = new List<ElementId>();
@@ -125,8 +127,8 @@ public class GridTwoPointDimension : IExternalCommand
                     continue;
                 }
                 var xyzFirst = VerTools.GetCurveEndPoint(lineOther, 0);
-                var intersectLine = line.Project(xyzFirst);
-                var intersect2Line2 = line2.Project(xyzFirst);
+                var intersectLine = lineUnb.Project(xyzFirst);
+                var intersect2Line2 = line2Unb.Project(xyzFirst);
                 // A parallel line lies between the two picked lines when its distance to the first
                 // plus its distance to the last equals the gap between them. Example: gap 8,
                 // candidate at 3 and 5 gives 8, which is kept. A candidate at 10 and 2 gives 12,
@@ -152,7 +154,7 @@ public class GridTwoPointDimension : IExternalCommand
             Grid currGrid = gridList[i];
             if (type == GridShape.Line)
             {
-                Line firstLine = gridFirst.Curve as Line;
+                Line firstLine = VerTools.CreateUnbound(revit.Application.Create, VerTools.GetCurveEndPoint(gridFirst.Curve, 0), (gridFirst.Curve as Line).Direction);
                 Line currLine = currGrid.Curve as Line;
                 var xyz = VerTools.GetCurveEndPoint(currLine, 0);
 
@@ -167,10 +169,10 @@ public class GridTwoPointDimension : IExternalCommand
                 //type == GridShape.Arc
                 Arc currArc = currGrid.Curve as Arc;
                 Arc firstArc = gridFirst.Curve as Arc;
-                // Arc grids are ordered by how much smaller their radius is than the first arc's
-                // radius. The key is negative when the radius is larger, so the order runs from
+                // Arc grids are ordered by how far their radius is from the first arc's
+                // radius. The key is the absolute difference, so the order runs from
                 // the first arc toward the last arc either way.
-                distance.Add(firstArc.Radius - currArc.Radius);
+                distance.Add(Math.Abs(firstArc.Radius - currArc.Radius));
             }
         }
         //按距离排序

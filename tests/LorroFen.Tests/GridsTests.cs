@@ -52,6 +52,20 @@ public class GridsTests
     }
 
     [Fact]
+    public void TwoPointDimensionTakesAShorterGridThatStartsBeyondThePickedOnes()
+    {
+        var m = TestModel.Of(Net.Replace("6\tGrid\tName=2\tCurve=L(6000,-1000,0;6000,13000,0)", "6\tGrid\tName=2\tCurve=L(6000,14000,0;6000,20000,0)"));
+        TestModel.Pick(new[] { 5 }, new[] { 8 });
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<NumericUpDown>(f).Single().Value = 11;
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new GridTwoPointDimension()));
+        Assert.Equal(new[] { "11", "12", "13", "14" }, Names(m, 5, 6, 7, 8));
+    }
+
+    [Fact]
     public void TwoPointDimensionAsksBeforeTakingANameAnotherGridHolds()
     {
         var m = TestModel.Of(Net);
