@@ -158,6 +158,10 @@ public class LinkedModelStoage
         var uiapp = sender as UIApplication;
         List<string> fileList = new List<string>();
         List<System.DateTime> dtList = new List<System.DateTime>();
+        if (uiapp.ActiveUIDocument == null)
+        {
+            return;
+        }
         Document doc = uiapp.ActiveUIDocument.Document;
         for (int i = 0; i < linkedRvtArray.Count; i++)
         {
@@ -187,13 +191,17 @@ public class LinkedModelStoage
                     {
                         RevitLinkInstance ri = e1 as RevitLinkInstance;
                         Document e2 = ri.GetLinkDocument();
+                        if (e2 == null)
+                        {
+                            continue;
+                        }
                         string e3 = e2.PathName.ToLower();
                         // Paths are compared case-insensitively because Windows paths ignore case.
                         if (e3 == linkedRvtArray[i].ToLower())
                         {
                             var linktype = VerTools.GetElement(doc, ri.GetTypeId()) as RevitLinkType;
                             refList.Add(linktype);
-                            fileList.Add(e3);
+                            fileList.Add(linkedRvtArray[i]);
                             dtList.Add(dt);
                         }
                     }

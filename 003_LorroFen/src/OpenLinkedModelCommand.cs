@@ -37,8 +37,9 @@ public class OpenLinkedModelCommand : IExternalCommand
         Document doc1 = null;
         var di = doc.GetElement(reference) as RevitLinkInstance;
         doc1 = di.GetLinkDocument();
-        string linkedRvtPath = doc1.PathName;
-        // The command stops here, without starting anything, when the linked document has no path.
+        string linkedRvtPath = doc1?.PathName;
+        // The command stops here, without starting anything, when the link is not loaded or the
+        // linked document has no path.
         if (linkedRvtPath == null)
         {
             return Autodesk.Revit.UI.Result.Succeeded;
