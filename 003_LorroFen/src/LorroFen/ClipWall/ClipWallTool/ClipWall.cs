@@ -48,10 +48,8 @@ namespace LorroFen.ClipWall.ClipWallTool
         {
             this.mydoc = wall.Document;
             this.mywall = wall;
-            // The constructor calls the abstract CreateNewLocationCurves, so the subclass override
-            // runs before the subclass constructor body. Any field the override reads must already
-            // hold its value at that point.
-            this.newLCList = CreateNewLocationCurves();
+            // The new location curves are built in CreateNewWalls, after the subclass constructor
+            // body has run, so the override can read subclass fields.
         }
         /// <summary>
         /// 构建新墙方法
@@ -62,6 +60,7 @@ namespace LorroFen.ClipWall.ClipWallTool
             var newWallList = new List<Wall>();
             try
             {
+                this.newLCList = CreateNewLocationCurves();
                 using (var subTran = new SubTransaction(mydoc))
                 {
                     //=== 开启子事务 ========
@@ -178,7 +177,7 @@ namespace LorroFen.ClipWall.ClipWallTool
             }
             catch (Exception ec)
             {
-                return newWallList;
+                return new List<Wall>();
             }
             return newWallList;
         }
