@@ -48,9 +48,9 @@ namespace LorroFen.ClipWall.ClipWallTool
 
                 //求参考线距离(相对于总距离的比例)  
                 var pCC = (mywall.Location as LocationCurve).Curve as Line;
-                // For example, a 3000 mm wall gives lengthC = 2990.
-                var lengthC = UnitUtils.ConvertFromInternalUnits(
-                    pCC.Length, DisplayUnitType.DUT_MILLIMETERS) - 10;
+                // For example, a 3000 mm wall gives lengthC = 2990 mm, held in internal units.
+                var lengthC = pCC.Length - UnitUtils.ConvertToInternalUnits(
+                    10, DisplayUnitType.DUT_MILLIMETERS);
                 Double dist = (double)(dtoStart / lengthC);
                 Double dist2 = (double)(dtoEnd / lengthC);
                 // Unlike the by-distance split, the count is taken as given and there is no stop
