@@ -278,9 +278,7 @@ namespace LorroFen.ConnectWall
 		}
 
 		/// <summary>
-		/// Returns end i only when X and Y are both strictly positive or both strictly negative and
-		/// Z is nonzero. For example, (3,4,1) is returned, while (3,-4,1) and (3,4,0) both give the
-		/// origin. A null wall or curve also gives the origin.
+		/// Returns end i of the wall's location curve. A null wall or curve gives the origin.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public XYZ GetWallPoint(Wall wall, int i)
@@ -290,7 +288,7 @@ namespace LorroFen.ConnectWall
 				if (((LocationCurve)wall.Location).Curve != null)
 				{
 					XYZ endPoint = ((LocationCurve)wall.Location).Curve.GetEndPoint(i);
-					bool flag = endPoint.X < 0.0 && endPoint.Y < 0.0 && endPoint.Z < 0.0;
+					bool flag = endPoint != null;
 					if (flag)
 					{
 						return endPoint;
