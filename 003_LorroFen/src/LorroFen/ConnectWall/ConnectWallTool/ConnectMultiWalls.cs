@@ -43,8 +43,9 @@ namespace LorroFen.ConnectWall.ConnectWallTool
         {
             // No walls means no points and nothing to merge.
             if (lcPtList.Count < 2) return;
-            //按坐标排序中心线端点，首尾两点为连接后墙体中心线端点；
-            lcPtList = lcPtList.OrderBy(e => e.X).ThenBy(e => e.Y).ToList();
+            //沿墙体方向排序中心线端点，首尾两点为连接后墙体中心线端点；
+            XYZ wallDir = (lcPtList[1] - lcPtList[0]).Normalize();
+            lcPtList = lcPtList.OrderBy(e => e.DotProduct(wallDir)).ToList();
             // The first and last points after sorting are the outermost ends. For example, walls
             // (0,0)-(10,0) and (10,0)-(25,0) give a line from (0,0) to (25,0).
             Line connectLine = Line.CreateBound(lcPtList.First(), lcPtList.Last());
