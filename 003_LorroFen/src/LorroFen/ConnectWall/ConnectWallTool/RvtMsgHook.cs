@@ -31,6 +31,8 @@ namespace LorroFen.ConnectWall.ConnectWallTool
         internal static extern int SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, int lParam);
         [DllImport("user32.dll")]
         internal static extern IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow);
+        [DllImport("user32.dll")]
+        private static extern bool IsWindow(IntPtr hWnd);
         /// <summary>  
         /// 安装钩子  
         /// </summary>  
@@ -71,7 +73,9 @@ namespace LorroFen.ConnectWall.ConnectWallTool
         private int MouseHookProc(int nCode, int wParam, IntPtr lParam)
         {
             // The button is searched for only until it is found. After that the stored handle is
-            // reused on every call and is never cleared.
+            // reused on every call while it still names a window.
+            if (finishBt != IntPtr.Zero && !IsWindow(finishBt))
+                finishBt = IntPtr.Zero;
             if (finishBt == IntPtr.Zero)
             {
                 EnumWindowProc cbf = new EnumWindowProc(FindChildClassHwnd);
