@@ -43,6 +43,7 @@ namespace LorroVel.ClipFloor.ClipperTool
         public void Execute()
         {
             Face face = GetFloorFace(floor);
+            if (face == null) return;
             List<List<Curve>> boundaryLoops = GetBoundaryLoops(face);
             List<List<IntPoint>> subjects = AddElemToSubjects(boundaryLoops);
             List<List<IntPoint>> clips = AddElemToClips(clipLines);
