@@ -33,9 +33,9 @@ namespace LorroVel.ClipFloor.GetInformation
                     }
                 else if (geometryObject is GeometryInstance)
                 {
-                    // Symbol geometry is in the family's own coordinates, without the instance
+                    // Instance geometry is in model coordinates, with the instance
                     // transform applied.
-                    foreach (GeometryObject geometryObject2 in ((GeometryInstance)geometryObject).SymbolGeometry)
+                    foreach (GeometryObject geometryObject2 in ((GeometryInstance)geometryObject).GetInstanceGeometry())
                     {
                         if (geometryObject2 is Solid)
                             foreach (Face face2 in ((Solid)geometryObject2).Faces)
