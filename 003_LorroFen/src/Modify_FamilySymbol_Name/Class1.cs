@@ -112,11 +112,12 @@ namespace Modify_FamilySymbol_Name
                     deletedItem one_item = new deletedItem();
                     one_item.symbolName = oldname;
                     one_item.id = item.Id.ToString();
+                    one_item.index = -1;
                     foreach (System.Windows.Forms.DataGridViewRow biao_item in modifyForm.dataGridView1.Rows)
                     {
                         if (biao_item.Cells["ID"].Value as string == one_item.id) { one_item.index = biao_item.Index; break; }
                     }
-                    delete_items.Add(one_item);
+                    if (one_item.index >= 0) delete_items.Add(one_item);
                 }
             }
             catch
@@ -170,8 +171,10 @@ namespace Modify_FamilySymbol_Name
                         Element ele_1 = doc.GetElement(eid);
                         // Both assignments run in the same transaction. When both succeed, only
                         // the edited name remains.
-                        ele_1.Name = "LW_" + ele_1.Name;
-                        (ele_1 as FamilySymbol).Name = NeedModifyName;
+                        string oldName = ele_1.Name;
+                        ele_1.Name = "LW_" + oldName;
+                        try { (ele_1 as FamilySymbol).Name = NeedModifyName; }
+                        catch { ele_1.Name = oldName; throw; }
                     }
                 }
                 catch
@@ -216,6 +219,7 @@ namespace Modify_FamilySymbol_Name
                     // Returns early when the count of selected rows equals the number of family
                     // types in the document.
                     if (ro_Num == fss.Count) { return; }
+                    modifyForm.biaoGeRowLists.Clear();
 
 
 
