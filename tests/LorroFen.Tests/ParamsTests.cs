@@ -55,6 +55,23 @@ public class ParamsTests
     }
 
     [Fact]
+    public void AFamilyRenameThatFailsLeavesEveryNameAsItWas()
+    {
+        var m = TestModel.Of(Families);
+        using (new Dialogs(f =>
+        {
+            var rows = TestModel.Controls<DataGridView>(f).Single().Rows.Cast<DataGridViewRow>().ToList();
+            rows.Single(r => (string)r.Cells[1].Value == "矩形柱").Cells[1].Value = "混凝土柱";
+            rows.Single(r => (string)r.Cells[1].Value == "单扇门").Cells[1].Value = null;   // after the column's row: its rename throws
+            TestModel.Press(f, "确定");
+            f.Close();
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new Modify_Family_Name.RenameFamily()));
+        Assert.Equal(new[] { "项目有使用族，无法修改: 项目有使用族，无法修改" }, m.TaskDialogs);
+        Assert.Equal("矩形柱", NameOf(m, 3));
+    }
+
+    [Fact]
     public void SharedParametersBoundToEveryCategoryAreRemovedAndBackedUp()
     {
         var all = string.Join(",", Enum.GetValues(typeof(BuiltInCategory)).Cast<BuiltInCategory>().Where(c => c != BuiltInCategory.INVALID));

@@ -149,9 +149,8 @@ namespace Modify_Family_Name
             {
                 lock_Check = true;
             }
-            // Commit runs whether or not a rename failed, so names changed before the failure are
-            // kept.
-            transaction.Commit();
+            // A failed rename rolls back the whole batch, so no name is changed.
+            if (lock_Check) transaction.RollBack(); else transaction.Commit();
             if (lock_Check)
             {
                 Mistake_Message("项目有使用族，无法修改", "请检查项目");
@@ -204,9 +203,8 @@ namespace Modify_Family_Name
                 {
                     lock_check = true;
                 }
-                // Commit runs even after a failure, so rows handled before it keep their new
-                // names.
-                transaction.Commit();
+                // A failure rolls back the whole batch, so no row keeps a changed name.
+                if (lock_check) transaction.RollBack(); else transaction.Commit();
                 if (lock_check)
                 {
                     Mistake_Message("项目有使用族，无法修改", "请检查项目");
