@@ -132,11 +132,11 @@ namespace NetHeightAnalysis
 
         /// <summary>
         /// Values are in Revit internal feet. For example, an element top at 12.5 with the level's
-        /// box bottom at 3.0 gives 9.5.
+        /// elevation at 3.0 gives 9.5.
         /// </summary>
         public double NetHeighttoLevel(Level l, Element e)//构件顶部到标高垂直距离
         {
-            double height = BoxMax(e) - BoxMin(l as Element);
+            double height = BoxMax(e) - l.ProjectElevation;
             return height;
         }
 
@@ -144,7 +144,7 @@ namespace NetHeightAnalysis
         {
             BoundingBoxXYZ bounding = e.get_BoundingBox(null);
             double MaxHeight = bounding.Max.Z;
-            return (MaxHeight - BoxMin(l as Element));
+            return (MaxHeight - l.ProjectElevation);
         }
 
         public double linkedfloorheight(Element e, Level l, Transform trasf)
@@ -153,8 +153,8 @@ namespace NetHeightAnalysis
             // are lost.
             DataClass.MapEidToChange = new Dictionary<ElementId, string>();
             BoundingBoxXYZ bounding = e.get_BoundingBox(null);
-            double MaxHeight = bounding.Max.Z;
-            return (MaxHeight - BoxMin(l as Element));
+            double MaxHeight = trasf.OfPoint(bounding.Max).Z;
+            return (MaxHeight - l.ProjectElevation);
         }
 
         /// <summary>
@@ -208,7 +208,12 @@ namespace NetHeightAnalysis
         private ElementFilter TopFaceBoxfilterlinked(Element Ele, double Height, Transform trasf)//SOLID过滤
         {
             BoundingBoxXYZ bounding = Ele.get_BoundingBox(null);
-            Outline myOutLine = new Outline(bounding.Min, trasf.OfPoint(bounding.Max) + new XYZ(0.0015, 0.0015, 0.00015));
+            XYZ p0 = trasf.OfPoint(bounding.Min);
+            Outline myOutLine = new Outline(p0, p0);
+            myOutLine.AddPoint(trasf.OfPoint(bounding.Max));
+            myOutLine.AddPoint(trasf.OfPoint(new XYZ(bounding.Min.X, bounding.Max.Y, bounding.Min.Z)));
+            myOutLine.AddPoint(trasf.OfPoint(new XYZ(bounding.Max.X, bounding.Min.Y, bounding.Max.Z)));
+            myOutLine.MaximumPoint = myOutLine.MaximumPoint + new XYZ(0.0015, 0.0015, 0.00015);
             BoundingBoxIntersectsFilter box = new BoundingBoxIntersectsFilter(myOutLine);
 
             ElementFilter logicalAndFilter = box;
