@@ -414,31 +414,33 @@ using Autodesk.Revit.DB.Structure;
             {
               string pName = para.Definition.Name;
               // Only length parameters are written, matched by the names b/B, h/H or names
-              // containing 高 or 宽. The integer is passed straight to Parameter.Set.
+              // containing 高 or 宽. The millimetre size is converted to feet before Parameter.Set.
               if (para.Definition.ParameterType == ParameterType.Length)
               {
                 if (pName == "b" || pName == "B")
                 {
-                  para.Set(beamWidth);
+                  para.Set(beamWidth / 304.8);
                 }
                 else if (pName == "h" || pName == "H")
                 {
-                  para.Set(beamHeight);
+                  para.Set(beamHeight / 304.8);
                 }
                 else if (pName.Contains("高"))
                 {
-                  para.Set(beamHeight);
+                  para.Set(beamHeight / 304.8);
                 }
                 else if (pName.Contains("宽"))
                 {
-                  para.Set(beamWidth);
+                  para.Set(beamWidth / 304.8);
                 }
               }
             }
           }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+          messages = ex.Message;
+          return Autodesk.Revit.UI.Result.Failed;
         }
 
 
@@ -469,6 +471,7 @@ using Autodesk.Revit.DB.Structure;
       string namePart = runTrans.Substring(0, tranName.Length);
       if (namePart.Equals(tranName))
       {
+        bool deleted = false;
         foreach (FailureMessageAccessor oneFail in failList)
         {
           FailureDefinitionId fid = oneFail.GetFailureDefinitionId();
@@ -501,12 +504,13 @@ using Autodesk.Revit.DB.Structure;
               }
             }
             failuresAccessor.DeleteElements(deleteIds);
+            deleted = true;
             failuresAccessor.DeleteWarning(oneFail);
           }
         }
-        // Once the name matches, any failure in the list returns ProceedWithRollBack, so Revit
-        // rolls back the transaction after the chosen duplicates are deleted.
-        return FailureProcessingResult.ProceedWithRollBack;
+        // Once the name matches, the transaction proceeds to commit after the chosen duplicates
+        // are deleted, and other failures continue as usual.
+        return deleted ? FailureProcessingResult.ProceedWithCommit : FailureProcessingResult.Continue;
       }
       return FailureProcessingResult.Continue;
     }
@@ -587,7 +591,7 @@ using Autodesk.Revit.DB.Structure;
         foreach (Reference gr in groups)
         {
           Group group = doc.GetElement(gr) as Group;
-          XYZ point = GetElementCenter(group);//得到组的几何中心
+          XYZ point = (group.Location as LocationPoint).Point;//得到组的定位点
           Autodesk.Revit.DB.Parameter p = group.get_Parameter(BuiltInParameter.GROUP_LEVEL);//得到组的参照标高
           Autodesk.Revit.DB.Level group_baselevel = VerTools.GetElement(doc, p.AsElementId()) as Autodesk.Revit.DB.Level;//得到组的参照标高
           FormSelectLevels fsl = new FormSelectLevels(doc, group_baselevel);//创建一个标高选择窗体
@@ -646,7 +650,7 @@ using Autodesk.Revit.DB.Structure;
               // view that was found.
               if (plan != null)
               {
-                app.ActiveUIDocument.ActiveView = plan;
+                app.ActiveUIDocument.RequestViewChange(plan);
               }
               // With no reference level, the group is placed at the target elevation itself.
               doc.Create.PlaceGroup(new XYZ(point.X, point.Y, selected_level.Elevation), group.GroupType);

@@ -170,7 +170,7 @@ public class BeamsBehindCheckTests
         TestModel.Pick(new[] { 12 }, new[] { 17 }, new[] { 16 }, new[] { 17 });
         Assert.Equal(Result.Succeeded, m.Make(d => new ChangeBeamSizeByTextCommand().ChangeBeamSizes(m.CommandData, ref Message)));   // the host's automatic transaction
         var symbol = m.Doc.GetElement(new ElementId(11));
-        Assert.Equal((250.0, 500.0), (symbol.LookupParameter("b").AsDouble(), symbol.LookupParameter("h").AsDouble()));   // the numbers go to Set as they are, as its code has it
+        Assert.Equal((250.0, 500.0), (System.Math.Round(symbol.LookupParameter("b").AsDouble() * 304.8, 6), System.Math.Round(symbol.LookupParameter("h").AsDouble() * 304.8, 6)));   // millimetres of the text, set in feet
     }
 
     [Fact]

@@ -103,6 +103,8 @@ namespace Autodesk.Revit.UI
         public Selection.Selection Selection { get; }
         public View ActiveView { get { return Document.ActiveView; } set { View left = Document.ActiveView; GetOpenUIViews(); Document.ActiveView = value; GetOpenUIViews(); if (left != value) UIApplication.viewActivated?.Invoke(Application, new Autodesk.Revit.UI.Events.ViewActivatedEventArgs(left, value, Document)); } }
         public View ActiveGraphicalView => Document.ActiveView;
+        /// <summary>Revit changes the view after the command returns; the stand-in changes it at once.</summary>
+        public void RequestViewChange(View view) { ActiveView = view; }
         public void RefreshActiveView() { }
         public void ShowElements(ElementId id) { }
         public void ShowElements(ICollection<ElementId> ids) { }
