@@ -226,9 +226,9 @@ namespace NorviRen
             // Adds only the base offset, so the resulting Z is the location-curve Z plus the base
             // offset.
             XYZ centerpoint = (pa + pb) * 0.5 + new XYZ(0, 0, baseofset);//墙的中心点
-            // Maps the host-space midpoint with the link's forward transform, not its inverse, so
-            // the search box is placed by that mapping.
-            XYZ RvtcenterPoint = FromLinkTrans.OfPoint(centerpoint);//墙的中心点
+            // Maps the host-space midpoint with the link's inverse transform, so the search box is
+            // placed in the link's coordinates.
+            XYZ RvtcenterPoint = ToLinkTrans.OfPoint(centerpoint);//墙的中心点
             // The search square is centered on the wall midpoint, extends wall width plus 0.1 ft
             // to each side, and is axis-aligned. For example, with a width of 0.66 ft the square
             // is 1.52 ft across. Beams or floors near the middle of the wall are caught, not ones
@@ -303,9 +303,9 @@ namespace NorviRen
                     jud = false;
                     return jud;
                 }
-                // The beam's underside is the minimum Z of its bounding box in the active view, in
-                // the link's coordinates.
-                BoundingBoxXYZ beamB = beam.get_BoundingBox(doc.ActiveView);
+                // The beam's underside is the minimum Z of its model bounding box, in the link's
+                // coordinates.
+                BoundingBoxXYZ beamB = beam.get_BoundingBox(null);
                 XYZ beamBmin = beamB.Min;
                 zz = beamBmin.Z;
             }
@@ -383,7 +383,7 @@ namespace NorviRen
                         {
                             continue;
                         }
-                        BoundingBoxXYZ beamB = beam.get_BoundingBox(doc.ActiveView);
+                        BoundingBoxXYZ beamB = beam.get_BoundingBox(null);
                         XYZ beamBmin = beamB.Min;
                         if (Zz > beamBmin.Z && beamBmin.Z > Zzu)
                         {
