@@ -40,18 +40,14 @@ public class MepTests2
         Assert.Equal(2, new FilteredElementCollector(m.Doc).OfClass(typeof(Pipe)).Count());
     }
 
-    [Fact]
-    public void SprinklerImportBuildsThePipeTreesOfTheFileAndLogsWhatItCouldNotJoin()
+    // imports the pipe trees into a model of Types from a file in a new folder, and gives the folder
+    static TestModel Import(string trees, out string dir)
     {
         OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
-        string dir = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString());
+        dir = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString());
         Directory.CreateDirectory(dir);
         string file = Path.Combine(dir, "喷淋.Glsw");
-        File.WriteAllText(file, "<Model Version=\"F1\" status=\"0\"><InsertPoint InsertPosition=\"1000,1000,0\"/><PLPipes>"
-            + "<Tree><P Index=\"0\" SPt=\"1000,1000,0\" EPt=\"4000,1000,0\" Size=\"100\" PI=\"-1\" SI=\"1\" HT=\"0\" HP=\"4000,1000,0\"/>"
-            + "<P Index=\"1\" SPt=\"4000,1000,0\" EPt=\"4000,3000,0\" Size=\"50\" PI=\"0\" SI=\"\" HT=\"-1\" HP=\"4000,3000,0\"/></Tree>"
-            + "<Tree><P Index=\"0\" SPt=\"0,5000,0\" EPt=\"3000,5000,0\" Size=\"80\" PI=\"-1\" SI=\"7\" HT=\"0\" HP=\"3000,5000,0\"/></Tree>"
-            + "</PLPipes></Model>");
+        File.WriteAllText(file, "<Model Version=\"F1\" status=\"0\"><InsertPoint InsertPosition=\"1000,1000,0\"/><PLPipes>" + trees + "</PLPipes></Model>");
         var m = TestModel.Of(Types);
         m.UIApp.ActiveAddInId = new AddInId(System.Guid.NewGuid());
         string message = "";
@@ -66,16 +62,36 @@ public class MepTests2
                 f.Close();
         }))
             Assert.Equal(Result.Succeeded, new NorviRen.SprinklerPipeImportCommand().Import(m.CommandData, ref message));
-        var pipes = new FilteredElementCollector(m.Doc).OfClass(typeof(Pipe)).Cast<Pipe>()
-            .Select(p => { var c = ((LocationCurve)p.Location).Curve; return ModelFile.Point(c.GetEndPoint(0)) + " " + ModelFile.Point(c.GetEndPoint(1)) + " " + ModelFile.Mm(p.Diameter); });
-        Assert.Equal(new[] { "0,0,6600 3000,0,6600 100", "3000,0,6600 3000,2000,6600 50", "3000,2000,6600 3000,2000,6400 25", "-1000,4000,6600 2000,4000,6600 80" }, pipes);
+        File.Delete(OTSetting.mConfigFilePath);
+        return m;
+    }
+
+    static IEnumerable<string> Pipes(TestModel m) => new FilteredElementCollector(m.Doc).OfClass(typeof(Pipe)).Cast<Pipe>()
+        .Select(p => { var c = ((LocationCurve)p.Location).Curve; return ModelFile.Point(c.GetEndPoint(0)) + " " + ModelFile.Point(c.GetEndPoint(1)) + " " + ModelFile.Mm(p.Diameter); });
+
+    [Fact]
+    public void SprinklerImportBuildsThePipeTreesOfTheFileAndLogsWhatItCouldNotJoin()
+    {
+        string dir;
+        var m = Import("<Tree><P Index=\"0\" SPt=\"1000,1000,0\" EPt=\"4000,1000,0\" Size=\"100\" PI=\"-1\" SI=\"1\" HT=\"0\" HP=\"4000,1000,0\"/>"
+            + "<P Index=\"1\" SPt=\"4000,1000,0\" EPt=\"4000,3000,0\" Size=\"50\" PI=\"0\" SI=\"\" HT=\"-1\" HP=\"4000,3000,0\"/></Tree>"
+            + "<Tree><P Index=\"0\" SPt=\"0,5000,0\" EPt=\"3000,5000,0\" Size=\"80\" PI=\"-1\" SI=\"7\" HT=\"0\" HP=\"3000,5000,0\"/></Tree>", out dir);
+        Assert.Equal(new[] { "0,0,6600 3000,0,6600 100", "3000,0,6600 3000,2000,6600 50", "3000,2000,6600 3000,2000,6400 25", "-1000,4000,6600 2000,4000,6600 80" }, Pipes(m));
         var sprinkler = new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_Sprinklers).WhereElementIsNotElementType().Cast<FamilyInstance>().Single();
         Assert.Equal("3000,2000,6400", ModelFile.Point(((LocationPoint)sprinkler.Location).Point));
         Assert.Equal(2, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
         Assert.Equal("0", SharedParameterTool.GetMarkFromProjectInfo(m.Doc));   // made without the sprinkler licence: not to be saved
         Assert.Contains("错误的管道树号:1", File.ReadAllText(Path.Combine(dir, "喷淋翻模报告.log")));
         Directory.Delete(dir, true);
-        File.Delete(OTSetting.mConfigFilePath);
+    }
+
+    [Fact]
+    public void SprinklerImportBuildsAPipeShorterThanTwoFeet()
+    {
+        string dir;
+        var m = Import("<Tree><P Index=\"0\" SPt=\"1000,1000,0\" EPt=\"1500,1000,0\" Size=\"100\" PI=\"-1\" SI=\"\" HT=\"0\" HP=\"1500,1000,0\"/></Tree>", out dir);
+        Assert.Equal(new[] { "0,0,6600 500,0,6600 100" }, Pipes(m));   // 500 mm long
+        Directory.Delete(dir, true);
     }
 
     [Fact]

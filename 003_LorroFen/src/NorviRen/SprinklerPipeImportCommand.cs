@@ -397,6 +397,9 @@ namespace NorviRen
                 //最后的处理挂架与管道连接，管道顶点连接的事件
 
                 var treeCount = -1;
+                resultReport = new List<string>();
+                resultReport.Add("感谢阅读蓝桥喷淋翻模报告,翻模开始时间:" + DateTime.Now.ToLongTimeString() + "\r\n");
+                resultReport.Add("本报告中的问题是翻模中的一些连接方面的问题，给蓝桥软件的技术人员分析使用\r\n");
 
                 //嵌套循环，遍历所有管道树
                 try
@@ -493,9 +496,6 @@ namespace NorviRen
                         var dnSize = dlg.dnVerPipeSize;
                         var offsetThread = dlg.avoidOffset / 304.8;
                         var pipeType = dlg.pipeType;
-                        resultReport = new List<string>();
-                        resultReport.Add("感谢阅读蓝桥喷淋翻模报告,翻模开始时间:" + DateTime.Now.ToLongTimeString() + "\r\n");
-                        resultReport.Add("本报告中的问题是翻模中的一些连接方面的问题，给蓝桥软件的技术人员分析使用\r\n");
 
 
                         var debugIndex = 0;
@@ -522,7 +522,7 @@ namespace NorviRen
                                 if (pipeData.Created == false && pipeData.Size >= smallestDn)
                                 {
 
-                                    if (pipeData.StartPoint.DistanceTo(pipeData.EndPoint) < 2)//一给管道为0
+                                    if (pipeData.StartPoint.DistanceTo(pipeData.EndPoint) < 2 / 304.8)//一给管道为0
                                     {
                                         continue;
                                     }
@@ -1123,8 +1123,15 @@ namespace NorviRen
                         TaskDialog.Show("蓝桥快模-翻模", "祝贺，翻模成功!\r\n仅耗时：" + watchSP1);
                     }
                 }
-                catch (Exception)
-                {                    
+                catch (Exception ex)
+                {
+                    if (trans.GetStatus() == TransactionStatus.Started)
+                    {
+                        trans.RollBack();
+                        messages = ex.Message;
+                        return Result.Failed;
+                    }
+                    TaskDialog.Show("蓝桥快模-翻模", ex.Message);
                 }
 
                 return Result.Succeeded;
@@ -1191,6 +1198,7 @@ namespace NorviRen
             catch (Exception e)
             {
                 flag = false;
+                throw;
             }
             flag = true;
             return flag;
@@ -1266,6 +1274,7 @@ namespace NorviRen
             catch (Exception e)
             {
                 flag = false;
+                throw;
             }
             flag = true;
             return flag;
