@@ -543,6 +543,10 @@ namespace NorviRen
                 // The arc through three points needs a point between the two ends; it is taken
                 // from the original arc at the chord's midpoint direction.
                 XYZ center_Arc = MathLib.CalPtOnArc(doc, s, start, arc);
+                if (center_Arc == null)
+                {
+                    center_Arc = arc.Evaluate((arc.GetEndParameter(0) + arc.Project(start).Parameter) / 2.0, false);
+                }
                 Arc arc_h = VerTools.CreateArc(uiDoc.Application.Application.Create, s, start, center_Arc);
 
                 //保存主墙上的图元
@@ -640,8 +644,8 @@ namespace NorviRen
         }
 
         /// <summary>
-        /// The point is moved to the arc's plane height; the result is true when the unbounded line
-        /// through the centre and the point crosses the arc.
+        /// The point is moved to the arc's plane height; the result is true when the ray from the
+        /// centre through the point crosses the arc.
         /// </summary>
         public static bool IsPointOnArc(Document doc, XYZ pt, Arc arc)
         {
@@ -649,7 +653,7 @@ namespace NorviRen
             XYZ O = arc.Center;
             UIDocument uiDoc = new UIDocument(doc);
             
-            Line unbouhd = VerTools.CreateUnbound(doc.Application.Create, O, P-O);
+            Line unbouhd = VerTools.CreateLineBound(doc.Application.Create, O, O + (P - O) * 300);
 
             SetComparisonResult intR = (unbouhd as Curve).Intersect((arc as Curve));
             if (intR == SetComparisonResult.Overlap)
