@@ -231,7 +231,7 @@ public class PartialView3DCommand : IExternalCommand
                 // when the view was created.
                 ElementId source_elemIdGrid = new ElementId(thisView.Id.IntegerValue - 1);
                 Element elem_pre = VerTools.GetElement(doc, source_elemIdGrid);
-                if (elem_pre.Category.Id.IntegerValue.Equals((int)BuiltInCategory.OST_Grids))
+                if (elem_pre != null && elem_pre.Category != null && elem_pre.Category.Id.IntegerValue.Equals((int)BuiltInCategory.OST_Grids))
                 {
                     ElementSet elements_section_bubble = doc.Application.Create.NewElementSet();
                     elements_section_bubble.Insert(elem_pre);
