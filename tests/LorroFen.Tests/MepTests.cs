@@ -32,6 +32,21 @@ public class MepTests
             pipes);   // the angle's degrees are taken as radians: 300 mm / tan(45)
         Assert.Equal(4, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
     }
+    [Fact]
+    public void PipeBentSidewaysTheOtherWayKeepsTheGradeOfASlopedPipe()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"
+            + "33\tPipe\tType=31\tLevel=1\tCurve=L(0,0,3000;5196.152423,3000,3600)\n");   // 6000 long at 30° in plan, 600 up
+        TestModel.Pick(new[] { 33 }, new[] { 33 });
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(866.025404), TestModel.Mm(500), TestModel.Mm(3100)));
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(4330.127019), TestModel.Mm(2500), TestModel.Mm(3500)));
+        var form = new MiraDor.Data.mainForm(m.Doc) { crossAngle = -45, isCrossDirectV = false };   // -45, 300 mm, sideways
+        Assert.Equal(Result.Succeeded, new PipeBend.PipeBend().BendPipes(m.CommandData, form));
+        var middle = new FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).Cast<Autodesk.Revit.DB.Plumbing.Pipe>()
+            .Select(p => ((LocationCurve)p.Location).Curve).ElementAt(3);
+        XYZ p1 = middle.GetEndPoint(0), p2 = middle.GetEndPoint(1);
+        Assert.Equal(0.1, (p2.Z - p1.Z) / System.Math.Sqrt((p2.X - p1.X) * (p2.X - p1.X) + (p2.Y - p1.Y) * (p2.Y - p1.Y)), 6);   // the offset run keeps the pipe's 1:10
+    }
 
     [Fact]
     public void TagsAddedWhileTheDialogIsOpenAreDeletedOnOk()

@@ -388,7 +388,7 @@ namespace PipeBend
                                                     // For example, with a start height of 10, an
                                                     // obstacle bottom of 8 and an offset of 1: 10 - 8 =
                                                     // 2 > 0, so the offset becomes 1 + 2 = 3.
-                                                    WindForm.crossDis = WindForm.crossDis + bendPt0.Z - bbox.Min.Z;
+                                                    crossPipeDistance = WindForm.crossDis + bendPt0.Z - bbox.Min.Z;
                                                 }
                                                 else
                                                 {
@@ -402,7 +402,7 @@ namespace PipeBend
                                                     // Upward: the offset grows by the obstacle top's
                                                     // height above the start. For example, top 12, start
                                                     // 10, offset 1 gives 3.
-                                                    WindForm.crossDis = WindForm.crossDis + bbox.Max.Z - bendPt0.Z;
+                                                    crossPipeDistance = WindForm.crossDis + bbox.Max.Z - bendPt0.Z;
                                                 }
                                                 else
                                                 {
@@ -602,6 +602,8 @@ namespace PipeBend
                                 {
                                     elem = doc.GetElement(tmpReference);
                                     //制作每个选中的管道翻弯点坐标
+                                    if (!(elem is Autodesk.Revit.DB.Plumbing.Pipe))
+                                        continue;
                                     LocationCurve lc = (elem as Autodesk.Revit.DB.Plumbing.Pipe).Location as LocationCurve;
 
                                     int flag2 = 0;
@@ -2022,7 +2024,7 @@ namespace PipeBend
                     deltaX = moveLengthPT3 * Math.Cos(a);
                     deltaY = moveLengthPT3 * Math.Sin(a);
 
-                    bendPt2 = new XYZ(bendPt1.X + deltaX, bendPt1.Y + deltaY, bendPt3.Z - k * moveLengthPT0 * Math.Abs(Math.Abs(Math.Cos(crossAngle + a))));
+                    bendPt2 = new XYZ(bendPt1.X + deltaX, bendPt1.Y + deltaY, bendPt3.Z - k * moveLengthPT0 * Math.Abs(Math.Abs(Math.Cos(a - crossAngle))));
                 }
             }
             
@@ -2222,10 +2224,12 @@ namespace PipeBend
                     {
                         bool isInPipeLine = false;
                         // Each collected accessory point is tested against every new segment.
-                        // pipe[] is not refreshed after a split below, so later accessories are
-                        // still tested against the original segment curves.
+                        // A segment split below is deleted and skipped; its two halves are
+                        // added to pipe[], so later accessories are tested against them.
                         for (int i = 0; i < pipe.Count(); i++)
                         {
+                            if (!pipe[i].IsValidObject)
+                                continue;
                             LocationCurve lcAccessory = pipe[i].Location as LocationCurve;
                             // This is the same plan-only on-segment test with a 0.1 tolerance,
                             // looser than the one in creatTerminal.
@@ -2282,6 +2286,7 @@ namespace PipeBend
                                         tmpP = tmpEle as Autodesk.Revit.DB.Plumbing.Pipe;
                                         LocationCurve lcPipe = tmpP.Location as LocationCurve;
                                         lcPipe.Curve = (Curve)Line.CreateBound(pip0, cs1.Origin);
+                                        pipe = pipe.Concat(new[] { tmpP }).ToArray();
                                     }
                                     ids = ElementTransformUtils.CopyElement(doc, pipe[i].Id, new XYZ());
                                     foreach (ElementId id in ids)
@@ -2290,6 +2295,7 @@ namespace PipeBend
                                         tmpP = tmpEle as Autodesk.Revit.DB.Plumbing.Pipe;
                                         LocationCurve lcPipe = tmpP.Location as LocationCurve;
                                         lcPipe.Curve = (Curve)Line.CreateBound(pip1, cs2.Origin);
+                                        pipe = pipe.Concat(new[] { tmpP }).ToArray();
                                     }
 
                                     // The segment that held the accessory is replaced by its two
@@ -2308,6 +2314,7 @@ namespace PipeBend
                                         tmpP = tmpEle as Autodesk.Revit.DB.Plumbing.Pipe;
                                         LocationCurve lcPipe = tmpP.Location as LocationCurve;
                                         lcPipe.Curve = (Curve)Line.CreateBound(pip0, cs2.Origin);
+                                        pipe = pipe.Concat(new[] { tmpP }).ToArray();
                                     }
                                     ids = ElementTransformUtils.CopyElement(doc, pipe[i].Id, new XYZ());
                                     foreach (ElementId id in ids)
@@ -2316,6 +2323,7 @@ namespace PipeBend
                                         tmpP = tmpEle as Autodesk.Revit.DB.Plumbing.Pipe;
                                         LocationCurve lcPipe = tmpP.Location as LocationCurve;
                                         lcPipe.Curve = (Curve)Line.CreateBound(pip1, cs1.Origin);
+                                        pipe = pipe.Concat(new[] { tmpP }).ToArray();
                                     }
                                     doc.Delete(pipe[i].Id);
                                     continue;
@@ -2344,6 +2352,8 @@ namespace PipeBend
             catch (Exception ex)
             {
                 MessageBox.Show("选择不符合要求，请重新选择");
+                if (tran.GetStatus() == TransactionStatus.Started)
+                    tran.RollBack();
             }
         }
 
@@ -2696,6 +2706,8 @@ namespace PipeBend
                     MessageBox.Show("风管缺少相应的弯头，无法形成弯道");
                 else
                     MessageBox.Show("选择的点不符合要求，请重新选择");
+                if (tran.GetStatus() == TransactionStatus.Started)
+                    tran.RollBack();
                 return false;
             }
             return true;
@@ -3290,6 +3302,8 @@ namespace PipeBend
                     MessageBox.Show("线管缺少相应的弯头，无法形成弯道");
                 else
                     MessageBox.Show("选择的点不符合要求，请重新选择");
+                if (tran.GetStatus() == TransactionStatus.Started)
+                    tran.RollBack();
                 return false;
             }
             return true;
@@ -3584,14 +3598,13 @@ namespace PipeBend
                     {
                         if (!pipeAccessoryElems.Exists(delegate (Element s) { return s.Id.IntegerValue == elemPipe.Id.IntegerValue; }))
                         {
-                            pipeAccessoryElems.Add(elemPipe);
-
                             LocationPoint lp = elemPipe.Location as LocationPoint;
 
 
                             //管附件位于翻弯范围内
                             if (!(pointDisToPoint(bendPt0, lp.Point) + pointDisToPoint(bendPt3, lp.Point) > pointDisToPoint(bendPt0, bendPt3)))
                             {
+                                pipeAccessoryElems.Add(elemPipe);
                                 pipeAccessoryPt.Add(lp.Point);
                                 FamilyInstance fi = elemPipe as FamilyInstance;
 
