@@ -4,6 +4,7 @@ using System.Xml;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Collections.Generic;
+using System.Globalization;
 using Autodesk.Revit.UI;
 
 /// <summary>
@@ -48,11 +49,11 @@ public class PipeDiameterList
                 PipeDiameter info = new PipeDiameter();
 
                 info.name = "DN" + xe.GetAttribute("DN");
-                // Parsing follows the current culture's decimal separator.
-                info.diameter = double.Parse(xe.GetAttribute("DN"));
-                info.outerDiameter = double.Parse(xe.GetAttribute("Outer"));
-                info.outerTol = double.Parse(xe.GetAttribute("OutTol"));
-                info.InnerDiameter = double.Parse(xe.GetAttribute("Inner"));
+                // Parsing uses the invariant culture's decimal separator.
+                info.diameter = double.Parse(xe.GetAttribute("DN"), CultureInfo.InvariantCulture);
+                info.outerDiameter = double.Parse(xe.GetAttribute("Outer"), CultureInfo.InvariantCulture);
+                info.outerTol = double.Parse(xe.GetAttribute("OutTol"), CultureInfo.InvariantCulture);
+                info.InnerDiameter = double.Parse(xe.GetAttribute("Inner"), CultureInfo.InvariantCulture);
 
                 Pilelist.Add(info);
             }
