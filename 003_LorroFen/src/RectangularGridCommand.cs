@@ -112,6 +112,8 @@ public class RectangularGridCommand : IExternalCommand
                 // AngleTo returns radians, and the dialog stores degrees, for example pi/4 becomes
                 // 45.
                 dAngDegree = diff.AngleTo(new XYZ(1, 0, 0)) * 180 / Math.PI;
+                if (diff.Y < 0)
+                    dAngDegree = -dAngDegree;
                 grid.rotateAngle = dAngDegree;
              
                 dlgRes = grid.ShowDialog(new OTWindowHandle(handle));
@@ -866,7 +868,7 @@ public class RectangularGridCommand : IExternalCommand
             geomeLine = VerTools.CreateLineBound(uiapp.Application.Create, vecStart - labelRightVec, new XYZ(vecEnd.X, vecStart.Y, 0) + labelLeftVec);
 
             newGrid = doc.Create.NewGrid(geomeLine);
-            if (grid.YAxisLabelMode == 0)
+            if (grid.YAxisLabelMode == 0 || grid.YAxisLabelMode == 1)
             {
                 currentname = grid.strVStartName;
             }

@@ -186,6 +186,23 @@ public class GridsTests
     }
 
     [Fact]
+    public void RectangularGridTurnsClockwiseWhenItsAngleIsPickedDownwards()
+    {
+        var m = TestModel.Of(Types);
+        foreach (var p in new[] { XYZ.Zero, new XYZ(0, -1, 0), new XYZ(TestModel.Mm(1000), TestModel.Mm(2000), 0) })   // the angle (-90°), then the corner
+            HostPicks.Points.Enqueue(p);
+        string message = "";
+        using (new Dialogs(f =>
+        {
+            OkWhenShownAgain(f);   // after the angle's picks
+            TestModel.Press(f, "拾取角度");
+        }))
+            Assert.Equal(Result.Succeeded, new RectangularGridCommand().CreateGrids(m.CommandData, ref message));
+        // spans 6000 6000 6000 across, 6000 6000 up, from the corner (1000, 2000), then turned 90° clockwise about it
+        Assert.Equal(new[] { "1:7000,2000", "2:7000,-4000", "3:7000,-10000", "4:7000,-16000", "A:1000,-7000", "B:7000,-7000", "C:13000,-7000" }, Grids(m));
+    }
+
+    [Fact]
     public void ArcGridGoesOnFromTheBoundaryGridItsFormPicksNamedAndDimensioned()
     {
         var m = TestModel.Of(Net);
