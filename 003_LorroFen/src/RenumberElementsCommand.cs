@@ -97,10 +97,10 @@ public class RenumberElementsCommand : IExternalCommand
                 {
                     String lastNumberWithSuffix = numberingDialog.tbxNumber.Text;
                     Char[] chars = lastNumberWithSuffix.ToCharArray();
-                    // Text that ends in a digit is parsed as an integer, so "A1" throws
+                    // Empty text, or text that ends in a digit, is parsed as an integer, so "A1" throws
                     // FormatException and leads to the invalid-number dialog; otherwise the text
                     // is treated as a grid-style letter name.
-                    if (Char.IsNumber(chars[chars.Length - 1]))
+                    if (chars.Length == 0 || Char.IsNumber(chars[chars.Length - 1]))
                     {
                         int newEditParameterValueInt = 0;
                         newEditParameterValueInt = int.Parse(numberingDialog.tbxNumber.Text);
