@@ -244,9 +244,8 @@ public class RoomMatchCommand : IExternalCommand
             {
 
 
-                // Tags whose room was deleted have a null Room, which this comparison does not
-                // guard.
-                if( tagObj.Room.Id.IntegerValue.Equals(room.Id.IntegerValue))
+                // Tags whose room was deleted have a null Room, so they are skipped.
+                if( tagObj.Room != null && tagObj.Room.Id.IntegerValue.Equals(room.Id.IntegerValue))
                 {
                     targetTag = tagObj; break;
                 }
