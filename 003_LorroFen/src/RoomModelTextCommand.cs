@@ -153,6 +153,10 @@ public class RoomModelTextCommand : IExternalCommand
             // Uses the first non-template floor plan of the level; tags outside that plan are
             // ignored.
             viewPlan = GetViewPlanFromLevel(form.selectedLevels[n].Id, doc);
+            if (viewPlan == null)
+            {
+                continue;
+            }
 
 
             FilteredElementCollector roomTagCollector = new FilteredElementCollector(doc, viewPlan.Id);
@@ -171,6 +175,10 @@ public class RoomModelTextCommand : IExternalCommand
                 RoomTag tagObj = elem as RoomTag;
 
                 Room room = tagObj.Room;
+                if (room == null)
+                {
+                    continue;
+                }
 
                 // The tag point is lifted by the level elevation, so the text ends up at the
                 // room's level height.

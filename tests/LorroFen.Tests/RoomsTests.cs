@@ -79,6 +79,16 @@ public class RoomsTests
     }
 
     [Fact]
+    public void ModelTextPassesOverATickedLevelThatHasNoPlan()
+    {
+        var m = Model();
+        TestModel.Pick(new[] { 13 });
+        using (new Dialogs(f => { var list = TestModel.Controls<CheckedListBox>(f).Single(); list.SetItemChecked(0, true); list.SetItemChecked(1, true); TestModel.Press(f, "确定"); }))
+            Assert.Equal(Result.Succeeded, new RoomModelTextCommand().CreateModelText(m.CommandData));   // 标高 2 has no plan
+        Assert.Equal("客厅", new FilteredElementCollector(m.Doc).OfClass(typeof(ModelText)).Cast<ModelText>().Single(t => t.Id.IntegerValue != 13).Text);
+    }
+
+    [Fact]
     public void RoomMatchMakesARoomAtAnEmptyPointWithThePickedRoomsTickedValuesAndATag()
     {
         var m = Model();
