@@ -41,17 +41,17 @@ public class SwitchViewCommand : IExternalCommand
         }
         else
         {
-            // Fallback over all open documents; the search reuses the first collector and count,
-            // so this branch never finds a view the first search missed.
+            // Fallback over all open documents; each document's views are searched for the
+            // stored name.
             foreach (Document doc in commandData.Application.Application.Documents)
             {
                 OTSetting.Read("SwitchView_" + doc.Title, "PreviousView", "", 255);
                 FilteredElementCollector collectors = new FilteredElementCollector(doc);
-                collector.OfCategory(BuiltInCategory.OST_Views);
-                var elementCols = from element in collector where element.Name.Equals(viewName) select element;
+                collectors.OfCategory(BuiltInCategory.OST_Views);
+                var elementCols = from element in collectors where element.Name.Equals(viewName) select element;
 
                 View views = null;
-                if (elementCol.Count() > 0)
+                if (elementCols.Count() > 0)
                 {
                     views = elementCols.First() as View;
                     UIDocument uiDoc = new UIDocument(doc);
