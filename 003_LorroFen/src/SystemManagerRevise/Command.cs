@@ -70,6 +70,8 @@ namespace SystemManagerRevise
                         ElementId materialId;
                         materialId = mep.GetMaterialId();
                         Material material = Document.GetElement(materialId) as Material;
+                        if (material == null)
+                            continue;
                         string newMatrialName = newMaterialName(material.Name);
                         CAppAction.outLog("正在生成新材质：" + newMatrialName);
                         ElementId newmadID = material.Duplicate(newMatrialName).Id;
@@ -151,6 +153,8 @@ namespace SystemManagerRevise
                         ElementId materialId1;
                         materialId1 = mep.GetMaterialId();
                         Material material1 = Document.GetElement(materialId1) as Material;
+                        if (material1 == null)
+                            continue;
                         string pipematerialName = material1.Name;
                         ElementId pipematrialID;
                         // A material that already carries the suffix is reused as it is. It is not
@@ -285,7 +289,7 @@ namespace SystemManagerRevise
 
             FilteredElementCollector collector = new FilteredElementCollector(Document);
             collector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement));
-            ICollection<ElementId> ids = collector.ToElementIds();
+            ICollection<ElementId> ids = new List<ElementId> { new ElementId(BuiltInCategory.OST_DuctCurves) };
             FilteredElementCollector collector1 = new FilteredElementCollector(Document);
 
             List<ParameterFilterElement> parafilters = collector1.OfClass(typeof(ParameterFilterElement)).Cast<ParameterFilterElement>().ToList();
@@ -294,9 +298,8 @@ namespace SystemManagerRevise
             {
 
                 // The filter name joins the system name, "模型_" and the colour. For example, 送风
-                // with 255,0,0 gives 送风模型_255_0_0. The indexer needs an entry keyed by the system
-                // name in NewMaterialNameColor, so this runs only after such entries exist.
-                string name1 = mech.Name + "模型_" + NewMaterialNameColor[mech.Name].Red + "_" + NewMaterialNameColor[mech.Name].Green + "_" + NewMaterialNameColor[mech.Name].Blue;
+                // with 255,0,0 gives 送风模型_255_0_0. The colour is taken from the entry itself.
+                string name1 = mech.Name + "模型_" + (byte)mech.Red + "_" + (byte)mech.Green + "_" + (byte)mech.Blue;
                 ParameterFilterElement ele = parafilters.FirstOrDefault(a => a.Name.Equals(name1));
                 ElementId paraFileterId;
                 // Filter names must be unique in the document, so an existing filter with this
@@ -320,7 +323,7 @@ namespace SystemManagerRevise
                 List<FilterRule> rules = new List<FilterRule>();
 
                 OverrideGraphicSettings graphicSettings = new OverrideGraphicSettings();
-                graphicSettings.SetProjectionLineColor((Autodesk.Revit.DB.Color)NewMaterialNameColor[mech.Name]);
+                graphicSettings.SetProjectionLineColor(new Autodesk.Revit.DB.Color((byte)mech.Red, (byte)mech.Green, (byte)mech.Blue));
                 graphicSettings.SetSurfaceForegroundPatternColor(new Autodesk.Revit.DB.Color((byte)mech.CutRed, (byte)mech.CutGreen, (byte)mech.CutBlue));
                 graphicSettings.SetSurfaceBackgroundPatternColor(new Autodesk.Revit.DB.Color((byte)mech.BackgroudcutRed, (byte)mech.BackgroudcutGreen, (byte)mech.BackgroudcutBlue));
 
@@ -351,7 +354,7 @@ namespace SystemManagerRevise
 
             FilteredElementCollector collector = new FilteredElementCollector(Document);
             collector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement));
-            ICollection<ElementId> ids = collector.ToElementIds();
+            ICollection<ElementId> ids = new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) };
             FilteredElementCollector collector1 = new FilteredElementCollector(Document);
 
             List<ParameterFilterElement> parafilters = collector1.OfClass(typeof(ParameterFilterElement)).Cast<ParameterFilterElement>().ToList();
@@ -359,9 +362,8 @@ namespace SystemManagerRevise
             foreach (PipeDate pipe in pipedatas)
             {
 
-                // Same naming and the same precondition on NewMaterialNameColor as for duct
-                // filters.
-                string name1 = pipe.Name + "模型_" + NewMaterialNameColor[pipe.Name].Red + "_" + NewMaterialNameColor[pipe.Name].Green + "_" + NewMaterialNameColor[pipe.Name].Blue;
+                // Same naming as for duct filters.
+                string name1 = pipe.Name + "模型_" + (byte)pipe.Red + "_" + (byte)pipe.Green + "_" + (byte)pipe.Blue;
                 ParameterFilterElement ele = parafilters.FirstOrDefault(a => a.Name.Equals(name1));
                 ElementId paraFileterId;
                 if (ele == null)
@@ -382,7 +384,7 @@ namespace SystemManagerRevise
                 List<FilterRule> rules = new List<FilterRule>();
 
                 OverrideGraphicSettings graphicSettings = new OverrideGraphicSettings();
-                graphicSettings.SetProjectionLineColor((Autodesk.Revit.DB.Color)NewMaterialNameColor[pipe.Name]);
+                graphicSettings.SetProjectionLineColor(new Autodesk.Revit.DB.Color((byte)pipe.Red, (byte)pipe.Green, (byte)pipe.Blue));
                 graphicSettings.SetSurfaceForegroundPatternColor(new Autodesk.Revit.DB.Color((byte)pipe.CutRed, (byte)pipe.CutGreen, (byte)pipe.CutBlue));
                 graphicSettings.SetSurfaceBackgroundPatternColor(new Autodesk.Revit.DB.Color((byte)pipe.BackgroudcutRed, (byte)pipe.BackgroudcutGreen, (byte)pipe.BackgroudcutBlue));
                 bool isMaterialSet = NewMaterialNameColor.Any(a => a.Key.Equals(pipe.Name));
