@@ -93,12 +93,31 @@ public class TorroTixTests
             F<Button>(form, "button_OK").PerformClick();
             Pump(form);
         }
-        // "CAD图纸文件已丢失" comes first, without stopping (Mono drops that box when a form's load failed earlier in the run)
-        Assert.Equal("设计标高json配置文件路径为空。", messages.Last());
+        // "CAD图纸文件已丢失" stops it before the level file's check (Mono drops that box when a form's load failed earlier in the run)
+        Assert.All(messages, t => Assert.Equal("CAD图纸文件已丢失，请重新加载！", t));
         Assert.Equal(400, StruParas.Instance.SizeLength);
         Assert.Equal(600, StruParas.Instance.SizeWidth);
         Assert.Equal("f标高 1", StruParas.Instance.LevelHeightCols.Single()[StruParas.TagTextKey]);
         Assert.Equal(2, F<SourceGrid.Grid>(form, "m_grid").RowsCount);
+        form.Dispose();
+    }
+
+    [Fact]
+    public void BeamFormAsksForNumbersAfterItsFieldsAreCleared()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormBeam { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        var messages = new List<string>();
+        using (Answer<FormBeam>(messages, f => { }))
+        {
+            form.Show();
+            Application.DoEvents();   // what an earlier test's form left in the queue would close the next box
+            F<Button>(form, "button_ClearLayer").PerformClick();
+            F<Button>(form, "button_OK").PerformClick();
+            Pump(form);
+        }
+        Assert.Equal(new[] { "参数格式不正确，请输入数字。" }, messages);
+        Assert.False(form.IsDisposed);
         form.Dispose();
     }
 

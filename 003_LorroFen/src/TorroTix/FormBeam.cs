@@ -330,6 +330,10 @@ namespace TorroTix
                     this.Visible = true;
                     this.Focus();
                 }
+                else
+                {
+                    MessageBox.Show(ex.ToString(), "提示");
+                }
                 // Removing a handler that is no longer attached does nothing, so the second
                 // removal in finally does no harm.
                 uiapp.ActiveUIDocument.Document.Application.FailuresProcessing -= StructureHelper.application_FailureProcessing;
@@ -668,6 +672,8 @@ namespace TorroTix
             StruParas.Instance.GenFloor = this.checkBox_GenWall.Checked;
             // Each numeric field must hold a number, since Convert throws FormatException on
             // non-numeric text.
+            try
+            {
             StruParas.Instance.UpDownDistance = Convert.ToInt32(this.textBox_UpDown.Text);
 
             StruParas.Instance.MaxMidDist = Convert.ToDouble(this.textBox_MaxColumn.Text);
@@ -684,6 +690,12 @@ namespace TorroTix
             var s2 = Convert.ToInt32(strr[1]);
             StruParas.Instance.SizeLength = s1 < s2 ? s1 : s2;
             StruParas.Instance.SizeWidth = s1 > s2 ? s1 : s2;
+            }
+            catch (FormatException)
+            {
+                MessageBox.Show("参数格式不正确，请输入数字。");
+                return;
+            }
 
             #region Section表格
 
@@ -703,6 +715,7 @@ namespace TorroTix
                 UnHideLayers(m_modelLessEvent.UIApplication);
                 MessageBox.Show("CAD图纸文件已丢失，请重新加载！");
                 m_dwgInst = null;
+                return;
             }
             
             // The design level json path must be set before generating.
@@ -770,6 +783,8 @@ namespace TorroTix
                 for (int i = arr.Length - 1; i > -1; i--)
                 {
                     int rowIndex = arr[i];
+                    if (rowIndex >= StruParas.Instance.LevelHeightCols.Count)
+                        continue;
                     StruParas.Instance.LevelHeightCols.RemoveAt(rowIndex);
                     m_grid.Rows.Remove(rowIndex);
                 }
