@@ -185,4 +185,24 @@ public class TorroTixTests
         Assert.True(form.IsDisposed);
         Assert.Empty(new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_CableTray).ToElements());
     }
+
+    [Fact]
+    public void CableTrayFormAsksForNumbersWhenTheHeightIsEmpty()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormCableTraySystem { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        var messages = new List<string>();
+        using (Answer<FormCableTraySystem>(messages, f => { }))
+        {
+            form.Show();
+            Application.DoEvents();   // what an earlier test's form left in the queue would close the next box
+            F<TextBox>(form, "textBox_CableTrayDefaultHeight").Text = "";
+            F<Button>(form, "button_GenRevitModel").PerformClick();
+            Pump(form);
+        }
+        Assert.Equal(new[] { "桥架高度、宽度应为整数，级联距离应为数字。" }, messages);
+        Assert.False(form.IsDisposed);
+        Assert.Empty(new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_CableTray).ToElements());
+        form.Dispose();
+    }
 }

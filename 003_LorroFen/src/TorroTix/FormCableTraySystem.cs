@@ -429,14 +429,21 @@ namespace TorroTix
             CableTraySystemParas.Instance.CableTrayLevel = this.comboBox_Level.Text;
             CableTraySystemParas.Instance.CableTrayAlignType = this.comboBox_AlignType.Text;
             // A null result from ConvertStringToNullableDouble becomes 0. Height, width and max
-            // length use Convert and throw on non-numeric text, and finally still writes the
-            // config.
+            // length must be numeric; otherwise a message is shown and nothing is generated, and
+            // finally still writes the config.
             CableTraySystemParas.Instance.CableTrayAIO = this.textBox_CabletrayDefaultAllOffset.Text?.ConvertStringToNullableDouble() ?? 0;
-            CableTraySystemParas.Instance.CableTrayDefaultHeight = Convert.ToInt32(this.textBox_CableTrayDefaultHeight.Text);
-            CableTraySystemParas.Instance.CableTrayDefaultWidth = Convert.ToInt32(this.textBox_CableTrayDefaultWidth.Text);
+            if (!int.TryParse(this.textBox_CableTrayDefaultHeight.Text, out int trayHeight) ||
+                    !int.TryParse(this.textBox_CableTrayDefaultWidth.Text, out int trayWidth) ||
+                    !double.TryParse(this.textBox_LinkedMaxLength.Text, out double linkedMaxLength))
+            {
+                MessageBox.Show("桥架高度、宽度应为整数，级联距离应为数字。");
+                return;
+            }
+            CableTraySystemParas.Instance.CableTrayDefaultHeight = trayHeight;
+            CableTraySystemParas.Instance.CableTrayDefaultWidth = trayWidth;
 
             CableTraySystemParas.Instance.IsLinked = this.checkBox_Link.Checked == true;
-            CableTraySystemParas.Instance.LinkedMaxLength = Convert.ToDouble(this.textBox_LinkedMaxLength.Text);
+            CableTraySystemParas.Instance.LinkedMaxLength = linkedMaxLength;
             // Scale is true only in double-line mode.
             CableTraySystemParas.Instance.Scale = (this.radioButton_Double.Checked == true);
             CableTraySystemParas.Instance.IsHaveFitting = this.checkBox_HaveFitting.Checked;
