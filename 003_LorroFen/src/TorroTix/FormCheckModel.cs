@@ -576,9 +576,9 @@ namespace TorroTix
                     lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a.Name.StartsWith("GLS_墙标注")));
                     lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a.Name.StartsWith("构件信息")));
 
-                    lst = lst.Concat(collector.OfClass(typeof(AnnotationSymbol)).ToElements().Where(a => a.Name.StartsWith("GLS_梁跨轴线间距")));
-                    lst = lst.Concat(collector.OfClass(typeof(AnnotationSymbol)).ToElements().Where(a => a.Name.StartsWith("GLS_梁截面信息")));
-                    lst = lst.Concat(collector.OfClass(typeof(AnnotationSymbol)).ToElements().Where(a => a.Name.StartsWith("GLS_梁顶面标高")));
+                    lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a is AnnotationSymbol && a.Name.StartsWith("GLS_梁跨轴线间距")));
+                    lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a is AnnotationSymbol && a.Name.StartsWith("GLS_梁截面信息")));
+                    lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a is AnnotationSymbol && a.Name.StartsWith("GLS_梁顶面标高")));
                     // Stops only when more than one match is found; a single match lets the click
                     // go on.
                     if (lst.ToList().Count > 1)
@@ -598,9 +598,9 @@ namespace TorroTix
                     lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a.Name.StartsWith("GLS_墙标注")));
                     lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a.Name.StartsWith("构件信息")));
 
-                    lst = lst.Concat(collector.OfClass(typeof(AnnotationSymbol)).ToElements().Where(a => a.Name.StartsWith("GLS_梁跨轴线间距")));
-                    lst = lst.Concat(collector.OfClass(typeof(AnnotationSymbol)).ToElements().Where(a => a.Name.StartsWith("GLS_梁截面信息")));
-                    lst = lst.Concat(collector.OfClass(typeof(AnnotationSymbol)).ToElements().Where(a => a.Name.StartsWith("GLS_梁顶面标高")));
+                    lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a is AnnotationSymbol && a.Name.StartsWith("GLS_梁跨轴线间距")));
+                    lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a is AnnotationSymbol && a.Name.StartsWith("GLS_梁截面信息")));
+                    lst = lst.Concat(collector.OfClass(typeof(FamilyInstance)).ToElements().Where(a => a is AnnotationSymbol && a.Name.StartsWith("GLS_梁顶面标高")));
                     if (lst.ToList().Count > 1)
                     {
                         MessageBox.Show("当前模型已自动生成过结构信息，如需更新构件信息，请联系管理员进行续期后操作即可");
