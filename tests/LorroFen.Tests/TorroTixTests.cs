@@ -135,10 +135,30 @@ public class TorroTixTests
             Pump(form);
             Assert.Equal(new[] { "轴网图层设置不能为空" }, messages);
             F<TextBox>(form, "textBox_GridLayer").Text = "轴网";
-            // the drawing helper's check finds no revitdllmanager.dll; the error log's folder D:\test is not there either
-            Assert.ThrowsAny<IOException>(() => TestModel.Press(form, "确定"));
+            // the drawing helper's check finds no revitdllmanager.dll; the error log's folder D:\test is not there either, and the form comes back
+            TestModel.Press(form, "确定");
+            Assert.True(form.Visible);
         }
         Assert.Empty(new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_StructuralFraming).ToElements());
+        form.Dispose();
+    }
+
+    [Fact]
+    public void StructureFormDeletesTheOneRowOfASelectedCell()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormStru { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        using (new Dialogs(f => { if (!(f is FormStru)) TestModel.Press(f, "OK"); }))
+        {
+            form.Show();
+            Application.DoEvents();   // what an earlier test's form left in the queue would close the next box
+            var grid = F<SourceGrid.Grid>(form, "m_grid");
+            grid.RowsCount = 3;
+            grid.ClearSelection();
+            ((DataGridView)grid).Rows[0].Cells[0].Selected = true;
+            F<Button>(form, "button_del").PerformClick();
+            Assert.Equal(2, grid.RowsCount);
+        }
         form.Dispose();
     }
 

@@ -108,12 +108,11 @@ namespace TorroTix
             {
                 inst.Category.get_Visible(m_doc.ActiveView);
                 Reference reference = new Reference(inst);
-                // When the view has no override for the CAD category, the layer name is the text
-                // of the geometry's Visibility. Otherwise it is the name of the graphics style
-                // category.
+                // Whether or not the view has an override for the CAD category, the layer name is
+                // the name of the graphics style category.
                 if (m_doc.ActiveView.GetElementOverrides(inst.Category.Id) == null)
                 {
-                    layerName = ((GeometryObject)inst.GetGeometryObjectFromReference(reference)).Visibility.ToString();
+                    layerName = ((GraphicsStyle)inst.GetGeometryObjectFromReference(reference).GraphicsStyleId.ToElement(m_doc)).GraphicsStyleCategory.Name;
                 }
                 else
                 {
@@ -338,10 +337,6 @@ namespace TorroTix
             this.m_grid.FixedColumns = 1;
 
             this.panel_SourceGrid.Controls.Add(this.m_grid);
-
-            // A control has only one parent, so this Add moves the grid from panel_SourceGrid onto
-            // the form, and Dock Fill then applies within the form.
-            this.Controls.Add(this.m_grid);
         }
 
         private void FormStru_FormClosed(object sender, FormClosedEventArgs e)
@@ -427,8 +422,7 @@ namespace TorroTix
 
         /// <summary>
         /// FormParameters opens inside the queued action, and on OK the grid rows are cleared. The
-        /// layer pick below runs on the UI thread straight after Raise returns, whatever Raise
-        /// returned.
+        /// layer pick below then runs in the same queued action.
         /// </summary>
         private void button_Parameter_Click(object sender, EventArgs e)
         {
@@ -451,20 +445,23 @@ namespace TorroTix
                     this.m_grid.BackColor = System.Drawing.Color.Black;
                     this.m_grid.Show();
                 }
-            }))) { }
 
-            // 弹出对话框选择Layer
-            try
-            {
-                // The form is hidden so the pick can be made in the Revit view. It is shown and
-                // raised again after SelectLayer returns.
-                Hide();
-                SelectLayer(m_modelLessEvent.Uiapp);
-                Activate();
-                Visible = true;
-                BringToFront();
-            }
-            catch { }
+                // 弹出对话框选择Layer
+                try
+                {
+                    // The form is hidden so the pick can be made in the Revit view. It is shown and
+                    // raised again when SelectLayer ends.
+                    Hide();
+                    SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
+                    Activate();
+                    Visible = true;
+                    BringToFront();
+                }
+            }))) { }
         }
 
         /// <summary>
@@ -481,11 +478,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_GridLayer.Text = Settings.Default.GridLineLayer;
             })))
             {
@@ -501,11 +501,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_ColumnLayer.Text = Settings.Default.ColumnSymbolLayer;
             })))
             {
@@ -521,11 +524,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_ColTagLayer.Text = Settings.Default.ColumnTagLayer;
             })))
             {
@@ -541,11 +547,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_BeamLayer.Text = Settings.Default.BeamSymbolLayer;
             })))
             {
@@ -562,11 +571,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_BeamLineLayer.Text = Settings.Default.BeamTagLayer;
             })))
             {
@@ -583,11 +595,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_OnsiteBeamTagLayer.Text = Settings.Default.BeamLocalName;
             })))
             {
@@ -653,11 +668,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_WallLayer.Text = Settings.Default.WallLayer;
             })))
             {
@@ -677,11 +695,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_MaxColumn.Text = Settings.Default.MaxCleanColumn.ToString();
             })))
             {
@@ -696,11 +717,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_MaxBeam.Text = Settings.Default.MaxCleanBeam.ToString();
             })))
             {
@@ -715,11 +739,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_MaxOnsiteBeamTag.Text = Settings.Default.MaxCleanBeamTag.ToString();
             })))
             {
@@ -734,11 +761,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 textBox_MaxWall.Text = Settings.Default.MaxCleanWall.ToString();
             })))
             {
@@ -788,11 +818,18 @@ namespace TorroTix
                     catch (Exception ex)
                     {
                         // File.CreateText replaces the file each time, so only the last error
-                        // message is kept.
-                        StreamWriter sw = File.CreateText("D:\\test\\log.txt");//.txt为文本文
-                        sw.WriteLine(ex.Message);
-                        sw.Flush();
-                        sw.Close();
+                        // message is kept. The form is shown again, whether or not the log can
+                        // be written.
+                        try
+                        {
+                            StreamWriter sw = File.CreateText("D:\\test\\log.txt");//.txt为文本文
+                            sw.WriteLine(ex.Message);
+                            sw.Flush();
+                            sw.Close();
+                        }
+                        catch (IOException) { }
+                        catch (UnauthorizedAccessException) { }
+                        Show();
                     }
                 })))
                 {
@@ -833,7 +870,7 @@ namespace TorroTix
                         DialogResult resDialog = MessageBox.Show("确定要删除表格中数据吗？", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
                         if (resDialog == DialogResult.OK)
                         {
-                            this.m_grid.Rows.Remove(0, this.m_grid.RowsCount - 1);
+                            this.m_grid.Rows.Remove(0, this.m_grid.RowsCount);
                         }
                     }
                     else
@@ -858,8 +895,6 @@ namespace TorroTix
                         DialogResult resDialog = MessageBox.Show("确定要删除指定单元格的数据吗？", "提示", MessageBoxButtons.OKCancel);
                         if (resDialog == DialogResult.OK)
                         {
-                            this.m_grid.Rows.Remove(select_index[0]);
-
                             //删除指定列
                             if (this.m_grid.ColumnsCount / 2 > select_colindex[0])
                             {
@@ -870,7 +905,7 @@ namespace TorroTix
                             }
                             else
                             {
-                                // In the right half, an odd column shows a message. The further
+                                // In the right half, an odd column shows a message. The
                                 // removal below happens only when ColumnsCount / 2 is 1, that is,
                                 // with 2 or 3 columns.
                                 if (select_colindex[0] % 2 != 0)
