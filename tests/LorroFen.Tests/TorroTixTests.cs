@@ -185,6 +185,23 @@ public class TorroTixTests
     }
 
     [Fact]
+    public void TextFormGeneratesNothingWithoutADrawingInTheView()
+    {
+        var m = TestModel.Of(Model.Substring(0, Model.IndexOf("5\tCADLinkType")));
+        var form = new FormText { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        using (Answer<FormText>(new List<string>(), f => { }))
+        {
+            form.Show();
+            F<TextBox>(form, "textBox_TextLayer").Text = "文字";
+            F<Button>(form, "button_GenRevitModel").PerformClick();
+            Pump(form);
+        }
+        Assert.True(F<Button>(form, "btn_Close").Enabled);
+        Assert.Empty(new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).ToElements());
+        form.Dispose();
+    }
+
+    [Fact]
     public void CableTrayFormNeedsALineLayerThenStopsAtTheDrawingCheck()
     {
         var m = TestModel.Of(Model);

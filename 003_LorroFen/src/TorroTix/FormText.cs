@@ -23,7 +23,7 @@ namespace TorroTix
         public ModalLessEventWrap ModalLessEventWrap { set { m_modelLessEvent = value; } }
 
         /// <summary>
-        /// This is assigned only in button_GenRevitModel. FormText_Load and ChangeTextOrRoomType
+        /// This is assigned in FormText_Load and in button_GenRevitModel. FormText_Load and ChangeTextOrRoomType
         /// read its Category whenever m_HideLayers has entries, so it has to be set before then.
         /// </summary>
         ImportInstance m_dwgInst;
@@ -64,7 +64,7 @@ namespace TorroTix
                 Reference reference = new Reference(inst);
                 if (m_doc.ActiveView.GetElementOverrides(inst.Category.Id) == null)
                 {
-                    layerName = ((GeometryObject)inst.GetGeometryObjectFromReference(reference)).Visibility.ToString();
+                    layerName = ((GraphicsStyle)inst.GetGeometryObjectFromReference(reference).GraphicsStyleId.ToElement(m_doc)).GraphicsStyleCategory.Name;
                 }
                 else
                 {
@@ -201,9 +201,15 @@ namespace TorroTix
                 linkedDwgHelper.SetLayerVisibility(text, false);
                 m_HideLayers.Add(text);
             }
-            foreach (string text in m_HideLayers)
+            m_dwgInst = new FilteredElementCollector(m_doc)
+                .WherePasses(new ElementClassFilter(typeof(ImportInstance)))
+                .Cast<ImportInstance>().Where(IsVisibleInActiveView).FirstOrDefault();
+            if (m_dwgInst != null)
             {
-                m_doc.ActiveView.SetLayerVisibility(m_dwgInst.Category.Id, text, false);
+                foreach (string text in m_HideLayers)
+                {
+                    m_doc.ActiveView.SetLayerVisibility(m_dwgInst.Category.Id, text, false);
+                }
             }
             // The type list is filled through the modeless event because, in room tag mode, it
             // loads CommonRoomTags.rfa into the document.
@@ -270,6 +276,7 @@ namespace TorroTix
             {
                 System.Windows.Forms.MessageBox.Show("语言设置不能为空");
                 pFlag = false;
+                return;
             }
             // These buttons are disabled before the queued action runs. Afterwards only btn_Close
             // is enabled again.
@@ -279,10 +286,17 @@ namespace TorroTix
             if (pFlag)
             {
                 // The first CAD import instance that is not hidden in the active view becomes
-                // m_dwgInst. If there is none, importInstances[0] throws.
+                // m_dwgInst. If there is none, the buttons are enabled again and nothing is generated.
                 IList<ImportInstance> importInstances = new FilteredElementCollector(m_doc)
                 .WherePasses(new ElementClassFilter(typeof(ImportInstance)))
                 .Cast<ImportInstance>().Where(IsVisibleInActiveView).ToList();
+                if (importInstances.Count == 0)
+                {
+                    this.button_GenRevitModel.Enabled = true;
+                    this.button_SelLayer.Enabled = true;
+                    this.btn_Close.Enabled = true;
+                    return;
+                }
                 this.m_dwgInst = this.m_doc.GetElement(new ElementId(importInstances[0].Id.IntegerValue)) as ImportInstance;
                 try
                 {
@@ -292,8 +306,8 @@ namespace TorroTix
                     System.IO.StreamWriter pDataConfig = System.IO.File.CreateText("TextConfig.xml");
                     pDataConfig.WriteLine(@"<?xml version=""1.0"" encoding=""utf-8""?>");
                     pDataConfig.WriteLine("<TextConfig>");
-                    pDataConfig.WriteLine("  <TextLayer>" + this.textBox_TextLayer.Text.Trim() + "</TextLayer>");
-                    pDataConfig.WriteLine("  <TextType>" + this.comboBox_TextType.Text.Trim() + "</TextType>");
+                    pDataConfig.WriteLine("  <TextLayer>" + System.Security.SecurityElement.Escape(this.textBox_TextLayer.Text.Trim()) + "</TextLayer>");
+                    pDataConfig.WriteLine("  <TextType>" + System.Security.SecurityElement.Escape(this.comboBox_TextType.Text.Trim()) + "</TextType>");
                     pDataConfig.WriteLine("  <RoomType>" + this.checkBox_RoomName.Checked + "</RoomType>");
                     pDataConfig.WriteLine("  <CreateRoom>" + this.checkBox_CreateRoom.Checked + "</CreateRoom>");
                     pDataConfig.WriteLine("</TextConfig>");
@@ -329,11 +343,14 @@ namespace TorroTix
                 {
                     Hide();
                     SelectLayer(m_modelLessEvent.Uiapp);
+                }
+                catch { }
+                finally
+                {
                     Activate();
                     Visible = true;
                     BringToFront();
                 }
-                catch { }
                 // The box is refilled from Settings.TextLayer, not from the picked name, even when
                 // the pick was cancelled.
                 textBox_TextLayer.Text = Settings.Default.TextLayer;
