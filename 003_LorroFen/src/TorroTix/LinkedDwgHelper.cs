@@ -185,6 +185,9 @@ namespace TorroTix
                 return null;
             }
 
+            string existMarker = "(已存在)";
+            if (dwgpath.EndsWith(existMarker))
+                dwgpath = dwgpath.Substring(0, dwgpath.Length - existMarker.Length);
             CGLSReaderWrap cadreader = new CGLSReaderWrap(dwgpath);
 
             List<CADBlockEntity> resultlist = new List<CADBlockEntity>();
@@ -382,8 +385,8 @@ namespace TorroTix
                 XYZ boxMin = item.Transform.OfPoint(box.Min);
                 XYZ boxMax = item.Transform.OfPoint(box.Max);
 
-                XYZ minPt = new XYZ(0, 0, 0);
-                XYZ maxPt = item.Transform.OfPoint(box.Min + box.Max);
+                XYZ minPt = boxMin;
+                XYZ maxPt = boxMax;
                 XYZ basePt = new XYZ((minPt.X + maxPt.X) * 0.5, (minPt.Y + maxPt.Y) * 0.5, (minPt.Z + maxPt.Z) * 0.5);
 
                 FamilySymbol creatsymbol = symbol;
@@ -397,7 +400,7 @@ namespace TorroTix
                 else if (vector.Y != 0)
                     angle = Math.Atan(-(vector.X / vector.Y));
                 else if (vector.X == 0 && vector.Y == 0)
-                    angle = Math.Atan(vector.Y / vector.X);
+                    angle = Math.Atan2(item.Transform.BasisX.Y, item.Transform.BasisX.X);
 
                 string failedReason = CreateInstance(basePt, boxMin, boxMax, level, schedulelevel, creatsymbol, instParaList, angle, alignStyle);
                 if (string.IsNullOrEmpty(failedReason))
@@ -477,7 +480,7 @@ namespace TorroTix
             int nfailedcount = 0;
             foreach (CADBlockEntity blockitem in blocks)
             {
-                XYZ basePt = FromAutoCAD2Revit(blockitem.m_InsPt);
+                XYZ basePt = FromLinkDwg2Revit(blockitem.m_InsPt);
                 BoundingBoxXYZ box = blockitem.GetBoundingBox();
                 XYZ vector = CommonHelper.GetAutoCADBlockVectorFromAngle(blockitem.CadRotation);
                 XYZ boxMin = blockitem.GetAutoCADBoundingBoxMinPoint(box);
@@ -982,7 +985,7 @@ namespace TorroTix
                 {
                     // For a host hidden in the search view, its solids are not inspected. It is
                     // accepted as soon as a downward probe, starting 0.01 below the box bottom,
-                    // hits anything, and the host's own element reference then stands in for the
+                    // hits anything, and the face hit by that probe then stands in for the host's
                     // face.
                     if (hostproxy.IsHidden(m_view3D))
                     {
@@ -993,8 +996,8 @@ namespace TorroTix
                         refface = nearest?.GetReference();
                         if (null != refface)
                         {
-                            refface = new Reference(hostproxy);
-                            Face fej = hostproxy.GetGeometryObjectFromReference(refface) as Face;
+                            Element hitelem = m_doc.GetElement(refface);
+                            Face fej = hitelem.GetGeometryObjectFromReference(refface) as Face;
                             refdir = fej.ComputeNormal(fej.Project(basept).UVPoint);
                             host = hostproxy;
                             break;
@@ -1344,9 +1347,8 @@ namespace TorroTix
             Transform tr = blockInst.Transform;
 
             XYZ basept = tr.Origin;
-            // The block origin is handled as a drawing-unit coordinate and converted all the way
-            // to model coordinates.
-            basept = FromAutoCAD2Revit(basept, m_linkedDwginst);
+            // The block origin is in link units and is converted to model coordinates.
+            basept = FromLinkDwg2Revit(basept, m_linkedDwginst);
 
             XYZ vector = tr.OfVector(XYZ.BasisZ);
 
@@ -1356,7 +1358,7 @@ namespace TorroTix
             else if (vector.Y != 0)
                 angle = Math.Atan(-(vector.X / vector.Y));
             else if (vector.X == 0 && vector.Y == 0)
-                angle = Math.Atan(vector.Y / vector.X);
+                angle = Math.Atan2(tr.BasisX.Y, tr.BasisX.X);
 
             Autodesk.Revit.DB.Transform rotation = Transform.CreateRotation(XYZ.BasisZ, angle);
             // The translation is measured from the link's own origin, not from the model origin.
