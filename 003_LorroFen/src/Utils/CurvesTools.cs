@@ -310,7 +310,7 @@ namespace Utils
 
           endPoint1 = ptColl1.pt;
           endPoint2 = ptColl2.pt;
-          var newPt = new XYZ(pt.X, pt.Y, 0);
+          var newPt = new XYZ(pt.X, pt.Y, ((Arc)ptColl[4].grid).Center.Z);
           var vLine = endPoint2 - newPt;
           dDistance = Math.Sqrt(vLine.X * vLine.X + vLine.Y * vLine.Y);
           var vOff = new XYZ(-1 * vLine.Y / dDistance, vLine.X / dDistance, 0);
@@ -327,12 +327,12 @@ namespace Utils
           //创建新圆弧
           var arc = VerTools.CreateArc(doc.Application.Create, arcPlane, dRadius, 0, 2 * Math.PI);
           XYZ casePt11 = null;//弧弧的交点判断两个点距离起始点最近
-          // Here the arc's ends are where the offset circle meets the neighbouring curves, not the
-          // radial rays used for a midpoint pick. The curve's own ends are in the list, so a
-          // neighbour can be the picked arc itself.
-          GridTools.GetArcLineIntersectPt(arc, ptColl1.grid as Line, endPoint1, out casePt11);
+          // Here the arc's ends are where the offset circle meets the neighbouring curves. The
+          // curve's own ends are in the list, so a neighbour can be the picked arc itself; there
+          // the radial rays used for a midpoint pick are taken.
+          GridTools.GetArcLineIntersectPt(arc, ptColl1.grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, endPoint1 - g1.Center) : ptColl1.grid, endPoint1, out casePt11);
           XYZ casePt21 = null;
-          GridTools.GetArcLineIntersectPt(arc, ptColl2.grid as Line, endPoint2, out casePt21);
+          GridTools.GetArcLineIntersectPt(arc, ptColl2.grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, endPoint2 - g1.Center) : ptColl2.grid, endPoint2, out casePt21);
           //求垂直点
           var line1 = VerTools.CreateLineBound(doc.Application.Create, g1.Center, newPt + 20 * (newPt - g1.Center));
           XYZ casePt3 = null;
@@ -430,10 +430,11 @@ namespace Utils
             Arc arc1 = null;
             for (var i = 0; i < ptColl1.Count - 1; i++)
             {
-              // Each piece ends where the offset circle meets the curve stored for that point. A
+              // Each piece ends where the offset circle meets the curve stored for that point, or
+              // the ray from the centre at the curve's own ends. A
               // null result drops only that piece.
-              GridTools.GetArcLineIntersectPt(arc, ptColl1[i].grid, ptColl1[i].pt, out casePt11);
-              GridTools.GetArcLineIntersectPt(arc, ptColl1[i + 1].grid, ptColl1[i + 1].pt, out casePt21);
+              GridTools.GetArcLineIntersectPt(arc, ptColl1[i].grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, ptColl1[i].pt - g1.Center) : ptColl1[i].grid, ptColl1[i].pt, out casePt11);
+              GridTools.GetArcLineIntersectPt(arc, ptColl1[i + 1].grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, ptColl1[i + 1].pt - g1.Center) : ptColl1[i + 1].grid, ptColl1[i + 1].pt, out casePt21);
               if (casePt11 != null && casePt21 != null)
               {
                 casePtm = 0.5 * (casePt11 + casePt21);
@@ -505,7 +506,7 @@ namespace Utils
             if (casePt11 != null && casePt21 != null)
             {
               casePtm = 0.5 * (casePt11 + casePt21);
-              line1 = VerTools.CreateLineBound(doc.Application.Create, arc.Center, casePtm + (casePtm - arc.Center) * 30);
+              line1 = VerTools.CreateLineBound(doc.Application.Create, arc.Center, g1.Evaluate(0.5, true) + (g1.Evaluate(0.5, true) - arc.Center) * 30);
               GridTools.GetArcLineIntersectPt(arc, line1, casePtm, out casePt31);
               if (casePt11.DistanceTo(casePtm) + casePt21.DistanceTo(casePtm) > 0.02)
               {
@@ -697,9 +698,9 @@ namespace Utils
               var ptColl2 = curve[1];
               endPoint1 = ptColl1.pt;
               endPoint2 = ptColl2.pt;
-              // The ray through the chord midpoint meets the arc at the third point, which lies
+              // The ray through the arc's midpoint meets the arc at the third point, which lies
               // between the original ends.
-              var casePt2 = 0.5 * (endPoint1 + endPoint2);
+              var casePt2 = g1.Evaluate(0.5, true);
               var line1 = VerTools.CreateLineBound(doc.Application.Create, g1.Center, casePt2 + 20 * (casePt2 - g1.Center));
               XYZ casePt1 = null;
               var ptTest = new XYZ(0, 0, 0);
