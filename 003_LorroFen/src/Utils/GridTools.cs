@@ -141,6 +141,11 @@ namespace Utils
                     prefix = gridName.Substring(0, gridName.Length - 1);
                     currentName = prefix + currentStr;
                 }
+                else
+                {
+                    prefix = gridName.Substring(0, gridName.Length - 1);
+                    currentName = prefix + currentStr;
+                }
                 if (HasThisGrid(doc, currentName, out grid))
                 {
                     res.Add(grid);
@@ -610,7 +615,7 @@ namespace Utils
                         }
                     }
                     closerPt = partpoint.pt; fatPt = postpoint.pt;
-                    XYZ tempClick = new XYZ(pt.X, pt.Y, 0);
+                    XYZ tempClick = new XYZ(pt.X, pt.Y, (intersectionPoints[4].grid.Curve as Arc).Center.Z);
                     // For an arc, the pick-to-fatPt direction turned 90 degrees decides the side.
                     // If that normal points away from the center (angle under 90 degrees), the
                     // offset arc is larger by elementOffset; otherwise it is smaller.
@@ -634,9 +639,9 @@ namespace Utils
                     // radius.
                     Arc offsetArc = VerTools.CreateArc(doc.Application.Create, offsetArcplane, offsetArcRadius, 0, 2 * Math.PI);
                     XYZ parPtemp = null;
-                    GetArcLineIntersectPt(offsetArc, partpoint.grid.Curve as Line, closerPt, out parPtemp);
+                    GetArcLineIntersectPt(offsetArc, partpoint.grid.Curve, closerPt, out parPtemp);
                     XYZ postPtemp = null;
-                    GetArcLineIntersectPt(offsetArc, postpoint.grid.Curve as Line, fatPt, out postPtemp);
+                    GetArcLineIntersectPt(offsetArc, postpoint.grid.Curve, fatPt, out postPtemp);
                     // A ray from the center through the pick, stretched 20 times beyond the pick,
                     // is sure to reach the offset circle. Its crossing gives the third point that
                     // fixes which way the new arc bulges.
@@ -662,6 +667,10 @@ namespace Utils
                 // crossing farther from the pick, and the span vector points toward the end nearer
                 // the pick. This fixes which side elementOffset goes to.
                 List<PointOnGrid> intersectionPoints = GetSortedIntersectingPoints(doc, grid);
+                if (intersectionPoints == null)
+                {
+                    return curvestopush;
+                }
                 List<PointOnGrid> intersectionPointsTemp = new List<PointOnGrid>();
                 PointOnGrid endPt = null;
                 PointOnGrid startPt = null;
