@@ -89,7 +89,7 @@ public class VerTools
 
     public static Wall CreateWall(Document doc, Curve curve, WallType wallType, Level bottomLevel, double height, double offset, bool flip, bool structural)
     {
-        return Wall.Create(doc,curve,wallType.Id,bottomLevel.Id,height, 0.0, false, structural);
+        return Wall.Create(doc,curve,wallType.Id,bottomLevel.Id,height, offset, flip, structural);
     }
 
     public static Wall CreateWall(Document doc, Curve curve, Level level, bool structural)
