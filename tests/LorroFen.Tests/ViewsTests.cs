@@ -117,6 +117,25 @@ public class ViewsTests
     }
 
     [Fact]
+    public void ViewSynchronisationOfASavedModelTurnsTheActiveViewOffAndOnAgain()
+    {
+        var m = ThreeLevels();
+        string file = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".rvt");
+        m.Doc.SaveAs(file, new SaveAsOptions());
+        ViewSynOpen.ExecuteStatus.uiviewDic = null;   // the views another test left tracked
+        m.UIApp.ActiveUIDocument.ActiveView = (View)m.Doc.GetElement(new ElementId(4));
+        Assert.Equal(Result.Succeeded, m.Run(new ViewSynOpen.CommandViewSynOpen()));
+        var form = ViewSynOpen.ExecuteStatus.closeForm;
+        TestModel.Press(form, "同步开关");   // a saved model: the active view is let go
+        Assert.DoesNotContain(ViewSynOpen.ExecuteStatus.uiviewDic.Keys, v => v.ViewId.Value == 4);
+        TestModel.Press(form, "同步开关");   // and taken up again
+        Assert.Contains(ViewSynOpen.ExecuteStatus.uiviewDic.Keys, v => v.ViewId.Value == 4);
+        TestModel.Press(form, "关闭");
+        ViewSynOpen.ExecuteStatus.uiviewDic = null;
+        File.Delete(file);
+    }
+
+    [Fact]
     public void PartialViewIsA3DViewBoxedOverThePickedAreaAndTheChosenLevels()
     {
         var m = ThreeLevels("15\tViewFamilyType\tName=三维视图\tFamily=ThreeDimensional\n");

@@ -73,17 +73,17 @@ namespace ViewSynOpen
               
             }
 
-            // The form is shown only while flag is false. Later runs just refresh the static
-            // state.
+            // The form is shown only while flag is false. Later runs just refresh the zoom
+            // corners.
             if (!ExecuteStatus.flag)
             {
+                // The external event handlers run outside this call, so they read the selection and
+                // form through these statics.
+                ExecuteStatus.SelectViewList = this.SelectViewList;
+                ExecuteStatus.closeForm = form;
                 form.Show();
                 ExecuteStatus.flag = true;
             }
-            // The external event handlers run outside this call, so they read the selection and
-            // form through these statics.
-            ExecuteStatus.SelectViewList = this.SelectViewList;
-            ExecuteStatus.closeForm = form;
             return Autodesk.Revit.UI.Result.Succeeded;
         }
         #endregion
@@ -118,7 +118,7 @@ namespace ViewSynOpen
                     Autodesk.Revit.DB.Document doc = app.ActiveUIDocument.Document;
                     // Matched by view id, not by UIView instance.
                     var uiview = ExecuteStatus.uiviewDic.FirstOrDefault(view => view.Key.ViewId.Equals(doc.ActiveView.Id));
-                    if (ExecuteStatus.uiviewDic.Contains(uiview))
+                    if (uiview.Key != null)
                     {
                         ExecuteStatus.uiviewDic.Remove(uiview.Key);
                     }
@@ -137,7 +137,7 @@ namespace ViewSynOpen
                     var uiview = ExecuteStatus.uiviewDic.FirstOrDefault(view => view.Key.ViewId.Equals(UIView_1.ViewId));
                     // A tracked view is closed and removed from the dictionary. An untracked one
                     // is added with null corners.
-                    if ((ExecuteStatus.uiviewDic.Contains(uiview)))
+                    if (uiview.Key != null)
                     {
                        
                         UIView_1.Close();
