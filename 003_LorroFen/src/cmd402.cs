@@ -83,7 +83,8 @@ public class cmd402 : IExternalCommand
                     bool isInt = new cmd406().GetArcLineIntersectPt(offsetArc, curve, null, out interPt);
                     if (isInt)
                     {
-                        Transaction trans = new Transaction(doc);
+                        using (Transaction trans = new Transaction(doc))
+                        {
                         trans.Start(LanguageRepository.GetString("04"));
 
                         {
@@ -102,10 +103,11 @@ public class cmd402 : IExternalCommand
                         // Hosted on the wall at the intersection, with the same type and level as
                         // the picked column.
                         FamilyInstance fs = doc.Create.NewFamilyInstance(interPt, familySymbol, wall, myLevel, StructuralType.NonStructural);
-                        // The angle is measured in plan from the picked column's X axis to the new
-                        // instance's X axis, about a vertical line through the insertion point.
-                        ElementTransformUtils.RotateElement(doc, fs.Id, Line.CreateBound(interPt, interPt + XYZ.BasisZ), fi.GetTransform().get_Basis(0).AngleOnPlaneTo(fs.GetTransform().get_Basis(0), XYZ.BasisZ));
+                        // The angle is measured in plan from the new instance's X axis to the picked
+                        // column's X axis, about a vertical line through the insertion point.
+                        ElementTransformUtils.RotateElement(doc, fs.Id, Line.CreateBound(interPt, interPt + XYZ.BasisZ), fs.GetTransform().get_Basis(0).AngleOnPlaneTo(fi.GetTransform().get_Basis(0), XYZ.BasisZ));
                         trans.Commit();
+                        }
                     }
                     flag = false;
                 }

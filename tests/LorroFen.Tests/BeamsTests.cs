@@ -95,6 +95,19 @@ public class BeamsTests
     }
 
     [Fact]
+    public void AColumnCopiedOntoAWallIsTurnedLikeThePickedColumn()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n3\tViewPlan\tName=标高 1\tLevel=1\n17\tWallType\tName=常规 - 200mm\n"
+            + "19\tWall\tType=17\tLevel=1\tCurve=L(0,0,0;0,5000,0)\n20\tFamily\tName=矩形柱\tCategory=OST_StructuralColumns\n"
+            + "21\tFamilySymbol\tName=500 x 500mm\tFamily=20\t@b:L=500\t@h:L=500\n22\tFamilyInstance\tSymbol=21\tLevel=1\tPoint=0,0,0\tRotation=0.5\tStructural=Column\n");
+        TaskDialog.Answer = d => d.Title.StartsWith("Revit软件正在执行") ? TaskDialogResult.CommandLink2 : TaskDialogResult.Ok;
+        TestModel.Pick(new[] { 19 }, new[] { 22 });
+        Assert.Equal(Result.Succeeded, m.Run(new cmd402()));
+        var copy = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(f => f.Host != null);
+        Assert.Equal(0.5, ((LocationPoint)copy.Location).Rotation, 6);
+    }
+
+    [Fact]
     public void BeamsLyingInAPickedWallAreMirroredInItsPlane()
     {
         var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n3\tViewPlan\tName=标高 1\tLevel=1\n4\tWallType\tName=常规 - 200mm\n"
