@@ -80,7 +80,8 @@ public class cmd412 : IExternalCommand
                     XYZ wallcenterLineIntersectPoint = wallcenterLineIntersectResult.XYZPoint;
 
                     GeometryObject geoObj = doc.GetElement(wallRef).GetGeometryObjectFromReference(wallRef);
-                    Transaction trans = new Transaction(doc);
+                    using (Transaction trans = new Transaction(doc))
+                    {
                     trans.Start(LanguageRepository.GetString("04"));
 
                     {
@@ -96,10 +97,11 @@ public class cmd412 : IExternalCommand
                     FamilySymbol familySymbol = fi.Symbol;
                     Level myLevel = doc.GetElement(fi.LevelId) as Level;
                     FamilyInstance fs = doc.Create.NewFamilyInstance(wallcenterLineIntersectPoint, familySymbol, wall, myLevel, StructuralType.NonStructural);
-                    // The angle is measured in plan from the picked element's X axis to the new
-                    // instance's X axis, about a vertical line through the insertion point.
-                    ElementTransformUtils.RotateElement(doc, fs.Id, Line.CreateBound(wallcenterLineIntersectPoint, wallcenterLineIntersectPoint + XYZ.BasisZ), fi.GetTransform().get_Basis(0).AngleOnPlaneTo(fs.GetTransform().get_Basis(0), XYZ.BasisZ));
+                    // The angle is measured in plan from the new instance's X axis to the picked
+                    // element's X axis, about a vertical line through the insertion point.
+                    ElementTransformUtils.RotateElement(doc, fs.Id, Line.CreateBound(wallcenterLineIntersectPoint, wallcenterLineIntersectPoint + XYZ.BasisZ), fs.GetTransform().get_Basis(0).AngleOnPlaneTo(fi.GetTransform().get_Basis(0), XYZ.BasisZ));
                     trans.Commit();
+                    }
                     flag = false;
                 }
                 catch
