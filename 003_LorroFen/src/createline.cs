@@ -49,17 +49,24 @@ public class createline : IExternalCommand
 
         // Forces the collector to evaluate before placement, so the later exclusion list holds
         // only instances that already existed.
-        int orginInstanceCount = instanceCollector.ToElementIds().Count;
+        System.Collections.Generic.ICollection<ElementId> originInstanceIds = instanceCollector.ToElementIds();
+        int orginInstanceCount = originInstanceIds.Count;
 
         Autodesk.Revit.UI.UIDocument uidoc = new Autodesk.Revit.UI.UIDocument(doc);
 
         // Blocks until the user finishes placing instances; an Escape is how the prompt ends.
-        uidoc.PromptForFamilyInstancePlacement(sym);
+        try
+        {
+            if (sym != null) uidoc.PromptForFamilyInstancePlacement(sym);
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException) { }
          //after placement, count the newly placed instances
 
         FilteredElementCollector newInstanceCollector = new FilteredElementCollector(doc);
-        // Excluding the earlier ids leaves only instances created during the prompt.
-        newInstanceCollector.Excluding(instanceCollector.ToElementIds());
+        // Excluding the earlier ids leaves only instances created during the prompt. Revit refuses
+        // an empty exclusion list, so it is applied only when there were instances before.
+        if (originInstanceIds.Count > 0)
+            newInstanceCollector.Excluding(originInstanceIds);
         newInstanceCollector.OfCategory(BuiltInCategory.OST_GenericModel);
         newInstanceCollector.OfClass(typeof(FamilyInstance));
         int currentInstanceCount = newInstanceCollector.ToElementIds().Count;

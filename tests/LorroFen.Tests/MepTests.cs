@@ -147,7 +147,7 @@ public class MepTests
         var placed = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
         Assert.Equal(new[] { "0,0,0", "3048,0,0" }, placed.Select(f => ModelFile.Point(((LocationPoint)f.Location).Point)));
         Assert.All(placed, f => Assert.Equal(4, f.Symbol.Id.IntegerValue));
-        Assert.Equal("title: 0 lines just appended", m.TaskDialogs.Single());   // the ids before are read again after the placement
+        Assert.Equal("title: 2 lines just appended", m.TaskDialogs.Single());
     }
 
     [Fact]
