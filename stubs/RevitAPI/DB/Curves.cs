@@ -243,7 +243,7 @@ namespace Autodesk.Revit.DB
         {
             var a = pointOnArc - end0;
             var b = end1 - end0;
-            var n = b.CrossProduct(a);
+            var n = a.CrossProduct(b);
             if (n.GetLength() < 1e-12) throw new Autodesk.Revit.Exceptions.ArgumentException("The points are collinear.");
             // circumcentre of end0, end1 and pointOnArc
             var center = end0 + (b.CrossProduct(n) * a.DotProduct(a) + n.CrossProduct(a) * b.DotProduct(b)) / (2 * n.DotProduct(n));
