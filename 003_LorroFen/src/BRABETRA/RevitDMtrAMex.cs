@@ -259,8 +259,6 @@ namespace BRABETRA
                             taskDialog.Show();
                             return Autodesk.Revit.UI.Result.Failed;
                         }
-
-                        return Autodesk.Revit.UI.Result.Succeeded;
                     }
                     else
                     {
