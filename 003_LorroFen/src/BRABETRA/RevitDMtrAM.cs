@@ -69,7 +69,7 @@ namespace BRABETRA
             // Zero-volume solids are dropped because they have no faces to use.
             List<Solid> solids = eles.SelectMany(e => FaceGenElement.SolidUtilsMethods.GetAllSolids(e.Element.get_Geometry(new Options()).GetTransformed(e.Transform))).Where(s => s != null && s.Volume != 0).ToList();
             List<PlanarFace> faces = new List<PlanarFace>();
-            solids.ForEach(so => faces.AddRange(FaceGenElement.SolidMethods.GetSpecificFaces(so, f => FaceGenElement.PointMethods.IsNearTo(CyFunKz.GetNormal(f), faceNormal, 0))));
+            solids.ForEach(so => faces.AddRange(FaceGenElement.SolidMethods.GetSpecificFaces(so, f => FaceGenElement.PointMethods.IsNearTo(VerTools.Normal(f), faceNormal, 0))));
 
             // Keep only the faces farthest from faceOrigin along the reverse normal.
             List<PlanarFace> targetFaces = GetFartherFaces(faces, faceOrigin, -faceNormal);

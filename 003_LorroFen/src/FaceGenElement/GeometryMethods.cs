@@ -90,14 +90,3 @@ namespace FaceGenElement
         }
     }
 }
-
-namespace BRABETRA
-{
-    static class CyFunKz
-    {
-        public static XYZ GetNormal(PlanarFace face)
-        {
-            return VerTools.Normal(face);
-        }
-    }
-}
