@@ -27,7 +27,7 @@ namespace DatabaseLayer
         {
             get
             {
-                return bbb.bb + dataSource;
+                return AccessConnection.Prefix + dataSource;
                 
             }
         }
