@@ -351,8 +351,8 @@ namespace TorroTix
                 {
                     // Each value is used only when GetNodePath reports the node found; otherwise
                     // the defaults are true and "300".
-                    if (XMLHelper.GetNodePath(path, @"桥架系统上的是否判断外部连接链接", out string aaa)) isLink = Convert.ToBoolean(aaa);
-                    if (XMLHelper.GetNodePath(path, @"桥架系统上的是级联时最大寻找连接点的距离", out string bbb)) lmaxllen = bbb;
+                    if (XMLHelper.GetNodePath(path, @"桥架系统上的是否判断外部连接链接", out string linkText)) isLink = Convert.ToBoolean(linkText);
+                    if (XMLHelper.GetNodePath(path, @"桥架系统上的是级联时最大寻找连接点的距离", out string maxLengthText)) lmaxllen = maxLengthText;
                 }
                 this.checkBox_Link.Checked = isLink;
                 this.textBox_LinkedMaxLength.Text = lmaxllen;
