@@ -39,7 +39,7 @@ namespace CropByLine
         /// <summary>
         /// Straight distance from wallPt0, e.g. 5 for (3,4,0) when wallPt0 is (0,0,0).
         /// </summary>
-        private double afq(XYZ ao) => ao.DistanceTo(wallPt0);
+        private double DistanceFromWallStart(XYZ point) => point.DistanceTo(wallPt0);
 
         /// <summary>
         /// 把所选线移到墙线高度，以求平面交点
