@@ -23,8 +23,7 @@ namespace ClashDetection
         /// </summary>
         public bool checkfileopen(string vFileName)
         {
-            // 66 = OF_READWRITE (2) + OF_SHARE_DENY_NONE (64).
-            IntPtr vHandle = new IntPtr(unchecked((int)BLLCheckWord._lopen(vFileName, 66).ToInt64()));
+            IntPtr vHandle = new IntPtr(unchecked((int)BLLCheckWord._lopen(vFileName, OF_READWRITE | OF_SHARE_DENY_NONE).ToInt64()));
             bool result;
             if (vHandle == this.HFILE_ERROR)
             {
