@@ -563,7 +563,7 @@ namespace AutoDecorateRooms
                                         {
                                             // For arc walls the offset fraction is computed here,
                                             // but the arc from above is still used as is.
-                                            double minusDistPercent = dis / ((Curve)arc).Length;
+                                            double minusDistPercent = dis / arc.Length;
                                             if (MF.PointOnLineWhichSide2D(arc.Evaluate(minusDistPercent, true), new MyLine(roomEdges[i].myLine.pt1, roomEdges[i].myLine.pt2)) == "R")
                                             {
                                                 minusDistPercent *= -1;
@@ -583,7 +583,7 @@ namespace AutoDecorateRooms
                                         }
                                         else
                                         {
-                                            double minusDistPercent = dis / ((Curve)arc).Length;
+                                            double minusDistPercent = dis / arc.Length;
                                             if (MF.PointOnLineWhichSide2D(arc.Evaluate(0.5, true), new MyLine(roomEdges[i].myLine.pt1, roomEdges[i].myLine.pt2)) == "L")
                                             {
                                                 minusDistPercent *= -1;
@@ -1277,7 +1277,7 @@ namespace AutoDecorateRooms
                                         }
                                         else
                                         {
-                                            double minusDistPercent = dis / ((Curve)arc).Length;
+                                            double minusDistPercent = dis / arc.Length;
                                             if (MF.PointOnLineWhichSide2D(arc.Evaluate(minusDistPercent, true), new MyLine(roomEdges[i].myLine.pt1, roomEdges[i].myLine.pt2)) == "R")
                                             {
                                                 minusDistPercent *= -1;
@@ -1297,7 +1297,7 @@ namespace AutoDecorateRooms
                                         }
                                         else
                                         {
-                                            double minusDistPercent = dis / ((Curve)arc).Length;
+                                            double minusDistPercent = dis / arc.Length;
                                             if (MF.PointOnLineWhichSide2D(arc.Evaluate(0.5, true), new MyLine(roomEdges[i].myLine.pt1, roomEdges[i].myLine.pt2)) == "L")
                                             {
                                                 minusDistPercent *= -1;
