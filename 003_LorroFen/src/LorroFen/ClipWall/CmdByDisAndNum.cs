@@ -45,15 +45,15 @@ namespace LorroFen.ClipWall
                     ); ;
                 Wall wall = doc.GetElement(wallEle.ElementId) as Wall;
                 Line baseLine = (wall.Location as LocationCurve).Curve as Line;
-                var pickHmm = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Edge,
+                var edgeRef = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Edge,
                     new VertEdgeInWallSelectionFilter(doc, wall));
-                if (pickHmm == null) return Autodesk.Revit.UI.Result.Failed;
+                if (edgeRef == null) return Autodesk.Revit.UI.Result.Failed;
                 // A rebar edge is read from the rebar's own geometry. Any other picked edge is
                 // read from the wall.
-                Line Hmm = doc.GetElement(pickHmm) is Rebar
-                    ? (doc.GetElement(pickHmm)
-                    .GetGeometryObjectFromReference(pickHmm) as Edge)?.AsCurve() as Line
-                    : (wall.GetGeometryObjectFromReference(pickHmm) as Edge)?.AsCurve() as Line;
+                Line startEdge = doc.GetElement(edgeRef) is Rebar
+                    ? (doc.GetElement(edgeRef)
+                    .GetGeometryObjectFromReference(edgeRef) as Edge)?.AsCurve() as Line
+                    : (wall.GetGeometryObjectFromReference(edgeRef) as Edge)?.AsCurve() as Line;
 
                 XYZ start = baseLine.Origin - baseLine.Direction * ( 3000 / 304.8);
                 XYZ end = baseLine.Origin + baseLine.Direction * ( 3000 / 304.8);
@@ -62,7 +62,7 @@ namespace LorroFen.ClipWall
                 using (Transaction ts = new Transaction(doc, "墙体剪切"))
                 {
                     ts.Start();
-                    new ClipWallTool.ClipWallByDisAndNum(wall, Line.CreateBound(start, end), Hmm, dis,num).ExecuteCmd();
+                    new ClipWallTool.ClipWallByDisAndNum(wall, Line.CreateBound(start, end), startEdge, dis,num).ExecuteCmd();
                     ts.Commit();
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }

@@ -44,16 +44,16 @@ namespace LorroFen.ClipWall
                     ); ;
                 Wall wall = doc.GetElement(wallEle.ElementId) as Wall;
                 Line baseLine = (wall.Location as LocationCurve).Curve as Line;
-                var pickHmm = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Edge,
+                var edgeRef = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Edge,
                     new VertEdgeInWallSelectionFilter(doc, wall));
-                if (pickHmm == null) return Autodesk.Revit.UI.Result.Failed;
+                if (edgeRef == null) return Autodesk.Revit.UI.Result.Failed;
 
                 // Only a straight edge survives the cast to Line. For a curved edge this is null
                 // and is passed on as null.
-                Line Hmm = doc.GetElement(pickHmm) is Rebar
-                    ? (doc.GetElement(pickHmm)
-                    .GetGeometryObjectFromReference(pickHmm) as Edge)?.AsCurve() as Line
-                    : (wall.GetGeometryObjectFromReference(pickHmm) as Edge)?.AsCurve() as Line;
+                Line startEdge = doc.GetElement(edgeRef) is Rebar
+                    ? (doc.GetElement(edgeRef)
+                    .GetGeometryObjectFromReference(edgeRef) as Edge)?.AsCurve() as Line
+                    : (wall.GetGeometryObjectFromReference(edgeRef) as Edge)?.AsCurve() as Line;
 
                 // This makes a line about 9.84 ft to each side of the wall line's origin, along
                 // its direction.
@@ -64,7 +64,7 @@ namespace LorroFen.ClipWall
                 using (Transaction ts = new Transaction(doc, "墙体剪切"))
                 {
                     ts.Start();
-                    new ClipWallTool.ClipWallByDistance(wall, Line.CreateBound(start, end), Hmm, dis).ExecuteCmd();
+                    new ClipWallTool.ClipWallByDistance(wall, Line.CreateBound(start, end), startEdge, dis).ExecuteCmd();
                     ts.Commit();
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }

@@ -31,13 +31,13 @@ namespace LorroFen.ClipWall
             {
                 // The picked point lies on the wall face, so it is in model coordinates and not
                 // necessarily on the wall's location line.
-                var ptHmm = uiDoc.Selection.PickObject(
+                var pointRef = uiDoc.Selection.PickObject(
                     Autodesk.Revit.UI.Selection.ObjectType.PointOnElement,
                     new PtInWallSelectionFilter(doc)
                     );
-                if (ptHmm == null) return Autodesk.Revit.UI.Result.Failed;
-                Wall wall = doc.GetElement(ptHmm.ElementId) as Wall;
-                XYZ pt = ptHmm.GlobalPoint;
+                if (pointRef == null) return Autodesk.Revit.UI.Result.Failed;
+                Wall wall = doc.GetElement(pointRef.ElementId) as Wall;
+                XYZ pt = pointRef.GlobalPoint;
                 using (Transaction ts = new Transaction(doc, "开始墙剪切"))
                 {
                     ts.Start();

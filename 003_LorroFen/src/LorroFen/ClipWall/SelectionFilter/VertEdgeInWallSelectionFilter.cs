@@ -22,29 +22,29 @@ namespace LorroFen.ClipWall.SelectionFilter
         }
         public bool AllowReference(Reference reference, XYZ position)
         {
-            Element eleHmm = myDoc.GetElement(reference);
-            if (eleHmm is Rebar)
+            Element pickedElem = myDoc.GetElement(reference);
+            if (pickedElem is Rebar)
             {
-                Line hmmEdge = (myDoc.GetElement(reference)
+                Line edgeLine = (myDoc.GetElement(reference)
                     .GetGeometryObjectFromReference(reference) as Edge)?.AsCurve() as Line;
-                if (hmmEdge == null) return false;
+                if (edgeLine == null) return false;
                 Curve wallCurve = (myWall.Location as LocationCurve).Curve;
                 // The tangent is taken at raw curve parameter 0.1, since normalized is false.
                 // Either direction of the edge is accepted.
-                if (hmmEdge.Direction.IsParallel(wallCurve.ComputeDerivatives(0.1,false).BasisX)
-                    || hmmEdge.Direction.IsParallel(-wallCurve.ComputeDerivatives(0.1,false).BasisX))
+                if (edgeLine.Direction.IsParallel(wallCurve.ComputeDerivatives(0.1,false).BasisX)
+                    || edgeLine.Direction.IsParallel(-wallCurve.ComputeDerivatives(0.1,false).BasisX))
                     return true;
                 else return false;
             }
 
-            else if(eleHmm is Wall)
+            else if(pickedElem is Wall)
             {
-                Line hmmEdge = (myDoc.GetElement(reference)
+                Line edgeLine = (myDoc.GetElement(reference)
                     .GetGeometryObjectFromReference(reference) as Edge)?.AsCurve() as Line;
-                if (hmmEdge == null) return false;
+                if (edgeLine == null) return false;
                 // Only wall edges parallel to the Z axis are accepted. A wall edge need not belong
                 // to the wall passed in.
-                if (hmmEdge.Direction.IsParallel(XYZ.BasisZ))
+                if (edgeLine.Direction.IsParallel(XYZ.BasisZ))
                     return true;
                 else return false;
             }
