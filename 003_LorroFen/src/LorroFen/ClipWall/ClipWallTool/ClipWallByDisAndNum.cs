@@ -51,8 +51,8 @@ namespace LorroFen.ClipWall.ClipWallTool
                 // For example, a 3000 mm wall gives lengthC = 2990 mm, held in internal units.
                 var lengthC = pCC.Length - UnitUtils.ConvertToInternalUnits(
                     10, DisplayUnitType.DUT_MILLIMETERS);
-                Double dist = (double)(dtoStart / lengthC);
-                Double dist2 = (double)(dtoEnd / lengthC);
+                Double dist = dtoStart / lengthC;
+                Double dist2 = dtoEnd / lengthC;
                 // Unlike the by-distance split, the count is taken as given and there is no stop
                 // near the wall end.
                 var count = clipNumber;

@@ -45,8 +45,8 @@ namespace LorroFen.ClipWall.ClipWallTool
                 // gives lengthC = 2990.
                 var lengthC = UnitUtils.ConvertFromInternalUnits(
                     pCC.Length, DisplayUnitType.DUT_MILLIMETERS) - 10;
-                var dist = (double)(UnitUtils.ConvertFromInternalUnits(dtoStart, DisplayUnitType.DUT_MILLIMETERS) / lengthC);
-                var dist2 = (double)(UnitUtils.ConvertFromInternalUnits(dtoEnd, DisplayUnitType.DUT_MILLIMETERS) / lengthC);
+                var dist = UnitUtils.ConvertFromInternalUnits(dtoStart, DisplayUnitType.DUT_MILLIMETERS) / lengthC;
+                var dist2 = UnitUtils.ConvertFromInternalUnits(dtoEnd, DisplayUnitType.DUT_MILLIMETERS) / lengthC;
                 // For example, clipLength 6000 with lengthC 2990 gives count 3. A clipLength of 0
                 // gives count 0, so the loop is skipped and the single result runs from end to
                 // end.
