@@ -77,8 +77,7 @@ namespace DeleteMepTag
 					num = 1.0;
 				}
 			}
-			bool flag4 = mep is Wire || mep is CableTray || mep is Autodesk.Revit.DB.Mechanical.Duct || mep is Pipe || mep is Conduit;
-			return flag4;
+			return mep is Wire || mep is CableTray || mep is Autodesk.Revit.DB.Mechanical.Duct || mep is Pipe || mep is Conduit;
 		}
 	}
 }

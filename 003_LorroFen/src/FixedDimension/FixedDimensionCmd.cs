@@ -207,8 +207,7 @@ namespace FixedDimension
 			}
 			ElementType elementType = (textNoteType ?? source.First(predicate) as TextNoteType).Duplicate(typeName);
 			elementType.LookupParameter("文字大小").Set(textHeight);
-			ElementId id = elementType.Id;
-			return id;
+			return elementType.Id;
 		}
 
 		/// <summary>
@@ -226,11 +225,9 @@ namespace FixedDimension
 				Grid grid = element as Grid;
 				XYZ startPoint = grid.Curve.GetEndPoint(0);
 				XYZ endPoint = grid.Curve.GetEndPoint(1);
-				XYZ xYZ = startPoint - endPoint;
-				return xYZ;
+				return startPoint - endPoint;
 			}
-			XYZ result = ((LocationCurve)element.Location).Curve.GetEndPoint(1) - ((LocationCurve)element.Location).Curve.GetEndPoint(0);
-			return result;
+			return ((LocationCurve)element.Location).Curve.GetEndPoint(1) - ((LocationCurve)element.Location).Curve.GetEndPoint(0);
 		}
 
 		/// <summary>

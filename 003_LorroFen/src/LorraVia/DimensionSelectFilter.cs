@@ -9,8 +9,7 @@ namespace LorraVia
 		{
 			// Groups and text notes can be picked too, but the command redraws only linear
 			// dimensions.
-			bool result = elem is Dimension || elem is TextNote || elem.Category.Name== "组 (Group)";
-			return result;
+			return elem is Dimension || elem is TextNote || elem.Category.Name== "组 (Group)";
 		}
 
 		public bool AllowReference(Reference reference, XYZ position)
