@@ -507,7 +507,7 @@ namespace PipeBend
                                                     if (bendPt0.Z - bbox.Min.Z < -WindForm.crossDis || bendPt0.Z - bbox.Min.Z > 0)
                                                     {
                                                         //翻弯管道偏移值
-                                                        crossPipeDistance = (double)WindForm.crossDis + bendPt0.Z - bbox.Min.Z+OD/2;
+                                                        crossPipeDistance = WindForm.crossDis + bendPt0.Z - bbox.Min.Z+OD/2;
                                                     }
                                                     else
                                                     {
@@ -519,7 +519,7 @@ namespace PipeBend
                                                     if (bendPt0.Z - bbox.Max.Z < WindForm.crossDis || bendPt0.Z - bbox.Max.Z < 0)
                                                     {
                                                         //翻弯管道偏移值
-                                                        crossPipeDistance = (double)WindForm.crossDis + bbox.Max.Z - bendPt0.Z+OD/2;
+                                                        crossPipeDistance = WindForm.crossDis + bbox.Max.Z - bendPt0.Z+OD/2;
                                                     }
                                                     else
                                                     {
