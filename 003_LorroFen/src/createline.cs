@@ -50,7 +50,6 @@ public class createline : IExternalCommand
         // Forces the collector to evaluate before placement, so the later exclusion list holds
         // only instances that already existed.
         System.Collections.Generic.ICollection<ElementId> originInstanceIds = instanceCollector.ToElementIds();
-        int orginInstanceCount = originInstanceIds.Count;
 
         Autodesk.Revit.UI.UIDocument uidoc = new Autodesk.Revit.UI.UIDocument(doc);
 
