@@ -12,7 +12,6 @@ public class cmdUserRequest : IExternalCommand
         // Modal, so it blocks until closed. The command reports success however the form is
         // dismissed.
         form.ShowDialog();
-        Result result = Result.Succeeded;
-        return result;
+        return Result.Succeeded;
     }
 }
