@@ -421,6 +421,26 @@ namespace TorroTix
         }
 
         /// <summary>
+        /// The form is hidden so the pick can be made in the Revit view. It is shown and raised
+        /// again however SelectLayer ends, a cancelled pick included.
+        /// </summary>
+        private void SelectLayerWithFormHidden()
+        {
+            try
+            {
+                Hide();
+                SelectLayer(m_modelLessEvent.Uiapp);
+            }
+            catch { }
+            finally
+            {
+                Activate();
+                Visible = true;
+                BringToFront();
+            }
+        }
+
+        /// <summary>
         /// FormParameters opens inside the queued action, and on OK the grid rows are cleared. The
         /// layer pick below then runs in the same queued action.
         /// </summary>
@@ -447,20 +467,7 @@ namespace TorroTix
                 }
 
                 // 弹出对话框选择Layer
-                try
-                {
-                    // The form is hidden so the pick can be made in the Revit view. It is shown and
-                    // raised again when SelectLayer ends.
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
             }))) { }
         }
 
@@ -474,18 +481,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_GridLayer.Text = Settings.Default.GridLineLayer;
             })))
             {
@@ -497,18 +493,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_ColumnLayer.Text = Settings.Default.ColumnSymbolLayer;
             })))
             {
@@ -520,18 +505,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_ColTagLayer.Text = Settings.Default.ColumnTagLayer;
             })))
             {
@@ -543,18 +517,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_BeamLayer.Text = Settings.Default.BeamSymbolLayer;
             })))
             {
@@ -567,18 +530,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_BeamLineLayer.Text = Settings.Default.BeamTagLayer;
             })))
             {
@@ -591,18 +543,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_OnsiteBeamTagLayer.Text = Settings.Default.BeamLocalName;
             })))
             {
@@ -664,18 +605,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_WallLayer.Text = Settings.Default.WallLayer;
             })))
             {
@@ -691,18 +621,7 @@ namespace TorroTix
         {
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_MaxColumn.Text = Settings.Default.MaxCleanColumn.ToString();
             })))
             {
@@ -713,18 +632,7 @@ namespace TorroTix
         {
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_MaxBeam.Text = Settings.Default.MaxCleanBeam.ToString();
             })))
             {
@@ -735,18 +643,7 @@ namespace TorroTix
         {
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_MaxOnsiteBeamTag.Text = Settings.Default.MaxCleanBeamTag.ToString();
             })))
             {
@@ -757,18 +654,7 @@ namespace TorroTix
         {
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
-                try
-                {
-                    Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
-                }
-                catch { }
-                finally
-                {
-                    Activate();
-                    Visible = true;
-                    BringToFront();
-                }
+                SelectLayerWithFormHidden();
                 textBox_MaxWall.Text = Settings.Default.MaxCleanWall.ToString();
             })))
             {
