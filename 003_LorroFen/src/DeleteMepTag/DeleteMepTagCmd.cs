@@ -22,18 +22,7 @@ namespace DeleteMepTag
 			DeleteMepTagForm deleteMepTagForm = new DeleteMepTagForm(app, application, externalEventHandler, externalEvent);
 			// The form stays open without blocking the host window so tags can be placed.
 			deleteMepTagForm.Show();
-			bool flag3 = true;
-			bool flag4 = flag3;
-			Result result;
-			if (flag4)
-			{
-				result = Result.Succeeded;
-			}
-			else
-			{
-				result = Result.Cancelled;
-			}
-			return result;
+			return Result.Succeeded;
 		}
 	}
 }
