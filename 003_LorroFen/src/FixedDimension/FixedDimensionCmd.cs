@@ -197,7 +197,6 @@ namespace FixedDimension
 			double textHeight = dimensionType.get_Parameter(BuiltInParameter.TEXT_SIZE).AsDouble();
 			Func<Element, bool> predicate = (Element e) => e.Name == font;
 			FilteredElementCollector source = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType));
-			TextNoteType textNoteType = source.WhereElementIsElementType().FirstOrDefault(predicate) as TextNoteType;
 			string typeName = "VG cymevia_dim fixed 文字大小" + Convert.ToDouble(textHeight / 0.3048).GetRoundOffValue(4);
 			Element existingType = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType)).FirstOrDefault((Element e) => e.Name == typeName);
 			bool flag = existingType != null;
@@ -205,7 +204,8 @@ namespace FixedDimension
 			{
 				return existingType.Id;
 			}
-			ElementType elementType = (textNoteType ?? source.First(predicate) as TextNoteType).Duplicate(typeName);
+			TextNoteType textNoteType = source.WhereElementIsElementType().First(predicate) as TextNoteType;
+			ElementType elementType = textNoteType.Duplicate(typeName);
 			elementType.LookupParameter("文字大小").Set(textHeight);
 			return elementType.Id;
 		}
