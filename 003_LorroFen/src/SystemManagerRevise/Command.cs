@@ -287,8 +287,6 @@ namespace SystemManagerRevise
             Transaction transaction = new Transaction(Document, "CreatMechParameterFilter");
             transaction.Start();
 
-            FilteredElementCollector collector = new FilteredElementCollector(Document);
-            collector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement));
             ICollection<ElementId> ids = new List<ElementId> { new ElementId(BuiltInCategory.OST_DuctCurves) };
             FilteredElementCollector collector1 = new FilteredElementCollector(Document);
 
@@ -352,8 +350,6 @@ namespace SystemManagerRevise
             Transaction transaction = new Transaction(Document, "CreatMechParameterFilter");
             transaction.Start();
 
-            FilteredElementCollector collector = new FilteredElementCollector(Document);
-            collector.OfClass(typeof(Autodesk.Revit.DB.FillPatternElement));
             ICollection<ElementId> ids = new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) };
             FilteredElementCollector collector1 = new FilteredElementCollector(Document);
 
