@@ -134,18 +134,8 @@ namespace Utils
                 // The stepped code is turned back into a single byte and decoded, so this only
                 // works while the code stays within one byte.
                 string currentStr = System.Text.Encoding.UTF8.GetString(new byte[1] { byte.Parse((asii + iterator).ToString()) });
-                string prefix = null;
-                string currentName = null;
-                if (!currentStr.Equals("Z"))
-                {
-                    prefix = gridName.Substring(0, gridName.Length - 1);
-                    currentName = prefix + currentStr;
-                }
-                else
-                {
-                    prefix = gridName.Substring(0, gridName.Length - 1);
-                    currentName = prefix + currentStr;
-                }
+                string prefix = gridName.Substring(0, gridName.Length - 1);
+                string currentName = prefix + currentStr;
                 if (HasThisGrid(doc, currentName, out grid))
                 {
                     res.Add(grid);
