@@ -16,6 +16,15 @@ namespace Utils
     public static string LayerNameOfCurve;
 
     /// <summary>
+    /// The curve that ends a piece at the point: the neighbouring curve stored for it, or, where
+    /// that is the arc itself, the ray from the arc's centre through the point.
+    /// </summary>
+    static Curve NeighbourOrRay(Document doc, Arc arc, PointOnCurve point)
+    {
+      return point.grid == arc ? VerTools.CreateUnbound(doc.Application.Create, arc.Center, point.pt - arc.Center) : point.grid;
+    }
+
+    /// <summary>
     /// This collects where grid crosses the other curves of the style, adds grid's two ends, and
     /// orders everything by distance from the start. A crossing at an end of grid appears twice at
     /// the same distance.
@@ -330,9 +339,9 @@ namespace Utils
           // Here the arc's ends are where the offset circle meets the neighbouring curves. The
           // curve's own ends are in the list, so a neighbour can be the picked arc itself; there
           // the radial rays used for a midpoint pick are taken.
-          GridTools.GetArcLineIntersectPt(arc, ptColl1.grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, endPoint1 - g1.Center) : ptColl1.grid, endPoint1, out casePt11);
+          GridTools.GetArcLineIntersectPt(arc, NeighbourOrRay(doc, g1, ptColl1), endPoint1, out casePt11);
           XYZ casePt21 = null;
-          GridTools.GetArcLineIntersectPt(arc, ptColl2.grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, endPoint2 - g1.Center) : ptColl2.grid, endPoint2, out casePt21);
+          GridTools.GetArcLineIntersectPt(arc, NeighbourOrRay(doc, g1, ptColl2), endPoint2, out casePt21);
           //求垂直点
           var line1 = VerTools.CreateLineBound(doc.Application.Create, g1.Center, newPt + 20 * (newPt - g1.Center));
           XYZ casePt3 = null;
@@ -433,8 +442,8 @@ namespace Utils
               // Each piece ends where the offset circle meets the curve stored for that point, or
               // the ray from the centre at the curve's own ends. A
               // null result drops only that piece.
-              GridTools.GetArcLineIntersectPt(arc, ptColl1[i].grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, ptColl1[i].pt - g1.Center) : ptColl1[i].grid, ptColl1[i].pt, out casePt11);
-              GridTools.GetArcLineIntersectPt(arc, ptColl1[i + 1].grid == g1 ? VerTools.CreateUnbound(doc.Application.Create, g1.Center, ptColl1[i + 1].pt - g1.Center) : ptColl1[i + 1].grid, ptColl1[i + 1].pt, out casePt21);
+              GridTools.GetArcLineIntersectPt(arc, NeighbourOrRay(doc, g1, ptColl1[i]), ptColl1[i].pt, out casePt11);
+              GridTools.GetArcLineIntersectPt(arc, NeighbourOrRay(doc, g1, ptColl1[i + 1]), ptColl1[i + 1].pt, out casePt21);
               if (casePt11 != null && casePt21 != null)
               {
                 casePtm = 0.5 * (casePt11 + casePt21);
