@@ -202,7 +202,7 @@ namespace DatabaseLayer
         {
             OleDbCommand cmp = new OleDbCommand(sql, MyConnection);
             cmp.Parameters.AddRange(ps);
-            cmp.Connection.Open();
+            OpenCnn();
             cmp.Transaction = cmp.Connection.BeginTransaction();
             try
             {
