@@ -66,6 +66,8 @@ namespace Modify_FamilySymbol_Name
 
             }
             
+            modifyForm.button3.Click += new EventHandler(sureButton_Click);
+            modifyForm.button7.Click += new EventHandler(deleteButton_Click);
             modifyForm.ShowDialog();
         }
         #endregion
