@@ -68,7 +68,7 @@ namespace RevitUtils
 		/// <returns></returns>
 		public static Result ExcecuteLoadFamily(string file)
 		{
-			using (Transaction trans = new Transaction(RevitTools.RevitDoc, ""))
+			using (Transaction trans = new Transaction(RevitTools.RevitDoc, "Load Family"))
 			{
 				trans.Start();
 				RevitTools.RevitDoc.LoadFamily(file);
@@ -92,7 +92,7 @@ namespace RevitUtils
 			//lambda
 			ExecuteCommand(RevitTools.RevitDoc, () =>
 			               {
-			               	using (Transaction trans = new Transaction(RevitTools.RevitDoc, ""))
+			               	using (Transaction trans = new Transaction(RevitTools.RevitDoc, "Load Family"))
 			               	{
 			               		trans.Start();
 			               		RevitTools.RevitDoc.LoadFamily(rfaFile, out family);

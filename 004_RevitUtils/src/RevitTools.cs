@@ -93,7 +93,7 @@ namespace RevitUtils
 		/// <param name="autoCommit"></param>
 		public static void DoTransaction(Action action, bool autoCommit = true)
 		{
-			DoTransaction(action, "", autoCommit);
+			DoTransaction(action, action.Method.Name, autoCommit);
 		}
 		
 		/// <summary>

@@ -145,6 +145,17 @@ public class ExplorerTests : IDisposable
     }
 
     [Fact]
+    public void PreviewingAnotherFamilyClosesTheDocumentOfTheFirst()
+    {
+        Select("椅子");
+        Call("btnLoadFamily_Click", form, EventArgs.Empty);
+        Document first = Field<Document>("_document");
+        Select("桌子");
+        Call("btnLoadFamily_Click", form, EventArgs.Empty);
+        Assert.DoesNotContain(first, project.Application.Documents.Cast<Document>());
+    }
+
+    [Fact]
     public void DeletingALocalFamilyAsksFirstThenRemovesItsFile()
     {
         var list = Select("桌子");

@@ -15,8 +15,12 @@ namespace Autodesk.Revit.DB
         FailureHandlingOptions options = new FailureHandlingOptions();
         string name;
 
-        public Transaction(Document document) : this(document, "") { }
-        public Transaction(Document document, string name) { doc = document; this.name = name; }
+        public Transaction(Document document) { doc = document; name = ""; }
+        public Transaction(Document document, string name)
+        {
+            if (name == "") throw new Autodesk.Revit.Exceptions.ArgumentException("The name argument is an empty string.");
+            doc = document; this.name = name;
+        }
 
         public bool IsValidObject => true;
         public string GetName() => name;
