@@ -20,13 +20,13 @@ public class HeightTests
         + "16\tFamilySymbol\tName=风机\tFamily=15\t@b:L=800\t@h:L=800\n17\tFamilyInstance\tSymbol=16\tLevel=1\tPoint=2000,2000,2500\tStructural=NonStructural\n"
         + "18\tFilledRegionType\tName=实体填充\n19\tTextNoteType\tName=3.5mm\n";
 
-    static Result NetHeight(TestModel m, string bottom, bool room, params int[] picks)
+    static Result NetHeight(TestModel m, string bottom, bool room, string tick, params int[] picks)
     {
         if (picks.Length > 0) TestModel.Pick(picks);   // none: the pick is left with Esc
         using (new Dialogs(f =>
         {
             var form = (CaculateNetheight.FormCaculate)f;
-            form.treeView1.Nodes[0].Checked = true;   // 碰撞与范围过滤: every category below it
+            form.treeView1.Nodes.Find(tick, true).Single().Checked = true;   // pengzhuang, the root: every category below it
             form.textBoxTop.Text = "3000";
             form.textBoxBottom.Text = bottom;
             form.checkBoxFloor.Checked = !room;
@@ -40,13 +40,22 @@ public class HeightTests
     public void NetHeightPaintsTheFloorWithTheLowestElementAboveIt()
     {
         var m = TestModel.Of(Model);
-        Assert.Equal(Result.Succeeded, NetHeight(m, "0", false, 10));
+        Assert.Equal(Result.Succeeded, NetHeight(m, "0", false, "jijiao", 10));   // 机电: the walls standing on the floor would give 0
         var region = new FilteredElementCollector(m.Doc).OfClass(typeof(FilledRegion)).Cast<FilledRegion>().Single();
         Assert.Equal(18, region.GetTypeId().IntegerValue);
         Assert.Equal(4 * TestModel.Mm(6000), region.GetBoundaries().Single().GetExactLength(), 6);   // the floor's top outline
         Assert.Equal("净高2500", new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);
         var color = m.Doc.ActiveView.GetElementOverrides(region.Id).ProjectionFillColor;
         Assert.Equal(new byte[] { 255, 0, 0 }, new[] { color.Red, color.Green, color.Blue });   // 2500 of 3000: the upper third
+    }
+
+    [Fact]
+    public void NetHeightCountsATickedStructureCategory()
+    {
+        var m = TestModel.Of(Model + "20\tFloor\tType=9\tLevel=1\tProfile=L(1000,1000,2800;3000,1000,2800)|L(3000,1000,2800;3000,3000,2800)|L(3000,3000,2800;1000,3000,2800)|L(1000,3000,2800;1000,1000,2800)\n");
+        Assert.Equal(Result.Succeeded, NetHeight(m, "0", false, "楼板", 10));
+        // the floor above, bottom at 2650; the fan at 2500 is no ticked category
+        Assert.Equal("净高2650", new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);
     }
 
     [Fact]
@@ -75,7 +84,7 @@ public class HeightTests
     public void NetHeightOfARoomSkipsWhatIsBelowTheLowerLimitAndOnlyCountsTheTickedCategories()
     {
         var m = TestModel.Of(Model);
-        Assert.Equal(Result.Succeeded, NetHeight(m, "2600", true, 11));
+        Assert.Equal(Result.Succeeded, NetHeight(m, "2600", true, "pengzhuang", 11));
         // the fan is below 2600 and the beam is no ticked category: nothing within the upper limit
         Assert.Equal("净高>3000", new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);
         var color = m.Doc.ActiveView.GetElementOverrides(new FilteredElementCollector(m.Doc).OfClass(typeof(FilledRegion)).Cast<FilledRegion>().Single().Id).ProjectionFillColor;
@@ -88,7 +97,7 @@ public class HeightTests
         var m = TestModel.Of(Model);
         using (new Dialogs(f => TestModel.Press(f, "取消")))
             Assert.Equal(Result.Cancelled, m.Run(new CaculateNetheight.CommmadCaculate()));
-        Assert.Equal(Result.Cancelled, NetHeight(m, "0", false));
+        Assert.Equal(Result.Cancelled, NetHeight(m, "0", false, "pengzhuang"));
         Assert.Empty(new FilteredElementCollector(m.Doc).OfClass(typeof(FilledRegion)).Cast<FilledRegion>());
     }
 

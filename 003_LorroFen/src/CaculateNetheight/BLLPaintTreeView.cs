@@ -36,15 +36,17 @@ namespace CaculateNetheight
             var catStrs = CatFilter(catStrNames, catMepNames);
 
             TreeNode qiangtree = new TreeNode(); qiangtree.Name = "qiang"; qiangtree.Text = "墙"; qiangtree.Tag = catStrs["墙"];
+            TreeNode weipengTreen = new TreeNode(); weipengTreen.Name = "weipengzhuang"; weipengTreen.Text = "未碰撞构件"; weipengTreen.Tag = catStrs;
             catStrNames.ForEach(p =>
             {
                 var strNode = new TreeNode(); strNode.Name = p; strNode.Text = p; strNode.Tag = catStrs[p];
                 if (p == "墙")
                     strNode.Nodes.Add(qiangtree);
                 strNode.ExpandAll();
+                weipengTreen.Nodes.Add(strNode);
             });
             // Its Tag holds the whole name-to-filter dictionary, not a single filter. The same is
-            // true for the two nodes below.
+            // true for the "未碰撞构件" node above and the root below.
             TreeNode jijaotree = new TreeNode(); jijaotree.Name = "jijiao"; jijaotree.Text = "机电"; jijaotree.Tag = catStrs;
             catMepNames.ForEach(p =>
             {
@@ -54,10 +56,9 @@ namespace CaculateNetheight
                 jijaotree.Nodes.Add(mepNode);
             });
 
-            TreeNode weipengTreen = new TreeNode(); weipengTreen.Name = "weipengzhuang"; weipengTreen.Text = "未碰撞构件"; weipengTreen.Tag = catStrs;
-
-            // The resulting tree has root "碰撞与范围过滤" with children "未碰撞构件" and "机电". The "机电" node
-            // holds one child per service name.
+            // The resulting tree has root "碰撞与范围过滤" with children "未碰撞构件" and "机电". The "未碰撞构件"
+            // node holds one child per structure name ("墙" with a child "墙" of its own), and the "机电"
+            // node one child per service name.
             TreeNode zongheenewtree = new TreeNode("碰撞与范围过滤"); zongheenewtree.Name = "pengzhuang"; zongheenewtree.Text = "碰撞与范围过滤"; zongheenewtree.Tag = catStrs;
             zongheenewtree.Nodes.Add(weipengTreen);
             zongheenewtree.Nodes.Add(jijaotree);
