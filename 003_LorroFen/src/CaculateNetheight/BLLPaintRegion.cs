@@ -141,10 +141,10 @@ namespace CaculateNetheight
                         // only while nothing has been collected yet.
                         if (roomorfloor is Floor && curveloops.Count() == 0 && roomorfloordoc.Title.Contains(".rvt"))
                         {
-                            // The threshold starts at the top of the floor's bounding box in the
-                            // active view, rounded to 6 places. A loop is chosen only from a face
+                            // The threshold starts at the top of the floor's model bounding box,
+                            // rounded to 6 places. A loop is chosen only from a face
                             // whose origin lies at or above it, and each choice raises the threshold.
-                            double minHeight = Math.Round(roomorfloordoc.GetElement(roomorfloor.Id).get_BoundingBox(roomorfloordoc.ActiveView).Max.Z, 6);
+                            double minHeight = Math.Round(roomorfloordoc.GetElement(roomorfloor.Id).get_BoundingBox(null).Max.Z, 6);
                             foreach (CurveLoop cl in loops)
                             {
                                 var loop2 = RemoveShortCurves(cl);
