@@ -304,9 +304,9 @@ namespace BRABETRA
                 {
                     if (!ele_i.IsValidObject)
                         continue;
-                    // Boxes are taken in the active view, so results depend on that view; an
-                    // element with no box in it would leave bb_i null here.
-                    BoundingBoxXYZ bb_i = ele_i.get_BoundingBox(doc.ActiveView);
+                    // Model boxes are taken, as the elements come from the chosen levels and
+                    // not from the active view; a view box is null for one not shown in it.
+                    BoundingBoxXYZ bb_i = ele_i.get_BoundingBox(null);
                     XYZ max_i = bb_i.Max;
                     XYZ min_i = bb_i.Min;
 
@@ -325,7 +325,7 @@ namespace BRABETRA
                             continue;
                         if (ele_i.Id.IntegerValue != ele_j.Id.IntegerValue)
                         {
-                            BoundingBoxXYZ bb_j = ele_j.get_BoundingBox(doc.ActiveView);
+                            BoundingBoxXYZ bb_j = ele_j.get_BoundingBox(null);
                             XYZ max_j = bb_j.Max;
                             XYZ min_j = bb_j.Min;
                             //判断互相包裹
