@@ -42,6 +42,18 @@ public class DimsTests
     }
 
     [Fact]
+    public void ASingleSegmentDimensionGetsTheNewText()
+    {
+        var m = Model();
+        HostPicks.Elements.Enqueue(new[] { new ElementId(16) });
+        int listed = 0;
+        using (new Dialogs(f => { listed = TestModel.Controls<ComboBox>(f).Single().Items.Count; TestModel.Controls<TextBox>(f).Single().Text = "A-1"; TestModel.Press(f, "确认"); }))
+            Assert.Equal(Result.Succeeded, m.Run(new ModifyAllDimText.CommandModifyAllDimText()));
+        Assert.Equal(1, listed);   // its own value
+        Assert.Equal("A-1", Dim(m, 16).ValueOverride);
+    }
+
+    [Fact]
     public void FixedDimensionBecomesAGroupOfTextAndLines()
     {
         var m = Model();

@@ -51,9 +51,9 @@ namespace ModifyAllDimText
             if (!multi_dim_visible)
             {
 
-                // A single-segment dimension has no Segments, so both lists stay empty and nothing
-                // is overridden. Values are in feet, so a 3000 mm segment is listed as
-                // 9.84251968503937.
+                // A single-segment dimension has no Segments; its own value is listed below and
+                // it gets the override itself. Values are in feet, so a 3000 mm segment is listed
+                // as 9.84251968503937.
                 foreach (DimensionSegment item2 in dim2.Segments)
                 {
                     dimsegment2.Add(item2);
@@ -68,6 +68,7 @@ namespace ModifyAllDimText
                     dimlist.Add(item2.Value.ToString());
                 }
             }
+            if (dim2.Segments.IsEmpty) dimlist.Add(dim2.Value.ToString());
 
 
 
@@ -104,6 +105,7 @@ namespace ModifyAllDimText
                         // combo box.
                         item.ValueOverride = formModifyAllDimText.newdimText.ToString();
                     }
+                    if (dim2.Segments.IsEmpty) dim2.ValueOverride = formModifyAllDimText.newdimText.ToString();
                 }
                 trans.Commit();
             }
