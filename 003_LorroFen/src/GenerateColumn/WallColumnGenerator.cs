@@ -146,8 +146,10 @@ namespace GenerateColumn
                     catch
                     {
                         // Any exception in the generators undoes every column and every join
-                        // change made in this run.
+                        // change made in this run, then goes on to the outer catch, which shows
+                        // its message and fails the command.
                         trans.RollBack();
+                        throw;
                     }
                    
                     return Autodesk.Revit.UI.Result.Succeeded;
