@@ -163,7 +163,7 @@ namespace Autodesk.Revit.DB
         OST_Walls = -2001000, OST_StructuralColumns, OST_Columns,  OST_Floors, OST_Rooms, OST_Grids, OST_Levels,
         OST_Doors, OST_Windows, OST_PipeCurves, OST_DuctCurves, OST_CableTray, OST_Conduit, OST_Dimensions, OST_GenericModel, 
         OST_RoomTags, OST_Views, OST_Roofs, OST_Stairs, OST_Furniture, OST_PipeFitting, OST_DuctFitting, OST_Sprinklers,
-        OST_MechanicalEquipment, OST_PlumbingFixtures, OST_TextNotes, OST_IOSModelGroups, OST_Sheets, OST_RvtLinks, OST_MEPSpaces,
+        OST_MechanicalEquipment, OST_TextNotes, OST_IOSModelGroups, OST_Sheets, OST_RvtLinks, OST_MEPSpaces,
         OST_GenericAnnotation, OST_BuildingPad, OST_CLines, OST_CableTrayFitting, OST_ConduitFitting, OST_CurtainGrids, OST_DuctAccessory,
         OST_DuctTerminal, OST_ElectricalCircuit, OST_FabricReinforcement, OST_FabricationDuctwork, OST_FabricationPipework, OST_Fascia,
         OST_IOSAttachedDetailGroups, OST_MechanicalFixtures,  OST_Rebar, OST_SWallRectOpening, OST_ShaftOpening,
@@ -177,7 +177,7 @@ namespace Autodesk.Revit.DB
         OST_LinesHiddenLines, OST_CurveByPointsLines, OST_ProjectInformation, OST_FireAlarmDevices, OST_Cornices,
         // ids that the project's code compares as numbers
         OST_Lines = -2000051, OST_RoomSeparationLines = -2000066, OST_AreaSchemeLines = -2000079, OST_StructuralFraming = -2001320,
-        OST_PipeAccessory = -2008055, OST_ProfileFamilies = -2003000,
+        OST_PipeAccessory = -2008055, OST_ProfileFamilies = -2003000, OST_PlumbingFixtures = -2001160,
     }
 
     public enum BuiltInParameter

@@ -59,7 +59,7 @@ namespace NorviRen.Cmds
             {
                 Parameter ch = ee.LookupParameter("水头标高");
                 Parameter cw = ee.LookupParameter("敞口标高");
-                string s3333 = GetValueFromString(cw.AsValueString());
+                string s3333 = GetValueFromString(cw?.AsValueString() ?? "");
                 Debug.Print("hhhh=={0}", cw);
                 ElementType et = ee.Document.GetElement(ee.GetTypeId()) as ElementType;
                 Parameter check = et.LookupParameter("M_H1");
