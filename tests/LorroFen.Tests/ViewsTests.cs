@@ -77,7 +77,11 @@ public class ViewsTests
         HostPicks.Elements.Enqueue(new[] { new ElementId(8) });
         using (new Dialogs(f => { TestModel.Press(f, "全部选择"); TestModel.Press(f, "确认"); }))
             Assert.Equal(Result.Succeeded, m.Run(new MultilevelSelection.CommandMultilevelSel()));
-        Assert.Equal(new long[] { 8 }, Selected(m));
+        Assert.Equal(new long[] { 8, 9 }, Selected(m));
+        HostPicks.Elements.Enqueue(new[] { new ElementId(8) });
+        using (new Dialogs(f => { TestModel.Controls<CheckedListBox>(f).Single().SetItemChecked(1, true); TestModel.Press(f, "确认"); }))
+            Assert.Equal(Result.Succeeded, m.Run(new MultilevelSelection.CommandMultilevelSel()));
+        Assert.Equal(new long[] { 9 }, Selected(m));   // the wall stacked on the ticked 标高 2
     }
 
     [Fact]

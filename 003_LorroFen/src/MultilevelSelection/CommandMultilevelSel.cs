@@ -98,10 +98,15 @@ namespace MultilevelSelection
             }
             
 
-            Line line1 = Line.CreateBound(new XYZ(X1.X, X1.Y, X1.Z + 0.1), X1);
-            Line line2 = Line.CreateBound(X2, new XYZ(X2.X, X2.Y, X2.Z + 0.1));
+            // The profile stands on X1–X2 from Y1 below the lowest level up to Y2 above the highest,
+            // so the solid reaches the elements stacked at every level.
+            double bottom = elewithLev.Min(x => x.level.Elevation) + Y1.Z, height = elewithLev.Max(x => x.level.Elevation) + Y2.Z - bottom;
+            X1 = new XYZ(X1.X, X1.Y, bottom);
+            X2 = new XYZ(X2.X, X2.Y, bottom);
+            Line line1 = Line.CreateBound(new XYZ(X1.X, X1.Y, X1.Z + height), X1);
+            Line line2 = Line.CreateBound(X2, new XYZ(X2.X, X2.Y, X2.Z + height));
             Line line3 = Line.CreateBound(X1, X2);
-            Line line4 = Line.CreateBound(new XYZ(X2.X, X2.Y, X2.Z + 0.1), new XYZ(X1.X, X1.Y, X1.Z + 0.1));
+            Line line4 = Line.CreateBound(new XYZ(X2.X, X2.Y, X2.Z + height), new XYZ(X1.X, X1.Y, X1.Z + height));
 
 
             CurveLoop curveLoop = new CurveLoop();
@@ -111,10 +116,9 @@ namespace MultilevelSelection
             curveLoop.Append(line4);
 
             List<CurveLoop> list = new List<CurveLoop>() { curveLoop };
-            // Only the difference Y1 − Y2 is used. The solid runs downward from the profile by
-            // 0.002 ft, or by 0.7 ft when the element's level is the lowest or highest.
-            XYZ direction = Y1.Subtract(Y2);
-            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(list, direction, Y2.DistanceTo(Y1));
+            // The upright profile is extruded 0.1 ft sideways, square to X1–X2.
+            XYZ direction = (X2 - X1).CrossProduct(XYZ.BasisZ);
+            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(list, direction, 0.1);
 
             IEnumerable<Element>  ml = new FilteredElementCollector(doc).WhereElementIsNotElementType()
                   .WherePasses(new ElementIntersectsSolidFilter(solid))
