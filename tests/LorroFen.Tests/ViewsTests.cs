@@ -85,6 +85,17 @@ public class ViewsTests
     }
 
     [Fact]
+    public void MultilevelSelectionOfAFloorFindsTheFloorsStackedOverIt()
+    {
+        var m = ThreeLevels("15\tFloorType\tName=楼板\n16\tFloor\tType=15\tLevel=1\tProfile=L(0,0,0;6000,0,0)|L(6000,0,0;6000,4000,0)|L(6000,4000,0;0,4000,0)|L(0,4000,0;0,0,0)\n"
+            + "17\tFloor\tType=15\tLevel=3\tProfile=L(0,0,7200;6000,0,7200)|L(6000,0,7200;6000,4000,7200)|L(6000,4000,7200;0,4000,7200)|L(0,4000,7200;0,0,7200)\n");
+        HostPicks.Elements.Enqueue(new[] { new ElementId(16) });
+        using (new Dialogs(f => { TestModel.Press(f, "全部选择"); TestModel.Press(f, "确认"); }))
+            Assert.Equal(Result.Succeeded, m.Run(new MultilevelSelection.CommandMultilevelSel()));
+        Assert.Equal(new long[] { 16, 17 }, Selected(m));
+    }
+
+    [Fact]
     public void BackgroundIsBlackOnlyForTheBuildingNamedNews()
     {
         var m = ThreeLevels();

@@ -71,11 +71,12 @@ namespace MultilevelSelection
             }
             else
             {
-                // Every element without a point location must have a straight curve location.
-                // Otherwise this cast is null and the next line throws.
-                Line line = (location as LocationCurve).Curve as Line;
-                exz = line.GetEndPoint(0);
-                enz = line.GetEndPoint(1);
+                // A curve location, straight or curved, gives its curve's end points. An element with
+                // neither, such as a floor or roof, gives the corners of its bounding box.
+                Curve line = (location as LocationCurve)?.Curve;
+                BoundingBoxXYZ box = ele.get_BoundingBox(null);
+                exz = line != null ? line.GetEndPoint(0) : box.Min;
+                enz = line != null ? line.GetEndPoint(1) : box.Max;
             }
 
             // Both points are nudged 0.001 ft along the direction from the project origin to each
