@@ -85,7 +85,7 @@ public class ViewsTests
     }
 
     [Fact]
-    public void MultilevelSelectionOfAFloorFindsTheFloorsStackedOverIt()
+    public void MultilevelSelectionOfAFloorOrAColumnFindsWhatIsStackedOverIt()
     {
         var m = ThreeLevels("15\tFloorType\tName=楼板\n16\tFloor\tType=15\tLevel=1\tProfile=L(0,0,0;6000,0,0)|L(6000,0,0;6000,4000,0)|L(6000,4000,0;0,4000,0)|L(0,4000,0;0,0,0)\n"
             + "17\tFloor\tType=15\tLevel=3\tProfile=L(0,0,7200;6000,0,7200)|L(6000,0,7200;6000,4000,7200)|L(6000,4000,7200;0,4000,7200)|L(0,4000,7200;0,0,7200)\n");
@@ -93,6 +93,10 @@ public class ViewsTests
         using (new Dialogs(f => { TestModel.Press(f, "全部选择"); TestModel.Press(f, "确认"); }))
             Assert.Equal(Result.Succeeded, m.Run(new MultilevelSelection.CommandMultilevelSel()));
         Assert.Equal(new long[] { 16, 17 }, Selected(m));
+        HostPicks.Elements.Enqueue(new[] { new ElementId(12) });
+        using (new Dialogs(f => { TestModel.Press(f, "全部选择"); TestModel.Press(f, "确认"); }))
+            Assert.Equal(Result.Succeeded, m.Run(new MultilevelSelection.CommandMultilevelSel()));
+        Assert.Equal(new long[] { 12, 13, 14 }, Selected(m));   // a column: its point gives a line long enough
     }
 
     [Fact]

@@ -79,10 +79,11 @@ namespace MultilevelSelection
                 enz = line != null ? line.GetEndPoint(1) : box.Max;
             }
 
-            // Both points are nudged 0.001 ft along the direction from the project origin to each
-            // point, not along the element. For example, (10,0,0) becomes (9.999,0,0).
-            XYZ X1 = exz - exz.Normalize().Multiply(0.001);
-            XYZ X2= enz + enz.Normalize().Multiply(0.001);
+            // Both points are nudged 0.01 ft along the direction from the project origin to each
+            // point, not along the element. For example, (10,0,0) becomes (9.99,0,0). A point
+            // location so gives a line long enough for Line.CreateBound.
+            XYZ X1 = exz - exz.Normalize().Multiply(0.01);
+            XYZ X2= enz + enz.Normalize().Multiply(0.01);
             XYZ  Y1= new XYZ(0, 0, -0.001),  Y2 = new XYZ(0, 0, 0.001);
             Level eleLevel = doc.GetElement(ele.LevelId) as Level;
             // Elevations are compared exactly. On a model with one level both tests match, and the
