@@ -163,6 +163,39 @@ public class TorroTixTests
     }
 
     [Fact]
+    public void StructureFormKeepsTheTypedGridLayerWhenTheLayerPickIsCancelled()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormStru { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        using (Answer<FormStru>(new List<string>(), f => { }))
+        {
+            form.Show();
+            F<TextBox>(form, "textBox_GridLayer").Text = "轴网";
+            F<Button>(form, "button_GridLayer").PerformClick();   // no pick is given: Esc
+            Application.DoEvents();   // the hiding and showing around the pick, which would close the next test's box
+            Assert.Equal("轴网", F<TextBox>(form, "textBox_GridLayer").Text);
+            Assert.True(form.Visible);
+        }
+        form.Dispose();
+    }
+
+    [Fact]
+    public void TextFormKeepsTheTypedLayerWhenTheLayerPickIsCancelled()
+    {
+        var m = TestModel.Of(Model);
+        var form = new FormText { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
+        using (Answer<FormText>(new List<string>(), f => { }))
+        {
+            form.Show();
+            F<TextBox>(form, "textBox_TextLayer").Text = "文字";
+            F<Button>(form, "button_SelLayer").PerformClick();   // no pick is given: Esc
+            Application.DoEvents();   // the hiding and showing around the pick, which would close the next test's box
+            Assert.Equal("文字", F<TextBox>(form, "textBox_TextLayer").Text);
+        }
+        form.Dispose();
+    }
+
+    [Fact]
     public void TextFormSavesItsChoiceThenStopsAtTheDrawingCheck()
     {
         var m = TestModel.Of(Model);

@@ -96,9 +96,9 @@ namespace TorroTix
         /// <summary>
         /// Picking takes two steps. The first pick chooses a CAD instance and changes one layer's
         /// visibility. The second pick confirms it, and only then is the layer name recorded in
-        /// m_HideLayers.
+        /// m_HideLayers. The name is returned for the box of the button that started the pick.
         /// </summary>
-        public void SelectLayer(UIApplication uiapp)
+        public string SelectLayer(UIApplication uiapp)
         {
             string layerName = string.Empty;
             ImportInstance inst = m_doc.GetElement(uiapp.ActiveUIDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, new DwgElementSelectionFilter())) as ImportInstance;
@@ -140,7 +140,7 @@ namespace TorroTix
                 // Regenerate so the visibility change appears before the confirming pick.
                 uiapp.ActiveUIDocument.Document.Regenerate();
                 // PickObject throws if the user cancels this pick. The visibility change made
-                // above then stays, and the name is not recorded.
+                // above then stays, and the name is neither recorded nor returned.
                 if (uiapp.ActiveUIDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, new DwgElementSelectionFilter()) != null)
                 {
                     // The name is added only if it is absent, so this method never adds a
@@ -160,6 +160,7 @@ namespace TorroTix
                     }
                 }
             }
+            return layerName;
         }
 
         private void GenStruModel(UIApplication uiapp)
@@ -422,16 +423,17 @@ namespace TorroTix
 
         /// <summary>
         /// The form is hidden so the pick can be made in the Revit view. It is shown and raised
-        /// again however SelectLayer ends, a cancelled pick included.
+        /// again however SelectLayer ends, a cancelled pick included. It gives the picked layer
+        /// name, or null when the pick was cancelled.
         /// </summary>
-        private void SelectLayerWithFormHidden()
+        private string SelectLayerWithFormHidden()
         {
             try
             {
                 Hide();
-                SelectLayer(m_modelLessEvent.Uiapp);
+                return SelectLayer(m_modelLessEvent.Uiapp);
             }
-            catch { }
+            catch { return null; }
             finally
             {
                 Activate();
@@ -472,17 +474,15 @@ namespace TorroTix
         }
 
         /// <summary>
-        /// This uses the same pick pattern as the other layer buttons. After the pick, whether it
-        /// completed or was cancelled, the box is refilled from Settings.GridLineLayer, not from
-        /// the picked layer name.
+        /// This uses the same pick pattern as the other layer buttons. The picked layer name fills
+        /// the box; a cancelled pick leaves the box as it was.
         /// </summary>
         private void button_GridLayer_Click(object sender, EventArgs e)
         {
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                SelectLayerWithFormHidden();
-                textBox_GridLayer.Text = Settings.Default.GridLineLayer;
+                textBox_GridLayer.Text = SelectLayerWithFormHidden() ?? textBox_GridLayer.Text;
             })))
             {
             }
@@ -493,8 +493,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                SelectLayerWithFormHidden();
-                textBox_ColumnLayer.Text = Settings.Default.ColumnSymbolLayer;
+                textBox_ColumnLayer.Text = SelectLayerWithFormHidden() ?? textBox_ColumnLayer.Text;
             })))
             {
             }
@@ -505,8 +504,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                SelectLayerWithFormHidden();
-                textBox_ColTagLayer.Text = Settings.Default.ColumnTagLayer;
+                textBox_ColTagLayer.Text = SelectLayerWithFormHidden() ?? textBox_ColTagLayer.Text;
             })))
             {
             }
@@ -517,8 +515,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                SelectLayerWithFormHidden();
-                textBox_BeamLayer.Text = Settings.Default.BeamSymbolLayer;
+                textBox_BeamLayer.Text = SelectLayerWithFormHidden() ?? textBox_BeamLayer.Text;
             })))
             {
                 this.Parent.Focus();
@@ -530,8 +527,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                SelectLayerWithFormHidden();
-                textBox_BeamLineLayer.Text = Settings.Default.BeamTagLayer;
+                textBox_BeamLineLayer.Text = SelectLayerWithFormHidden() ?? textBox_BeamLineLayer.Text;
             })))
             {
                 this.Parent.Focus();
@@ -543,8 +539,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                SelectLayerWithFormHidden();
-                textBox_OnsiteBeamTagLayer.Text = Settings.Default.BeamLocalName;
+                textBox_OnsiteBeamTagLayer.Text = SelectLayerWithFormHidden() ?? textBox_OnsiteBeamTagLayer.Text;
             })))
             {
                 this.Parent.Focus();
@@ -605,8 +600,7 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 // 弹出对话框选择Layer
-                SelectLayerWithFormHidden();
-                textBox_WallLayer.Text = Settings.Default.WallLayer;
+                textBox_WallLayer.Text = SelectLayerWithFormHidden() ?? textBox_WallLayer.Text;
             })))
             {
                 this.Parent.Focus();

@@ -52,9 +52,9 @@ namespace TorroTix
         /// <summary>
         /// This uses the same two-pick sequence as FormStru.SelectLayer. The first pick changes the
         /// layer's visibility, and the confirming second pick records the name in m_HideLayers
-        /// once.
+        /// once and returns it for textBox_TextLayer.
         /// </summary>
-        public void SelectLayer(UIApplication uiapp)
+        public string SelectLayer(UIApplication uiapp)
         {
             string layerName = string.Empty;
             ImportInstance inst = m_doc.GetElement(uiapp.ActiveUIDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, new DwgElementSelectionFilter())) as ImportInstance;
@@ -102,6 +102,7 @@ namespace TorroTix
                     }
                 }
             }
+            return layerName;
         }
 
         /// <summary>
@@ -339,10 +340,11 @@ namespace TorroTix
             if (!m_modelLessEvent.Raise(new Action<UIApplication>((uiapp) =>
             {
                 //弹出对话框选择Layer
+                string layerName = null;
                 try
                 {
                     Hide();
-                    SelectLayer(m_modelLessEvent.Uiapp);
+                    layerName = SelectLayer(m_modelLessEvent.Uiapp);
                 }
                 catch { }
                 finally
@@ -351,9 +353,8 @@ namespace TorroTix
                     Visible = true;
                     BringToFront();
                 }
-                // The box is refilled from Settings.TextLayer, not from the picked name, even when
-                // the pick was cancelled.
-                textBox_TextLayer.Text = Settings.Default.TextLayer;
+                // The picked layer name fills the box; a cancelled pick leaves the box as it was.
+                textBox_TextLayer.Text = layerName ?? textBox_TextLayer.Text;
             })))
             {
 
