@@ -33,6 +33,21 @@ public class MepTests
         Assert.Equal(4, new FilteredElementCollector(m.Doc).OfCategory(BuiltInCategory.OST_PipeFitting).WhereElementIsNotElementType().Count());
     }
     [Fact]
+    public void TwoPipesPickedInAPlanViewAreJoinedAndBent()
+    {
+        var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\tActive=True\n3\tView3D\tName={三维}\n"
+            + "30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"
+            + "33\tPipe\tType=31\tLevel=1\tCurve=L(0,0,3000;3000,0,3000)\n34\tPipe\tType=31\tLevel=1\tCurve=L(3000,0,3000;6000,0,3000)\n");
+        TestModel.Pick(new[] { 33 }, new[] { 34 });
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(1000), 0, TestModel.Mm(3000)));
+        HostPicks.Points.Enqueue(new XYZ(TestModel.Mm(5000), 0, TestModel.Mm(3000)));
+        Assert.Equal(Result.Succeeded, new PipeBend.PipeBend().BendPipes(m.CommandData, new MiraDor.Data.mainForm(m.Doc)));   // the ray between the points is cast in the 3D view
+        var pipes = new FilteredElementCollector(m.Doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).Cast<Autodesk.Revit.DB.Plumbing.Pipe>()
+            .Select(p => { var c = ((LocationCurve)p.Location).Curve; return ModelFile.Point(c.GetEndPoint(0)) + " " + ModelFile.Point(c.GetEndPoint(1)); });
+        Assert.Equal(new[] { "5000,0,3000 6000,0,3000", "0,0,3000 1000,0,3000", "1000,0,3000 1185.210887,0,3300", "1185.210887,0,3300 4814.789113,0,3300", "4814.789113,0,3300 5000,0,3000" },
+            pipes);
+    }
+    [Fact]
     public void PipeBentSidewaysTheOtherWayKeepsTheGradeOfASlopedPipe()
     {
         var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n30\tPipeSegment\tName=钢管\n31\tPipeType\tName=标准\tSegment=30\n"

@@ -3355,9 +3355,9 @@ namespace PipeBend
             // passes through both end connectors.
             XYZ SP = Line.CreateBound(cs1.Origin, cs2.Origin).Evaluate(-1.0, false);
             XYZ EP = cs2.Origin;
-            // ReferenceIntersector needs a 3D view. If the active view is not a View3D, the cast
-            // gives null here.
-            ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D);
+            // ReferenceIntersector needs a 3D view: the active view when it is one, else the
+            // document's first 3D view that is not a template. Without any, the constructor throws.
+            ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D ?? new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate));
              
             IList<ReferenceWithContext> refers = RI.Find(SP, EP - SP);
             List<Element> terminalElems = new List<Element>();
@@ -3466,7 +3466,7 @@ namespace PipeBend
             // accessory are hit.
             XYZ SP = Line.CreateBound(cs1.Origin, cs2.Origin).Evaluate(-1.0, false);
             XYZ EP = cs2.Origin;
-            ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D);
+            ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D ?? new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate));
 
             IList<ReferenceWithContext> refers = RI.Find(SP, EP - SP);
             List<Element> terminalElems = new List<Element>();
@@ -3563,9 +3563,9 @@ namespace PipeBend
             // passed.
             if (selectEleID0 != selectEleID1)
             {
-                ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D);
+                ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D ?? new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate));
                 // A ray from the start point toward the end point collects everything it hits in
-                // the active 3D view. Hits past bendPt3 are filtered below by the on-segment test.
+                // that 3D view. Hits past bendPt3 are filtered below by the on-segment test.
                 IList<ReferenceWithContext> refers = RI.Find(bendPt0, bendPt3 - bendPt0);
                 List<Autodesk.Revit.DB.Plumbing.Pipe> p = new List<Autodesk.Revit.DB.Plumbing.Pipe>();
                 List<XYZ> isParallelLineXYZ = new List<XYZ>();

@@ -1,4 +1,4 @@
-// Stand-in for Revit's API (not Revit): geometry objects of elements. Solid geometry is Revit's engine: the stand-in gives straight walls and sized family instances box solids (faces, edges), and solids made from profiles keep the box they sweep.
+// Stand-in for Revit's API (not Revit): geometry objects of elements. Solid geometry is Revit's engine: the stand-in gives straight walls, sized family instances and pipes box solids (faces, edges), and solids made from profiles keep the box they sweep.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,7 +91,7 @@ namespace Autodesk.Revit.DB
     public class ReferenceIntersector
     {
         readonly View3D view;
-        public ReferenceIntersector(View3D view) { this.view = view; }
+        public ReferenceIntersector(View3D view) { if (view == null) throw new Autodesk.Revit.Exceptions.ArgumentNullException("view3d"); this.view = view; }
         ICollection<ElementId> targets;
         ElementFilter filter;
         public bool FindReferencesInRevitLinks { get; set; }

@@ -290,6 +290,16 @@ namespace Autodesk.Revit.DB.Plumbing
 
         public new double Diameter => get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble();
 
+        /// <summary>A box about its line, as wide and high as its diameter (a vertical pipe has none here).</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = base.get_Geometry(options);
+            var line = (Location as LocationCurve)?.Curve as Line;
+            var side = line == null ? null : XYZ.BasisZ.CrossProduct(line.Direction);
+            if (side != null && !side.IsZeroLength()) g.items.Add(Boxes.Make(this, line.GetEndPoint(0) - side.Normalize() * (Diameter / 2) - XYZ.BasisZ * (Diameter / 2), line.Direction, side.Normalize(), line.Length, Diameter, Diameter));
+            return g;
+        }
+
         public static Pipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, XYZ startPoint, XYZ endPoint)
         {
             var p = Make(document, new Pipe(), pipeTypeId, levelId, startPoint, endPoint);
