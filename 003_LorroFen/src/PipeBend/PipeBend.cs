@@ -3355,9 +3355,7 @@ namespace PipeBend
             // passes through both end connectors.
             XYZ SP = Line.CreateBound(cs1.Origin, cs2.Origin).Evaluate(-1.0, false);
             XYZ EP = cs2.Origin;
-            // ReferenceIntersector needs a 3D view: the active view when it is one, else the
-            // document's first 3D view that is not a template. Without any, the constructor throws.
-            ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D ?? new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate));
+            ReferenceIntersector RI = new ReferenceIntersector(RayView(doc));
              
             IList<ReferenceWithContext> refers = RI.Find(SP, EP - SP);
             List<Element> terminalElems = new List<Element>();
@@ -3466,7 +3464,7 @@ namespace PipeBend
             // accessory are hit.
             XYZ SP = Line.CreateBound(cs1.Origin, cs2.Origin).Evaluate(-1.0, false);
             XYZ EP = cs2.Origin;
-            ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D ?? new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate));
+            ReferenceIntersector RI = new ReferenceIntersector(RayView(doc));
 
             IList<ReferenceWithContext> refers = RI.Find(SP, EP - SP);
             List<Element> terminalElems = new List<Element>();
@@ -3551,6 +3549,15 @@ namespace PipeBend
         }
         
 
+        /// <summary>
+        /// ReferenceIntersector needs a 3D view: the active view when it is one, else the
+        /// document's first 3D view that is not a template. Without any, the constructor throws.
+        /// </summary>
+        private static View3D RayView(Document doc)
+        {
+            return doc.ActiveView as View3D ?? new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate);
+        }
+
         //查找翻弯范围内的管道及阀门，合并管道
         private void findAndDealValve(Document doc,XYZ bendPt0, XYZ bendPt3, int selectEleID0, int selectEleID1,ref Element elem, ref List<XYZ> pipeAccessoryPt, ref List<FamilySymbol> pipeAccessorySymbol,ref List<Element> pipeAccessoryElems)
         {
@@ -3563,7 +3570,7 @@ namespace PipeBend
             // passed.
             if (selectEleID0 != selectEleID1)
             {
-                ReferenceIntersector RI = new ReferenceIntersector(doc.ActiveView as View3D ?? new FilteredElementCollector(doc).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate));
+                ReferenceIntersector RI = new ReferenceIntersector(RayView(doc));
                 // A ray from the start point toward the end point collects everything it hits in
                 // that 3D view. Hits past bendPt3 are filtered below by the on-segment test.
                 IList<ReferenceWithContext> refers = RI.Find(bendPt0, bendPt3 - bendPt0);
