@@ -99,7 +99,8 @@ public class MepTests2
     {
         var m = TestModel.Of(Types.Replace("Name=湿式消防系统", "Name=湿式消防系统\tMaterial=51\tClassification=FireProtectWet")
             + "50\tFillPatternElement\tName=实体填充\tSolid=True\n51\tMaterial\tName=管道\tColor=128,128,128\n52\tMaterial\tName=风管\tColor=128,128,128\n"
-            + "53\tMechanicalSystemType\tName=送风\tMaterial=52\tClassification=SupplyAir\n54\tMechanicalSystemType\tName=回风\tMaterial=52\tClassification=ReturnAir\n");
+            + "53\tMechanicalSystemType\tName=送风\tMaterial=52\tClassification=SupplyAir\n54\tMechanicalSystemType\tName=回风\tMaterial=52\tClassification=ReturnAir\n"
+            + "60\tDuct\tLevel=1\tCurve=L(0,0,2500;4000,0,2500)\t@RBS_SYSTEM_NAME_PARAM:S=送风 1\n61\tDuct\tLevel=1\tCurve=L(0,2000,2500;4000,2000,2500)\t@RBS_SYSTEM_NAME_PARAM:S=回风 1\n");
         var command = new SystemManagerRevise.Command
         {
             Document = m.Doc,
@@ -121,5 +122,7 @@ public class MepTests2
         Assert.Equal(128, materialOf(54).Color.Blue);
         Assert.Equal(new[] { "送风模型_0_0_255", "回风模型_0_255_0", "湿式消防系统模型_255_0_0" },
             new FilteredElementCollector(m.Doc).OfClass(typeof(ParameterFilterElement)).Select(f => f.Name));
+        var supplyFilter = new FilteredElementCollector(m.Doc).OfClass(typeof(ParameterFilterElement)).Cast<ParameterFilterElement>().First().GetElementFilter();
+        Assert.Equal(new[] { 60 }, new[] { 60, 61 }.Where(id => supplyFilter.PassesFilter(m.Doc, new ElementId(id))));   // only the ducts of its own system
     }
 }

@@ -315,9 +315,9 @@ namespace SystemManagerRevise
 
                 ParameterFilterElement filterele = Document.GetElement(paraFileterId) as ParameterFilterElement;
                 ElementId paraId = new ElementId(BuiltInParameter.RBS_SYSTEM_NAME_PARAM);
-                // Case-sensitive rule that passes elements whose system name does not contain
-                // "-1".
-                FilterRule rule = ParameterFilterRuleFactory.CreateNotContainsRule(paraId, "-1", true);
+                // Case-sensitive rule that passes elements whose system name contains the
+                // entry's name.
+                FilterRule rule = ParameterFilterRuleFactory.CreateContainsRule(paraId, mech.Name, true);
                 List<FilterRule> rules = new List<FilterRule>();
 
                 OverrideGraphicSettings graphicSettings = new OverrideGraphicSettings();
@@ -376,7 +376,7 @@ namespace SystemManagerRevise
                 ParameterFilterElement filterele = Document.GetElement(paraFileterId) as ParameterFilterElement;
                 ElementId paraId = new ElementId(BuiltInParameter.RBS_SYSTEM_NAME_PARAM);
                 string enamestr = "NotContains";
-                FilterRule rule = ParameterFilterRuleFactory.CreateNotContainsRule(paraId, "-1", true);
+                FilterRule rule = ParameterFilterRuleFactory.CreateContainsRule(paraId, pipe.Name, true);
                 List<FilterRule> rules = new List<FilterRule>();
 
                 OverrideGraphicSettings graphicSettings = new OverrideGraphicSettings();

@@ -69,6 +69,7 @@ namespace Autodesk.Revit.DB
         }
 
         public bool SetElementFilter(ElementFilter elementFilter) { filter = elementFilter; return true; }
+        public ElementFilter GetElementFilter() => filter;
     }
 }
 
