@@ -248,7 +248,7 @@ public class FormulaScheduleCommand : IExternalCommand
             //计算公式的值
             DataTable ctable = new DataTable();
             // DataTable.Compute evaluates the expression as text; for an Integer or Double target
-            // the result must parse as a number.
+            // the result must parse as a number, and an Integer target takes it rounded.
             string   v = ctable.Compute(final, "").ToString();
             if (param.StorageType == StorageType.Double)
             {
@@ -257,7 +257,7 @@ public class FormulaScheduleCommand : IExternalCommand
             }
             else if (param.StorageType == Autodesk.Revit.DB.StorageType.Integer)
             {
-                int x = int.Parse(v);
+                int x = (int)Math.Round(double.Parse(v));
                 param.Set(x);
             }
             else if (param.StorageType == StorageType.String)

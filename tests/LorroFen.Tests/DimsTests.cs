@@ -13,8 +13,8 @@ public class DimsTests
     static TestModel Model() => TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tViewPlan\tName=标高 1\tLevel=1\n3\tGrid\tName=1\tCurve=L(0,0,0;0,10000,0)\n"
         + "4\tGrid\tName=2\tCurve=L(3000,0,0;3000,10000,0)\n5\tGrid\tName=3\tCurve=L(7500,0,0;7500,10000,0)\n6\tTextNoteType\tName=仿宋\t@TEXT_FONT:S=仿宋\n"
         + "7\tDimensionType\tName=线性尺寸\t@TEXT_SIZE:D=3.5\n8\tDimension\tView=2\tType=7\tCurve=L(0,-1000,0;7500,-1000,0)\tRefs=3,4,5\n10\tWallType\tName=常规 - 200mm\n"
-        + "11\tWall\tType=10\tLevel=1\tCurve=L(0,0,0;7500,0,0)\t@WALL_USER_HEIGHT_PARAM:D=3000\n12\tWall\tType=10\tLevel=1\tCurve=L(0,10000,0;7500,10000,0)\t@WALL_USER_HEIGHT_PARAM:D=4500\n"
-        + "13\tViewSchedule\tName=墙明细表\tCategory=OST_Walls\tFields=无连接高度,注释\n14\tGrid\tName=A\tCurve=L(0,0,0;7500,0,0)\n15\tGrid\tName=B\tCurve=L(0,6000,0;7500,6000,0)\n"
+        + "11\tWall\tType=10\tLevel=1\tCurve=L(0,0,0;7500,0,0)\t@WALL_USER_HEIGHT_PARAM:D=3000\t@件数:I=0\n12\tWall\tType=10\tLevel=1\tCurve=L(0,10000,0;7500,10000,0)\t@WALL_USER_HEIGHT_PARAM:D=4500\t@件数:I=0\n"
+        + "13\tViewSchedule\tName=墙明细表\tCategory=OST_Walls\tFields=无连接高度,注释,件数\n14\tGrid\tName=A\tCurve=L(0,0,0;7500,0,0)\n15\tGrid\tName=B\tCurve=L(0,6000,0;7500,6000,0)\n"
         + "16\tDimension\tView=2\tType=7\tCurve=L(-1000,0,0;-1000,6000,0)\tRefs=14,15\n"
         + "17\tFamily\tName=洗脸盆\tCategory=OST_PlumbingFixtures\n18\tFamilySymbol\tName=洗脸盆\tFamily=17\n19\tFamilyInstance\tSymbol=18\tLevel=1\tPoint=1000,1000,0\n");
 
@@ -102,6 +102,14 @@ public class DimsTests
         }))
             Assert.Equal(Result.Succeeded, m.Run(new FormulaScheduleCommand()));
         Assert.Equal(new[] { "1500", "2250" }, new[] { 11L, 12L }.Select(id => m.Doc.GetElement(new ElementId(id)).LookupParameter("无连接高度").AsValueString()));
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<TextBox>(f).Single().Text = "[无连接高度]/700";
+            TestModel.Controls<ComboBox>(f).Single().SelectedItem = "件数";
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new FormulaScheduleCommand()));
+        Assert.Equal(new[] { 2, 3 }, new[] { 11L, 12L }.Select(id => m.Doc.GetElement(new ElementId(id)).LookupParameter("件数").AsInteger()));   // an integer takes the result rounded
     }
 
     [Fact]
