@@ -144,9 +144,15 @@ using Autodesk.Revit.DB.Structure;
           }
           BoundingBoxXYZ beamBox = beamFamilySymbol.get_BoundingBox(doc.ActiveView);
           // The symbol's bounding box in the active view gives the section size. The X span is not
-          // used. The Y span is used as the beam width for the half-width alignments.
-          Double beamHight = beamBox.Max.X - beamBox.Min.X;
-          beam_width = beamBox.Max.Y - beamBox.Min.Y;
+          // used. The Y span is used as the beam width for the half-width alignments. A type with
+          // no box there takes its width from its "b", the width that ChangeBeamSizeByTextCommand sets.
+          if (beamBox == null)
+            beam_width = beamFamilySymbol.LookupParameter("b")?.AsDouble() ?? 0;
+          else
+          {
+            Double beamHight = beamBox.Max.X - beamBox.Min.X;
+            beam_width = beamBox.Max.Y - beamBox.Min.Y;
+          }
         }
         else
         {

@@ -156,6 +156,24 @@ public class BeamsBehindCheckTests
     static string Message = "";
 
     [Fact]
+    public void ABeamTypeWithNoBoxInTheViewIsAlignedByItsWidthB()
+    {
+        OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
+        var m = TestModel.Of(BeamsTests.Frame.Replace("Family=10\n", "Family=10\t@b:L=300\n")   // no h: the type has no box
+            + "6\tGrid\tName=2\tCurve=L(6000,-1000,0;6000,7000,0)\n7\tGrid\tName=A\tCurve=L(-1000,0,0;7000,0,0)\n8\tGrid\tName=B\tCurve=L(-1000,6000,0;7000,6000,0)\n");
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<ComboBox>(f).ToList()[3].SelectedIndex = 1;   // 左(上)边对齐轴线, on the picked grid's segment
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new cmd406()));
+        TestModel.Pick(new[] { 5 });
+        Assert.Equal(Result.Succeeded, new CreateBeamByGridCommand().CreateBeams(m.CommandData, ref Message));
+        var beams = new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(f => f.LevelId.IntegerValue == 1);
+        Assert.Equal(new[] { "L(150,0,0;150,6000,0)" }, beams.Select(b => ModelFile.CurveText(((LocationCurve)b.Location).Curve)));   // half of b off the grid
+    }
+
+    [Fact]
     public void BeamsAreLaidAlongTheWindowedGridsWithTheSettingsOfTheBeamDialog()
     {
         OTSetting.mConfigFilePath = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".ini");
