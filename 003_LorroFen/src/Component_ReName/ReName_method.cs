@@ -392,20 +392,21 @@ namespace Component_ReName
 
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string Get_NewName(string name, string Level, string OldName, ReName_parameter parameter)
+        private static string Get_NewName(string name, string Level, string OldName, string prefix, ReName_parameter parameter)
         {
-            // When Col_Q is all digits it is added as a number, so Col_Q "100" and name "3" give
-            // "103", provided name is all digits too. Otherwise
-            // Col_Q is a prefix, so "KZ" and "3B" give "KZ3B".
+            // prefix is the calling kind's (Col_Q, Wall_Q, Beam_Q or Floor_Q), the one its skip
+            // test looks for. When it is all digits it is added as a number, so "100" and name "3"
+            // give "103", provided name is all digits too. Otherwise
+            // it is a prefix, so "KZ" and "3B" give "KZ3B".
             string returnname; 
             int Num = 0;
-            if (IsNumeric(parameter.Col_Q, out Num) && IsNumeric(name, out int NameNum))
+            if (IsNumeric(prefix, out Num) && IsNumeric(name, out int NameNum))
             {
                 returnname = (Num + NameNum).ToString();
             }
             else
             {
-                returnname = parameter.Col_Q + name;
+                returnname = prefix + name;
             }
 
             // Level and OldName must not be null, since their Length is read.
@@ -415,8 +416,8 @@ namespace Component_ReName
             }
 
 
-            // This always uses the column prefix and suffix fields, whichever element kind called.
-            // For example, Col_Q "KZ", name "3B", Level "L2" and OldName "Old" give "KZ3B-L2-Old".
+            // The suffix test always uses the column suffix field, whichever element kind called.
+            // For example, prefix "KZ", name "3B", Level "L2" and OldName "Old" give "KZ3B-L2-Old".
             if (OldName.Length > 0)
             {
                  // An old name containing Col_H is replaced by Col_H followed by "号柱". Any other
@@ -518,7 +519,7 @@ namespace Component_ReName
                 inter_Grid inter_grid = Get_NearinterGrid(inter_GridList, centerpoint);
                 // The level text comes from the type's gFL parameter, not from the instance.
                 string level = (e as FamilyInstance).Symbol.LookupParameter(ExeConfigParameter.gFL).AsString();
-                string newname = Get_NewName(inter_grid.pointName, level, OriginalName, parameter);
+                string newname = Get_NewName(inter_grid.pointName, level, OriginalName, parameter.Col_Q, parameter);
                 ((e as FamilyInstance).Symbol as FamilySymbol).Family.Name = newname;
                 // The Family itself is renamed, so every instance of that family shows the new
                 // name.
@@ -545,7 +546,7 @@ namespace Component_ReName
 
                
                 string level = (e as FamilyInstance).Symbol.LookupParameter(ExeConfigParameter.gFL).AsString();
-                string newname = Get_NewName(inter_grid.pointName, level, OriginalName, parameter);
+                string newname = Get_NewName(inter_grid.pointName, level, OriginalName, parameter.Col_Q, parameter);
                 ((e as FamilyInstance).Symbol as FamilySymbol).Family.Name = newname;
                 Set_ShareParameter(parameter.uiapp, e, "族类型名", newname, BuiltInCategory.OST_Columns);
                 Set_ShareParameter(parameter.uiapp, e, "图纸上显示名", newname, BuiltInCategory.OST_Columns);
@@ -607,21 +608,21 @@ namespace Component_ReName
                 {
                     case 1:
                         string level = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname = Get_NewName(inter_grid.pointName + "-东", level, OriginalName, parameter);
+                        string newname = Get_NewName(inter_grid.pointName + "-东", level, OriginalName, parameter.Wall_Q, parameter);
                         (e as Wall).LookupParameter("族类型名")?.Set(newname);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname, BuiltInCategory.OST_Walls);
                         break;
 
                     case 2:
                         string level2 = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname2 = Get_NewName(inter_grid.pointName + "-南", level2, OriginalName, parameter);
+                        string newname2 = Get_NewName(inter_grid.pointName + "-南", level2, OriginalName, parameter.Wall_Q, parameter);
                         (e as Wall).LookupParameter("族类型名")?.Set(newname2);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname2, BuiltInCategory.OST_Walls);
                         break;
                     case 3:
 
                         string level3 = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname3 = Get_NewName(inter_grid.pointName + "-西", level3, OriginalName, parameter);
+                        string newname3 = Get_NewName(inter_grid.pointName + "-西", level3, OriginalName, parameter.Wall_Q, parameter);
                         (e as Wall).LookupParameter("族类型名")?.Set(newname3);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname3, BuiltInCategory.OST_Walls);
                         break;
@@ -629,7 +630,7 @@ namespace Component_ReName
                     case 4:
 
                         string level4 = (e as Wall).LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname4 = Get_NewName(inter_grid.pointName + "-北", level4, OriginalName, parameter);
+                        string newname4 = Get_NewName(inter_grid.pointName + "-北", level4, OriginalName, parameter.Wall_Q, parameter);
                         (e as Wall).LookupParameter("族类型名")?.Set(newname4);
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname4, BuiltInCategory.OST_Walls);
                         break;
@@ -683,7 +684,7 @@ namespace Component_ReName
                 {
                     case 1:
                         string level = (e as FamilyInstance).Symbol.LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname = Get_NewName(inter_grid.pointName + "-东", level, OriginalName, parameter);
+                        string newname = Get_NewName(inter_grid.pointName + "-东", level, OriginalName, parameter.Beam_Q, parameter);
                         ((e as FamilyInstance).Symbol as FamilySymbol).Family.Name = newname;
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname, BuiltInCategory.OST_StructuralFraming);
                         Set_ShareParameter(parameter.uiapp, e, "图纸上显示名", newname, BuiltInCategory.OST_StructuralFraming);
@@ -691,7 +692,7 @@ namespace Component_ReName
 
                     case 2:
                         string level2 = (e as FamilyInstance).Symbol.LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname2 = Get_NewName(inter_grid.pointName + "-南", level2, OriginalName, parameter);
+                        string newname2 = Get_NewName(inter_grid.pointName + "-南", level2, OriginalName, parameter.Beam_Q, parameter);
                         ((e as FamilyInstance).Symbol as FamilySymbol).Family.Name = newname2;
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname2, BuiltInCategory.OST_StructuralFraming);
                         Set_ShareParameter(parameter.uiapp, e, "图纸上显示名", newname2, BuiltInCategory.OST_StructuralFraming);
@@ -699,7 +700,7 @@ namespace Component_ReName
                     case 3:
 
                         string level3 = (e as FamilyInstance).Symbol.LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname3 = Get_NewName(inter_grid.pointName + "-西", level3, OriginalName, parameter);
+                        string newname3 = Get_NewName(inter_grid.pointName + "-西", level3, OriginalName, parameter.Beam_Q, parameter);
                         ((e as FamilyInstance).Symbol as FamilySymbol).Family.Name = newname3;
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname3, BuiltInCategory.OST_StructuralFraming);
                         Set_ShareParameter(parameter.uiapp, e, "图纸上显示名", newname3, BuiltInCategory.OST_StructuralFraming);
@@ -708,7 +709,7 @@ namespace Component_ReName
                     case 4:
 
                         string level4 = (e as FamilyInstance).Symbol.LookupParameter(ExeConfigParameter.gFL).AsString();
-                        string newname4 = Get_NewName(inter_grid.pointName + "-北", level4, OriginalName, parameter);
+                        string newname4 = Get_NewName(inter_grid.pointName + "-北", level4, OriginalName, parameter.Beam_Q, parameter);
                         ((e as FamilyInstance).Symbol as FamilySymbol).Family.Name = newname4;
                         Set_ShareParameter(parameter.uiapp, e, "族类型名", newname4, BuiltInCategory.OST_StructuralFraming);
                         Set_ShareParameter(parameter.uiapp, e, "图纸上显示名", newname4, BuiltInCategory.OST_StructuralFraming);
@@ -742,7 +743,7 @@ namespace Component_ReName
                 inter_Grid inter_grid = Get_NearinterGrid(inter_GridList, centerpoint);
 
                 string level = (e as Floor).FloorType.LookupParameter(ExeConfigParameter.gFL).AsString();
-                string newname = Get_NewName(inter_grid.pointName, level, OriginalName, parameter);
+                string newname = Get_NewName(inter_grid.pointName, level, OriginalName, parameter.Floor_Q, parameter);
                 ((e as Floor).FloorType as FloorType).Name = newname;
                 Set_ShareParameter(parameter.uiapp, e, "族类型名", newname, BuiltInCategory.OST_Floors);
 
