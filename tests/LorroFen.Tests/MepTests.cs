@@ -123,6 +123,21 @@ public class MepTests
     }
 
     [Fact]
+    public void HolesAreCutAtTheWallsMiddleWhenThePipeAndDuctEndInsideIt()
+    {
+        var m = TestModel.Of(WallPipeAndDuct.Replace("2000,", "1000,"));   // both end at the wall's middle line
+        TestModel.Pick(new[] { 33, 34 });
+        using (new Dialogs(f =>
+        {
+            TestModel.Controls<CheckBox>(f).Last().Checked = false;
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, new AddHoleCommand().CutHoles(m.CommandData));
+        Assert.Equal(new[] { "1000,1000,1430.15", "4000,1000,2500" }, new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+            .Select(h => ModelFile.Point(((LocationPoint)h.Location).Point)));
+    }
+
+    [Fact]
     public void APairOfKindsCutsHolesForThoseKindsOnly()
     {
         var m = TestModel.Of(WallPipeAndDuct);

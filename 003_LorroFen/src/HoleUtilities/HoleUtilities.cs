@@ -591,6 +591,9 @@ namespace HoleTools
             //带入实体过滤器，获取实体中的所有图元
             elementCollector.WherePasses(filter);
 
+            // The wall faces are met by the duct's unbounded line, so a duct that ends inside a
+            // wall still gives a point on both faces.
+            Line ductLine = VerTools.CreateUnbound(doc.Application.Create, startPoint, vector);
             //获取图元
             IList<Element> elems = elementCollector.ToElements();
             foreach (Element e in elems)
@@ -612,7 +615,7 @@ namespace HoleTools
 
                     Face face = wall.GetGeometryObjectFromReference(sideFaceList[0]) as Face;
                     IntersectionResultArray resultArray;
-                    SetComparisonResult result1 = face.Intersect(ductCurve, out resultArray);
+                    SetComparisonResult result1 = face.Intersect(ductLine, out resultArray);
 
                     if (result1 == SetComparisonResult.Overlap && resultArray.Size == 1)
                     {
@@ -621,7 +624,7 @@ namespace HoleTools
 
                     Face face0 = wall.GetGeometryObjectFromReference(sideFaceList_0[0]) as Face;
                     IntersectionResultArray resultArray0;
-                    SetComparisonResult result2 = face0.Intersect(ductCurve, out resultArray0);
+                    SetComparisonResult result2 = face0.Intersect(ductLine, out resultArray0);
                     if (result2 == SetComparisonResult.Overlap && resultArray0.Size == 1)
                     {
                         point_0 = resultArray0.get_Item(0).XYZPoint;
@@ -790,6 +793,9 @@ namespace HoleTools
             //带入实体过滤器，获取实体中的所有图元
             elementCollector.WherePasses(filter);
 
+            // The wall faces are met by the tray's unbounded line, so a tray that ends inside a
+            // wall still gives a point on both faces.
+            Line ductLine = VerTools.CreateUnbound(doc.Application.Create, startPoint, vector);
             //获取图元
             IList<Element> elems = elementCollector.ToElements();
             foreach (Element e in elems)
@@ -811,7 +817,7 @@ namespace HoleTools
 
                     Face face = wall.GetGeometryObjectFromReference(sideFaceList[0]) as Face;
                     IntersectionResultArray resultArray;
-                    SetComparisonResult result1 = face.Intersect(ductCurve, out resultArray);
+                    SetComparisonResult result1 = face.Intersect(ductLine, out resultArray);
 
                     if (result1 == SetComparisonResult.Overlap && resultArray.Size == 1)
                     {
@@ -820,7 +826,7 @@ namespace HoleTools
 
                     Face face0 = wall.GetGeometryObjectFromReference(sideFaceList_0[0]) as Face;
                     IntersectionResultArray resultArray0;
-                    SetComparisonResult result2 = face0.Intersect(ductCurve, out resultArray0);
+                    SetComparisonResult result2 = face0.Intersect(ductLine, out resultArray0);
                     if (result2 == SetComparisonResult.Overlap && resultArray0.Size == 1)
                     {
                         point_0 = resultArray0.get_Item(0).XYZPoint;
@@ -938,6 +944,9 @@ namespace HoleTools
             //带入实体过滤器，获取实体中的所有图元
             elementCollector.WherePasses(filter);
 
+            // The wall faces are met by the pipe's unbounded line, so a pipe that ends inside a
+            // wall still gives a point on both faces.
+            Line ductLine = VerTools.CreateUnbound(doc.Application.Create, startPoint, vector);
             //获取图元
             IList<Element> elems = elementCollector.ToElements();
             foreach (Element e in elems)
@@ -958,9 +967,9 @@ namespace HoleTools
                     // no side face of either kind makes these indexers throw.
                     Face face = wall.GetGeometryObjectFromReference(sideFaceList[0]) as Face;
                     IntersectionResultArray resultArray;
-                    SetComparisonResult result1 = face.Intersect(ductCurve, out resultArray);
+                    SetComparisonResult result1 = face.Intersect(ductLine, out resultArray);
 
-                    // Only walls whose interior face meets the pipe line are handled; resultArray
+                    // Only walls whose interior face meets the pipe's line are handled; resultArray
                     // can come back null when there is no intersection.
                     if (result1 == SetComparisonResult.Overlap && resultArray != null)
                     {
@@ -970,11 +979,10 @@ namespace HoleTools
                         }
                         Face face0 = wall.GetGeometryObjectFromReference(sideFaceList_0[0]) as Face;
                         IntersectionResultArray resultArray0;
-                        SetComparisonResult result2 = face0.Intersect(ductCurve, out resultArray0);
+                        SetComparisonResult result2 = face0.Intersect(ductLine, out resultArray0);
                         // This checks result1 again, not result2, so entry depends only on
-                        // resultArray0 being non-null; if the exterior face gives no single point,
-                        // point_0 stays at the origin and the hole centre becomes half the
-                        // interior point.
+                        // resultArray0 being non-null, that is on the pipe's line meeting the
+                        // exterior face too.
                         if (result1 == SetComparisonResult.Overlap && resultArray0 != null)
                         {
                             if (resultArray0.Size == 1)

@@ -228,15 +228,15 @@ namespace Autodesk.Revit.DB
         public bool IsInside(UV uv) => false;
         public Mesh Triangulate() => new Mesh();
         public SetComparisonResult Intersect(Curve curve) { IntersectionResultArray r; return Intersect(curve, out r); }
-        /// <summary>A line meets a box's face where it crosses the face's plane inside its rectangle (other faces and curves meet nothing here).</summary>
+        /// <summary>A line (bound or unbound) meets a box's face where it crosses the face's plane inside its rectangle (other faces and curves meet nothing here).</summary>
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
             results = null;
             var face = this as PlanarFace;
             if (face == null || !(curve is Line) || EdgeLoops.Size == 0) return SetComparisonResult.Disjoint;
-            XYZ a = curve.GetEndPoint(0) - face.Origin, b = curve.GetEndPoint(1) - face.Origin;
+            XYZ a = curve.At(curve.GetEndParameter(0)) - face.Origin, b = curve.At(curve.GetEndParameter(1)) - face.Origin;
             double da = a.DotProduct(face.FaceNormal), db = b.DotProduct(face.FaceNormal);
-            if (da * db > 0 || da == db) return SetComparisonResult.Disjoint;
+            if ((curve.IsBound && da * db > 0) || da == db) return SetComparisonResult.Disjoint;
             var p = a + (b - a) * (da / (da - db));
             double u = p.DotProduct(face.XVector), v = p.DotProduct(face.YVector);
             if (!OnRectangle(u, v)) return SetComparisonResult.Disjoint;
