@@ -81,6 +81,28 @@ public class HeightTests
     }
 
     [Fact]
+    public void NetHeightOfALargeLinkedFloorFindsWhatIsOverItsFarCorner()
+    {
+        string link = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(link, "RevitStandIn 2018 project\n1\tLevel\tName=标高 1\tElevation=0\n9\tFloorType\tName=常规 - 150mm\t@FLOOR_ATTR_DEFAULT_THICKNESS_PARAM:L=150\n"
+            + "10\tFloor\tType=9\tLevel=1\tProfile=L(0,0,0;30000,0,0)|L(30000,0,0;30000,30000,0)|L(30000,30000,0;0,30000,0)|L(0,30000,0;0,0,0)\n");
+        // fan 22 over the far corner, 2000 above the floor: the old box, 100 ft along the diagonal around its start, missed it
+        var m = TestModel.Of(Model + "20\tRevitLinkType\tPath=" + link + "\n21\tRevitLinkInstance\tType=20\n22\tFamilyInstance\tSymbol=16\tLevel=1\tPoint=28000,28000,2000\tStructural=NonStructural\n");
+        System.IO.File.Delete(link);
+        TestModel.Pick(new[] { 21 });
+        using (new Dialogs(f =>
+        {
+            var form = (CaculateNetheight.FormCaculate)f;
+            form.treeView1.Nodes.Find("jijiao", true).Single().Checked = true;
+            form.textBoxTop.Text = "3000";
+            form.checkBoxLink.Checked = true;
+            TestModel.Press(f, "确定");
+        }))
+            Assert.Equal(Result.Succeeded, m.Run(new CaculateNetheight.CommmadCaculate()));
+        Assert.Equal("净高2000", new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);   // not fan 17's 2500
+    }
+
+    [Fact]
     public void NetHeightOfARoomSkipsWhatIsBelowTheLowerLimitAndOnlyCountsTheTickedCategories()
     {
         var m = TestModel.Of(Model);

@@ -341,12 +341,11 @@ namespace CaculateNetheight
             XYZ p4 = new XYZ(bounding.Max.X, bounding.Max.Y, 0);
             Line lines = Line.CreateBound(p3, p4);
             lines = (Line)lines.CreateTransformed(Linktrans);
-            // The two points lie 50 ft either side of the line origin along its direction, so the
-            // box spans about 100 ft along the diagonal whatever the element size. Example: origin
-            // (0,0,0) and direction (0.6,0.8,0) give (30,40,0) and (-30,-40,0). After ordering,
-            // the outline runs from (-30,-40,0) to (30,40,height).
-            XYZ lpoint1 = lines.Origin + 50 * lines.Direction;
-            XYZ lpoint2 = lines.Origin - 50 * lines.Direction; ;
+            // The two points are the transformed diagonal's ends, so the box spans the element
+            // whatever its size. Example: ends (30,40,0) and (0,0,0) give, after ordering, an
+            // outline from (0,0,0) to (30,40,height).
+            XYZ lpoint1 = lines.GetEndPoint(0);
+            XYZ lpoint2 = lines.GetEndPoint(1); ;
             if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
             if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = new XYZ(v.X, lpoint2.Y, v.Z); lpoint2 = new XYZ(lpoint2.X, v.Y, lpoint2.Z); }
             if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = new XYZ(v.X, v.Y, lpoint2.Z); lpoint2 = new XYZ(lpoint2.X, lpoint2.Y, v.Z); }
@@ -376,8 +375,8 @@ namespace CaculateNetheight
             XYZ p4 = new XYZ(bounding.Max.X, bounding.Max.Y, 0);
             Line lines = Line.CreateBound(p3, p4);
             lines = (Line)lines.CreateTransformed(Linktrans);
-            XYZ lpoint1 = lines.Origin + 50 * lines.Direction;
-            XYZ lpoint2 = lines.Origin - 50 * lines.Direction; ;
+            XYZ lpoint1 = lines.GetEndPoint(0);
+            XYZ lpoint2 = lines.GetEndPoint(1); ;
             if (lpoint1.X > lpoint2.X) { var v = lpoint1; lpoint1 = lpoint2; lpoint2 = v; }
             if (lpoint1.Y > lpoint2.Y) { var v = lpoint1; lpoint1 = new XYZ(v.X, lpoint2.Y, v.Z); lpoint2 = new XYZ(lpoint2.X, v.Y, lpoint2.Z); }
             if (lpoint1.Z > lpoint2.Z) { var v = lpoint1; lpoint1 = new XYZ(v.X, v.Y, lpoint2.Z); lpoint2 = new XYZ(lpoint2.X, lpoint2.Y, v.Z); }
