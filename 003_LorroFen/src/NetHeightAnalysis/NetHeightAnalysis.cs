@@ -168,7 +168,10 @@ namespace NetHeightAnalysis
                               // returns, so Regenerate below runs before them.
                               TurntoElementEvent.Raise();
                               MarkEvent.MarkLinkedEvent.Raise();
+                              Transaction trans = new Transaction(doc, "净高分析");
+                              trans.Start();
                               doc.Regenerate();
+                              trans.Commit();
                           }
                           foreach (string name in StiringListClass.strList)
                           {
