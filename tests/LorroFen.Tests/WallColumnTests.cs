@@ -79,6 +79,23 @@ public class WallColumnTests
     }
 
     [Fact]
+    public void ColumnsOfARoomTurnedOffTheAxesAreFlippedAsInTheUprightRoom()
+    {
+        // the room with wall 11 run backwards (its T column is flipped), upright and turned 30° about the origin, where the
+        // cross products of the walls' directions are ±1 only up to rounding: each L and T column is flipped as its upright twin
+        var flips = new[] { 0, 30.0 }.Select(degrees =>
+        {
+            var turn = Transform.CreateRotation(XYZ.BasisZ, degrees * System.Math.PI / 180);
+            var m = TestModel.Of(System.Text.RegularExpressions.Regex.Replace(Walls.Replace("L(0,0,0;6000,0,0)", "L(6000,0,0;0,0,0)"), @"(\d+),(\d+),0", p => ModelFile.Point(turn.OfPoint(new XYZ(double.Parse(p.Groups[1].Value), double.Parse(p.Groups[2].Value), 0) / 304.8))));
+            Generate(m, f => Confirm(f, "墙体相交处（L、T、十字）"), (cmd, f) => { cmd.generateForTShapeIntersectWall(); cmd.generateForLShapeIntersectWall(); });
+            return new FilteredElementCollector(m.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().OrderBy(c => c.Id.IntegerValue)
+                .Select(c => c.Symbol.FamilyName + " " + c.Host.Id + " " + c.FacingFlipped + " " + c.HandFlipped).ToList();
+        }).ToList();
+        Assert.Equal(6, flips[0].Count);
+        Assert.Equal(flips[0], flips[1]);
+    }
+
+    [Fact]
     public void ALongWallOfATickedLevelGetsAColumnInTheMiddleOfEachLongGap()
     {
         var m = TestModel.Of("1\tLevel\tName=标高 1\tElevation=0\n2\tLevel\tName=标高 2\tElevation=3000\n3\tViewPlan\tName=标高 1\tLevel=1\n5\tWallType\tName=砌块墙 200\tWidth=200\n"

@@ -743,11 +743,12 @@ namespace GenerateColumn
                                                 if1 = true;
                                                 XYZ crossProduct = wallLine.Direction.Normalize().CrossProduct(tempLine.Direction.Normalize());
                                                 // For unit vectors lying in the plan, the cross
-                                                // product's Z is exactly ±1. Which operand comes
-                                                // first depends on which end of each wall meets, so
-                                                // +1 always means the same turning sense, and that
+                                                // product's Z is ±1 up to rounding, so it is
+                                                // compared at 6 places. Which operand comes first
+                                                // depends on which end of each wall meets, so +1
+                                                // always means the same turning sense, and that
                                                 // sense is flipped.
-                                                if (crossProduct.Z == 1)
+                                                if (Math.Round(crossProduct.Z, 6) == 1)
                                                 {
                                                     result.ifEnd1needRotate = true;
                                                 }
@@ -759,7 +760,7 @@ namespace GenerateColumn
                                                 result.ifEnd1NeedAddColumn = true;
                                                 if1 = true;
                                                 XYZ crossProduct = tempLine.Direction.Normalize().CrossProduct(wallLine.Direction.Normalize());
-                                                if (crossProduct.Z == 1)
+                                                if (Math.Round(crossProduct.Z, 6) == 1)
                                                 {
                                                     result.ifEnd1needRotate = true;
                                                 }
@@ -771,7 +772,7 @@ namespace GenerateColumn
                                                 result.ifEnd2NeedAddColumn = true;
                                                 if2 = true;
                                                 XYZ crossProduct2 = tempLine.Direction.Normalize().CrossProduct(wallLine.Direction.Normalize());
-                                                if (crossProduct2.Z == 1)
+                                                if (Math.Round(crossProduct2.Z, 6) == 1)
                                                 {
                                                     result.ifEnd2needRotate = true;
                                                 }
@@ -782,7 +783,7 @@ namespace GenerateColumn
                                                 result.ifEnd2NeedAddColumn = true;
                                                 if2 = true;
                                                 XYZ crossProduct2 = wallLine.Direction.Normalize().CrossProduct(tempLine.Direction.Normalize());
-                                                if (crossProduct2.Z == 1)
+                                                if (Math.Round(crossProduct2.Z, 6) == 1)
                                                 {
                                                     result.ifEnd2needRotate = true;
                                                 }
@@ -847,7 +848,7 @@ namespace GenerateColumn
                                         result1.intersectWall = tempWall;
                                         result1.ifneedChange = false;
                                         XYZ crossProduct = (pt2 - pt1).Normalize().CrossProduct((pt4_a - pt3_a).Normalize());
-                                        if (crossProduct.Z == -1)
+                                        if (Math.Round(crossProduct.Z, 6) == -1)
                                         {
                                             result1.ifneedRotate = true;
                                         }
@@ -861,7 +862,7 @@ namespace GenerateColumn
                                         result1.intersectWall = tempWall;
                                         result1.ifneedChange = false;
                                         XYZ crossProduct = (pt2 - pt1).Normalize().CrossProduct((pt3_a - pt4_a).Normalize());
-                                        if (crossProduct.Z == -1)
+                                        if (Math.Round(crossProduct.Z, 6) == -1)
                                         {
                                             result1.ifneedRotate = true;
                                         }
@@ -914,7 +915,7 @@ namespace GenerateColumn
                         result.intersectWall = temp1;
                         result.ifneedChange = true;
                         XYZ crossProduct = (line1.GetEndPoint(1) - line1.GetEndPoint(0)).Normalize().CrossProduct((pt2 - pt1).Normalize());
-                        if (crossProduct.Z == -1)
+                        if (Math.Round(crossProduct.Z, 6) == -1)
                         {
                             result.ifneedRotate = true;
                         }
@@ -949,7 +950,7 @@ namespace GenerateColumn
                         result.intersectWall = temp1;
                         result.ifneedChange = true;
                         XYZ crossProduct = (line1.GetEndPoint(1) - line1.GetEndPoint(0)).Normalize().CrossProduct((pt1 - pt2).Normalize());
-                        if (crossProduct.Z == -1)
+                        if (Math.Round(crossProduct.Z, 6) == -1)
                         {
                             result.ifneedRotate = true;
                         }
