@@ -57,4 +57,15 @@ public class BlockGenFamilyTests
             Assert.Equal(new[] { "BRIRODOR_BRIRODOR_柱A;600x600", "BRIRODOR_柱B;400x400" }, Items(form, "comboBox_FamilyName"));
         }
     }
+
+    [Fact]
+    public void TheFormOpensWithEveryFamilyListed()
+    {
+        var m = TestModel.Of(Model);
+        using (var form = new FormBlockGenFamily(m.UIApp.ActiveUIDocument))
+        {
+            form.Show();
+            Assert.Equal(new[] { "BRIRODOR_BRIRODOR_柱A;600x600", "BRIRODOR_柱B;400x400" }, Items(form, "comboBox_FamilyName"));
+        }
+    }
 }

@@ -127,8 +127,8 @@ namespace BRABETRA
             {
                 comboBox_CatName.Items.Add(catname);
             }
-            comboBox_CatName.SelectedIndex = 0;
             comboBox_CatName.SelectedIndexChanged += new EventHandler(comboBox_CatName_SelectedIndexChanged);
+            comboBox_CatName.SelectedIndex = 0;
         }
 
         /// <summary>
