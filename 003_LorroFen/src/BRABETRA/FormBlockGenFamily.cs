@@ -359,11 +359,10 @@ namespace BRABETRA
                     // header "Dimensions" and name "Width" give "DimensionsWidth". A value cached
                     // under this key takes precedence over the type's current value.
                     string strKey = cellHead.Value + p.Definition.Name;
-                    // These test the whole map, not p. If the type has a parameter with either
-                    // name, every parameter is skipped and no row is filled.
-                    if (paraMap.Contains("红色"))
+                    // Parameters with either name get no row.
+                    if (p.Definition.Name == "红色")
                         continue;
-                    if (paraMap.Contains("进深"))
+                    if (p.Definition.Name == "进深")
                         continue;
 
                     //对Grid解锁，无论锁定与否对Value进行“赋值”
