@@ -554,9 +554,9 @@ namespace BRABETRA
 
                     foreach(Reference refItem in selection.PickObjects(ObjectType.Element))
                     {
-                        GeometryElement gemEle = dwgImportInstance.get_Geometry(opt);
-                        // Only the first GeometryInstance in the import's geometry is examined. An
-                        // import with no block instance gives null and is skipped.
+                        GeometryElement gemEle = doc.GetElement(refItem).get_Geometry(opt);
+                        // Only the first GeometryInstance in the picked element's geometry is
+                        // examined. An element with no block instance gives null and is skipped.
                         GeometryInstance geoblock = gemEle.FirstOrDefault(geoobj => geoobj is Autodesk.Revit.DB.GeometryInstance) as GeometryInstance;
                         if (geoblock == null)
                             continue;
