@@ -59,34 +59,12 @@ public class HeightTests
     }
 
     [Fact]
-    public void NetHeightOfALinkedFloorPaintsItsTopOutline()
-    {
-        string link = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllText(link, "RevitStandIn 2018 project\n1\tLevel\tName=标高 1\tElevation=0\n9\tFloorType\tName=常规 - 150mm\t@FLOOR_ATTR_DEFAULT_THICKNESS_PARAM:L=150\n"
-            + "10\tFloor\tType=9\tLevel=1\tProfile=L(0,0,0;6000,0,0)|L(6000,0,0;6000,6000,0)|L(6000,6000,0;0,6000,0)|L(0,6000,0;0,0,0)\n");
-        var m = TestModel.Of(Model + "20\tRevitLinkType\tPath=" + link + "\n21\tRevitLinkInstance\tType=20\n");
-        System.IO.File.Delete(link);
-        TestModel.Pick(new[] { 21 });
-        using (new Dialogs(f =>
-        {
-            var form = (CaculateNetheight.FormCaculate)f;
-            form.treeView1.Nodes[0].Checked = true;
-            form.textBoxTop.Text = "3000";
-            form.checkBoxLink.Checked = true;
-            TestModel.Press(f, "确定");
-        }))
-            Assert.Equal(Result.Succeeded, m.Run(new CaculateNetheight.CommmadCaculate()));
-        var region = new FilteredElementCollector(m.Doc).OfClass(typeof(FilledRegion)).Cast<FilledRegion>().Single();
-        Assert.Equal(4 * TestModel.Mm(6000), region.GetBoundaries().Single().GetExactLength(), 6);   // the linked floor's top outline, edge to edge
-    }
-
-    [Fact]
-    public void NetHeightOfALargeLinkedFloorFindsWhatIsOverItsFarCorner()
+    public void NetHeightOfALinkedFloorPaintsItsTopOutlineAndFindsWhatIsOverItsFarCorner()
     {
         string link = System.IO.Path.GetTempFileName();
         System.IO.File.WriteAllText(link, "RevitStandIn 2018 project\n1\tLevel\tName=标高 1\tElevation=0\n9\tFloorType\tName=常规 - 150mm\t@FLOOR_ATTR_DEFAULT_THICKNESS_PARAM:L=150\n"
             + "10\tFloor\tType=9\tLevel=1\tProfile=L(0,0,0;30000,0,0)|L(30000,0,0;30000,30000,0)|L(30000,30000,0;0,30000,0)|L(0,30000,0;0,0,0)\n");
-        // fan 22 over the far corner, 2000 above the floor: the old box, 100 ft along the diagonal around its start, missed it
+        // fan 22 over the far corner, 2000 above the floor
         var m = TestModel.Of(Model + "20\tRevitLinkType\tPath=" + link + "\n21\tRevitLinkInstance\tType=20\n22\tFamilyInstance\tSymbol=16\tLevel=1\tPoint=28000,28000,2000\tStructural=NonStructural\n");
         System.IO.File.Delete(link);
         TestModel.Pick(new[] { 21 });
@@ -99,6 +77,8 @@ public class HeightTests
             TestModel.Press(f, "确定");
         }))
             Assert.Equal(Result.Succeeded, m.Run(new CaculateNetheight.CommmadCaculate()));
+        var region = new FilteredElementCollector(m.Doc).OfClass(typeof(FilledRegion)).Cast<FilledRegion>().Single();
+        Assert.Equal(4 * TestModel.Mm(30000), region.GetBoundaries().Single().GetExactLength(), 6);   // the linked floor's top outline, edge to edge
         Assert.Equal("净高2000", new FilteredElementCollector(m.Doc).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);   // not fan 17's 2500
     }
 
