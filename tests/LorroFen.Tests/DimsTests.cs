@@ -90,7 +90,7 @@ public class DimsTests
     }
 
     [Fact]
-    public void ScheduleFormulaWritesALengthInTheDisplayedUnit()
+    public void ScheduleFormulaWritesALengthInTheDisplayedUnitAndAnIntegerRounded()
     {
         var m = Model();
         m.UIApp.ActiveUIDocument.ActiveView = (View)m.Doc.GetElement(new ElementId(13));
