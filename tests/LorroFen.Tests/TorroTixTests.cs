@@ -162,37 +162,33 @@ public class TorroTixTests
         form.Dispose();
     }
 
-    [Fact]
-    public void StructureFormKeepsTheTypedGridLayerWhenTheLayerPickIsCancelled()
+    /// <summary>Types a layer into the form's box, then starts the box's layer pick and cancels it (no pick is given: Esc).</summary>
+    static void CancelledLayerPickKeepsTheTypedLayer<TForm>(TForm form, string box, string button, string typed) where TForm : Form
     {
-        var m = TestModel.Of(Model);
-        var form = new FormStru { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
-        using (Answer<FormStru>(new List<string>(), f => { }))
+        using (Answer<TForm>(new List<string>(), f => { }))
         {
             form.Show();
-            F<TextBox>(form, "textBox_GridLayer").Text = "轴网";
-            F<Button>(form, "button_GridLayer").PerformClick();   // no pick is given: Esc
+            F<TextBox>(form, box).Text = typed;
+            F<Button>(form, button).PerformClick();
             Application.DoEvents();   // the hiding and showing around the pick, which would close the next test's box
-            Assert.Equal("轴网", F<TextBox>(form, "textBox_GridLayer").Text);
+            Assert.Equal(typed, F<TextBox>(form, box).Text);
             Assert.True(form.Visible);
         }
         form.Dispose();
     }
 
     [Fact]
+    public void StructureFormKeepsTheTypedGridLayerWhenTheLayerPickIsCancelled()
+    {
+        var m = TestModel.Of(Model);
+        CancelledLayerPickKeepsTheTypedLayer(new FormStru { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) }, "textBox_GridLayer", "button_GridLayer", "轴网");
+    }
+
+    [Fact]
     public void TextFormKeepsTheTypedLayerWhenTheLayerPickIsCancelled()
     {
         var m = TestModel.Of(Model);
-        var form = new FormText { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) };
-        using (Answer<FormText>(new List<string>(), f => { }))
-        {
-            form.Show();
-            F<TextBox>(form, "textBox_TextLayer").Text = "文字";
-            F<Button>(form, "button_SelLayer").PerformClick();   // no pick is given: Esc
-            Application.DoEvents();   // the hiding and showing around the pick, which would close the next test's box
-            Assert.Equal("文字", F<TextBox>(form, "textBox_TextLayer").Text);
-        }
-        form.Dispose();
+        CancelledLayerPickKeepsTheTypedLayer(new FormText { ActiveDoc = m.Doc, ModalLessEventWrap = Wrap(m) }, "textBox_TextLayer", "button_SelLayer", "文字");
     }
 
     [Fact]
